@@ -1,0 +1,15 @@
+using System;
+using C1.Util.Licensing;
+
+/// <summary>
+/// Obsolete as an error: any use stops the build. It passes null as the first base argument.
+/// </summary>
+[Obsolete("Replace with a C1ProductInfoAttribute.", true)]
+[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, Inherited = false, AllowMultiple = true)]
+internal class ObsoleteProductInfoAttribute : C1ProductInfoAttribute
+{
+    public ObsoleteProductInfoAttribute(string v)
+        : base(null, v)
+    {
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+
+namespace C1.C1Rtf.Object
+{
+	/// <summary>
+	/// NUMPAGES field; its value is the page count, 1 by default.
+	/// </summary>
+	internal class RtfNumPagesField : RtfSimpleField
+	{
+
+		#region fields
+		
+		private int _count;
+
+		#endregion
+
+		#region ctor
+		internal RtfNumPagesField()
+		{		
+		}
+
+		internal RtfNumPagesField(RtfObject owner)
+			: base(owner)
+		{
+		}
+
+		#endregion
+
+		#region props
+
+		internal int DefaultCount
+		{
+			get
+			{
+				// A negative count is reported as 1, keeping the total at one page or more.
+				return (_count < 0) ? 1 : _count;
+			}
+			set { _count = value; }
+		}
+
+		#endregion
+
+		#region IRtfSerializable
+	
+		internal override void Read(RtfReader reader)
+		{
+			base.Read(reader);	
+		}
+
+		internal override void Write(RtfWriter writer)
+		{
+			base.Write(writer);
+		}
+	
+		internal override void Read(System.Xml.XmlReader reader)
+		{
+		}
+
+		internal override void Write(System.Xml.XmlWriter writer)
+		{
+		}
+		#endregion
+
+		internal override void Reset()
+		{
+			base.Reset();
+			_count = 1;
+		}
+
+		internal override string UniqueName
+		{
+			get { return "NUMPAGES"; }
+		}
+
+		internal override string ValueText
+		{
+			get
+			{
+				return DefaultCount.ToString();
+			}
+			set
+			{
+				// Non-numeric result text makes Convert.ToInt32 throw out of Read.
+				_count = Convert.ToInt32(value);
+			}
+		}
+
+		internal override object Value
+		{
+			get
+			{
+				return DefaultCount;
+			}
+		}
+	}
+}

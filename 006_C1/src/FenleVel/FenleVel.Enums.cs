@@ -1,0 +1,404 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+
+namespace C1.FenleVel
+{
+	#region public enums
+
+	public enum ImageAlignHorzEnum
+	{
+		Left,
+		Center,
+		Right,
+	}
+
+	public enum ImageAlignVertEnum
+	{
+		Top,
+		Center,
+		Bottom,
+	}
+
+	public enum MeasurementDeviceEnum
+	{
+		Printer,
+		Screen,
+	}
+
+	public enum OutputRangeTypeEnum
+	{
+		All,
+		PageList,
+		PageRange,
+	}
+
+	public enum PageDirectionEnum
+	{
+		Default,
+		Vertical,
+		Horizontal,
+	}
+
+	public enum PageJumpTypeEnum
+	{
+		First,
+		Previous,
+		Next,
+		Last,
+		Absolute,
+		Relative,
+	}
+
+	public enum PageLayoutKindEnum
+	{
+		None,
+		Default,
+		FirstPage,
+		LastPage,
+		EvenPages,
+		OddPages,
+	}
+
+	public enum PageNumberingChangeModeEnum
+	{
+		Set,
+		Increment,
+	}
+
+	public enum PageScalingEnum
+	{
+		None,
+		FitToPaper,
+		ReduceToPaper,
+	}
+
+	/// <summary>
+	/// Flag values combine per corner, so Top, Bottom, Left and Right are two-corner masks and All
+	/// covers all four corners.
+	/// </summary>
+	[Flags]
+	internal enum RectangleCornerFlags
+	{
+		None = 0,
+		TopLeft = 1,
+		TopRight = 2,
+		BottomRight = 4,
+		BottomLeft = 8,
+		Top = TopLeft | TopRight,
+		Bottom = BottomRight | BottomLeft,
+		Left = TopLeft | BottomLeft,
+		Right = TopRight | BottomRight,
+		/// <summary>
+		/// All is the union of Top and Bottom, which already includes every corner bit, so it
+		/// equals 15.
+		/// </summary>
+		All = Top | Bottom,
+	}
+
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public enum ReferenceEnum
+	{
+		Parent,
+		Next,
+		Prev,
+		Self,
+		Name,
+		Page,
+		Column,
+		Id,
+		PageIndex,
+	}
+
+	/// <summary>
+	/// Flags enum: both refresh kinds can be requested together as 3, and NoRefresh must stay zero.
+	/// </summary>
+	[Flags]
+	public enum RefreshModeEnum
+	{
+		NoRefresh = 0,
+		RefreshDataBinding = 1,
+		RefreshCalculatedValues = 2,
+	}
+
+	/// <summary>
+	/// Flags enum with no zero member, so a default value of this type matches no named mode.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	[Flags]
+	public enum ReresolvingModeEnum
+	{
+		SplitVert = 1,
+		SplitHorz = 2,
+	}
+
+	/// <summary>
+	/// Member names are kept unrenamed, so they can be persisted or looked up by name; renaming one
+	/// changes what is stored.
+	/// </summary>
+	[Obfuscation(Exclude = true, ApplyToMembers = true)]
+	internal enum SectionTypeEnum
+	{
+		/// <summary>
+		/// Undefined is -1 so that Detail starts at zero and the remaining sections keep
+		/// consecutive values.
+		/// </summary>
+		Undefined = -1,
+		Detail,
+		Header,
+		Footer,
+		PageHeader,
+		PageFooter,
+		/// <summary>
+		/// Group levels alternate header then footer, so level n's header is 2n+3 and its footer
+		/// 2n+4, e.g. level 2 gives 7 and 8.
+		/// </summary>
+		GroupHeader1,
+		GroupFooter1,
+		GroupHeader2,
+		GroupFooter2,
+		GroupHeader3,
+		GroupFooter3,
+		GroupHeader4,
+		GroupFooter4,
+	}
+
+	public enum SplitBehaviorEnum
+	{
+		Never,
+		SplitIfNeeded,
+		SplitIfLarge,
+		SplitNewPage,
+	}
+
+	public enum StackingRulesEnum
+	{
+		BlockTopToBottom,
+		BlockLeftToRight,
+		InlineLeftToRight,
+	}
+
+	public enum StretchColumnEnum
+	{
+		Default,
+		Yes,
+		No,
+		IfLastOnPage,
+	}
+
+	public enum StretchRowEnum
+	{
+		Default,
+		Yes,
+		No,
+		IfLastOnPage,
+	}
+
+	/// <summary>
+	/// Obsolete members alias the newer ones, so AllColumns equals 1 and LastColumnOnPage equals 2,
+	/// and old stored values still parse.
+	/// </summary>
+	public enum StretchTableEnum
+	{
+		None = 0,
+		AllVectors = 1,
+		[Obsolete("Use AllVectors instead")]
+		AllColumns = AllVectors,
+		LastVectorOnPage = 2,
+		[Obsolete("Use LastVectorOnPage instead")]
+		LastColumnOnPage = LastVectorOnPage,
+	}
+
+	internal enum StretchVectorEnum
+	{
+		Default,
+		Yes,
+		No,
+		IfLastOnPage,
+	}
+
+	public enum TabAlignmentEnum
+	{
+		Left,
+		Center,
+		Right,
+	}
+
+	/// <summary>
+	/// Flags: All is Page plus Column, which is 3.
+	/// </summary>
+	[Flags]
+	public enum TableFooterEnum
+	{
+		None = 0,
+		Page = 1,
+		Column = 2,
+		All = Page | Column,
+	}
+
+	[Flags]
+	public enum TableHeaderEnum
+	{
+		None = 0,
+		Page = 1,
+		Column = 2,
+		All = Page | Column,
+	}
+
+	public enum TableSizingModeEnum
+	{
+		Default,
+		Fixed,
+		Auto,
+	}
+
+	public enum TagListInputParamsTypeEnum
+	{
+		ListBox,
+		ComboBox,
+	}
+
+	public enum TextPositionEnum
+	{
+		Normal,
+		Subscript,
+		Superscript,
+	}
+
+	public enum ThreeStateEnum
+	{
+		Undefined,
+		True,
+		False,
+	}
+
+	/// <summary>
+	/// Values are explicit and unordered, so code must not rely on declaration order or treat the
+	/// values as a contiguous range.
+	/// </summary>
+	public enum UnicodeRangeEnum
+	{
+		AlphabeticPresentationForms = 62,
+		ArabicPresentationFormsA = 63,
+		ArabicPresentationFormsB = 67,
+		Armenian = 10,
+		Arrows = 37,
+		BasicArabic = 13,
+		BasicGeorgian = 26,
+		BasicGreek = 7,
+		BasicHebrew = 11,
+		BasicLatin = 0,
+		Bengali = 16,
+		BlockElements = 44,
+		Bopomofo = 151,
+		BoxDrawing = 43,
+		Braille = 82,
+		CanadianAboriginalSyllabics = 77,
+		Cherokee = 76,
+		ChineseJapaneseAndKoreanSymbolsAndPunctuation = 48,
+		CJKCompatibility = 55,
+		CJKCompatibilityForms = 65,
+		CJKCompatibilityIdeographs = 61,
+		CJKMiscellaneous = 53,
+		CJKRadicalsSupplement = 59,
+		CJKUnifiedIdeographExtensionA = 103,
+		CJKUnifiedIdeographs = 104,
+		CombiningDiacriticalMarks = 6,
+		CombiningDiacriticalMarksForSymbols = 34,
+		CombiningHalfMarks = 64,
+		ControlPictures = 40,
+		CurrencySymbols = 33,
+		Cyrillic = 9,
+		Devanagari = 15,
+		Dingbats = 47,
+		EnclosedAlphanumerics = 42,
+		EnclosedCJKLettersAndMonths = 54,
+		Ethiopic = 75,
+		ExtendedBopomofo = 152,
+		GeneralPunctuation = 31,
+		GeometricShapes = 45,
+		GreekExtended = 30,
+		Gujarati = 18,
+		Gurmukhi = 17,
+		HalfwidthAndFullwidthForms = 68,
+		Hangul = 56,
+		HangulCompatibilityJamo = 52,
+		HangulJamo = 28,
+		Hiragana = 49,
+		IdeographicDescription = 102,
+		IPAExtensions = 4,
+		KangxiRadicals = 101,
+		Kannada = 22,
+		Katakana = 50,
+		Khmer = 80,
+		Lao = 25,
+		Latin1Supplement = 1,
+		LatinExtendedA = 2,
+		LatinExtendedAdditional = 29,
+		LatinExtendedB = 3,
+		LetterLikeSymbols = 35,
+		Malayalam = 23,
+		MathematicalOperators = 38,
+		MiscellaneousSymbols = 46,
+		MiscellaneousTechnical = 39,
+		Mongolian = 81,
+		Myanmar = 74,
+		NumberForms = 36,
+		Ogham = 78,
+		OpticalCharacterRecognition = 41,
+		Oriya = 19,
+		PrivateUseArea = 60,
+		Runic = 79,
+		Sinhala = 73,
+		SmallFormVariants = 66,
+		SpacingModifierLetters = 5,
+		Specials = 69,
+		SubscriptsAndSuperscripts = 32,
+		Surrogates = 57,
+		Syriac = 71,
+		Tamil = 20,
+		Telugu = 21,
+		Thaana = 72,
+		Thai = 24,
+		Tibetan = 70,
+		Yi = 83,
+	}
+
+	public enum UnitTypeEnum
+	{
+		Default,
+		Document,
+		Inch,
+		Mm,
+		Pica,
+		Pixel,
+		Point,
+		Twip,
+		InHs,
+		Display,
+		Cm,
+		Em,
+		Ex,
+		LineSpacing,
+	}
+
+	public enum UserActionEnum
+	{
+		Click,
+		MouseUp,
+		MouseDown,
+		MouseEnter,
+		MouseLeave,
+		Enter,
+		Leave,
+	}
+
+	public enum VisibilityEnum
+	{
+		Visible,
+		Hidden,
+		Collapse,
+	}
+
+	#endregion
+}

@@ -1,0 +1,93 @@
+using System;
+using System.ComponentModel;
+using C1.FenleVel.Serialization;
+
+namespace C1.FenleVel
+{
+	/// <summary>
+	/// Represents an area of an origin page
+	/// that is to be copied or positioned onto a page.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public abstract class PageArea : PageAreaBase
+	{
+		internal PageArea()
+		{ }
+
+		/// <summary>
+		/// Gets the number of columns the area contains.
+		/// </summary>
+		public virtual int ColumnCount
+		{
+			// The base area has no columns; subclasses with columns override both members.
+			get { return 0; }
+		}
+
+		/// <summary>
+		/// Gets the Column with the specified column number.
+		/// </summary>
+		public virtual PageColumn this[int index]
+		{
+			get { throw new ArgumentException("index"); }
+		}
+	}
+
+	/// <summary>
+	/// Represents an area of an origin page
+	/// that is to be copied or positioned onto a page.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public class ChildPageArea : PageArea
+	{
+		[C1ParentReference]
+		private PageArea _parent;
+
+		internal ChildPageArea() 
+		{ }
+
+		/// <summary>
+		/// Initializes a new instance of the ChildPageArea class.
+		/// </summary>
+		/// <param name="parent">The parent on which this ChildPageArea is based.</param>
+		public ChildPageArea(PageArea parent)
+		{
+			_parent = parent;
+		}
+
+		/// <summary>
+		/// Gets a reference to the ResolvedPage on which this ChildPageArea is based.
+		/// </summary>
+		public ResolvedPage ResolvedPage
+		{
+			// Walks up through nested child areas until a ResolvedPage is found; returns null if
+			// the chain ends at another kind of area.
+			get
+			{
+				ResolvedPage page = _parent as ResolvedPage;
+				if (page != null)
+					return page;
+				ChildPageArea area = _parent as ChildPageArea;
+				if (area == null)
+					return null;
+				return area.ResolvedPage;
+			}
+		}
+
+		/// <summary>
+		/// Gets a reference to the C1Page this ChildPageArea is based on.
+		/// </summary>
+		public override C1Page Page
+		{
+			// Throws if no ResolvedPage is found up the parent chain.
+			get { return ResolvedPage.Page; }
+		}
+
+		/// <summary>
+		/// Gets the parent PageArea of this ChildPageArea.
+		/// </summary>
+		public PageArea Parent
+		{
+			get { return _parent; }
+		}
+	}
+}

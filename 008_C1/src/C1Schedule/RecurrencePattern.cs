@@ -1,0 +1,4 @@
+namespace C1.C1Schedule
+{
+
+}
