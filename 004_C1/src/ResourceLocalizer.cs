@@ -24,7 +24,7 @@ internal class ResourceLocalizer
         categories = new Hashtable();
         strings = new Hashtable();
         controls = new Hashtable();
-        u.a(descriptions, categories, strings, controls, uiCulture.Name);
+        ResourceStrings.InitTables(descriptions, categories, strings, controls, uiCulture.Name);
     }
 
     internal static string GetDescription(string resKey)
