@@ -60,6 +60,51 @@ namespace C1.Util.Localization
 				htGetStr.Add("Sheet '{0}' not found.", "シート '{0}' が見つかりません。");
 				htGetStr.Add("Graphic canvas shape is already a member of this sheet.", "画像は既にシートに存在します。");
 				htGetStr.Add("Invalid Excel OpenXml file (*.xlsx).", "Excel OpenXml ファイルの形式が正しくありません。");
+				// Design-time strings of the chart, the report viewer and the schedule.
+				htGetStr.Add("Represents VelteNor WPF C1Chart control.", "VelteNor WPF C1Chart コントロールを表示します。");
+				htGetStr.Add("About VelteNor WPF C1Chart...", "VelteNor WPF C1Chart のバージョン情報...");
+				htGetStr.Add("Data value does not exist.", "データ値が存在しません。");
+				htGetStr.Add("Edit report...", "レポートの編集...");
+				htGetStr.Add("FileName:", "ファイル名:");
+				htGetStr.Add("ReportName:", "レポート名:");
+				htCat.Add("Action", "アクション");
+				htCat.Add("Appearance", "外観");
+				htCat.Add("Appointment", "予定");
+				htCat.Add("Behavior", "動作");
+				htCat.Add("Calendar", "カレンダー");
+				htCat.Add("Calendar Info", "カレンダー情報");
+				htCat.Add("Data", "データ");
+				htCat.Add("DateTime", "日付および時刻");
+				htCat.Add("Design", "デザイン");
+				htCat.Add("Layout", "レイアウト");
+				htCat.Add("Mapping", "マッピング");
+				htCat.Add("Misc", "その他");
+				htCat.Add("Reminder", "再通知");
+				htCat.Add("Selection", "選択");
+				htCat.Add("UI", "UI");
+				htCat.Add("View", "表示");
+				htGetStr.Add("About VelteNor WPF Scheduler...", "VelteNor WPF Scheduler バージョン情報...");
+				htGetStr.Add("Add", "追加");
+				htGetStr.Add("Removed selected", "選択削除");
+				htGetStr.Add("Body", "本文");
+				htGetStr.Add("End", "終了日時");
+				htGetStr.Add("Location", "場所");
+				htGetStr.Add("Start", "開始日時");
+				htGetStr.Add("Subject", "件名");
+				htGetStr.Add("AppointmentProperties", "予定のプロパティ");
+				htGetStr.Add("TextMapping", "テキスト");
+				htGetStr.Add("CaptionMapping", "キャプション");
+				htGetStr.Add("IdMapping", "Id");
+				htGetStr.Add("IndexMapping", "インデックス");
+				htGetStr.Add("ColorMapping", "色");
+				htGetStr.Add("Failed to save changes. ", "Failed to save changes. ");
+				htGetStr.Add("C1Scheduler - Data Source settings", "C1Scheduler - データソースの設定");
+				htGetStr.Add("Ok", "OK");
+				htGetStr.Add("_Cancel", "キャンセル(_C)");
+				htGetStr.Add("{0} Storage Properties", "{0} ストレージのプロパティ");
+				htGetStr.Add("Property Mappings", "マッピング");
+				htGetStr.Add("DataMember", "データメンバー");
+				htGetStr.Add("DataSource", "データソース");
 			}
 		}
 	}
