@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using C1.WPF.C1DataGrid;
@@ -36,6 +37,25 @@ namespace C1.Tests
 			view.RemoveFilter();
 			Assert.Equal(4, bs.Count);
 			Assert.Equal("Dave", Name(bs[3]));
+		}
+
+		[Fact]
+		public void ListChangesReachTheGridAsListChangedEvents()
+		{
+			// A plain list raises no events of its own: the binding source raises them.
+			C1BindingSource bs = new C1BindingSource(new System.Collections.ArrayList { "a", "b", "c" }, "");
+			List<string> seen = new List<string>();
+			bs.ListChanged += (s, e) => seen.Add(e.ListChangedType + ":" + e.NewIndex);
+			bs.RemoveAt(1);
+			bs[0] = "z";
+			Assert.Equal(new[] { "ItemDeleted:1", "ItemChanged:0" }, seen);
+
+			// A new data source: columns first, then rows; a binding list's own events are forwarded.
+			seen.Clear();
+			bs.DataSource = People();
+			bs.RemoveAt(0);
+			Assert.Equal(new[] { "PropertyDescriptorChanged:0", "Reset:-1", "ItemDeleted:0" }, seen);
+			Assert.Equal(3, bs.Count);
 		}
 
 		static string Name(object row)

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Automation.Peers;
 using C1.WPF.C1DataGrid;
+using GridView = C1.WPF.C1DataGrid.GridView;
 
 internal class GridViewSubGroup : GridViewGroupBase
 {

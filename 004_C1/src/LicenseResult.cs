@@ -1,6 +1,16 @@
 using System;
 
 /// <summary>
+/// Status of a license check (see <see cref="LicenseResult"/>).
+/// </summary>
+internal enum ViewMode
+{
+	Normal = 0,
+	Outline = 1,
+	Compact = 2,
+}
+
+/// <summary>
 /// Outcome of a license check. Normal means licensed, Outline means expired, Compact means no valid
 /// key.
 /// </summary>

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using C1.C1Excel;
 using System.Windows.Controls;
 using C1.WPF.C1DataGrid.Decorators;
 using System.Windows;
-using C1.C1Excel.Tokens;
 using C1.WPF.C1DataGrid.Filters;
 using System.Linq.Expressions;
 

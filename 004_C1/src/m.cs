@@ -204,13 +204,6 @@ internal enum ExportFormat
 	Xlsx = 3,
 }
 
-internal enum ViewMode
-{
-	Normal = 0,
-	Outline = 1,
-	Compact = 2,
-}
-
 /// <summary>
 /// The values are not contiguous, so casting an arbitrary int can produce an unnamed value.
 /// </summary>
