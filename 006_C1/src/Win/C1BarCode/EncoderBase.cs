@@ -170,6 +170,16 @@ namespace C1.Win.C1BarCode {
 		public Exception EncodingException {
 			get { return _exception; }
 		}
+		/// <summary>
+		/// Draws one bar (or leaves one space) of the given width at the cursor and moves it on;
+		/// a null Graphics only measures.
+		/// </summary>
+		protected void DrawBar(Graphics g, Brush br, int width, bool bar) {
+			if (bar && g != null)
+				g.FillRectangle(br, _cursor.X, _cursor.Y, width, _barHeight);
+			_cursor.X += width;
+			_totalWidth += width;
+		}
 		public void ThrowInvalidCharacterException(string encoding, char badChar) {
 			String msg = String.Format("Cannot encode character '{0}' using encoding {1}.",
 				badChar, encoding);
