@@ -378,6 +378,10 @@ namespace C1.WPF.C1Chart.Extended
                     case FitType.Exponent:
                         yfit[i] = factor * Math.Exp(yfit[i]);
                         break;
+                    case FitType.Polynom:
+                        // factor is the fixed intercept of a zero fit, else 0.
+                        yfit[i] = yfit[i] + factor;
+                        break;
                     default:
                         break;
                 }
@@ -435,6 +439,10 @@ namespace C1.WPF.C1Chart.Extended
             {
                 factor = solution[0];
                 nt--;
+                // The terms are fitted to y less the fixed intercept, so the curve goes through it.
+                yr = new double[np];
+                for (int i = 0; i < np; i++)
+                    yr[i] = y[i] - factor;
             }
             var basis = new double[np, nt];
             CreateBasis(np, xr, yr, nt, solution, basis, fit, zero);

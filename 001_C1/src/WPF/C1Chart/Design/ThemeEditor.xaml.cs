@@ -1,7 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using C1.WPF.C1Chart.Design.Properties;
-using Microsoft.Windows.Design.Editing;
 using System.Windows;
 using Microsoft.Windows.Design.PropertyEditing;
 using System.Windows.Controls;
