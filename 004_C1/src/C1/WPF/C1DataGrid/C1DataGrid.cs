@@ -40,5 +40,14 @@ namespace C1.WPF.C1DataGrid
 		public static readonly DependencyProperty TypeBasedCellContentTemplatesProperty = DependencyProperty.Register("TypeBasedCellContentTemplates", typeof(ResourceDictionary), typeof(C1DataGrid), new PropertyMetadata(null));
 		public static readonly DependencyProperty VerticalScrollbarPlacementProperty = DependencyProperty.Register("VerticalScrollbarPlacement", typeof(VerticalScrollbarPlacement), typeof(C1DataGrid), new PropertyMetadata(VerticalScrollbarPlacement.Right));
 		public static readonly DependencyProperty VerticalSplitResizerStyleProperty = DependencyProperty.Register("VerticalSplitResizerStyle", typeof(Style), typeof(C1DataGrid), new PropertyMetadata(null));
+
+		/// <summary>
+		/// Creates a grid; its licence is checked when it is created and, unlicensed, the nag is
+		/// recorded once it is loaded.
+		/// </summary>
+		public C1DataGrid()
+		{
+			ViewBootstrapper.CreateLoadedView(typeof(C1DataGrid), this);
+		}
 	}
 }
