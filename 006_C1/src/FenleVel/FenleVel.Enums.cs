@@ -24,6 +24,10 @@ namespace C1.FenleVel
 	{
 		Printer,
 		Screen,
+		/// <summary>
+		/// No measurement device has been initialized yet.
+		/// </summary>
+		None,
 	}
 
 	public enum OutputRangeTypeEnum
@@ -161,6 +165,10 @@ namespace C1.FenleVel
 		GroupFooter3,
 		GroupHeader4,
 		GroupFooter4,
+		/// <summary>
+		/// A section that holds a top-level control of an imported report.
+		/// </summary>
+		TopLevelControl,
 	}
 
 	public enum SplitBehaviorEnum
@@ -398,6 +406,307 @@ namespace C1.FenleVel
 		Visible,
 		Hidden,
 		Collapse,
+	}
+
+	#endregion
+
+	#region layout and document enums
+
+	/// <summary>
+	/// Horizontal alignment of text and content.
+	/// </summary>
+	public enum AlignHorzEnum
+	{
+		Left,
+		Center,
+		Right,
+		Justify,
+	}
+
+	/// <summary>
+	/// Vertical alignment of text and content.
+	/// </summary>
+	public enum AlignVertEnum
+	{
+		Top,
+		Center,
+		Bottom,
+		Justify,
+	}
+
+	/// <summary>
+	/// Alignment of an object within a flow of objects (inline or block).
+	/// </summary>
+	public enum FlowAlignEnum
+	{
+		Default,
+		Near,
+		Center,
+		Far,
+	}
+
+	/// <summary>
+	/// How the borders of an object split across pages are drawn at the split.
+	/// </summary>
+	public enum BordersSplitMode
+	{
+		None,
+		Keep,
+		Square,
+		Round,
+	}
+
+	/// <summary>
+	/// Break that occurs before or after a render object.
+	/// </summary>
+	public enum BreakEnum
+	{
+		None,
+		Line,
+		Column,
+		Page,
+	}
+
+	/// <summary>
+	/// What happens to a table cell whose content is split across pages.
+	/// </summary>
+	public enum CellSplitBehaviorEnum
+	{
+		Default,
+		Split,
+		Grow,
+		Copy,
+		Cut,
+	}
+
+	/// <summary>
+	/// Preference for a page break between objects.
+	/// </summary>
+	public enum PageBreakBehaviorEnum
+	{
+		Default,
+		NoBreak,
+		PreferredBreak,
+		MustBreak,
+	}
+
+	/// <summary>
+	/// What the document is busy with.
+	/// </summary>
+	public enum BusyStateEnum
+	{
+		Ready,
+		Generating,
+		Loading,
+		Saving,
+	}
+
+	/// <summary>
+	/// File format of a saved document.
+	/// </summary>
+	public enum C1DocumentFormatEnum
+	{
+		/// <summary>The XML format (.c1d).</summary>
+		C1d,
+		/// <summary>The packaged (zipped) format (.c1dx).</summary>
+		C1dx,
+	}
+
+	/// <summary>
+	/// How the content of the document was created.
+	/// </summary>
+	public enum DocumentCreationMode
+	{
+		Unknown,
+		/// <summary>By a call of Generate on the object tree.</summary>
+		Generate,
+		/// <summary>Between StartDoc and EndDoc.</summary>
+		StartEndDoc,
+	}
+
+	/// <summary>
+	/// Flags that control how a fragment is drawn.
+	/// </summary>
+	[Flags]
+	internal enum DrawingFlagsEnum
+	{
+		UseGdiDrawing = 0x01,
+		OwnsChildDrawing = 0x02,
+		BeginHyperlink = 0x04,
+		SetClipping = 0x08,
+		ContentIsEmpty = 0x10,
+		UseRenderTextFragmentBounds = 0x20,
+	}
+
+	/// <summary>
+	/// Kind of a problem found while the document is generated.
+	/// </summary>
+	public enum GenerateErrorEnum
+	{
+		None,
+		ResolvingDimension,
+		CyclicReference,
+		AutoSizeNotSupported,
+		AutoWidthNotSupproted,
+		AutoHeightNotSupproted,
+		DataBinding,
+		Scripting,
+		LayoutChange,
+		ImportTalleRen,
+	}
+
+	/// <summary>
+	/// Hyphenation of words.
+	/// </summary>
+	public enum HyphenationModeEnum
+	{
+		None,
+	}
+
+	/// <summary>
+	/// How fonts are stored with the document and embedded into exports.
+	/// </summary>
+	public enum FontHandling
+	{
+		/// <summary>Fonts are not collected.</summary>
+		None,
+		/// <summary>The fonts of the document's styles are collected.</summary>
+		BuildDocumentFonts,
+		/// <summary>Only the fonts actually used in the document are collected.</summary>
+		BuildActualDocumentFonts,
+		/// <summary>The fonts of the document's styles are embedded.</summary>
+		EmbedFonts,
+		/// <summary>Only the fonts actually used in the document are embedded.</summary>
+		EmbedActualFonts,
+	}
+
+	/// <summary>
+	/// Kind of a change of an EventCollection.
+	/// </summary>
+	public enum EventCollectionChangeTypeEnum
+	{
+		InsertItem,
+		DeleteItem,
+		SetItem,
+		Reset,
+	}
+
+	/// <summary>
+	/// What created a metafile.
+	/// </summary>
+	public enum C1MetafileCreator
+	{
+		Unknown,
+		C1PrintDocument,
+	}
+
+	/// <summary>
+	/// State of a hyperlink, selecting its display attributes.
+	/// </summary>
+	public enum C1HyperlinkStateEnum
+	{
+		Normal,
+		Visited,
+		Hover,
+		Active,
+	}
+
+	/// <summary>
+	/// State of an input control, as flags.
+	/// </summary>
+	[Flags]
+	public enum ControlStateEnum
+	{
+		Normal = 0x000,
+		Hot = 0x001,
+		Pushed = 0x002,
+		Disabled = 0x004,
+		Focused = 0x008,
+		Default = 0x010,
+		Checked = 0x020,
+		Unchecked = 0x040,
+		Indeterminate = 0x080,
+		ReadOnly = 0x100,
+	}
+
+	/// <summary>
+	/// Look of the input controls of a document, one per painter.
+	/// </summary>
+	public enum FormsStyleEnum
+	{
+		Acrobat,
+		Standard,
+		WinXp,
+		InfoPath,
+	}
+
+	/// <summary>
+	/// What Tab does in the last input control of a document.
+	/// </summary>
+	public enum FormsKeyActionTabEnum
+	{
+		MoveAccrossDocOut,
+	}
+
+	/// <summary>
+	/// What Enter does in an input control.
+	/// </summary>
+	public enum FormsKeyActionEnterEnum
+	{
+		None,
+	}
+
+	/// <summary>
+	/// Dimension of a referenced object, as given in a length reference ("parent.width").
+	/// </summary>
+	public enum DimensionEnum
+	{
+		Default,
+		Left,
+		Top,
+		Right,
+		Bottom,
+		Width,
+		Height,
+	}
+
+	/// <summary>
+	/// A resolved dimension of a fragment: its position and size, the position relative to the
+	/// parent, the extent of the children, the spacing, border, padding and corner radii, and the
+	/// auto size.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public enum RefDim
+	{
+		None,
+		Left,
+		Top,
+		Right,
+		Bottom,
+		Width,
+		Height,
+		RelLeft,
+		RelTop,
+		RelRight,
+		RelBottom,
+		ChildRight,
+		ChildBottom,
+		SpacingLeft,
+		SpacingTop,
+		SpacingRight,
+		SpacingBottom,
+		BorderLeft,
+		BorderTop,
+		BorderRight,
+		BorderBottom,
+		PaddingLeft,
+		PaddingTop,
+		PaddingRight,
+		PaddingBottom,
+		RadiusX,
+		RadiusY,
+		AutoWidth,
+		AutoHeight,
 	}
 
 	#endregion

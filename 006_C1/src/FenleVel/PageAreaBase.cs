@@ -5,6 +5,55 @@ using C1.FenleVel.Serialization;
 namespace C1.FenleVel
 {
 	/// <summary>
+	/// Base class of the areas of a page (the page itself, its header, body, footer and columns):
+	/// a rectangle in the coordinates of the page.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public abstract class PageAreaBase
+	{
+		private RectangleD _bounds;
+
+		internal PageAreaBase()
+		{ }
+
+		/// <summary>
+		/// Gets the C1Page this area belongs to.
+		/// </summary>
+		public abstract C1Page Page
+		{
+			get;
+		}
+
+		/// <summary>
+		/// Gets the bounds of the area, in page coordinates.
+		/// </summary>
+		public RectangleD Bounds
+		{
+			get { return _bounds; }
+		}
+
+		internal void SetBounds(double left, double top, double width, double height)
+		{
+			_bounds = new RectangleD(left, top, width, height);
+		}
+
+		/// <summary>
+		/// Drops what was cached while the document was being generated.
+		/// </summary>
+		internal void ClearTemporaryInfo()
+		{
+			InternalClearTemporaryInfo();
+		}
+
+		/// <summary>
+		/// Drops the cached information of the derived area; the base area caches nothing.
+		/// </summary>
+		internal virtual void InternalClearTemporaryInfo()
+		{
+		}
+	}
+
+	/// <summary>
 	/// Represents an area of an origin page
 	/// that is to be copied or positioned onto a page.
 	/// </summary>

@@ -51,9 +51,9 @@ namespace C1.FenleVel
                 rotate = false;
             }
 
-            // NoScaling keeps zoom at 1 and skips the printable-area correction below, so the page
+            // None keeps zoom at 1 and skips the printable-area correction below, so the page
             // may overflow the paper.
-            if (printOptions.PageScaling == PageScalingEnum.NoScaling)
+            if (printOptions.PageScaling == PageScalingEnum.None)
             {
                 // We don't need to scale page because it may be split to multiple printer pages.
                 // However, we center page on paper (ignoring printable area) if requested.

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace C1.FenleVel
 {
-  internal static class Utils
+  internal static partial class Utils
   {
     /// <summary>
     /// Returns the text after the last colon, or the whole string when it has no colon; null stays
@@ -104,7 +104,7 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// Document is treated as inches and World as twips (1440 per inch). Pixels use sourceDpi when
+    /// Document is treated as inches and Twip as 1/1440 inch. Pixels use sourceDpi when
     /// converting from pixels and destDpi when converting to them, e.g. 2 in at destDpi 96 gives
     /// 192 px. Both DPI values are ignored when neither side is Pixel.
     /// </summary>
@@ -119,9 +119,9 @@ namespace C1.FenleVel
             case UnitTypeEnum.Document:
             case UnitTypeEnum.Inch:
               return value;
-            case UnitTypeEnum.World:
+            case UnitTypeEnum.Twip:
               return value * 1440;
-            case UnitTypeEnum.Millimeter:
+            case UnitTypeEnum.Mm:
               return value * 25.4;
             case UnitTypeEnum.Point:
               return value * 72;
@@ -129,15 +129,15 @@ namespace C1.FenleVel
               return value * destDpi;
           } 
           break;
-        case UnitTypeEnum.World:
+        case UnitTypeEnum.Twip:
           switch (destUnit)
           {
             case UnitTypeEnum.Document:
             case UnitTypeEnum.Inch:
               return value / 1440;
-            case UnitTypeEnum.World:
+            case UnitTypeEnum.Twip:
               return value;
-            case UnitTypeEnum.Millimeter:
+            case UnitTypeEnum.Mm:
               return value / 1440 * 25.4;
             case UnitTypeEnum.Point:
               return value / 1440 * 72;
@@ -145,15 +145,15 @@ namespace C1.FenleVel
               return value / 1440 * destDpi;
           } 
           break;
-        case UnitTypeEnum.Millimeter:
+        case UnitTypeEnum.Mm:
           switch (destUnit)
           {
             case UnitTypeEnum.Document:
             case UnitTypeEnum.Inch:
               return value / 25.4;
-            case UnitTypeEnum.World:
+            case UnitTypeEnum.Twip:
               return value / 25.4 * 1440;
-            case UnitTypeEnum.Millimeter:
+            case UnitTypeEnum.Mm:
               return value;
             case UnitTypeEnum.Point:
               return value / 25.4 * 72;
@@ -167,9 +167,9 @@ namespace C1.FenleVel
             case UnitTypeEnum.Document:
             case UnitTypeEnum.Inch:
               return value / 72;
-            case UnitTypeEnum.World:
+            case UnitTypeEnum.Twip:
               return value / 72 * 1440;
-            case UnitTypeEnum.Millimeter:
+            case UnitTypeEnum.Mm:
               return value / 72 * 25.4;
             case UnitTypeEnum.Point:
               return value;
@@ -183,9 +183,9 @@ namespace C1.FenleVel
             case UnitTypeEnum.Document:
             case UnitTypeEnum.Inch:
               return value / sourceDpi;
-            case UnitTypeEnum.World:
+            case UnitTypeEnum.Twip:
               return value / sourceDpi * 1440;
-            case UnitTypeEnum.Millimeter:
+            case UnitTypeEnum.Mm:
               return value / sourceDpi * 25.4;
             case UnitTypeEnum.Point:
               return value / sourceDpi * 72;
@@ -194,7 +194,13 @@ namespace C1.FenleVel
           } 
           break;
       } 
-      // Reached for any unit pair not listed in either switch.
+      // The other units with a fixed size (cm, pica, hundredths of an inch, display) go through
+      // inches.
+      double sourcePerInch = UnitsPerInch(sourceUnit, sourceDpi);
+      double destPerInch = UnitsPerInch(destUnit, destDpi);
+      if (sourcePerInch > 0 && destPerInch > 0)
+        return value / sourcePerInch * destPerInch;
+      // Reached for Default and the font-relative units.
       throw new Exception("Operation not supported.");
     }
 
