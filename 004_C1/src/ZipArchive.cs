@@ -5,15 +5,19 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections;
+using C1.Util.Localization;
 
 #endregion
+
+namespace C1.C1Zip
+{
 
 /// <summary>
 /// Reads and edits a zip archive held in a file or in a caller-supplied stream. When BaseStream is
 /// set, every operation reuses it and never closes it. Otherwise each operation opens the file at
 /// ArchivePath and closes it afterwards.
 /// </summary>
-internal class ZipArchive : IDisposable
+internal class C1ZipFile : IDisposable
 {
     #region Static Fields
     /// <summary>
@@ -57,11 +61,15 @@ internal class ZipArchive : IDisposable
     internal bool HiddenOverwriteAllowed = false;
     internal bool SystemOverwriteAllowed = false;
 
-    internal SheetKind CompressionKind = SheetKind.Auto;
+    internal CompressionLevelEnum CompressionKind = CompressionLevelEnum.DefaultCompression;
 
-    internal ZipEntryCollection EntryCollectionStore;
+    internal C1ZipEntryCollection EntryCollectionStore;
 
     internal Stream BaseStream = null;
+    /// <summary>
+    /// True when BaseStream was opened here (ReopenForUpdate) and not handed in by the caller.
+    /// </summary>
+    internal bool BaseStreamOwned = false;
 
     /// <summary>
     /// Sources shorter than this (512 KB by default) are added with preserveFile set to true.
@@ -71,32 +79,32 @@ internal class ZipArchive : IDisposable
     #endregion
 
     #region constructors
-    public ZipArchive()
+    public C1ZipFile()
     {
-        this.EntryCollectionStore = new ZipEntryCollection(this);
+        this.EntryCollectionStore = new C1ZipEntryCollection(this);
     }
 
     /// <summary>
     /// With allowWrite true, any existing file is replaced by a new empty archive. With false, Open
     /// is used, which still creates an empty archive when the file is missing.
     /// </summary>
-    public ZipArchive(string fileName, bool allowWrite)
+    public C1ZipFile(string fileName, bool allowWrite)
         : this()
     {
         if (allowWrite)
         {
-            this.SaveAs(fileName);
+            this.Create(fileName);
             return;
         }
         this.Open(fileName);
     }
 
-    public ZipArchive(string fileName)
+    public C1ZipFile(string fileName)
         : this(fileName, false)
     {
     }
 
-    public ZipArchive(Stream fileStream, bool allowWrite)
+    public C1ZipFile(Stream fileStream, bool allowWrite)
         : this()
     {
         if (allowWrite)
@@ -107,7 +115,7 @@ internal class ZipArchive : IDisposable
         this.OpenStream(fileStream);
     }
 
-    public ZipArchive(Stream fileStream)
+    public C1ZipFile(Stream fileStream)
         : this(fileStream, false)
     {
     }
@@ -117,7 +125,12 @@ internal class ZipArchive : IDisposable
     #region IDisposable
     void IDisposable.Dispose()
     {
-        this.CloseStream();
+        // A stream handed in by the caller stays open for the caller.
+        if (this.BaseStreamOwned)
+        {
+            this.CloseStream();
+        }
+        this.BaseStream = null;
     }
     #endregion
 
@@ -129,7 +142,7 @@ internal class ZipArchive : IDisposable
     {
         if (!System.IO.File.Exists(zipFileName))
         {
-            this.SaveAs(zipFileName);
+            this.Create(zipFileName);
             return;
         }
         Stream s = null;
@@ -150,7 +163,7 @@ internal class ZipArchive : IDisposable
     /// record. FileMode.Create truncates any existing file. ArchivePath is set last because
     /// ResetState clears it.
     /// </summary>
-    public void SaveAs(string zipFileName)
+    public void Create(string zipFileName)
     {
         this.ResetState();
         using (FileStream fStream = new FileStream(zipFileName, FileMode.Create))
@@ -168,6 +181,7 @@ internal class ZipArchive : IDisposable
         this.CloseStream();
         this.ReadCentralDirectory(stream, true);
         this.BaseStream = stream;
+        this.BaseStreamOwned = false;
     }
 
     public void SaveTo(Stream stream)
@@ -176,6 +190,7 @@ internal class ZipArchive : IDisposable
         this.CloseStream();
         this.WriteArchive(stream);
         this.BaseStream = stream;
+        this.BaseStreamOwned = false;
     }
 
     public void ResetState()
@@ -243,7 +258,7 @@ internal class ZipArchive : IDisposable
         }
     }
 
-    public SheetKind CompressionMethod
+    public CompressionLevelEnum CompressionLevel
     {
         get { return this.CompressionKind; }
         set { this.CompressionKind = value; }
@@ -252,7 +267,7 @@ internal class ZipArchive : IDisposable
     /// <summary>
     /// Zip entries.
     /// </summary>
-    public ZipEntryCollection Entries
+    public C1ZipEntryCollection Entries
     {
         get { return this.EntryCollectionStore; }
     }
@@ -267,7 +282,7 @@ internal class ZipArchive : IDisposable
         }
         try
         {
-            ZipArchive archive = new ZipArchive();
+            C1ZipFile archive = new C1ZipFile();
             archive.Open(fileName);
             return true;
         }
@@ -288,7 +303,7 @@ internal class ZipArchive : IDisposable
         long position = stream.Position;
         try
         {
-            ZipArchive archive = new ZipArchive();
+            C1ZipFile archive = new C1ZipFile();
             archive.OpenStream(stream);
             return true;
         }
@@ -326,6 +341,7 @@ internal class ZipArchive : IDisposable
         // Reloads the entries and keeps the stream attached, so later edits reuse it instead of
         // reopening the file each time.
         this.BaseStream = this.OpenFileStream(this.FileName);
+        this.BaseStreamOwned = true;
     }
 
     public void CloseStream()
@@ -380,7 +396,7 @@ internal class ZipArchive : IDisposable
             }
             else
             {
-                string errMsg = ResourceStrings.GetString("File not found: '{0}'.");
+                string errMsg = C1Localizer.GetString("File not found: '{0}'.");
                 errMsg = string.Format(errMsg, fileName);
                 throw new FileNotFoundException(errMsg);
             }
@@ -402,14 +418,14 @@ internal class ZipArchive : IDisposable
         // an archive can list.
         if (this.Entries.Count >= 65535)
         {
-            string errMsg = ResourceStrings.GetString("Number of entries exceeds the 64K Zip limit.");
+            string errMsg = C1Localizer.GetString("Number of entries exceeds the 64K Zip limit.");
             throw new ArgumentException(errMsg);
         }
 
         // Sizes are stored as 32-bit values, so 4294967295 bytes is the largest entry accepted.
         if (sourceStream.Length > 4294967295)
         {
-            string errMsg = ResourceStrings.GetString("Entry '{0}' exceeds the 4G Zip size limit.");
+            string errMsg = C1Localizer.GetString("Entry '{0}' exceeds the 4G Zip size limit.");
             errMsg = string.Format(errMsg, entryName);
             throw new ArgumentException(errMsg);
         }
@@ -417,7 +433,7 @@ internal class ZipArchive : IDisposable
         {
             if (this.BaseStream == null)
             {
-                string errMsg = ResourceStrings.GetString("Zip file is not open.");
+                string errMsg = C1Localizer.GetString("Zip file is not open.");
                 throw new ArgumentException(errMsg);
             }
         }
@@ -447,7 +463,7 @@ internal class ZipArchive : IDisposable
         writer.Close();
     }
 
-    internal void RemoveEntry(ZipEntry entry)
+    internal void RemoveEntry(C1ZipEntry entry)
     {
         this.RemoveEntry(this.EntryCollectionStore.IndexOfEntry(entry));
     }
@@ -464,14 +480,14 @@ internal class ZipArchive : IDisposable
         {
             if (this.BaseStream == null)
             {
-                string errMsg = ResourceStrings.GetString("Zip file is not open.");
+                string errMsg = C1Localizer.GetString("Zip file is not open.");
                 throw new ArgumentException(errMsg);
             }
         }
 
         if (index < 0 || index >= this.Entries.Count)
         {
-            string errMsg = ResourceStrings.GetString("Invalid index or entry name.");
+            string errMsg = C1Localizer.GetString("Invalid index or entry name.");
             throw new IndexOutOfRangeException(errMsg);
         }
 
@@ -488,7 +504,7 @@ internal class ZipArchive : IDisposable
             int deltaBytes = this.RemoveEntryData(writer, index);
             this.EntryList.RemoveAt(index);
 
-            ZipEntryCollection entries = this.Entries;
+            C1ZipEntryCollection entries = this.Entries;
             // Every entry after the removed one moved down by deltaBytes, so its recorded header
             // offset must move by the same amount.
             for (int i = index; i < entries.Count; i++)
@@ -520,7 +536,7 @@ internal class ZipArchive : IDisposable
             writer.SetLength(this.BytesBeforeZip + this.CentralDirOffset);
 
             int prevIndex = -1;
-            ZipEntryCollection entries = this.Entries;
+            C1ZipEntryCollection entries = this.Entries;
 
             // Removal runs from the highest index down, so removing one entry never changes the
             // index of an entry still waiting to be removed.
@@ -567,12 +583,12 @@ internal class ZipArchive : IDisposable
     /// <param name="destination">
     /// Destination file path.
     /// </param>
-    internal void ExtractEntry(ZipEntry entry, string destination)
+    internal void ExtractEntry(C1ZipEntry entry, string destination)
     {
         string destFolder = Path.GetDirectoryName(destination);
         if (destFolder.Length > 0 && !Directory.Exists(destFolder))
         {
-            string errMsg = ResourceStrings.GetString("Invalid destination folder: ") + destFolder;
+            string errMsg = C1Localizer.GetString("Invalid destination folder: ") + destFolder;
             throw new DirectoryNotFoundException(errMsg);
         }
 
@@ -602,17 +618,17 @@ internal class ZipArchive : IDisposable
 
             if (readOnly && !this.AllowReadOnlyOverwrite)
             {
-                string errMsg = ResourceStrings.GetString("Cannot overwrite read-only file.");
+                string errMsg = C1Localizer.GetString("Cannot overwrite read-only file.");
                 throw new UnauthorizedAccessException(errMsg);
             }
             if (hidden && !this.AllowHiddenOverwrite)
             {
-                string errMsg = ResourceStrings.GetString("Cannot overwrite hidden file.");
+                string errMsg = C1Localizer.GetString("Cannot overwrite hidden file.");
                 throw new UnauthorizedAccessException(errMsg);
             }
             if (system && !this.AllowSystemOverwrite)
             {
-                string errMsg = ResourceStrings.GetString("Cannot overwrite system file.");
+                string errMsg = C1Localizer.GetString("Cannot overwrite system file.");
                 throw new UnauthorizedAccessException(errMsg);
             }
 
@@ -675,11 +691,11 @@ internal class ZipArchive : IDisposable
                 catch { } // ignore all exceptions here...user might not have correct permissions
             }
 
-            if (fileInfo.Attributes != entry.GetAttributes())
+            if (fileInfo.Attributes != entry.Attributes)
             {
                 try
                 {
-                    fileInfo.Attributes = entry.GetAttributes();
+                    fileInfo.Attributes = entry.Attributes;
                 }
                 catch { } // ignore all exceptions here...user might be trying to change directory to read-only
             }
@@ -707,10 +723,10 @@ internal class ZipArchive : IDisposable
         {
             writer = this.OpenFileStream(this.FileName);
 
-            ZipEntry entryToChange = this.Entries.GetEntry(entryName);
+            C1ZipEntry entryToChange = this.Entries.GetEntry(entryName);
             if (entryToChange == null)
             {
-                string errMsg = ResourceStrings.GetString("Cannot find entry '{0}'.");
+                string errMsg = C1Localizer.GetString("Cannot find entry '{0}'.");
                 errMsg = string.Format(errMsg, entryName);
                 throw new IndexOutOfRangeException(errMsg);
             }
@@ -736,7 +752,7 @@ internal class ZipArchive : IDisposable
     /// Caller is responsible for flushing and closing the stream.
     /// </remarks>
     /// <param name="entryName">Entry name.</param>
-    internal Stream OpenForWrite(string entryName, bool preserveFile)
+    public Stream OpenWriter(string entryName, bool preserveFile)
     {
         return this.CreateEntryStream(null, entryName, preserveFile);
     }
@@ -836,7 +852,7 @@ internal class ZipArchive : IDisposable
         if (bufCentralDirSignature.Length != EndSignature.Length ||
             !MatchSignature(bufCentralDirSignature, EndSignature, 0))
         {
-            string errMsg = ResourceStrings.GetString("This is not a Zip file (wrong signature).");
+            string errMsg = C1Localizer.GetString("This is not a Zip file (wrong signature).");
             throw new ZipException(errMsg, this.FileName);
         }
 
@@ -855,7 +871,7 @@ internal class ZipArchive : IDisposable
             byte[] bufEndCentralDirComment = br.ReadBytes(this.CommentLength);
             if (bufEndCentralDirComment.Length != this.CommentLength)
             {
-                string errMsg = ResourceStrings.GetString("Zip file is corrupted (wrong comment size).");
+                string errMsg = C1Localizer.GetString("Zip file is corrupted (wrong comment size).");
                 throw new ZipException(errMsg, this.FileName);
             }
 
@@ -866,7 +882,7 @@ internal class ZipArchive : IDisposable
             this.DiskWithCentralDir != 0 ||
             this.EntriesOnDisk != this.TotalEntryCount)
         {
-            string errMsg = ResourceStrings.GetString("Disk spanning not supported.");
+            string errMsg = C1Localizer.GetString("Disk spanning not supported.");
             throw new NotSupportedException(errMsg);
         }
 
@@ -875,7 +891,7 @@ internal class ZipArchive : IDisposable
         // the entry count times 46. Example: 10 entries need at least 460 bytes.
         if (this.CentralDirSize < this.TotalEntryCount * CentralDirEntryMinSize)
         {
-            string errMsg = ResourceStrings.GetString("Zip file is corrupted (wrong header size).");
+            string errMsg = C1Localizer.GetString("Zip file is corrupted (wrong header size).");
             throw new ZipException(errMsg, this.FileName);
         }
         // The central directory must end exactly where the end record starts. Example: an end
@@ -885,7 +901,7 @@ internal class ZipArchive : IDisposable
 
         if (this.BytesBeforeZip != 0)
         {
-            string errMsg = ResourceStrings.GetString("Zip file format unrecognized (bytesBeforeZip != 0).");
+            string errMsg = C1Localizer.GetString("Zip file format unrecognized (bytesBeforeZip != 0).");
             throw new ZipException(errMsg, this.FileName);
         }
 
@@ -976,9 +992,9 @@ internal class ZipArchive : IDisposable
     /// Returns Stream to read the entry contents from.
     /// Caller is responsible for closing the stream.
     /// </returns>
-    internal Stream OpenEntryStream(ZipEntry entry)
+    internal Stream OpenEntryStream(C1ZipEntry entry)
     {
-        EmfHeaderStream decWrapper = null;
+        C1ZStreamReader decWrapper = null;
         Stream overall = null;
 
         try
@@ -994,24 +1010,24 @@ internal class ZipArchive : IDisposable
             {
                 if (this.UserPassword == null || this.UserPassword.Length == 0)
                 {
-                    string errMsg = ResourceStrings.GetString("Password not set: can't decrypt data.");
+                    string errMsg = C1Localizer.GetString("Password not set: can't decrypt data.");
                     throw new ZipException(errMsg);
                 }
 
                 ZipCryptoStream pGate = new ZipCryptoStream(entry, overall);
                 if (!pGate.CheckPassword())
                 {
-                    string errMsg = ResourceStrings.GetString("Invalid password: can't decrypt data.");
+                    string errMsg = C1Localizer.GetString("Invalid password: can't decrypt data.");
                     throw new ZipException(errMsg);
                 }
                 // The 12-byte encryption header that precedes encrypted data is taken off the byte
                 // count passed on.
                 int totalBytesToDecompress = entry.GetUncompressedSize() - 12;
-                decWrapper = new EmfHeaderStream(pGate, true, totalBytesToDecompress, (int)entry.CompressionMethod);
+                decWrapper = new C1ZStreamReader(pGate, true, totalBytesToDecompress, (int)entry.CompressionMethod);
             }
             else
             {
-                decWrapper = new EmfHeaderStream(overall, true, entry.GetUncompressedSize(), (int)entry.CompressionMethod);
+                decWrapper = new C1ZStreamReader(overall, true, entry.GetUncompressedSize(), (int)entry.CompressionMethod);
             }
         }
         catch (Exception ex)
@@ -1024,19 +1040,19 @@ internal class ZipArchive : IDisposable
             {
                 decWrapper.Close();
             }
-            string errMsg = ResourceStrings.GetString("Error extracting entry from Zip file.");
+            string errMsg = C1Localizer.GetString("Error extracting entry from Zip file.");
             throw new ZipException(errMsg, entry.GetFileName(), ex);
         }
 
         // signal decompression stream to close main stream on exit
         if (decWrapper != null && this.BaseStream == null)
         {
-            decWrapper.CloseMainStreamOnExit(true);
+            decWrapper.OwnsBaseStream = true;
         }
         return decWrapper;
     }
 
-    internal bool VerifyPassword(ZipEntry entry)
+    internal bool VerifyPassword(C1ZipEntry entry)
     {
         // Unencrypted entries always pass, whatever password is set.
         if (!entry.IsEncrypted())
@@ -1074,10 +1090,10 @@ internal class ZipArchive : IDisposable
         stream.Seek(this.CentralDirOffset + this.BytesBeforeZip, SeekOrigin.Begin);
         for (int i = 0; i < this.TotalEntryCount; i++)
         {
-            ZipEntry entry = new ZipEntry(this);
+            C1ZipEntry entry = new C1ZipEntry(this);
             if (!entry.ReadCentralHeader(stream))
             {
-                string errMsg = ResourceStrings.GetString("Zip file is corrupted (wrong entry headers).");
+                string errMsg = C1Localizer.GetString("Zip file is corrupted (wrong entry headers).");
                 throw new ZipException(errMsg, this.FileName);
             }
             this.EntryList.Add(entry);
@@ -1086,7 +1102,7 @@ internal class ZipArchive : IDisposable
 
     private void SaveCentralDirectory(Stream stream)
     {
-        ZipEntryCollection entries = this.Entries;
+        C1ZipEntryCollection entries = this.Entries;
         this.TotalEntryCount = (ushort)entries.Count;
         this.EntriesOnDisk = this.TotalEntryCount;
         // Offset is relative to the start of the zip data, which the current position marks once
@@ -1124,7 +1140,7 @@ internal class ZipArchive : IDisposable
 
     private int RemoveEntryData(Stream stream, int index)
     {
-        ZipEntryCollection entries = this.Entries;
+        C1ZipEntryCollection entries = this.Entries;
         // The last entry has nothing after it to move, so truncating at its header is enough and
         // no offsets need to change.
         if (index == entries.Count - 1) // last entry?
@@ -1168,7 +1184,7 @@ internal class ZipArchive : IDisposable
             } while (actuallyRead == toRead);
             if (totalBytesToWrite != totalBytesCopied)
             {
-                string errMsg = ResourceStrings.GetString("Error writing data to Zip file (file may be corrupted).");
+                string errMsg = C1Localizer.GetString("Error writing data to Zip file (file may be corrupted).");
                 throw new IOException(errMsg);
             }
         }
@@ -1224,7 +1240,7 @@ internal class ZipArchive : IDisposable
 
             if (actuallyRead != toRead)
             {
-                string errMsg = ResourceStrings.GetString("Error reading data from Zip file (file may be corrupted).");
+                string errMsg = C1Localizer.GetString("Error reading data from Zip file (file may be corrupted).");
                 throw new IOException(errMsg);
             }
 
@@ -1242,9 +1258,10 @@ internal class ZipArchive : IDisposable
             // chunks is still found.
             posFromEnd = posFromEnd + toRead - 3;
         }
-        string errMsg2 = ResourceStrings.GetString("Central dir not found.");
+        string errMsg2 = C1Localizer.GetString("Central dir not found.");
         throw new ZipException(errMsg2);
     }
 
     #endregion
+}
 }

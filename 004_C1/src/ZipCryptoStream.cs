@@ -2,26 +2,29 @@ using System.Text;
 using System.IO;
 using System.Security.Cryptography;
 
+namespace C1.C1Zip
+{
+
 internal class ZipCryptoStream : Stream
 {
 	internal const int HeaderLength = 12;											// Length of header data
 
 	private Stream innerStream;														// The inner stream.
-	private ZipArchive archive;														// Reference to the zip object.
-	private ZipEntry entry;															// Reference to entry in zip file.
+	private C1ZipFile archive;														// Reference to the zip object.
+	private C1ZipEntry entry;															// Reference to entry in zip file.
 	private string password;														// The password.
 	private uint[] keys;															// Key array.
 	private long crc;																// CRC32 accumulator.
-	private IChecksumCalculator checksum;
+	private Crc32 checksum;
 
-	internal ZipCryptoStream(ZipEntry entry, Stream stream)
+	internal ZipCryptoStream(C1ZipEntry entry, Stream stream)
 	{
 		keys = new uint[3];															// Entschluesselungstabelle initalisieren
 
 		this.innerStream = stream;													// Inner stream
 		this.entry = entry;															// Reference to entry
 		this.archive = entry.Archive;												// Reference to zip file object
-		this.password = this.archive.p;												// Password 
+		this.password = this.archive.UserPassword;												// Password 
 		this.checksum = new Crc32();												// Create crc32 object
 	}
 
@@ -81,7 +84,7 @@ internal class ZipCryptoStream : Stream
 	{
 		count = this.innerStream.Read(buffer, offset, count);
 
-		DecryptBuffer(buffer, count);
+		DecryptBuffer(buffer, offset, count);
 
 		return count;
 	}
@@ -107,11 +110,11 @@ internal class ZipCryptoStream : Stream
 	//****************** begin of the encryption methods *******************/
 
 	// iterate Entschluesselungsliste
-	internal void DecryptBuffer(byte[] buffer, int count)
+	internal void DecryptBuffer(byte[] buffer, int offset, int count)
 	{
 		for (int i = 0; i < count; i++)
 		{
-			buffer[i] = DecryptByte(buffer[i]);
+			buffer[offset + i] = DecryptByte(buffer[offset + i]);
 		}
 	}
 
@@ -184,7 +187,7 @@ internal class ZipCryptoStream : Stream
 
 	private static uint UpdateCrc(uint crcValue, char value)
 	{
-		return Crc32.yu[((crcValue ^ value) & 0xff)] ^ (crcValue >> 8);
+		return Crc32.CrcTable[((crcValue ^ value) & 0xff)] ^ (crcValue >> 8);
 	}
 
 	// Check the 12th header byte
@@ -227,4 +230,5 @@ internal class ZipCryptoStream : Stream
 		this.UpdateKeys((char)value);								// Update key table with deciphered byte
 		return (value); 											// Return entry
 	}
+}
 }

@@ -1,12 +1,16 @@
 using System;
 using System.Text;
 using System.IO;
+using C1.Util.Localization;
+
+namespace C1.C1Zip
+{
 
 // ************************************************
 // *** Single entry inside a zip file           ***
 // ************************************************
 
-internal class ZipEntry
+internal class C1ZipEntry
 {
 	internal const int CentralHeaderFixedSize = 46;					// Size central directory
 	internal const int LocalHeaderFixedSize = 30;					// Size local directory
@@ -14,7 +18,7 @@ internal class ZipEntry
 	internal static byte[] CentralHeaderSignature = new byte[] { 80, 75, 1, 2 };
 	internal static byte[] LocalHeaderSignature = new byte[] { 80, 75, 3, 4 };
 
-	internal ZipArchive Archive;								// Reference to our ZipFile object
+	internal C1ZipFile Archive;								// Reference to our ZipFile object
 
 	// Arrays for storing the directory infromation of an entry
 	internal short VersionMadeBy;
@@ -39,7 +43,7 @@ internal class ZipEntry
 	internal byte[] Extra;										// Extra
 	internal string Comment;									// Comment
 
-	internal ZipEntry(ZipArchive archive)
+	internal C1ZipEntry(C1ZipFile archive)
 	{
 		this.Archive = archive;									// Reference to our ZipFile object
 	}
@@ -82,13 +86,13 @@ internal class ZipEntry
 
 	public void Rename(string newName)
 	{
-		Archive.b(GetFileName(), newName);
+		Archive.RenameEntry(GetFileName(), newName);
 	}
 
 	// Entryfile attribute (i.e. file, directory, ...)
-	public FileAttributes GetAttributes()
+	public FileAttributes Attributes
 	{
-		return (FileAttributes)ExternalAttributes;
+		get { return (FileAttributes)ExternalAttributes; }
 	}
 
 	// Is Item encrypted?
@@ -105,10 +109,10 @@ internal class ZipEntry
 		try
 		{
 			// Get the file inside the zip
-			l_istream = this.OpenStream();
+			l_istream = this.OpenReader();
 
 			// Create crc32 object
-			Crc32 l_crc32 = new Crc32();
+			C1.C1Zip.Crc32 l_crc32 = new C1.C1Zip.Crc32();
 
 			// Our length of stream to read and decrypt 
 			int l_len = this.CompressedSize;
@@ -138,36 +142,36 @@ internal class ZipEntry
 
 	public bool IsStreamAvailable()
 	{
-		return Archive.c(this);
+		return Archive.VerifyPassword(this);
 	}
 
 	// Extract this entry to a stream
-	public Stream OpenStream()
+	public Stream OpenReader()
 	{
-		return Archive.b(this);
+		return Archive.OpenEntryStream(this);
 	}
 
 	// Extract to externel file
 	public void ExtractTo(string path)
 	{
-		Archive.a(this, path);
+		Archive.ExtractEntry(this, path);
 	}
 
-	// Extract to default file
-	public void Extract()
+	// Remove this entry from the archive
+	public void Remove()
 	{
-		Archive.a(this);
+		Archive.RemoveEntry(this);
 	}
 
 	// Read the entry from the local directory header
 	internal bool ReadLocalHeader(Stream stream)
 	{
-		stream.Position = (Archive.xr + LocalHeaderOffset);								// Central dir hdr offset + offset of the entry from the start
+		stream.Position = (Archive.BytesBeforeZip + LocalHeaderOffset);								// Central dir hdr offset + offset of the entry from the start
 
 		BinaryReader l_r = new BinaryReader(stream);									// Create BinaryReader on the stream
 		byte[] l_data = l_r.ReadBytes(LocalHeaderSignature.Length);						// Read the header of the entry
 
-		if (l_data.Length != LocalHeaderSignature.Length || !ZipArchive.a(l_data, LocalHeaderSignature, 0))		// Check the header
+		if (l_data.Length != LocalHeaderSignature.Length || !C1ZipFile.MatchSignature(l_data, LocalHeaderSignature, 0))		// Check the header
 			return false;										// Wrong header, return
 
 		// Read all data about the entry
@@ -196,12 +200,12 @@ internal class ZipEntry
 	// Read the entry infos from centralheader
 	internal bool ReadCentralHeader(Stream stream)
 	{
-		Encoding l_enc = EntryEncoding.a();
+		Encoding l_enc = EntryEncoding.GetEncoding();
 
 		// Read the complete header from the stream
 		BinaryReader l_r = new BinaryReader(stream);
 		byte[] l_data = l_r.ReadBytes(CentralHeaderSignature.Length);
-		if (l_data.Length != CentralHeaderSignature.Length || !ZipArchive.a(l_data, CentralHeaderSignature, 0))
+		if (l_data.Length != CentralHeaderSignature.Length || !C1ZipFile.MatchSignature(l_data, CentralHeaderSignature, 0))
 			return false;
 
 		// The href infos 
@@ -226,7 +230,7 @@ internal class ZipEntry
 		byte[] l_buf = l_r.ReadBytes(FileNameLength);
 		if (l_buf.Length != FileNameLength)
 		{
-			string l_Msg = ResourceStrings.a("Zip file is corrupted (wrong entry name size).");
+			string l_Msg = C1Localizer.GetString("Zip file is corrupted (wrong entry name size).");
 			throw new ZipException(l_Msg, this.GetFileName());
 		}
 
@@ -245,7 +249,7 @@ internal class ZipEntry
 			l_buf = l_r.ReadBytes(CommentLength);
 			if (l_buf.Length != CommentLength)
 			{
-				string l_Msg = ResourceStrings.a("Zip file is corrupted (wrong entry comment size).");
+				string l_Msg = C1Localizer.GetString("Zip file is corrupted (wrong entry comment size).");
 				throw new ZipException(l_Msg, this.GetFileName());
 			}
 			this.Comment = l_enc.GetString(l_buf, 0, l_buf.Length);
@@ -256,7 +260,7 @@ internal class ZipEntry
 	// Write a central directory header
 	internal int WriteCentralHeader(Stream stream)
 	{
-		Encoding l_enc = EntryEncoding.a();
+		Encoding l_enc = EntryEncoding.GetEncoding();
 
 		// Convert strings into byte arrays for writing
 		byte[] l_name = l_enc.GetBytes(FileName);
@@ -298,7 +302,7 @@ internal class ZipEntry
 	// Write record data directly follow each entry
 	internal int WriteLocalHeader(Stream stream)
 	{
-		Encoding l_enc = EntryEncoding.a();
+		Encoding l_enc = EntryEncoding.GetEncoding();
 		byte[] l_name = l_enc.GetBytes(FileName);
 		FileNameLength = (short)l_name.Length;
 
@@ -401,22 +405,22 @@ internal class ZipEntry
 	{
 		this.GeneralPurposeFlags = 0;					// Zunaechst auf Store
 
-		switch (Archive.i())
+		switch (Archive.CompressionKind)
 		{
-			case SheetKind.None:
+			case CompressionLevelEnum.NoCompression:
 				this.GeneralPurposeFlags = 0x0006;
 				break;
 
-			case SheetKind.Single:
+			case CompressionLevelEnum.BestSpeed:
 				this.GeneralPurposeFlags = 0x0004;
 				break;
 
-			case SheetKind.Full:
+			case CompressionLevelEnum.BestCompression:
 				this.GeneralPurposeFlags |= 0x0002;
 				break;
 		}
 
-		if (Archive.m().Length > 0)			    // Password vorhanden?
+		if (Archive.UserPassword.Length > 0)			    // Password vorhanden?
 		{
 			this.GeneralPurposeFlags = (short)(this.GeneralPurposeFlags | 0x0009);
 		}
@@ -428,4 +432,5 @@ internal class ZipEntry
 		path = path.Replace(Path.DirectorySeparatorChar, '/');
 		return path.Replace(Path.AltDirectorySeparatorChar, '/');
 	}
+}
 }

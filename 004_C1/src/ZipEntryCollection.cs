@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.IO;
+using C1.Util.Localization;
 
-internal partial class ZipEntryCollection : System.Collections.ICollection
+namespace C1.C1Zip
+{
+
+internal partial class C1ZipEntryCollection : System.Collections.ICollection
 {
 	// Create an instance in the parent zip object
-	private ZipArchive archive;
-	internal ZipEntryCollection(ZipArchive archive)
+	private C1ZipFile archive;
+	internal C1ZipEntryCollection(C1ZipFile archive)
 	{
 		this.archive = archive;
 	}
@@ -16,17 +20,17 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 	bool ICollection.IsSynchronized
 	{
-		get { return archive.q.IsSynchronized; }
+		get { return archive.EntryList.IsSynchronized; }
 	}
 
 	object ICollection.SyncRoot
 	{
-		get { return archive.q.SyncRoot; }
+		get { return archive.EntryList.SyncRoot; }
 	}
 
 	void ICollection.CopyTo(Array array, int index)
 	{
-		archive.q.CopyTo(array, index);
+		archive.EntryList.CopyTo(array, index);
 	}
 	#endregion
 
@@ -34,25 +38,31 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 	IEnumerator IEnumerable.GetEnumerator()
 	{
-		return archive.q.GetEnumerator();
+		return archive.EntryList.GetEnumerator();
 	}
 	#endregion
 
 
 	// The number of entries
-	int ICollection.Count
+	public int Count
 	{
-		get { return archive.q.Count; }
+		get { return archive.EntryList.Count; }
 	}
 
 	// The n-th entry
-	public ZipEntry GetEntry(int index)
+	public C1ZipEntry GetEntry(int index)
 	{
-		return (ZipEntry)archive.q[index];
+		return (C1ZipEntry)archive.EntryList[index];
+	}
+
+	// Entry with name x, or null
+	public C1ZipEntry this[string name]
+	{
+		get { return GetEntry(name); }
 	}
 
 	// Entry with name x
-	public ZipEntry GetEntry(string name)
+	public C1ZipEntry GetEntry(string name)
 	{
 		int l_index = IndexOfName(name);
 		return (l_index >= 0) ? GetEntry(l_index) : null;
@@ -65,7 +75,7 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 	}
 
 	// Is parameter entry x an entry inside the zip file
-	public bool Contains(ZipEntry entry)
+	public bool Contains(C1ZipEntry entry)
 	{
 		return (IndexOfEntry(entry) >= 0) ? true : false;
 	}
@@ -73,7 +83,7 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 	// Return index of the entry with name x or -1
 	public int IndexOfName(string name)
 	{
-		for (int il = 0; il < this.d(); il++)
+		for (int il = 0; il < this.Count; il++)
 		{
 			string l_name = this.GetEntry(il).GetFileName();
 			if (String.Compare(name, l_name, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
@@ -83,9 +93,9 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 	}
 
 	// Return index of entry object x or -1
-	public int IndexOfEntry(ZipEntry entry)
+	public int IndexOfEntry(C1ZipEntry entry)
 	{
-		return archive.q.IndexOf(entry);
+		return archive.EntryList.IndexOf(entry);
 	}
 
 	// Add a directory of file x to the archive
@@ -114,9 +124,9 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 	public void AddFileAs(string path, string storeName)
 	{
 		string l_Msg;
-		if (String.Compare(path, archive.j(), true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+		if (String.Compare(path, archive.FileName, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
 		{
-			l_Msg = ResourceStrings.a("Can't add a zip file to itself.");
+			l_Msg = C1Localizer.GetString("Can't add a zip file to itself.");
 			throw new ArgumentException(l_Msg);
 		}
 
@@ -124,18 +134,18 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 		bool l_is_dir = !l_is_file && Directory.Exists(path);
 		if (!l_is_file && !l_is_dir)
 		{
-			string l_Msg2 = ResourceStrings.a("File not found: '{0}'.");
+			string l_Msg2 = C1Localizer.GetString("File not found: '{0}'.");
 			l_Msg2 = string.Format(l_Msg2, path);
 			throw new FileNotFoundException(l_Msg2);
 		}
 
-		archive.a(path, storeName);
+		archive.AddFile(path, storeName);
 	}
 
 	// Add a stream to the archive
-	public void AddStream(Stream stream, string storeName)
+	public void Add(Stream stream, string storeName)
 	{
-		archive.a(stream, storeName);
+		archive.AddStream(stream, storeName);
 	}
 
 	// Add all files beginning with root and subdirectories to the archive
@@ -191,7 +201,7 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 	public void ExtractAll(string targetPath)
 	{
-		foreach (ZipEntry l_e in this)
+		foreach (C1ZipEntry l_e in this)
 		{
 			string l_entrypath = l_e.GetFileName();
 			string l_targetdirectory = System.IO.Path.Combine(targetPath, System.IO.Path.GetDirectoryName(l_entrypath));
@@ -199,7 +209,7 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 			if (!IsInsideFolder(targetPath, System.IO.Path.Combine(l_targetdirectory, l_entryname)))
 			{
-				string l_Msg = ResourceStrings.a("Invalid index or entry name.");
+				string l_Msg = C1Localizer.GetString("Invalid index or entry name.");
 				throw new ZipException(l_Msg, l_entrypath);
 			}
 
@@ -222,7 +232,7 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 	public void RemoveAt(int index)
 	{
-		archive.a(index);
+		archive.RemoveEntry(index);
 	}
 
 	public void Remove(string name)
@@ -232,7 +242,7 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 	public void RemoveIndexes(int[] indexes)
 	{
-		archive.a(indexes);
+		archive.RemoveEntries(indexes);
 	}
 
 	public void RemoveNames(string[] names)
@@ -249,18 +259,18 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 	// Extract single file by index and save with new name
 	public void ExtractTo(int index, string targetPath)
 	{
-		if (String.Compare(targetPath, archive.j(), true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+		if (String.Compare(targetPath, archive.FileName, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
 		{
-			string l_Msg = ResourceStrings.a("Can't extract entry over parent zip file.");
+			string l_Msg = C1Localizer.GetString("Can't extract entry over parent zip file.");
 			throw new ArgumentException(l_Msg, targetPath);
 		}
 
-		if (index < 0 || index >= this.d())
+		if (index < 0 || index >= this.Count)
 		{
-			string l_Msg = ResourceStrings.a("Invalid index or entry name.");
+			string l_Msg = C1Localizer.GetString("Invalid index or entry name.");
 			throw new IndexOutOfRangeException(l_Msg);
 		}
-		archive.a(index, targetPath);
+		archive.ExtractEntry(index, targetPath);
 	}
 
 	// Extract single file by name and save with new name
@@ -272,12 +282,12 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 	// Extract a file by index
 	public void Extract(int index)
 	{
-		string l_filename = (archive.j().Length == 0) ? string.Empty : Path.GetDirectoryName(archive.j());
+		string l_filename = (archive.FileName.Length == 0) ? string.Empty : Path.GetDirectoryName(archive.FileName);
 		if (l_filename.Length > 0)
 		{
 			l_filename += Path.DirectorySeparatorChar;
 		}
-		l_filename += Path.GetFileName(archive.a().GetEntry(index).GetFileName());
+		l_filename += Path.GetFileName(archive.Entries.GetEntry(index).GetFileName());
 
 		this.ExtractTo(index, l_filename);
 	}
@@ -288,10 +298,10 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 		Extract(IndexOfName(name));
 	}
 
-	// Get a read stream returned, an avoid a temporary file 
-	public Stream OpenStream(string name, bool flag)
+	// Get a stream to write a new entry into
+	public Stream OpenWriter(string name, bool flag)
 	{
-		return archive.a(name, flag);
+		return archive.OpenWriter(name, flag);
 	}
 
 
@@ -308,4 +318,5 @@ internal partial class ZipEntryCollection : System.Collections.ICollection
 
 		return l_retVal;
 	}
+}
 }
