@@ -857,7 +857,7 @@ namespace C1.C1Schedule
 					if (_labelIndex != -1)
 					{
 						// A resolved index makes the stored id obsolete, so the id is cleared.
-						_label = _parentColl.Labels.GetItemByIndex(_labelIndex);
+						_label = _parentColl.Labels.GetFromCollectionByIndex(_labelIndex);
 						_labelId = Guid.Empty;
 					}
 					else if (!_labelId.Equals(Guid.Empty))
@@ -895,7 +895,7 @@ namespace C1.C1Schedule
 					if (_resourceIdsArray != null)
 					{
 						_resources.Clear();
-						_resources.Init(_resourceIdsArray, _resourceIndicesArray);
+						_resources.LoadByKeys(_resourceIdsArray, _resourceIndicesArray);
 						_resourceIndicesArray = null; _resourceIdsArray = null;
 					}
 				}
@@ -925,7 +925,7 @@ namespace C1.C1Schedule
 					if (_linkIdsArray != null)
 					{
 						_appLinks.Clear();
-						_appLinks.Init(_linkIdsArray, _linkIndicesArray);
+						_appLinks.LoadByKeys(_linkIdsArray, _linkIndicesArray);
 						_linkIndicesArray = null; _linkIdsArray = null;
 					}
 				}
@@ -953,7 +953,7 @@ namespace C1.C1Schedule
 					// fix statuses
 					if (_busyStatusIndex != -1)
 					{
-						_busyStatus = _parentColl.Statuses.GetItemByIndex(_busyStatusIndex);
+						_busyStatus = _parentColl.Statuses.GetFromCollectionByIndex(_busyStatusIndex);
 						_busyStatusId = Guid.Empty;
 					}
 					else if (!_busyStatusId.Equals(Guid.Empty))
@@ -992,7 +992,7 @@ namespace C1.C1Schedule
 					if (_categoryIdsArray != null)
 					{
 						_appCategories.Clear();
-						_appCategories.Init(_categoryIdsArray, _categoryIndicesArray);
+						_appCategories.LoadByKeys(_categoryIdsArray, _categoryIndicesArray);
 						_categoryIndicesArray = null; _categoryIdsArray = null;
 					}
 				}
@@ -1454,11 +1454,11 @@ namespace C1.C1Schedule
 					// skips that date instead of regenerating it.
 					ParentRecurrence.GetRecurrencePattern().Exceptions.Remove(this);
 					ParentRecurrence.GetRecurrencePattern().RemovedOccurrences.Add(this);
-					ParentCollection.OnAppointmentDeleted(this, new AppointmentEventArgs(this));
+					ParentCollection.OnAppointmentRemoved(this, new AppointmentEventArgs(this));
 					break;
 				case RecurrenceStateEnum.Occurrence:
 					ParentRecurrence.GetRecurrencePattern().RemovedOccurrences.Add(this);
-					ParentCollection.OnAppointmentDeleted(this, new AppointmentEventArgs(this));
+					ParentCollection.OnAppointmentRemoved(this, new AppointmentEventArgs(this));
 					break;
 				default:
 					// Only stored masters and one-time appointments are removed from the

@@ -516,6 +516,26 @@ namespace C1.C1Schedule
         }
 
 		/// <summary>
+		/// Puts the reminders of the stored one-time appointments into the reminder collection
+		/// again, with their times set anew from the appointment starts; with removeOthers the
+		/// collection is emptied first. Reminders of occurrences come back as the occurrences
+		/// are computed.
+		/// </summary>
+		internal void SetReminders(bool removeOthers)
+		{
+			if (removeOthers)
+				Reminders.Clear();
+			for (int i = 0; i < this.Count; i++)
+			{
+				Appointment appointment = this.Items[i];
+				if (appointment.Reminder == null || appointment.IsRecurring)
+					continue;
+				appointment.Reminder.Refresh();
+				_reminderCollection.Add(appointment.Reminder);
+			}
+		}
+
+		/// <summary>
 		/// Gets list of appointments, conflicting with given appointment.
 		/// </summary>
 		/// <param name="appointment">The appointment to test for conflicts.</param>

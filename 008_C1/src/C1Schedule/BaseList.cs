@@ -50,7 +50,7 @@ namespace C1.C1Schedule
                 {
                     if (index != -1)
                     {
-                        T owner = _ownerCollection.FromPseudoIndex(index);
+                        T owner = _ownerCollection.GetFromCollectionByIndex(index);
                         if (owner != null)
                         {
                             this.Add(owner);

@@ -420,6 +420,15 @@ namespace C1.C1Schedule
         #endregion
 
         /// <summary>
+        /// Builds the day cache again after an import, so it holds the loaded appointments and
+        /// their occurrences for the current range.
+        /// </summary>
+        internal void RefreshStorageSize()
+        {
+            appointments.Appointments.Refresh(false);
+        }
+
+        /// <summary>
         /// Any exception from Demand, not only SecurityException, yields false, so callers can test
         /// for a permission without handling exceptions.
         /// </summary>

@@ -611,8 +611,8 @@ namespace C1.C1Schedule
 			{
 				// A period excludes every calendar day it touches, inclusive. For example, 3 Mar
 				// 22:00 to 5 Mar 01:00 gives 3, 4 and 5 Mar.
-				DateTime day = exceptionPeriods[0].Start().Date;
-				DateTime lastDay = exceptionPeriods[0].End().Date;
+				DateTime day = exceptionPeriods[0].Start.Date;
+				DateTime lastDay = exceptionPeriods[0].End.Date;
 				while (day <= lastDay)
 				{
 					if (exceptionSet.Add(day))
@@ -628,8 +628,8 @@ namespace C1.C1Schedule
 			HashSet<DateTime> recurrenceSet = new HashSet<DateTime>(recurrenceDates);
 			while (recurrencePeriods.Count > 0)
 			{
-				DateTime periodDay = recurrencePeriods[0].Start().Date;
-				DateTime periodLastDay = recurrencePeriods[0].End().Date;
+				DateTime periodDay = recurrencePeriods[0].Start.Date;
+				DateTime periodLastDay = recurrencePeriods[0].End.Date;
 				while (periodDay <= periodLastDay)
 				{
 					if (recurrenceSet.Add(periodDay))
@@ -717,8 +717,8 @@ namespace C1.C1Schedule
 			HashSet<DateTime> exceptionSet = new HashSet<DateTime>(exceptionDates);
 			while (exceptionPeriods.Count > 0)
 			{
-				DateTime day = exceptionPeriods[0].Start().Date;
-				DateTime lastDay = exceptionPeriods[0].End().Date;
+				DateTime day = exceptionPeriods[0].Start.Date;
+				DateTime lastDay = exceptionPeriods[0].End.Date;
 				while (day <= lastDay)
 				{
 					if (exceptionSet.Add(day))
@@ -732,8 +732,8 @@ namespace C1.C1Schedule
 			HashSet<DateTime> recurrenceSet = new HashSet<DateTime>(recurrenceDates);
 			while (recurrencePeriods.Count > 0)
 			{
-				DateTime periodDay = recurrencePeriods[0].Start().Date;
-				DateTime periodLastDay = recurrencePeriods[0].End().Date;
+				DateTime periodDay = recurrencePeriods[0].Start.Date;
+				DateTime periodLastDay = recurrencePeriods[0].End.Date;
 				while (periodDay <= periodLastDay)
 				{
 					if (recurrenceSet.Add(periodDay))
@@ -825,7 +825,7 @@ namespace C1.C1Schedule
 			}
 			else if (item.Index != -1 && storage.Objects.Contains(item.Index))
 			{
-				found = storage.Objects.a(item.Index);
+				found = storage.Objects.GetFromCollectionByIndex(item.Index);
 			}
 			else
 			{

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml;
+using C1.C1Schedule;
+using Xunit;
+
+namespace C1.Tests
+{
+	public class ScheduleTests
+	{
+		static RecurrenceState2 Rule(string rrule, DateTime start)
+		{
+			List<RecurrenceState2> rules = new List<RecurrenceState2>();
+			Assert.True(RecurrenceRule.ParseRule(rrule, rules));
+			RecurrenceState2 state = rules[0];
+			state.PatternStartDate = start;
+			return state;
+		}
+
+		static List<DateTime> Expand(RecurrenceState2 state, DateTime from, int days)
+		{
+			CalendarInfo info = new CalendarInfo();
+			List<DateTime> result = new List<DateTime>();
+			for (DateTime d = from; d < from.AddDays(days); d = d.AddDays(1))
+				if (state.IsOccurrence(d, info))
+					result.Add(d);
+			return result;
+		}
+
+		[Fact]
+		public void WeeklyRuleFromICalTextExpandsToTheRightDates()
+		{
+			// Every second week on Monday and Wednesday, from Monday 1 Jan 2024.
+			RecurrenceState2 state = Rule("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;UNTIL=20240201", new DateTime(2024, 1, 1));
+			Assert.Equal(new[] { new DateTime(2024, 1, 1), new DateTime(2024, 1, 3), new DateTime(2024, 1, 15),
+				new DateTime(2024, 1, 17), new DateTime(2024, 1, 29), new DateTime(2024, 1, 31) },
+				Expand(state, new DateTime(2024, 1, 1), 45));
+		}
+
+		[Fact]
+		public void MonthlyRuleOnTheLastFridayExpandsToTheRightDates()
+		{
+			RecurrenceState2 state = Rule("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1", new DateTime(2024, 1, 1));
+			Assert.Equal(new[] { new DateTime(2024, 1, 26), new DateTime(2024, 2, 23), new DateTime(2024, 3, 29) },
+				Expand(state, new DateTime(2024, 1, 1), 91));
+		}
+
+		[Fact]
+		public void RuleWithUnsupportedPartIsRejected()
+		{
+			Assert.False(RecurrenceRule.ParseRule("FREQ=YEARLY;BYWEEKNO=20", new List<RecurrenceState2>()));
+			Assert.False(RecurrenceRule.ParseRule("FREQ=SECONDLY", new List<RecurrenceState2>()));
+		}
+
+		static void ReadZone(string vtimezone)
+		{
+			using (StreamReader reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(vtimezone.Replace("|", "\r\n")))))
+				Assert.True(IcalTimeZone.a(reader, null));
+		}
+
+		static DateTime Local(int y, int mo, int d, int h, int mi)
+		{
+			return DateTime.SpecifyKind(new DateTime(y, mo, d, h, mi, 0, DateTimeKind.Utc).ToLocalTime(), DateTimeKind.Unspecified);
+		}
+
+		[Fact]
+		public void PeriodsInAnImportedTimeZoneConvertToLocalTime()
+		{
+			// A zone with daylight saving time from the second Sunday of March to the first Sunday of November.
+			ReadZone("TZID:Test/Eastern|BEGIN:DAYLIGHT|DTSTART:19700308T020000|RRULE:FREQ=YEARLY;BYMONTH=3;BYDAY=2SU|" +
+				"TZOFFSETFROM:-0500|TZOFFSETTO:-0400|END:DAYLIGHT|BEGIN:STANDARD|DTSTART:19701101T020000|" +
+				"RRULE:FREQ=YEARLY;BYMONTH=11;BYDAY=1SU|TZOFFSETFROM:-0400|TZOFFSETTO:-0500|END:STANDARD|END:VTIMEZONE|");
+
+			DateTimePeriod winter = DateTimePeriod.Parse("20240110T120000/PT1H30M", "TZID=Test/Eastern");
+			Assert.Equal(Local(2024, 1, 10, 17, 0), winter.Start);
+			Assert.Equal(Local(2024, 1, 10, 18, 30), winter.End);
+
+			DateTimePeriod summer = DateTimePeriod.Parse("20240710T120000/20240710T130000", "TZID=Test/Eastern");
+			Assert.Equal(Local(2024, 7, 10, 16, 0), summer.Start);
+
+			DateTimePeriod utc = DateTimePeriod.Parse("20240710T120000Z/P1DT2H", "");
+			Assert.Equal(Local(2024, 7, 10, 12, 0), utc.Start);
+			Assert.Equal(Local(2024, 7, 11, 14, 0), utc.End);
+		}
+
+		[Fact]
+		public void InvalidPeriodsAreSkippedAndReported()
+		{
+			List<DateTimePeriod> periods = new List<DateTimePeriod>();
+			Assert.False(DateTimePeriod.TryParseList("20240101T090000/PT1H,20240102/PT,2024-01-03/PT1H", periods, ""));
+			Assert.Single(periods);
+			Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), periods[0].End);
+		}
+
+		[Fact]
+		public void AppointmentXmlRoundTrip()
+		{
+			Appointment app = new Appointment(new DateTime(2024, 3, 5, 9, 30, 0), TimeSpan.FromMinutes(45), "Review");
+			app.Body = "Agenda:\nitems";
+			app.Location = "Room 1";
+			app.Importance = ImportanceEnum.High;
+			app.Private = true;
+			StringBuilder sb = new StringBuilder();
+			using (XmlWriter writer = XmlWriter.Create(sb))
+				app.ToXml(writer);
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(sb.ToString());
+
+			Appointment copy = new Appointment();
+			Assert.True(copy.FromXml(doc.DocumentElement));
+			Assert.Equal(app.Id, copy.Id);
+			Assert.Equal("Review", copy.Subject);
+			Assert.Equal("Agenda:\nitems", copy.Body);
+			Assert.Equal("Room 1", copy.Location);
+			Assert.Equal(app.Start, copy.Start);
+			Assert.Equal(app.End, copy.End);
+			Assert.Equal(ImportanceEnum.High, copy.Importance);
+			Assert.True(copy.Private);
+		}
+	}
+}
