@@ -10,41 +10,44 @@ namespace C1.Tests
 {
 	public class ScheduleTests
 	{
-		static RecurrenceState2 Rule(string rrule, DateTime start)
+		// An appointment made recurring by an RRULE the way the iCal import does it, expanded over a range.
+		static List<DateTime> Expand(string rrule, DateTime start, DateTime from, DateTime to)
 		{
 			List<RecurrenceState2> rules = new List<RecurrenceState2>();
 			Assert.True(RecurrenceRule.ParseRule(rrule, rules));
-			RecurrenceState2 state = rules[0];
-			state.PatternStartDate = start;
-			return state;
-		}
-
-		static List<DateTime> Expand(RecurrenceState2 state, DateTime from, int days)
-		{
 			CalendarInfo info = new CalendarInfo();
-			List<DateTime> result = new List<DateTime>();
-			for (DateTime d = from; d < from.AddDays(days); d = d.AddDays(1))
-				if (state.IsOccurrence(d, info))
-					result.Add(d);
-			return result;
+			info.FirstDate = from;
+			Appointment app = new Appointment(start, TimeSpan.FromHours(1), "Series");
+			RecurrencePattern pattern = app.GetRecurrencePattern();
+			rules[0].ApplyTo(pattern, info);
+			return pattern.GetOccurrenceDates(from, to, info);
 		}
 
 		[Fact]
 		public void WeeklyRuleFromICalTextExpandsToTheRightDates()
 		{
-			// Every second week on Monday and Wednesday, from Monday 1 Jan 2024.
-			RecurrenceState2 state = Rule("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;UNTIL=20240201", new DateTime(2024, 1, 1));
+			// Every second week on Monday and Wednesday, from Monday 1 Jan 2024 until 1 Feb.
 			Assert.Equal(new[] { new DateTime(2024, 1, 1), new DateTime(2024, 1, 3), new DateTime(2024, 1, 15),
 				new DateTime(2024, 1, 17), new DateTime(2024, 1, 29), new DateTime(2024, 1, 31) },
-				Expand(state, new DateTime(2024, 1, 1), 45));
+				Expand("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;UNTIL=20240201", new DateTime(2024, 1, 1, 9, 0, 0),
+					new DateTime(2023, 12, 1), new DateTime(2024, 3, 1)));
+		}
+
+		[Fact]
+		public void RuleWithCountStopsAfterThatManyOccurrences()
+		{
+			// The count includes the occurrences before the range asked for.
+			Assert.Equal(new[] { new DateTime(2024, 3, 1), new DateTime(2024, 3, 4) },
+				Expand("FREQ=DAILY;INTERVAL=3;COUNT=3", new DateTime(2024, 2, 27, 9, 0, 0),
+					new DateTime(2024, 3, 1), new DateTime(2024, 4, 1)));
 		}
 
 		[Fact]
 		public void MonthlyRuleOnTheLastFridayExpandsToTheRightDates()
 		{
-			RecurrenceState2 state = Rule("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1", new DateTime(2024, 1, 1));
 			Assert.Equal(new[] { new DateTime(2024, 1, 26), new DateTime(2024, 2, 23), new DateTime(2024, 3, 29) },
-				Expand(state, new DateTime(2024, 1, 1), 91));
+				Expand("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1;COUNT=3", new DateTime(2024, 1, 5, 9, 0, 0),
+					new DateTime(2024, 1, 1), new DateTime(2024, 6, 1)));
 		}
 
 		[Fact]

@@ -421,8 +421,7 @@ namespace C1.C1Schedule
 							brush = new C1Brush(ColorHelper.GetColor(reader.GetAttribute("ForeColor")),
 								ColorHelper.GetColor(reader.GetAttribute("BackColor")),
 								(C1BrushStyleEnum)Enum.Parse(typeof(C1BrushStyleEnum), reader.GetAttribute("Style")));
-							if (!reader.IsEmptyElement)
-								reader.Skip();
+							ScheduleXmlHelper.ReadContent(reader);
 							break;
 					}
 				}

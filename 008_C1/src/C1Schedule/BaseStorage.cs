@@ -567,8 +567,7 @@ namespace C1.C1Schedule
 			}
 			_list = list;
 			ITypedList typed = list as ITypedList;
-			_fields = typed != null ? typed.GetItemProperties(null) :
-				(list.Count > 0 ? TypeDescriptor.GetProperties(list[0]) : new PropertyDescriptorCollection(null));
+			_fields = typed != null ? typed.GetItemProperties(null) : TypeDescriptor.GetProperties(ListItemType(list));
 			IBindingList bl = list as IBindingList;
 			if (bl != null)
 				bl.ListChanged += list_ListChanged;
@@ -624,8 +623,6 @@ namespace C1.C1Schedule
 				app.ParentCollection = _objects as AppointmentCollection;
 			obj.BeginEdit();
 			_mappings.ReadObject(obj, row, _fields);
-			if (app != null)
-				app.ClearLinkedItems();
 			obj.EndEdit();
 			return obj;
 		}
@@ -673,10 +670,7 @@ namespace C1.C1Schedule
 							_mappings.ReadObject(changed, _list[e.NewIndex], _fields);
 							Appointment app = changed as Appointment;
 							if (app != null)
-							{
-								app.ClearLinkedItems();
 								app.MarkNeedsCommit();
-							}
 							changed.EndEdit();
 						}
 						break;
@@ -762,25 +756,28 @@ namespace C1.C1Schedule
 				item = bl.AddNew();
 			else
 			{
-				item = Activator.CreateInstance(_list.GetType().IsArray ? _list.GetType().GetElementType() : ListItemType());
+				item = Activator.CreateInstance(ListItemType(_list));
 				_list.Add(item);
 			}
 			WriteRow(obj, item);
+			// A key the data source generates is taken back.
+			object key;
+			if (obj.Index < 0 && MappingCollectionBase<T>.TryGet(_mappings.IndexMapping, item, _fields, out key))
+				obj.SetIndex(Convert.ToInt32(key, CultureInfo.InvariantCulture));
 			int index = _list.IndexOf(item);
 			if (index >= 0)
 				_adapter.AssignItem(obj, _adapter.ApplyListChange(new ListChangedEventArgs(ListChangedType.ItemAdded, index), _list));
 			OnItemSynchronized(obj, SynchronizationActionEnum.Added);
 		}
 
-		private Type ListItemType()
+		private static Type ListItemType(IList list)
 		{
-			Type listType = _list.GetType();
-			foreach (Type it in listType.GetInterfaces())
+			foreach (Type it in list.GetType().GetInterfaces())
 			{
 				if (it.IsGenericType && it.GetGenericTypeDefinition() == typeof(IList<>))
 					return it.GetGenericArguments()[0];
 			}
-			return _list.Count > 0 ? _list[0].GetType() : typeof(object);
+			return list.Count > 0 ? list[0].GetType() : typeof(object);
 		}
 
 		private void RemoveFromSource(T obj)
@@ -798,7 +795,7 @@ namespace C1.C1Schedule
 			IEditableObject editable = item as IEditableObject;
 			if (editable != null)
 				editable.BeginEdit();
-			_mappings.WriteObject(obj, item, _fields.Count > 0 ? _fields : TypeDescriptor.GetProperties(item));
+			_mappings.WriteObject(obj, item, _fields);
 			if (editable != null)
 				editable.EndEdit();
 		}

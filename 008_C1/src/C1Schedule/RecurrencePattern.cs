@@ -947,6 +947,13 @@ namespace C1.C1Schedule
         internal List<DateTime> GetOccurrenceDates(DateTime start, DateTime end, CalendarInfo calendarInfo)
         {
             List<DateTime> lst = new List<DateTime>();
+            // The evaluation end is brought up to date first, as CountOccurrenceOn does, so a
+            // count-limited pattern is not clipped at the end it had before its count was set.
+            Info = calendarInfo;
+            if (_updatingInfo)
+            {
+                UpdateInfo(Info);
+            }
             // The walk never starts before the pattern start, and the end is clipped to the
             // evaluation end.
             DateTime cdt = start.Date < _patternStartDate ? _patternStartDate : start.Date;
