@@ -90,6 +90,15 @@ namespace C1.C1Schedule
 		}
 
 		/// <summary>
+		/// Gets the date at the specified index.
+		/// </summary>
+		/// <param name="index">The index of the date, in ascending date order.</param>
+		public DateTime this[int index]
+		{
+			get { return _items[index]; }
+		}
+
+		/// <summary>
 		/// Gets the underlying list of dates.
 		/// </summary>
 		public List<DateTime> Items

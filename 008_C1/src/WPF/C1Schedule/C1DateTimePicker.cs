@@ -7,6 +7,7 @@ namespace C1.WPF.C1Schedule
 	using System.Windows.Data;
 	using System.Collections.ObjectModel;
 	using System.ComponentModel;
+	using C1.C1Schedule;
 	using C1.Util.Licensing;
 	using C1.Util.Localization;
 	using C1.WPF.Localization;

@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
+using C1.C1Schedule;
 using C1.Util.Licensing;
 using C1.Util.Localization;
 using C1.WPF;
