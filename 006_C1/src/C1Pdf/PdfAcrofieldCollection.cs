@@ -131,6 +131,8 @@ namespace C1.C1Pdf
 				objIds.AppendFormat(_doc.FmtReference(objId));
 			}
 			_doc.AddDictEntry("Fields", "[" + objIds.ToString() + "]");
+			// the fonts viewers draw edited field text with (the fields' DA entries name them)
+			_doc.AddDictEntry("DR", "<< /Font " + _doc.GetFontResources() + " >>");
 
 			_doc.EndDict();
 			_doc.EndObj();
