@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 /// <summary>
-/// Represents System.IO.Stream based IComStream object
+/// Represents System.IO.Stream based ILockBytes object
 /// </summary>
-internal class StreamAdapter : IComStream
+internal class StreamAdapter : ILockBytes
 {
     private Stream m_Stream;
 
@@ -15,7 +15,7 @@ internal class StreamAdapter : IComStream
         m_Stream = stream;
     }
 
-    void IComStream.Read(long pos, IntPtr buf, int len, out int nRead)
+    void ILockBytes.ReadAt(long pos, IntPtr buf, int len, out int nRead)
     {
         // Each call addresses an absolute position, so the wrapped stream must support seeking.
         m_Stream.Position = pos;
@@ -26,7 +26,7 @@ internal class StreamAdapter : IComStream
         Marshal.Copy(bytes, 0, buf, nRead);
     }
 
-    void IComStream.Write(long pos, IntPtr buf, int len, out int nWritten)
+    void ILockBytes.WriteAt(long pos, IntPtr buf, int len, out int nWritten)
     {
         m_Stream.Position = pos;
         byte[] bytes = new byte[len];
@@ -36,22 +36,22 @@ internal class StreamAdapter : IComStream
         nWritten = len;
     }
 
-    void IComStream.Commit()
+    void ILockBytes.Flush()
     {
         // Commit maps onto Flush of the wrapped stream.
         m_Stream.Flush();
     }
-    void IComStream.SetSize(long value)
+    void ILockBytes.SetSize(long value)
     {
         m_Stream.SetLength(value);
     }
-    void IComStream.LockRegion(long libOffset, long cb, int dwLockType)
+    void ILockBytes.LockRegion(long libOffset, long cb, int dwLockType)
     {
     }
-    void IComStream.UnlockRegion(long libOffset, long cb, int dwLockType)
+    void ILockBytes.UnlockRegion(long libOffset, long cb, int dwLockType)
     {
     }
-    void IComStream.Stat(out System.Runtime.InteropServices.ComTypes.STATSTG stg, int flag)
+    void ILockBytes.Stat(out System.Runtime.InteropServices.ComTypes.STATSTG stg, int flag)
     {
         stg = new System.Runtime.InteropServices.ComTypes.STATSTG();
         stg.cbSize = Marshal.SizeOf(stg);

@@ -10,7 +10,7 @@ using System.Runtime.InteropServices.ComTypes;
 [ComImport]
 [Guid("0000000b-0000-0000-C000-000000000046")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IStorageContainer
+internal interface UCOMIStorage
 {
 	/// <summary>
 	/// Returns an HRESULT rather than throwing, so callers must check the result for failure.
@@ -19,11 +19,11 @@ internal interface IStorageContainer
 
 	int OpenStream([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr reserved1, int mode, int reserved2, out IStream stream);
 
-	int CreateSubStorage([MarshalAs(UnmanagedType.LPWStr)] string name, int mode, int reserved1, int reserved2, out IStorageContainer storage);
+	int CreateSubStorage([MarshalAs(UnmanagedType.LPWStr)] string name, int mode, int reserved1, int reserved2, out UCOMIStorage storage);
 
-	int OpenSubStorageAt([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr priority, int mode, IntPtr exclude, int reserved, out IStorageContainer storage);
+	int OpenSubStorageAt([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr priority, int mode, IntPtr exclude, int reserved, out UCOMIStorage storage);
 
-	int CopyTo(int excludeCount, IntPtr excludeIds, IntPtr excludeNames, out IStorageContainer destination);
+	int CopyTo(int excludeCount, IntPtr excludeIds, IntPtr excludeNames, out UCOMIStorage destination);
 
 	int RenameElement([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr destination, [MarshalAs(UnmanagedType.LPWStr)] string newName, int flags);
 
@@ -34,6 +34,30 @@ internal interface IStorageContainer
 /// Takes a running checksum and returns the updated one, so a result can be passed back in to
 /// process a buffer in chunks.
 /// </summary>
+/// <summary>
+/// The COM ILockBytes interface: the byte array under a compound file, here supplied by a .NET
+/// stream. The vtable order must match the native interface.
+/// </summary>
+[ComImport]
+[Guid("0000000a-0000-0000-C000-000000000046")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+internal interface ILockBytes
+{
+	void ReadAt(long ulOffset, IntPtr pv, int cb, out int pcbRead);
+
+	void WriteAt(long ulOffset, IntPtr pv, int cb, out int pcbWritten);
+
+	void Flush();
+
+	void SetSize(long cb);
+
+	void LockRegion(long libOffset, long cb, int dwLockType);
+
+	void UnlockRegion(long libOffset, long cb, int dwLockType);
+
+	void Stat(out System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag);
+}
+
 internal interface IChecksumCalculator
 {
 	long ComputeChecksum(long checksum, byte[] buffer, int offset, int count);
@@ -49,3 +73,10 @@ internal delegate void ItemChangedHandler(object sender, ItemEventArgs e);
 internal delegate void ValueChangedHandler(object sender, ValueEventArgs e);
 
 internal delegate void SelectionChangedHandler(object sender, SelectionEventArgs e);
+
+// The arguments of the handlers above.
+internal class ItemEventArgs : EventArgs { }
+
+internal class ValueEventArgs : EventArgs { }
+
+internal class SelectionEventArgs : EventArgs { }

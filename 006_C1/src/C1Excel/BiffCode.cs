@@ -1,0 +1,88 @@
+namespace C1.C1Excel
+{
+	/// <summary>
+	/// BIFF8 record numbers.
+	/// </summary>
+	internal enum BiffCode : ushort
+	{
+		// stream structure
+		BOF = 0x0809,
+		EOF = 0x000A,
+		CONTINUE = 0x003C,
+
+		// workbook globals
+		FILEPASS = 0x002F,
+		WRITEACCESS = 0x005C,
+		DATEMODE = 0x0022,
+		WINDOW1 = 0x003D,
+		FONT = 0x0031,
+		FORMAT = 0x041E,
+		XF = 0x00E0,
+		STYLE = 0x0293,
+		BOUNDSHEET = 0x0085,
+		SST = 0x00FC,
+		SUPBOOK = 0x01AE,
+		EXTERNSHEET = 0x0017,
+		EXTERNNAME = 0x0023,
+		XCT = 0x0059,
+		CRN = 0x005A,
+		NAME = 0x0018,
+		NAMECOMMENT = 0x0894,
+		UNK_1 = 0x01C0,
+		UNK_2 = 0x01C1,
+		UNK_XML_BOOK_1 = 0x0863,
+		UNK_XML_BOOK_2 = 0x0876,
+
+		// sheet layout
+		DIMENSIONS = 0x0200,
+		DEFCOLWIDTH = 0x0055,
+		DEFAULTROWHEIGHT = 0x0225,
+		COLINFO = 0x007D,
+		ROWINFO = 0x0208,
+		WINDOW2 = 0x023E,
+		PANE = 0x0041,
+		MERGEDCELLS = 0x00E5,
+		HORIZONTALPAGEBREAKS = 0x001B,
+		VERTICALPAGEBREAKS = 0x001A,
+
+		// print settings
+		HEADER = 0x0014,
+		FOOTER = 0x0015,
+		HCENTER = 0x0083,
+		VCENTER = 0x0084,
+		LEFTMARGIN = 0x0026,
+		RIGHTMARGIN = 0x0027,
+		TOPMARGIN = 0x0028,
+		BOTTOMMARGIN = 0x0029,
+		PRINTHEADERS = 0x002A,
+		PRINTGRIDLINES = 0x002B,
+		WSBOOL = 0x0081,
+		SETUP = 0x00A1,
+
+		// cells
+		BLANK = 0x0201,
+		MULBLANK = 0x00BE,
+		NUMBER = 0x0203,
+		RK = 0x027E,
+		MULRK = 0x00BD,
+		LABEL = 0x0204,
+		LABELSST = 0x00FD,
+		BOOLERR = 0x0205,
+		FORMULA = 0x0006,
+		SHRFMLA = 0x04BC,
+		STRINGRESULT = 0x0207,
+		HLINK = 0x01B8,
+
+		// drawings and objects
+		MSODRAWINGGROUP = 0x00EB,
+		MSODRAWING = 0x00EC,
+		MSODRAWINGSELECTION = 0x00ED,
+		/// <summary>Header/footer drawing (a future record with its own header).</summary>
+		MSODRAWINGEX = 0x0866,
+		HFPICTURE = 0x0866,
+		OBJ = 0x005D,
+		TXO = 0x01B6,
+		NOTE = 0x001C,
+		IMDATA = 0x007F
+	}
+}
