@@ -648,19 +648,17 @@ namespace C1.C1Excel
                         }
                     }
 
+                    // The formula reads the record again from the cached result on, together
+                    // with the SHRFMLA and STRINGRESULT records that follow it.
+                    br.Position = 6;
                     bf = new BiffFormula(sheet.Book, br);
 
                     Boolean hasSharedOrArrayFormula = bf.IsShared;
                     if (special == 0xFFFF && type == 0)
                     {
-                        // A string result is stored in the following record. This reads that
-                        // record. If it is not STRINGRESULT, the cached value stays empty.
-                        br.Read();
-
-                        if (br.Code == BiffCode.STRINGRESULT)
-                        {
-                            value = br.ReadString();
-                        }
+                        // A string result is stored in the following STRINGRESULT record, which
+                        // the formula has read. If there was none, the cached value stays empty.
+                        value = bf.Value;
                     }
                     break;
                 case BiffCode.BOOLERR:

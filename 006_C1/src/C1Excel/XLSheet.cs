@@ -469,22 +469,20 @@ namespace C1.C1Excel
 			BiffRecordBOF bof = new BiffRecordBOF(StreamType.WORKSHEET);
 			bof.Save(bw);
 
-			// page breaks
-			SavePageBreaks(bw, true);
-			SavePageBreaks(bw, false);
-
-			// print settings
-			_printSettings.Write(bw);
-
-			// default sizes and columns
-			bw.Open(BiffCode.DEFCOLWIDTH);
-			bw.Write((ushort)(_defColWidth / 256));
-			bw.Close();
-			_cols.Save(bw);
+			// default row height, page breaks, print settings
 			bw.Open(BiffCode.DEFAULTROWHEIGHT);
 			bw.Write((ushort)0);
 			bw.Write((ushort)_defRowHeight);
 			bw.Close();
+			SavePageBreaks(bw, true);
+			SavePageBreaks(bw, false);
+			_printSettings.Write(bw);
+
+			// default width and columns
+			bw.Open(BiffCode.DEFCOLWIDTH);
+			bw.Write((ushort)(_defColWidth / 256));
+			bw.Close();
+			_cols.Save(bw);
 
 			// used range
 			bw.Open(BiffCode.DIMENSIONS);
