@@ -9,7 +9,6 @@ using System.Windows.Automation.Peers;
 using Microsoft.Windows.Design.Features;
 using Microsoft.Windows.Design.Interaction;
 using Microsoft.Windows.Design.Model;
-using Microsoft.Windows.Design.Services;
 
 using C1.WPF;
 using C1.WPF.TalleRen;
