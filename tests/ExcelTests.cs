@@ -1,0 +1,104 @@
+using System;
+using System.Drawing;
+using System.IO;
+using C1.C1Excel;
+using Xunit;
+
+namespace C1.Tests
+{
+	public class ExcelTests
+	{
+		private static C1XLBook SaveAndLoad(C1XLBook book, bool fillSheets)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				book.Save(ms, FileFormat.OpenXml);
+				ms.Position = 0;
+				C1XLBook loaded = new C1XLBook();
+				loaded.Load(ms, FileFormat.OpenXml, fillSheets);
+				return loaded;
+			}
+		}
+
+		[Fact]
+		public void XlsxRoundTripKeepsValuesStyleAndMergedRange()
+		{
+			C1XLBook book = new C1XLBook();
+			XLSheet sheet = book.Sheets[0];
+			sheet.Name = "Data";
+			sheet[0, 0].Value = "Title";
+			sheet[1, 0].Value = 42;
+			sheet[1, 1].Value = 2.5;
+			sheet[2, 0].Value = true;
+			sheet[2, 1].Value = "Title";
+			XLStyle style = new XLStyle(book);
+			style.Font = new Font("Arial", 12, FontStyle.Bold);
+			style.BackColor = Color.Yellow;
+			style.AlignHorz = XLAlignHorzEnum.Center;
+			style.Format = "0.00";
+			sheet[1, 1].Style = style;
+			XLStyle date = new XLStyle(book);
+			date.Format = "yyyy-mm-dd";
+			sheet[3, 0].SetValue(new DateTime(2024, 2, 29), date);
+			sheet.MergedCells.Add(0, 0, 1, 3);
+			sheet.Rows[1].Height = 600;
+			sheet.Rows.Frozen = 1;
+			sheet[4, 0].Hyperlink = "http://example.com/";
+			sheet[4, 1].Formula = "=A2*2";
+			book.Sheets.Add("Hidden").Visible = false;
+
+			C1XLBook loaded = SaveAndLoad(book, true);
+
+			Assert.Equal(2, loaded.Sheets.Count);
+			XLSheet s = loaded.Sheets["Data"];
+			Assert.False(loaded.Sheets["Hidden"].Visible);
+			Assert.Equal("Title", s[0, 0].Value);
+			Assert.Equal(42.0, s[1, 0].Value);
+			Assert.Equal(2.5, s[1, 1].Value);
+			Assert.Equal(true, s[2, 0].Value);
+			Assert.Equal("Title", s[2, 1].Value);
+			Assert.Equal(new DateTime(2024, 2, 29), s[3, 0].Value);
+			Assert.Equal(600, s.Rows[1].Height);
+			Assert.Equal(1, s.Rows.Frozen);
+			Assert.Equal("http://example.com/", s[4, 0].Hyperlink);
+			Assert.Equal("http://example.com/", s[4, 0].Value);
+			Assert.Equal("=A2*2", s[4, 1].Formula);
+
+			XLStyle st = s[1, 1].Style;
+			Assert.NotNull(st);
+			Assert.True(st.Font.Bold);
+			Assert.Equal(12f, st.Font.SizeInPoints);
+			Assert.Equal(Color.Yellow.ToArgb(), st.BackColor.ToArgb());
+			Assert.Equal(XLAlignHorzEnum.Center, st.AlignHorz);
+			Assert.Equal("0.00", st.Format);
+
+			Assert.Equal(1, s.MergedCells.Count);
+			XLCellRange range = s.MergedCells[0];
+			Assert.Equal(0, range.RowFrom);
+			Assert.Equal(0, range.ColumnFrom);
+			Assert.Equal(2, range.ColumnTo);
+		}
+
+		[Fact]
+		public void LoadWithoutFillingSheetsReadsOnlyNames()
+		{
+			C1XLBook book = new C1XLBook();
+			book.Sheets[0][0, 0].Value = "x";
+			book.Sheets.Add("Second");
+
+			C1XLBook loaded = SaveAndLoad(book, false);
+
+			Assert.Equal(2, loaded.Sheets.Count);
+			Assert.Equal("Second", loaded.Sheets[1].Name);
+			Assert.Null(loaded.Sheets[0].GetCell(0, 0));
+		}
+
+		[Fact]
+		public void SaveRefusesBookWithoutVisibleSheets()
+		{
+			C1XLBook book = new C1XLBook();
+			book.Sheets[0].Visible = false;
+			Assert.Throws<ArgumentException>(() => book.Save(new MemoryStream(), FileFormat.OpenXml));
+		}
+	}
+}
