@@ -46,6 +46,10 @@ namespace C1.Tests
 			sheet[4, 0].Hyperlink = "http://example.com/";
 			sheet[4, 1].Formula = "=A2*2";
 			book.Sheets.Add("Hidden").Visible = false;
+			Bitmap bmp = new Bitmap(8, 4);
+			sheet.Shapes.Add(new XLPictureShape(bmp, 100, 50, 1500, 600));
+			sheet.Shapes[0]._row = 2;
+			sheet.Shapes[0]._col = 1;
 
 			C1XLBook loaded = SaveAndLoad(book, true);
 
@@ -71,6 +75,13 @@ namespace C1.Tests
 			Assert.Equal(Color.Yellow.ToArgb(), st.BackColor.ToArgb());
 			Assert.Equal(XLAlignHorzEnum.Center, st.AlignHorz);
 			Assert.Equal("0.00", st.Format);
+
+			Assert.Equal(1, s.Shapes.Count);
+			XLPictureShape pic = (XLPictureShape)s.Shapes[0];
+			Assert.Equal(new Size(8, 4), pic.Image.Size);
+			Assert.Equal(new Rectangle(100, 50, 1500, 600), pic.Rectangle);
+			Assert.Equal(2, pic.Row);
+			Assert.Equal(1, pic.Column);
 
 			Assert.Equal(1, s.MergedCells.Count);
 			XLCellRange range = s.MergedCells[0];

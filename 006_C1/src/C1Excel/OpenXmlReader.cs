@@ -81,6 +81,8 @@ namespace C1.C1Excel
 				_ns.AddNamespace("x", OpenXmlWriter.NsMain);
 				_ns.AddNamespace("r", OpenXmlWriter.NsRel);
 				_ns.AddNamespace("p", OpenXmlWriter.NsPackageRel);
+				_ns.AddNamespace("xdr", OpenXmlWriter.NsDrawing);
+				_ns.AddNamespace("a", OpenXmlWriter.NsDrawingMain);
 			}
 			return doc;
 		}
@@ -103,6 +105,13 @@ namespace C1.C1Excel
 				if (e.GetAttribute("TargetMode") != "External")
 				{
 					target = target.StartsWith("/") ? target.Substring(1) : folder + target;
+					// resolve "../" against the folder
+					int up;
+					while ((up = target.IndexOf("/../")) > 0)
+					{
+						int start = target.LastIndexOf('/', up - 1) + 1;
+						target = target.Remove(start, up + 4 - start);
+					}
 				}
 				rels[e.GetAttribute("Id")] = target;
 			}
@@ -459,6 +468,76 @@ namespace C1.C1Excel
 			XmlNode footer = root.SelectSingleNode("x:headerFooter/x:oddFooter", _ns);
 			if (footer != null)
 				ps.Footer = footer.InnerText;
+
+			// page breaks: each id is the first row (column) after a break
+			foreach (XmlElement e in root.SelectNodes("x:rowBreaks/x:brk", _ns))
+			{
+				if (Int(e, "id") > 0)
+					sheet.Rows[Int(e, "id") - 1].PageBreak = true;
+			}
+			foreach (XmlElement e in root.SelectNodes("x:colBreaks/x:brk", _ns))
+			{
+				if (Int(e, "id") > 0)
+					sheet.Columns[Int(e, "id") - 1].PageBreak = true;
+			}
+
+			XmlElement drawing = (XmlElement)root.SelectSingleNode("x:drawing", _ns);
+			string drawingPart = (drawing == null) ? null : rels[drawing.GetAttribute("id", OpenXmlWriter.NsRel)] as string;
+			if (drawingPart != null)
+			{
+				LoadDrawing(sheet, drawingPart);
+			}
+		}
+
+		/// <summary>
+		/// Reads the pictures of a drawing part into picture shapes (other drawing objects are
+		/// skipped).
+		/// </summary>
+		private void LoadDrawing(XLSheet sheet, string part)
+		{
+			XmlDocument doc = ReadPart(part);
+			if (doc == null)
+			{
+				return;
+			}
+			Hashtable rels = ReadRels(part);
+			foreach (XmlElement anchor in doc.DocumentElement.SelectNodes("xdr:twoCellAnchor", _ns))
+			{
+				XmlElement blip = (XmlElement)anchor.SelectSingleNode("xdr:pic/xdr:blipFill/a:blip", _ns);
+				XmlElement from = (XmlElement)anchor.SelectSingleNode("xdr:from", _ns);
+				XmlElement to = (XmlElement)anchor.SelectSingleNode("xdr:to", _ns);
+				string media = (blip == null) ? null : rels[blip.GetAttribute("embed", OpenXmlWriter.NsRel)] as string;
+				C1ZipEntry entry = (media == null) ? null : _zip.Entries[media];
+				if (entry == null || from == null || to == null)
+				{
+					continue;
+				}
+				MemoryStream ms = new MemoryStream();
+				using (Stream s = entry.OpenReader())
+				{
+					s.CopyTo(ms);
+				}
+				// the image keeps its stream
+				Image img = Image.FromStream(ms);
+				int col = MarkerValue(from, "col");
+				int row = MarkerValue(from, "row");
+				int x = sheet.GetColumnWidth(col) + MarkerValue(from, "colOff") / OpenXmlWriter.EmuPerTwip;
+				int y = sheet.GetRowHeight(row) + MarkerValue(from, "rowOff") / OpenXmlWriter.EmuPerTwip;
+				int x2 = sheet.GetColumnWidth(MarkerValue(to, "col")) + MarkerValue(to, "colOff") / OpenXmlWriter.EmuPerTwip;
+				int y2 = sheet.GetRowHeight(MarkerValue(to, "row")) + MarkerValue(to, "rowOff") / OpenXmlWriter.EmuPerTwip;
+				XLPictureShape picture = new XLPictureShape(sheet, img);
+				picture._row = row;
+				picture._col = col;
+				picture._id = 1 + sheet.Shapes.Count;
+				picture.Rectangle = new Rectangle(x - sheet.GetColumnWidth(col), y - sheet.GetRowHeight(row), x2 - x, y2 - y);
+				sheet.Shapes.Add(picture);
+			}
+		}
+
+		private int MarkerValue(XmlElement marker, string name)
+		{
+			XmlNode n = marker.SelectSingleNode("xdr:" + name, _ns);
+			return (n == null) ? 0 : (int)long.Parse(n.InnerText, CultureInfo.InvariantCulture);
 		}
 
 		private static double Dbl0(XmlElement e, string name)

@@ -21,6 +21,14 @@ namespace C1.C1Excel
 		internal const string NsPackageRel = "http://schemas.openxmlformats.org/package/2006/relationships";
 		internal const string RelWorksheet = NsRel + "/worksheet";
 		internal const string RelHyperlink = NsRel + "/hyperlink";
+		internal const string RelDrawing = NsRel + "/drawing";
+		internal const string RelImage = NsRel + "/image";
+		internal const string NsDrawing = "http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing";
+		internal const string NsDrawingMain = "http://schemas.openxmlformats.org/drawingml/2006/main";
+		/// <summary>
+		/// Drawing positions are in EMU: 635 to a twip.
+		/// </summary>
+		internal const int EmuPerTwip = 635;
 
 		// XLSX names of the alignment and border values of the XF record
 		internal static readonly string[] HorzNames = { "general", "left", "center", "right", "fill", "justify", "centerContinuous", "distributed" };
@@ -32,6 +40,7 @@ namespace C1.C1Excel
 		private ArrayList _fonts;
 		private ArrayList _fills;
 		private ArrayList _borders;
+		private int _images;
 
 		internal OpenXmlWriter(C1XLBook book)
 		{
@@ -65,10 +74,16 @@ namespace C1.C1Excel
 					{
 						XLSheet sheet = sheets[i];
 						ArrayList links = new ArrayList();
-						AddPart(zip, string.Format("xl/worksheets/sheet{0}.xml", i + 1), delegate(XmlWriter w) { WriteSheet(w, sheet, links); });
-						if (links.Count > 0)
+						ArrayList pictures = GetPictures(sheet);
+						string drawing = (pictures.Count == 0) ? null : string.Format("drawing{0}.xml", i + 1);
+						AddPart(zip, string.Format("xl/worksheets/sheet{0}.xml", i + 1), delegate(XmlWriter w) { WriteSheet(w, sheet, links, drawing != null); });
+						if (links.Count > 0 || drawing != null)
 						{
-							AddPart(zip, string.Format("xl/worksheets/_rels/sheet{0}.xml.rels", i + 1), delegate(XmlWriter w) { WriteSheetRels(w, links); });
+							AddPart(zip, string.Format("xl/worksheets/_rels/sheet{0}.xml.rels", i + 1), delegate(XmlWriter w) { WriteSheetRels(w, links, drawing); });
+						}
+						if (drawing != null)
+						{
+							WriteDrawing(zip, sheet, pictures, drawing);
 						}
 					}
 				}
@@ -78,6 +93,14 @@ namespace C1.C1Excel
 		}
 
 		private delegate void PartWriter(XmlWriter w);
+
+		private static void AddPart(C1ZipFile zip, string name, byte[] data)
+		{
+			using (MemoryStream ms = new MemoryStream(data))
+			{
+				zip.Entries.Add(ms, name);
+			}
+		}
 
 		private static void AddPart(C1ZipFile zip, string name, PartWriter write)
 		{
@@ -105,12 +128,17 @@ namespace C1.C1Excel
 			w.WriteStartElement("Types", ns);
 			WriteDefault(w, ns, "rels", "application/vnd.openxmlformats-package.relationships+xml");
 			WriteDefault(w, ns, "xml", "application/xml");
+			WriteDefault(w, ns, "png", "image/png");
 			WriteOverride(w, ns, "/xl/workbook.xml", sml + "sheet.main+xml");
 			WriteOverride(w, ns, "/xl/styles.xml", sml + "styles+xml");
 			WriteOverride(w, ns, "/xl/sharedStrings.xml", sml + "sharedStrings+xml");
 			for (int i = 0; i < _book.Sheets.Count; i++)
 			{
 				WriteOverride(w, ns, string.Format("/xl/worksheets/sheet{0}.xml", i + 1), sml + "worksheet+xml");
+				if (GetPictures(_book.Sheets[i]).Count > 0)
+				{
+					WriteOverride(w, ns, string.Format("/xl/drawings/drawing{0}.xml", i + 1), "application/vnd.openxmlformats-officedocument.drawing+xml");
+				}
 			}
 			WriteOverride(w, ns, "/docProps/core.xml", "application/vnd.openxmlformats-package.core-properties+xml");
 			w.WriteEndElement();
@@ -415,7 +443,7 @@ namespace C1.C1Excel
 			return value.ToString("R", CultureInfo.InvariantCulture);
 		}
 
-		private void WriteSheet(XmlWriter w, XLSheet sheet, ArrayList links)
+		private void WriteSheet(XmlWriter w, XLSheet sheet, ArrayList links, bool drawing)
 		{
 			w.WriteStartElement("worksheet", NsMain);
 			w.WriteAttributeString("xmlns", "r", null, NsRel);
@@ -584,6 +612,18 @@ namespace C1.C1Excel
 				if (!string.IsNullOrEmpty(ps.Footer)) w.WriteElementString("oddFooter", NsMain, ps.Footer);
 				w.WriteEndElement();
 			}
+
+			// page breaks after rows and columns
+			WriteBreaks(w, "rowBreaks", sheet.Rows.Count, delegate(int i) { return sheet.Rows[i].PageBreak; }, 16383);
+			WriteBreaks(w, "colBreaks", sheet.Columns.Count, delegate(int i) { return sheet.Columns[i].PageBreak; }, 1048575);
+
+			// pictures (the drawing's relationship follows the hyperlinks')
+			if (drawing)
+			{
+				w.WriteStartElement("drawing", NsMain);
+				w.WriteAttributeString("id", NsRel, "rId" + (links.Count + 1));
+				w.WriteEndElement();
+			}
 			w.WriteEndElement();
 		}
 
@@ -698,13 +738,170 @@ namespace C1.C1Excel
 			w.WriteEndElement();
 		}
 
-		private static void WriteSheetRels(XmlWriter w, ArrayList links)
+		private delegate bool BreakTest(int index);
+
+		private static void WriteBreaks(XmlWriter w, string name, int count, BreakTest isBreak, int max)
+		{
+			ArrayList breaks = new ArrayList();
+			for (int i = 0; i < count; i++)
+			{
+				if (isBreak(i))
+				{
+					breaks.Add(i + 1);
+				}
+			}
+			if (breaks.Count == 0)
+			{
+				return;
+			}
+			w.WriteStartElement(name, NsMain);
+			w.WriteAttributeString("count", breaks.Count.ToString(CultureInfo.InvariantCulture));
+			w.WriteAttributeString("manualBreakCount", breaks.Count.ToString(CultureInfo.InvariantCulture));
+			foreach (int id in breaks)
+			{
+				w.WriteStartElement("brk", NsMain);
+				w.WriteAttributeString("id", id.ToString(CultureInfo.InvariantCulture));
+				w.WriteAttributeString("max", max.ToString(CultureInfo.InvariantCulture));
+				w.WriteAttributeString("man", "1");
+				w.WriteEndElement();
+			}
+			w.WriteEndElement();
+		}
+
+		private static void WriteSheetRels(XmlWriter w, ArrayList links, string drawing)
 		{
 			w.WriteStartElement("Relationships", NsPackageRel);
 			for (int i = 0; i < links.Count; i++)
 			{
 				WriteRelationship(w, "rId" + (i + 1), RelHyperlink, (string)links[i], true);
 			}
+			if (drawing != null)
+			{
+				WriteRelationship(w, "rId" + (links.Count + 1), RelDrawing, "../drawings/" + drawing, false);
+			}
+			w.WriteEndElement();
+		}
+
+		#endregion
+
+		#region ** pictures
+
+		/// <summary>
+		/// The picture shapes of a sheet that hold an image (other shapes are not written).
+		/// </summary>
+		private static ArrayList GetPictures(XLSheet sheet)
+		{
+			ArrayList pictures = new ArrayList();
+			foreach (XLShape shape in sheet.Shapes)
+			{
+				XLPictureShape picture = shape as XLPictureShape;
+				if (picture != null && picture.Image != null)
+				{
+					pictures.Add(picture);
+				}
+			}
+			return pictures;
+		}
+
+		/// <summary>
+		/// Writes the sheet's drawing part, its relationships and one PNG image per picture.
+		/// </summary>
+		private void WriteDrawing(C1ZipFile zip, XLSheet sheet, ArrayList pictures, string drawing)
+		{
+			ArrayList media = new ArrayList();
+			foreach (XLPictureShape picture in pictures)
+			{
+				_images++;
+				string name = string.Format("image{0}.png", _images);
+				using (MemoryStream ms = new MemoryStream())
+				{
+					picture.Image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+					AddPart(zip, "xl/media/" + name, ms.ToArray());
+				}
+				media.Add(name);
+			}
+			AddPart(zip, "xl/drawings/" + drawing, delegate(XmlWriter w)
+			{
+				w.WriteStartElement("xdr", "wsDr", NsDrawing);
+				w.WriteAttributeString("xmlns", "a", null, NsDrawingMain);
+				w.WriteAttributeString("xmlns", "r", null, NsRel);
+				for (int i = 0; i < pictures.Count; i++)
+				{
+					WriteAnchor(w, sheet, (XLPictureShape)pictures[i], i + 1);
+				}
+				w.WriteEndElement();
+			});
+			AddPart(zip, "xl/drawings/_rels/" + drawing + ".rels", delegate(XmlWriter w)
+			{
+				w.WriteStartElement("Relationships", NsPackageRel);
+				for (int i = 0; i < media.Count; i++)
+				{
+					WriteRelationship(w, "rId" + (i + 1), RelImage, "../media/" + media[i], false);
+				}
+				w.WriteEndElement();
+			});
+		}
+
+		/// <summary>
+		/// Writes a picture anchored from the cell its top left corner is in to the cell of its
+		/// bottom right corner (the shape's rectangle is relative to its own cell, in twips).
+		/// </summary>
+		private static void WriteAnchor(XmlWriter w, XLSheet sheet, XLPictureShape picture, int index)
+		{
+			Rectangle rc = picture.Rectangle;
+			int x = sheet.GetColumnWidth(picture.Column) + rc.X;
+			int y = sheet.GetRowHeight(picture.Row) + rc.Y;
+			w.WriteStartElement("xdr", "twoCellAnchor", NsDrawing);
+			w.WriteAttributeString("editAs", "oneCell");
+			WriteMarker(w, sheet, "from", x, y);
+			WriteMarker(w, sheet, "to", x + rc.Width, y + rc.Height);
+			w.WriteStartElement("xdr", "pic", NsDrawing);
+			w.WriteStartElement("xdr", "nvPicPr", NsDrawing);
+			w.WriteStartElement("xdr", "cNvPr", NsDrawing);
+			w.WriteAttributeString("id", (index + 1).ToString(CultureInfo.InvariantCulture));
+			w.WriteAttributeString("name", string.IsNullOrEmpty(picture.Name) ? "Picture " + index : picture.Name);
+			w.WriteEndElement();
+			w.WriteElementString("xdr", "cNvPicPr", NsDrawing, string.Empty);
+			w.WriteEndElement();
+			w.WriteStartElement("xdr", "blipFill", NsDrawing);
+			w.WriteStartElement("a", "blip", NsDrawingMain);
+			w.WriteAttributeString("embed", NsRel, "rId" + index);
+			w.WriteEndElement();
+			w.WriteStartElement("a", "stretch", NsDrawingMain);
+			w.WriteElementString("a", "fillRect", NsDrawingMain, string.Empty);
+			w.WriteEndElement();
+			w.WriteEndElement();
+			w.WriteStartElement("xdr", "spPr", NsDrawing);
+			w.WriteStartElement("a", "xfrm", NsDrawingMain);
+			w.WriteStartElement("a", "off", NsDrawingMain);
+			w.WriteAttributeString("x", ((long)x * EmuPerTwip).ToString(CultureInfo.InvariantCulture));
+			w.WriteAttributeString("y", ((long)y * EmuPerTwip).ToString(CultureInfo.InvariantCulture));
+			w.WriteEndElement();
+			w.WriteStartElement("a", "ext", NsDrawingMain);
+			w.WriteAttributeString("cx", ((long)rc.Width * EmuPerTwip).ToString(CultureInfo.InvariantCulture));
+			w.WriteAttributeString("cy", ((long)rc.Height * EmuPerTwip).ToString(CultureInfo.InvariantCulture));
+			w.WriteEndElement();
+			w.WriteEndElement();
+			w.WriteStartElement("a", "prstGeom", NsDrawingMain);
+			w.WriteAttributeString("prst", "rect");
+			w.WriteElementString("a", "avLst", NsDrawingMain, string.Empty);
+			w.WriteEndElement();
+			w.WriteEndElement();
+			w.WriteEndElement();
+			w.WriteElementString("xdr", "clientData", NsDrawing, string.Empty);
+			w.WriteEndElement();
+		}
+
+		private static void WriteMarker(XmlWriter w, XLSheet sheet, string name, int x, int y)
+		{
+			int colOff, rowOff;
+			int col = sheet.GetColumnForWidth(0, x, out colOff);
+			int row = sheet.GetRowForHeight(0, y, out rowOff);
+			w.WriteStartElement("xdr", name, NsDrawing);
+			w.WriteElementString("xdr", "col", NsDrawing, col.ToString(CultureInfo.InvariantCulture));
+			w.WriteElementString("xdr", "colOff", NsDrawing, ((long)colOff * EmuPerTwip).ToString(CultureInfo.InvariantCulture));
+			w.WriteElementString("xdr", "row", NsDrawing, row.ToString(CultureInfo.InvariantCulture));
+			w.WriteElementString("xdr", "rowOff", NsDrawing, ((long)rowOff * EmuPerTwip).ToString(CultureInfo.InvariantCulture));
 			w.WriteEndElement();
 		}
 
