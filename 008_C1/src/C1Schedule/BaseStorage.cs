@@ -29,6 +29,7 @@ namespace C1.C1Schedule
 		private string _propertyName;
 		private string _mappingName;
 		private bool _required;
+		internal EventHandler Changed;
 
 		internal MappingInfo(string propertyName, bool required)
 		{
@@ -53,7 +54,16 @@ namespace C1.C1Schedule
 		public string MappingName
 		{
 			get { return _mappingName; }
-			set { _mappingName = value ?? string.Empty; }
+			set
+			{
+				value = value ?? string.Empty;
+				if (_mappingName != value)
+				{
+					_mappingName = value;
+					if (Changed != null)
+						Changed(this, EventArgs.Empty);
+				}
+			}
 		}
 
 		/// <summary>
@@ -105,9 +115,19 @@ namespace C1.C1Schedule
 		internal MappingInfo AddMapping(string propertyName, bool required)
 		{
 			MappingInfo mi = new MappingInfo(propertyName, required);
+			mi.Changed += delegate(object sender, EventArgs e)
+			{
+				if (MappingsChanged != null)
+					MappingsChanged(this, e);
+			};
 			Add(mi);
 			return mi;
 		}
+
+		/// <summary>
+		/// Occurs when a mapping name changes.
+		/// </summary>
+		internal event EventHandler MappingsChanged;
 
 		/// <summary>
 		/// Gets the mapping of the <see cref="BasePersistableObject.Id"/> property (a Guid field).
@@ -447,6 +467,12 @@ namespace C1.C1Schedule
 		{
 			_scheduleStorage = scheduleStorage;
 			_mappings = new M();
+			// Mappings set after the data source bind it then.
+			_mappings.MappingsChanged += delegate
+			{
+				if (_dataSource != null)
+					Bind();
+			};
 			_dataMember = string.Empty;
 			_adapter = new RowCollectionAdapter();
 		}
@@ -557,6 +583,8 @@ namespace C1.C1Schedule
 			IBindingList old = _list as IBindingList;
 			if (old != null)
 				old.ListChanged -= list_ListChanged;
+			else if (_list is INotifyCollectionChanged)
+				((INotifyCollectionChanged)_list).CollectionChanged -= list_CollectionChanged;
 			_list = null;
 			_fields = null;
 			IList list = ResolveList(_dataSource, _dataMember);
@@ -571,6 +599,8 @@ namespace C1.C1Schedule
 			IBindingList bl = list as IBindingList;
 			if (bl != null)
 				bl.ListChanged += list_ListChanged;
+			else if (list is INotifyCollectionChanged)
+				((INotifyCollectionChanged)list).CollectionChanged += list_CollectionChanged;
 			Reload();
 		}
 
@@ -685,6 +715,13 @@ namespace C1.C1Schedule
 			{
 				_syncing = false;
 			}
+		}
+
+		// A list that reports its changes only as collection changes is read again.
+		private void list_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			if (!_syncing)
+				Reload();
 		}
 
 		private void objects_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -816,6 +853,8 @@ namespace C1.C1Schedule
 				IBindingList bl = _list as IBindingList;
 				if (bl != null)
 					bl.ListChanged -= list_ListChanged;
+				else if (_list is INotifyCollectionChanged)
+					((INotifyCollectionChanged)_list).CollectionChanged -= list_CollectionChanged;
 				_list = null;
 				_dataSource = null;
 				Objects = null;
