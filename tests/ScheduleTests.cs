@@ -10,17 +10,22 @@ namespace C1.Tests
 {
 	public class ScheduleTests
 	{
-		// An appointment made recurring by an RRULE the way the iCal import does it, expanded over a range.
-		static List<DateTime> Expand(string rrule, DateTime start, DateTime from, DateTime to)
+		// An appointment made recurring by an RRULE the way the iCal import does it.
+		static RecurrencePattern Pattern(string rrule, DateTime start, CalendarInfo info)
 		{
 			List<RecurrenceState2> rules = new List<RecurrenceState2>();
 			Assert.True(RecurrenceRule.ParseRule(rrule, rules));
-			CalendarInfo info = new CalendarInfo();
-			info.FirstDate = from;
 			Appointment app = new Appointment(start, TimeSpan.FromHours(1), "Series");
 			RecurrencePattern pattern = app.GetRecurrencePattern();
 			rules[0].ApplyTo(pattern, info);
-			return pattern.GetOccurrenceDates(from, to, info);
+			return pattern;
+		}
+
+		static List<DateTime> Expand(string rrule, DateTime start, DateTime from, DateTime to)
+		{
+			CalendarInfo info = new CalendarInfo();
+			info.FirstDate = from;
+			return Pattern(rrule, start, info).GetOccurrenceDates(from, to, info);
 		}
 
 		[Fact]
@@ -48,6 +53,14 @@ namespace C1.Tests
 			Assert.Equal(new[] { new DateTime(2024, 1, 26), new DateTime(2024, 2, 23), new DateTime(2024, 3, 29) },
 				Expand("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1;COUNT=3", new DateTime(2024, 1, 5, 9, 0, 0),
 					new DateTime(2024, 1, 1), new DateTime(2024, 6, 1)));
+		}
+
+		[Fact]
+		public void PatternDescriptionNamesTheRule()
+		{
+			RecurrencePattern pattern = Pattern("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1;COUNT=3", new DateTime(2024, 1, 5, 9, 0, 0), new CalendarInfo());
+			Assert.Equal("Occurs the last Friday of every 1 month effective 01/05/2024 from 09:00 to 10:00, 3 times.",
+				pattern.GetDescription(System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		[Fact]

@@ -593,7 +593,7 @@ namespace C1.C1Schedule
 			Reschedule();
 		}
 
-		private bool IsPending(Action a, DateTime now)
+		private bool IsPending(Action a)
 		{
 			Appointment app = a.ParentAppointment;
 			if (app == null || !a.Enabled)
@@ -611,7 +611,7 @@ namespace C1.C1Schedule
 			foreach (Action a in this)
 			{
 				// Only future starts are waited for; a start in the past has gone by.
-				if (IsPending(a, now) && a.ParentAppointment.Start >= now.AddSeconds(-1) && a.ParentAppointment.Start < next)
+				if (IsPending(a) && a.ParentAppointment.Start >= now.AddSeconds(-1) && a.ParentAppointment.Start < next)
 					next = a.ParentAppointment.Start;
 			}
 			_timer.Schedule(next);
@@ -623,7 +623,7 @@ namespace C1.C1Schedule
 			List<Action> due = new List<Action>();
 			foreach (Action a in this)
 			{
-				if (IsPending(a, now) && a.ParentAppointment.Start <= now && a.ParentAppointment.Start > now.AddMinutes(-1))
+				if (IsPending(a) && a.ParentAppointment.Start <= now && a.ParentAppointment.Start > now.AddMinutes(-1))
 					due.Add(a);
 			}
 			foreach (Action a in due)
