@@ -251,7 +251,7 @@ namespace C1.C1Excel
 				if (fillId > 0 && fillId < fills.Count)
 				{
 					XmlElement fg = (XmlElement)fills[fillId].SelectSingleNode("x:patternFill[@patternType='solid']/x:fgColor", _ns);
-					if (fg != null)
+					if (fg != null && fg.GetAttribute("rgb").Length > 0)
 						style.BackColor = ReadColor(fg);
 				}
 				int borderId = Int(xf, "borderId");
