@@ -72,8 +72,12 @@ namespace C1.WPF.C1Schedule
 			{
 				return;
 			}
-			while (dictionaries.Remove(dictionary))
+			for (int i = dictionaries.Count - 1; i >= 0; i--)
 			{
+				if (dictionaries[i] == dictionary)
+				{
+					dictionaries.RemoveAt(i);
+				}
 			}
 		}
 	}
