@@ -40,7 +40,7 @@ namespace C1.FenleVel
 		/// <returns>True if the bit is set, false otherwise.</returns>
 		public bool IsBitSet(int bit)
 		{
-			if (bit > 64)
+			if (bit >= 64)
 				return ((long)_flags2 & (1L << (bit - 64))) != 0;
 			else
 				return ((long)_flags1 & (1L << (bit))) != 0;
@@ -53,7 +53,7 @@ namespace C1.FenleVel
 		/// <param name="value">Value to set.</param>
 		public void SetBit(int bit, bool value)
 		{
-			if (bit > 64)
+			if (bit >= 64)
 			{
 				if (value)
 					_flags2 |= ((ulong)1 << (bit - 64));

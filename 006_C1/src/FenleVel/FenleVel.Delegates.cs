@@ -3,6 +3,16 @@ using System.Drawing;
 
 namespace C1.FenleVel
 {
+	/// <summary>
+	/// Handles the AdjustPrintPage event of C1PrintManager.
+	/// </summary>
+	public delegate void AdjustPrintPageEventHandler(C1PrintManager sender, AdjustPrintPageEventArgs e);
+
+	/// <summary>
+	/// Handles the Changing and Changed events of EventCollection.
+	/// </summary>
+	public delegate void EventCollectionChangeEventHandler(EventCollection sender, EventCollectionChangeEventArgs e);
+
 	public delegate void InputValueChangedEventHandler(C1PrintDocument sender, InputValueChangedEventArgs e);
 
 	public delegate void LongOperationEventHandler(object sender, LongOperationEventArgs e);

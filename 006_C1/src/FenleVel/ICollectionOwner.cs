@@ -1,7 +1,8 @@
 namespace C1.FenleVel
 {
 	/// <summary>
-	/// Defines interface of an <see cref="OwnedCollection"/> owner object.
+	/// Defines interface of an <see cref="OwnedCollection"/> owner object: the collection calls
+	/// these before and after each change of its contents.
 	/// </summary>
 #if !EXPOSE_COLLECTIONS
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -9,15 +10,43 @@ namespace C1.FenleVel
 	public interface ICollectionOwner
 	{
 		/// <summary>
-		/// Notifies the owner that it was added to collection.
+		/// Called before the collection sender is cleared.
 		/// </summary>
-		/// <param name="owner">The <see cref="OwnedCollection"/>, which the owner was added to.</param>
-		void InitFromOwner(OwnedCollection owner);
+		void OnClear(object sender);
 
 		/// <summary>
-		/// Notifies the owner that it was removed from collection.
+		/// Called after the collection sender is cleared.
 		/// </summary>
-		/// <param name="owner">The <see cref="OwnedCollection"/>, which the owner was removed from.</param>
-		void ResetFromOwner(OwnedCollection owner);
+		void OnClearComplete(object sender);
+
+		/// <summary>
+		/// Called before item is inserted into sender at index.
+		/// </summary>
+		void OnInsert(object sender, int index, object item);
+
+		/// <summary>
+		/// Called after item is inserted into sender at index.
+		/// </summary>
+		void OnInsertComplete(object sender, int index, object item);
+
+		/// <summary>
+		/// Called before item is removed from sender at index.
+		/// </summary>
+		void OnRemove(object sender, int index, object item);
+
+		/// <summary>
+		/// Called after item is removed from sender at index.
+		/// </summary>
+		void OnRemoveComplete(object sender, int index, object item);
+
+		/// <summary>
+		/// Called before the item of sender at index is replaced.
+		/// </summary>
+		void OnSet(object sender, int index, object oldValue, object newValue);
+
+		/// <summary>
+		/// Called after the item of sender at index is replaced.
+		/// </summary>
+		void OnSetComplete(object sender, int index, object oldValue, object newValue);
 	}
 }

@@ -1,0 +1,56 @@
+using System;
+using C1.FenleVel;
+using Xunit;
+
+namespace C1.Tests
+{
+	public class CollectionTests
+	{
+		[Fact]
+		public void NamedItemsAreOwnedAndLookedUpByNameAndCopied()
+		{
+			TagListInputParamsItemCollection items = new TagListInputParamsItemCollection(null);
+			TagListInputParamsItem a = new TagListInputParamsItem("a", 1);
+			items.Add(a);
+			items.Add(new TagListInputParamsItem("b", 2));
+			Assert.Same(items, a.Owner);
+			Assert.Equal(2, items["b"].Value);
+			Assert.Null(items["c"]);
+
+			TagListInputParamsItemCollection copy = new TagListInputParamsItemCollection(null);
+			copy.AssignFrom(items);
+			Assert.Equal(2, copy.Count);
+			Assert.Equal("b", copy[1].Name);
+			Assert.Equal(2, copy[1].Value);
+			Assert.NotSame(items[1], copy[1]);
+
+			items.Remove(a);
+			Assert.Null(a.Owner);
+		}
+
+		[Fact]
+		public void NamedCollectionsRejectDuplicateNamesAndForeignItems()
+		{
+			TagListInputParamsItemCollection items = new TagListInputParamsItemCollection(null);
+			TagListInputParamsItem a = new TagListInputParamsItem("a", 1);
+			items.Add(a);
+			Assert.Throws<ArgumentException>(() => items.Add(new TagListInputParamsItem("a", 2)));
+			TagListInputParamsItem b = new TagListInputParamsItem("b", 2);
+			items.Add(b);
+			Assert.Throws<ArgumentException>(() => b.Name = "a");
+			Assert.Throws<ArgumentException>(() => new TagListInputParamsItemCollection(null).Add(a));
+			Assert.Throws<ArgumentException>(() => new TagListInputParamsItemCollection(null).Remove(b));
+		}
+
+		[Fact]
+		public void BitVectorKeepsBitsAboveSixtyFourApartFromTheLowBits()
+		{
+			BitVector128 bits = new BitVector128();
+			bits.SetBit(0, true);
+			bits.SetBit(64, true);
+			bits.SetBit(64, false);
+			Assert.True(bits.IsBitSet(0));
+			Assert.False(bits.IsBitSet(64));
+		}
+	}
+}
