@@ -70,5 +70,21 @@ namespace C1.Tests
 			Assert.Equal(50, new Unit("0.5in").ConvertUnit(UnitTypeEnum.InHs), 6);
 			Assert.Throws<Exception>(() => new Unit("2em").ConvertUnit(UnitTypeEnum.Point));
 		}
+
+		[Fact]
+		public void ShapeCoordinatesAcceptOnlyResolvableLengths()
+		{
+			RoundRectangleProps props = new RoundRectangleProps();
+			// the default corner is "5%width": 5 percent of the shape's own width
+			LengthExp corner = Assert.IsType<LengthExp>(props.EllipseWidth.AsUnit);
+			Assert.Equal(new object[] { 5.0, LengthRef.Predefined.SelfWidth, LengthExp.Percent }, corner.Elements);
+			props.EllipseHeight = new Unit("parent.height-1cm");
+			Assert.Throws<Exception>(() => props.EllipseHeight = Unit.Auto);
+
+			RoundRectangleProps copy = new RoundRectangleProps();
+			copy.AssignFrom(props);
+			Assert.Equal(props.EllipseHeight, copy.EllipseHeight);
+			Assert.Equal(props.Width, copy.Width);
+		}
 	}
 }

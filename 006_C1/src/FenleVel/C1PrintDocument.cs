@@ -1197,7 +1197,7 @@ namespace C1.FenleVel
 		internal UniqueFonts GetUniqueFonts()
 		{
 			UniqueFonts uf = new UniqueFonts();
-			uf.AddFont(this.Style.GetDefaultPropValue(PropertyKeyEnum.FONT) as Font);
+			uf.AddFont(this.Style.GetDefaultPropValue(Style.c_propFont) as Font);
 			if (_style != null)
 				uf.AddStyle(_style);
 			if (_pageLayouts.Default != null)
@@ -5003,7 +5003,7 @@ namespace C1.FenleVel
 
 			public void AddStyle(Style style)
 			{
-				Font font = style.GetPropValueNoDef(PropertyKeyEnum.FONT, null) as Font;
+				Font font = style.GetPropValueNoDef(Style.c_propFont, null) as Font;
 				if (font != null)
 					AddFont(font);
 				if (style.HasChildren)

@@ -1188,6 +1188,12 @@ namespace C1.FenleVel
       internal const int c_CheckWidth = 7;
       internal const int c_CheckHeight = 7;
 
+      /// <summary>
+      /// DrawText format flags: centre vertically, on a single line.
+      /// </summary>
+      internal const int DT_VCENTER = 0x00000004;
+      internal const int DT_SINGLELINE = 0x00000020;
+
       #endregion ** GdiDc constants
 
       #region ** GdiDc fields

@@ -91,7 +91,7 @@ namespace C1.FenleVel
 						text = new string(PasswordChar, text.Length);
 					}
 
-					using (GraphicsUtils.GdiDc dc = new C1.Util.Win.Drawing.GdiDc(m.WParam, false))
+					using (GraphicsUtils.GdiDc dc = new GraphicsUtils.GdiDc(m.WParam, false))
 					{
 						// Fills with the parent's background so the output matches the transparent
 						// window style.

@@ -49,7 +49,7 @@ namespace C1.FenleVel
                 {
                     barCode.Text = RenderObject.Text;
                 }
-                System.Windows.Media.Color wpfColor = (System.Windows.Media.Color)RenderObject.Style.GetPropValue((int)C1StyleEnum.PropDefBarCodeColor, this);
+                System.Windows.Media.Color wpfColor = (System.Windows.Media.Color)RenderObject.Style.GetPropValue(Style.c_propTextColor, this);
                 // Pure black is replaced with an almost-black colour (1,1,1) before it reaches the
                 // control. The same substitution is made in RenderField.IsBarCode, so both places
                 // must stay in step.

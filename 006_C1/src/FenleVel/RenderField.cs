@@ -62,7 +62,7 @@ namespace C1.FenleVel
         internal const LineSlantEnum c_DefLineSlant = LineSlantEnum.NoLine;
         internal const CheckBoxEnum c_DefCheckBox = CheckBoxEnum.NoCheckBox;
         internal const C1.TalleRen.BarCodeEnum c_DefBarCodeType = C1.TalleRen.BarCodeEnum.None;
-        internal const C1.FenleVel.AnchorEnum c_DefAnchor = AnchorEnum.Top;
+        internal const C1.TalleRen.AnchorEnum c_DefAnchor = AnchorEnum.Top;
 
         /// <summary>
         /// These are slot indexes into the calculated-value store, not bit flags. Text, picture,
@@ -530,21 +530,21 @@ namespace C1.FenleVel
             {
                 Style.ShapeLine = LineDef.Empty;
 
-                Style.DeletePropValue((int)C1StyleEnum.PropPenTop);
-                Style.DeletePropValue((int)C1StyleEnum.PropPenRight);
-                Style.DeletePropValue((int)C1StyleEnum.PropPenBottom);
-                Style.DeletePropValue((int)C1StyleEnum.PropPenLeft);
+                Style.DeletePropValue(Style.c_propBorderTop);
+                Style.DeletePropValue(Style.c_propBorderRight);
+                Style.DeletePropValue(Style.c_propBorderBottom);
+                Style.DeletePropValue(Style.c_propBorderLeft);
                 return;
             }
 
             if (_lineSlant == LineSlantEnum.NoLine)
             {
-                Style.DeletePropValue((int)C1StyleEnum.PropShapeLine);
+                Style.DeletePropValue(Style.c_propShapeLine);
 
-                Style.SetPropValue((int)C1StyleEnum.PropPenTop, lineHorz);
-                Style.SetPropValue((int)C1StyleEnum.PropPenBottom, lineHorz);
-                Style.SetPropValue((int)C1StyleEnum.PropPenLeft, lineVert);
-                Style.SetPropValue((int)C1StyleEnum.PropPenRight, lineVert);
+                Style.SetPropValue(Style.c_propBorderTop, lineHorz);
+                Style.SetPropValue(Style.c_propBorderBottom, lineHorz);
+                Style.SetPropValue(Style.c_propBorderLeft, lineVert);
+                Style.SetPropValue(Style.c_propBorderRight, lineVert);
             }
             else
             {
@@ -556,10 +556,10 @@ namespace C1.FenleVel
                 {
                     Style.ShapeLine = lineHorz;
                 }
-                Style.DeletePropValue((int)C1StyleEnum.PropPenTop);
-                Style.DeletePropValue((int)C1StyleEnum.PropPenRight);
-                Style.DeletePropValue((int)C1StyleEnum.PropPenBottom);
-                Style.DeletePropValue((int)C1StyleEnum.PropPenLeft);
+                Style.DeletePropValue(Style.c_propBorderTop);
+                Style.DeletePropValue(Style.c_propBorderRight);
+                Style.DeletePropValue(Style.c_propBorderBottom);
+                Style.DeletePropValue(Style.c_propBorderLeft);
             }
         }
         #endregion INTERNALS
@@ -897,7 +897,7 @@ namespace C1.FenleVel
         /// </summary>
         protected override void InternalResolvingFinished()
         {
-            if (Document.FontHandling != FontHandlingEnum.IgnoreFonts)
+            if (Document.FontHandling != FontHandling.None)
             {
                 // The Rtf case in the switch below cannot be reached because of this outer test,
                 // so RTF fields never report fonts. Checkbox text is reported with the WingDings

@@ -1358,10 +1358,10 @@ namespace C1.FenleVel
         protected virtual void DrawBorders(Graphics graphics, Rectangle outerRect, OffsetsI borders)
         {
             Style style = RenderObject.Style;
-            LineDef left = (LineDef)style.GetPropValue(StyleDefaults.BordersLeftIndex, this);
-            LineDef top = (LineDef)style.GetPropValue(StyleDefaults.BordersTopIndex, this);
-            LineDef right = (LineDef)style.GetPropValue(StyleDefaults.BordersRightIndex, this);
-            LineDef bottom = (LineDef)style.GetPropValue(StyleDefaults.BordersBottomIndex, this);
+            LineDef left = (LineDef)style.GetPropValue(Style.c_propBorderLeft, this);
+            LineDef top = (LineDef)style.GetPropValue(Style.c_propBorderTop, this);
+            LineDef right = (LineDef)style.GetPropValue(Style.c_propBorderRight, this);
+            LineDef bottom = (LineDef)style.GetPropValue(Style.c_propBorderBottom, this);
             int radiusX, radiusY;
             bool roundTopLeft, roundTopRight, roundBottomRight, roundBottomLeft;
             GetRoundBorderParams(graphics, borders, out radiusX, out radiusY, out roundTopLeft, out roundTopRight, out roundBottomRight, out roundBottomLeft);
@@ -2131,14 +2131,14 @@ namespace C1.FenleVel
 
         internal void ResolveOffsets()
         {
-            ResolveOffset(RefDim.SpacingLeft, StyleDefaults.SpacingLeftIndex);
-            ResolveOffset(RefDim.SpacingTop, StyleDefaults.SpacingTopIndex);
-            ResolveOffset(RefDim.SpacingRight, StyleDefaults.SpacingRightIndex);
-            ResolveOffset(RefDim.SpacingBottom, StyleDefaults.SpacingBottomIndex);
-            ResolveOffset(RefDim.PaddingLeft, StyleDefaults.PaddingLeftIndex);
-            ResolveOffset(RefDim.PaddingTop, StyleDefaults.PaddingTopIndex);
-            ResolveOffset(RefDim.PaddingRight, StyleDefaults.PaddingRightIndex);
-            ResolveOffset(RefDim.PaddingBottom, StyleDefaults.PaddingBottomIndex);
+            ResolveOffset(RefDim.SpacingLeft, Style.c_propSpacingLeft);
+            ResolveOffset(RefDim.SpacingTop, Style.c_propSpacingTop);
+            ResolveOffset(RefDim.SpacingRight, Style.c_propSpacingRight);
+            ResolveOffset(RefDim.SpacingBottom, Style.c_propSpacingBottom);
+            ResolveOffset(RefDim.PaddingLeft, Style.c_propPaddingLeft);
+            ResolveOffset(RefDim.PaddingTop, Style.c_propPaddingTop);
+            ResolveOffset(RefDim.PaddingRight, Style.c_propPaddingRight);
+            ResolveOffset(RefDim.PaddingBottom, Style.c_propPaddingBottom);
 			// Mask of the resolved-info bits for the four border widths and the two radii; when
 			// all six are already resolved, the border and radius steps below are skipped.
 			const long resolvingBorders = 0xC0F000L;
@@ -2146,8 +2146,8 @@ namespace C1.FenleVel
 			if ((ri.Flags & resolvingBorders) == resolvingBorders)
 				return;
 
-            ResolveRound(RefDim.RadiusX, StyleDefaults.BorderRadiusXIndex);
-            ResolveRound(RefDim.RadiusY, StyleDefaults.BorderRadiusYIndex);
+            ResolveRound(RefDim.RadiusX, Style.c_propBorderRadiusX);
+            ResolveRound(RefDim.RadiusY, Style.c_propBorderRadiusY);
             // Rounded corners apply only when both radii are non-zero; if either is zero, both are
             // forced to zero so a half-rounded corner is never drawn.
             bool radiusOk = !FC.EQ(ri.GetDim(RefDim.RadiusX), 0) && !FC.EQ(ri.GetDim(RefDim.RadiusY), 0);
@@ -2156,7 +2156,7 @@ namespace C1.FenleVel
                 ri.SetDim(RefDim.RadiusX, 0);
                 ri.SetDim(RefDim.RadiusY, 0);
             }
-            ResolveBorder(RefDim.BorderTop, StyleDefaults.BordersTopIndex);
+            ResolveBorder(RefDim.BorderTop, Style.c_propBorderTop);
             // With rounded corners the top border width is copied to any side not yet resolved,
             // and each radius is raised to at least that width. For example, top 3 with radius 2
             // gives radius 3.
@@ -2176,9 +2176,9 @@ namespace C1.FenleVel
             }
             else
             {
-				ResolveBorder(RefDim.BorderLeft, StyleDefaults.BordersLeftIndex);
-				ResolveBorder(RefDim.BorderRight, StyleDefaults.BordersRightIndex);
-				ResolveBorder(RefDim.BorderBottom, StyleDefaults.BordersBottomIndex);
+				ResolveBorder(RefDim.BorderLeft, Style.c_propBorderLeft);
+				ResolveBorder(RefDim.BorderRight, Style.c_propBorderRight);
+				ResolveBorder(RefDim.BorderBottom, Style.c_propBorderBottom);
             }
         }
 

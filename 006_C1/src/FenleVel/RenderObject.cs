@@ -2271,7 +2271,7 @@ namespace C1.FenleVel
 		{
 			ShadowParams sp;
 			// distance
-			LengthAbs srrlength = this.Style.GetPropValue((int)CSSPropertyID.ShadowOffset, context) as LengthAbs;
+			LengthAbs srrlength = this.Style.GetPropValue(Style.c_propShadowDistance, context) as LengthAbs;
 			if (srrlength == null)
 				sp.DistancePx = 0;
 			else
@@ -2280,13 +2280,13 @@ namespace C1.FenleVel
 				sp.DistancePx = Document.FromRU(d, graphics.DpiX, false);
 			}
 			// angle
-			sp.Angle = (float)this.Style.GetPropValue((int)CSSPropertyID.ShadowAngle, context);
+			sp.Angle = (float)this.Style.GetPropValue(Style.c_propShadowAngle, context);
 			// color
-			byte alpha = (byte)Utils.Round((255 * (100 - (float)this.Style.GetPropValue((int)CSSPropertyID.ShadowTransparency, context))) / 100);
-			System.Windows.Media.Color c = (System.Windows.Media.Color)this.Style.GetPropValue((int)CSSPropertyID.ShadowColor, context);
+			byte alpha = (byte)Utils.Round((255 * (100 - (float)this.Style.GetPropValue(Style.c_propShadowTransparency, context))) / 100);
+			System.Windows.Media.Color c = (System.Windows.Media.Color)this.Style.GetPropValue(Style.c_propShadowColor, context);
 			sp.Color = System.Windows.Media.Color.FromArgb(alpha, c.R, c.G, c.B);
 			// size
-			sp.Size = (float)this.Style.GetPropValue((int)CSSPropertyID.ShadowSize, context);
+			sp.Size = (float)this.Style.GetPropValue(Style.c_propShadowSize, context);
 			// Size is a percentage, so 100 gives a factor of 1.0.
 			sp.SizeKoef = sp.Size / 100;
 			// shadow distance

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Xml.Serialization;
 
 using C1.FenleVel.Serialization;
-using Strings = C1.FenleVel.Localization.Strings;
+using Strings = C1.FenleVel.Strings;
 
 namespace C1.FenleVel
 {

@@ -367,7 +367,7 @@ namespace C1.FenleVel
 		{
 			// Nothing is reported when font handling is off. Only ParagraphText runs are reported,
 			// each with its own resolved font.
-			if (this.Document.FontHandling != FontHandlingEnum.None && this.HasContent)
+			if (this.Document.FontHandling != FontHandling.None && this.HasContent)
 			{
 				foreach (ParagraphObject parObject in this.Content)
 				{

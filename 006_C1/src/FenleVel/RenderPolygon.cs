@@ -88,7 +88,7 @@ namespace C1.FenleVel
           try
           {
             g.SetClip(gp, CombineMode.Intersect);
-            GraphicsUtils.FillRect(g, Style, shapeParams.Context, GraphicsUtils.HorzAlignType.Baseline, GraphicsUtils.VertAlignType.Base, minX, minY, maxX - minX, maxY - minY);
+            GraphicsUtils.FillRect(g, Style, shapeParams.Context, Style.c_propShapeFillColor, Style.c_propShapeFillBrush, minX, minY, maxX - minX, maxY - minY);
           }
           finally
           {

@@ -239,7 +239,7 @@ namespace C1.FenleVel
           shapeParams.Pen.DrawRectangle(g, shapeParams.PenWidth, shapeParams.ShadowParams.Color, c_TransparentColor, shadowPenPx.X, shadowPenPx.Y, shadowPenPx.Width, shadowPenPx.Height);
       }
       if (Style.IsHasShapeFill(shapeParams.Context))
-        GraphicsUtils.FillRect(g, Style, shapeParams.Context, GraphicsUtils.HorzAlignType.Baseline, GraphicsUtils.VertAlignType.Base, rectanglePx.X, rectanglePx.Y, rectanglePx.Width, rectanglePx.Height);
+        GraphicsUtils.FillRect(g, Style, shapeParams.Context, Style.c_propShapeFillColor, Style.c_propShapeFillBrush, rectanglePx.X, rectanglePx.Y, rectanglePx.Width, rectanglePx.Height);
 
       if (shapeParams.Pen != null)
         shapeParams.Pen.DrawRectangle(g, shapeParams.PenWidth, rectanglePx.X, rectanglePx.Y, rectanglePx.Width, rectanglePx.Height);

@@ -5,6 +5,7 @@ using System.ComponentModel.Design;
 using System.Xml.Serialization;
 using System.Xml;
 using C1.FenleVel.DataBinding;
+using GrowShrinkModeEnum = C1.TalleRen.GrowShrinkModeEnum;
 
 namespace C1.FenleVel
 {

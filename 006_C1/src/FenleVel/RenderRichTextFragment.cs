@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Xml.Serialization;
 using C1.Win.C1RichText;
 using C1.FenleVel.Util;
-using GraphicsUtils = C1.FenleVel.Util.GraphicsUtils;
+using GraphicsUtils = C1.FenleVel.GraphicsUtils;
 
 namespace C1.FenleVel
 {

@@ -5,6 +5,8 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using C1.FenleVel.Internal;
 using C1.FenleVel.Serialization;
+using AnchorEnum = C1.TalleRen.AnchorEnum;
+using GrowShrinkModeEnum = C1.TalleRen.GrowShrinkModeEnum;
 
 namespace C1.FenleVel
 {

@@ -225,7 +225,7 @@ namespace C1.FenleVel
 		{
 			// Font handling works on the resolved text, so it runs after calculated values are in
 			// place and is skipped entirely when unspecified.
-			if (Document.FontHandling != FontHandlingEnum.Unspecified)
+			if (Document.FontHandling != FontHandling.None)
 			{
 				// The font reference is disposable and is released as soon as the name, charset
 				// and style have been read.

@@ -1792,16 +1792,16 @@ namespace C1.TalleRen
 		private void SetPadding(RenderObject renderObject)
 		{
 			if (_marginLeft > 0)
-				renderObject.Style.SetPropValue(StylePropEnum.PaddingLeft, new LengthAbs(_marginLeft, UnitTypeEnum.Twip));
+				renderObject.Style.SetPropValue(Style.c_propPaddingLeft, new LengthAbs(_marginLeft, UnitTypeEnum.Twip));
 
 			if (_marginTop > 0)
-				renderObject.Style.SetPropValue(StylePropEnum.PaddingTop, new LengthAbs(_marginTop, UnitTypeEnum.Twip));
+				renderObject.Style.SetPropValue(Style.c_propPaddingTop, new LengthAbs(_marginTop, UnitTypeEnum.Twip));
 
 			if (_marginRight > 0)
-				renderObject.Style.SetPropValue(StylePropEnum.PaddingRight, new LengthAbs(_marginRight, UnitTypeEnum.Twip));
+				renderObject.Style.SetPropValue(Style.c_propPaddingRight, new LengthAbs(_marginRight, UnitTypeEnum.Twip));
 
 			if (_marginBottom > 0)
-				renderObject.Style.SetPropValue(StylePropEnum.PaddingBottom, new LengthAbs(_marginBottom, UnitTypeEnum.Twip));
+				renderObject.Style.SetPropValue(Style.c_propPaddingBottom, new LengthAbs(_marginBottom, UnitTypeEnum.Twip));
 		}
 
 		// Special processing of embeded reports.

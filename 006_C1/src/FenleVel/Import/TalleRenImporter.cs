@@ -402,10 +402,10 @@ namespace C1.FenleVel.Import
 
 			TalleRenUtils.PicturePropsToImageAlign(
 				pictureAlign, pictureScale, watermarkRF.Style,
-				(int)StylePropEnum.ImageAlignHorz, (int)StylePropEnum.ImageAlignVert,
-				(int)StylePropEnum.ImageStretchHorz, (int)StylePropEnum.ImageStretchVert,
-				(int)StylePropEnum.ImageKeepAspectRatio,
-				(int)StylePropEnum.ImageTileHorz, (int)StylePropEnum.ImageTileVert);
+				Style.c_propImageAlignAlignHorz, Style.c_propImageAlignAlignVert,
+				Style.c_propImageAlignStretchHorz, Style.c_propImageAlignStretchVert,
+				Style.c_propImageAlignKeepAspectRatio,
+				Style.c_propImageAlignTileHorz, Style.c_propImageAlignTileVert);
 
 			// Set defaults
 			doc.PageLayouts.FirstPage = new PageLayout();
@@ -653,19 +653,19 @@ namespace C1.FenleVel.Import
 
 			value = GetDouble(parentNode, "MarginLeft", 0);
 			if (s_FC.G(value, 0))
-				style.SetPropValue((int)StylePropEnum.PaddingLeft, new LengthAbs(value, UnitTypeEnum.Twip));
+				style.SetPropValue(Style.c_propPaddingLeft, new LengthAbs(value, UnitTypeEnum.Twip));
 
 			value = GetDouble(parentNode, "MarginRight", 0);
 			if (s_FC.G(value, 0))
-				style.SetPropValue((int)StylePropEnum.PaddingRight, new LengthAbs(value, UnitTypeEnum.Twip));
+				style.SetPropValue(Style.c_propPaddingRight, new LengthAbs(value, UnitTypeEnum.Twip));
 
 			value = GetDouble(parentNode, "MarginTop", 0);
 			if (s_FC.G(value, 0))
-				style.SetPropValue((int)StylePropEnum.PaddingTop, new LengthAbs(value, UnitTypeEnum.Twip));
+				style.SetPropValue(Style.c_propPaddingTop, new LengthAbs(value, UnitTypeEnum.Twip));
 
 			value = GetDouble(parentNode, "MarginBottom", 0);
 			if (s_FC.G(value, 0))
-				style.SetPropValue((int)StylePropEnum.PaddingBottom, new LengthAbs(value, UnitTypeEnum.Twip));
+				style.SetPropValue(Style.c_propPaddingBottom, new LengthAbs(value, UnitTypeEnum.Twip));
 		}
 
 		#region LoadField, LoadSection
@@ -710,10 +710,10 @@ namespace C1.FenleVel.Import
 
 			// A zero margin removes the padding property instead of setting 0. BuildPadding below
 			// sets only positive values, in twips.
-			MarginToRenderField(rf, (int)StylePropEnum.PaddingLeft, GetDouble(field.Node, "MarginLeft", 0));
-			MarginToRenderField(rf, (int)StylePropEnum.PaddingTop, GetDouble(field.Node, "MarginTop", 0));
-			MarginToRenderField(rf, (int)StylePropEnum.PaddingRight, GetDouble(field.Node, "MarginRight", 0));
-			MarginToRenderField(rf, (int)StylePropEnum.PaddingBottom, GetDouble(field.Node, "MarginBottom", 0));
+			MarginToRenderField(rf, Style.c_propPaddingLeft, GetDouble(field.Node, "MarginLeft", 0));
+			MarginToRenderField(rf, Style.c_propPaddingTop, GetDouble(field.Node, "MarginTop", 0));
+			MarginToRenderField(rf, Style.c_propPaddingRight, GetDouble(field.Node, "MarginRight", 0));
+			MarginToRenderField(rf, Style.c_propPaddingBottom, GetDouble(field.Node, "MarginBottom", 0));
 
 			rf.SetBorderProps(
 				(C1.TalleRen.BorderStyleEnum)GetEnum(field.Node, "BorderStyle", C1.TalleRen.BorderStyleEnum.Transparent),
@@ -739,10 +739,10 @@ namespace C1.FenleVel.Import
 				TalleRenUtils.PicturePropsToImageAlign(
 					(C1.TalleRen.PictureAlignEnum)GetEnum(field.Node, "PictureAlign", C1.TalleRen.PictureAlignEnum.LeftTop),
 					pictureScale, rf.Style,
-					(int)StylePropEnum.ImageAlignHorz, (int)StylePropEnum.ImageAlignVert,
-					(int)StylePropEnum.ImageStretchHorz, (int)StylePropEnum.ImageStretchVert,
-					(int)StylePropEnum.ImageKeepAspectRatio,
-					(int)StylePropEnum.ImageTileHorz, (int)StylePropEnum.ImageTileVert);
+					Style.c_propImageAlignAlignHorz, Style.c_propImageAlignAlignVert,
+					Style.c_propImageAlignStretchHorz, Style.c_propImageAlignStretchVert,
+					Style.c_propImageAlignKeepAspectRatio,
+					Style.c_propImageAlignTileHorz, Style.c_propImageAlignTileVert);
 			}
 
 			BuildPadding(rf.Style, field.Node);
@@ -751,7 +751,7 @@ namespace C1.FenleVel.Import
 			rf.Style.WordWrap = GetBool(field.Node, "WordWrap", true);
 			rf.UserData = GetString(field.Node, "Tag", null);
 			rf.ZOrder = GetInt(field.Node, "ZOrder", 0);
-			BuildFont(rf.Style, field.Node, "Font", (int)StylePropEnum.Font);
+			BuildFont(rf.Style, field.Node, "Font", Style.c_propFont);
 			rf.Visibility = VisibleToVisibility(GetBool(field.Node, "Visible", true));
 
 			LayoutChangeBase before, after;
@@ -914,7 +914,7 @@ namespace C1.FenleVel.Import
 			RenderReport rr = new RenderReport(doc);
 			rr.Name = GetString(reportNode, "Name", null);
 			LoadDataSchema(doc, rr.Name, reportNode.SelectSingleNode("DataSource"));
-			BuildFont(rr.Style, reportNode, "Font", (int)StylePropEnum.Font);
+			BuildFont(rr.Style, reportNode, "Font", Style.c_propFont);
 			rr.ExposeScriptObjects = GetBool(reportNode, "ExposeScriptObjects", false);
 			rr.DataProcessingStartingScript = GetString(reportNode, "OnOpen", null);
 			rr.DataProcessingFinishedScript = GetString(reportNode, "OnClose", null);
@@ -990,7 +990,7 @@ namespace C1.FenleVel.Import
 
 			LoadDataSchema(doc, GetString(reportNode, "Name", null), reportNode.SelectSingleNode("DataSource"));
 
-			BuildFont(doc.Style, reportNode, "Font", (int)StylePropEnum.Font);
+			BuildFont(doc.Style, reportNode, "Font", Style.c_propFont);
 			doc.SetTagValue(c_InternalTagPrefix + "ExposeScriptObjects", GetBool(reportNode, "ExposeScriptObjects", false));
 			doc.DocumentStartingScript = GetString(reportNode, "OnOpen", null);
 			doc.DocumentEndedScript = GetString(reportNode, "OnClose", null);
@@ -1840,7 +1840,7 @@ namespace C1.FenleVel.Import
 
 				default:
 					// Normal text removes the property so that the inherited angle applies.
-					style.DeletePropValue((int)StylePropEnum.TextAngle);
+					style.DeletePropValue(Style.c_propTextAngle);
 					break;
 			}
 		}
@@ -1862,10 +1862,10 @@ namespace C1.FenleVel.Import
 		internal static void GetPictureProps(RenderObject ro, out C1.TalleRen.PictureAlignEnum pa, out C1.TalleRen.PictureScaleEnum ps)
 		{
 			PicturePropsFromImageAlign(out pa, out ps, ro.Style,
-				 (int)StylePropEnum.ImageAlignHorz, (int)StylePropEnum.ImageAlignVert,
-				(int)StylePropEnum.ImageStretchHorz, (int)StylePropEnum.ImageStretchVert,
-				(int)StylePropEnum.ImageKeepAspectRatio,
-				(int)StylePropEnum.ImageTileHorz, (int)StylePropEnum.ImageTileVert
+				 Style.c_propImageAlignAlignHorz, Style.c_propImageAlignAlignVert,
+				Style.c_propImageAlignStretchHorz, Style.c_propImageAlignStretchVert,
+				Style.c_propImageAlignKeepAspectRatio,
+				Style.c_propImageAlignTileHorz, Style.c_propImageAlignTileVert
 			);
 			// Only render fields carry HidePicture, which overrides the scale derived from the
 			// style.

@@ -12,6 +12,7 @@ using System.Windows.Markup;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows.Media.Animation;
+using AnchorEnum = C1.TalleRen.AnchorEnum;
 
 #endregion
 

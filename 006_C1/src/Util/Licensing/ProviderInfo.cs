@@ -1,0 +1,70 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace C1.Util.Licensing
+{
+	/// <summary>
+	/// The result of a licence check of a component. No licence is ever found, so ShouldNag is
+	/// always true and the component shows its own unlicensed notice (the document's nag watermark).
+	/// </summary>
+	internal class LicenseInfo
+	{
+		private readonly Type _type;
+		private readonly bool _licensed;
+
+		internal LicenseInfo(Type type, bool licensed)
+		{
+			_type = type;
+			_licensed = licensed;
+		}
+
+		/// <summary>
+		/// Gets the checked type.
+		/// </summary>
+		internal Type Type
+		{
+			get { return _type; }
+		}
+
+		/// <summary>
+		/// Gets whether the component must show its unlicensed notice.
+		/// </summary>
+		internal bool ShouldNag
+		{
+			get { return !_licensed; }
+		}
+	}
+
+	/// <summary>
+	/// Licence checks of the components. There is no licence key and no licence file format, so
+	/// every check finds no licence.
+	/// </summary>
+	internal static class ProviderInfo
+	{
+		/// <summary>
+		/// Checks the licence of instance (of type) created by callingAssembly, with the run time
+		/// key the caller passed on. No key is recognised, so the result is unlicensed.
+		/// </summary>
+		internal static LicenseInfo Validate(Type type, object instance, Assembly callingAssembly, string runtimeKey)
+		{
+			return new LicenseInfo(type, false);
+		}
+
+		/// <summary>
+		/// Shows the product name, version and licence state of the product's assembly.
+		/// </summary>
+		internal static void ShowAboutBox(object product)
+		{
+			if (product == null)
+				return;
+			Assembly assembly = product.GetType().Assembly;
+			AssemblyProductAttribute productName = (AssemblyProductAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyProductAttribute));
+			string name = productName != null ? productName.Product : assembly.GetName().Name;
+			LicenseInfo info = Validate(product.GetType(), product, assembly, null);
+			string text = string.Format("{0}\r\nVersion {1}\r\n\r\n{2}", name, assembly.GetName().Version,
+				info.ShouldNag ? "This copy is not licensed." : "This copy is licensed.");
+			MessageBox.Show(text, name, MessageBoxButtons.OK, MessageBoxIcon.Information);
+		}
+	}
+}
