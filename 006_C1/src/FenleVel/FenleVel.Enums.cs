@@ -528,7 +528,8 @@ namespace C1.FenleVel
 	/// Flags that control how a fragment is drawn.
 	/// </summary>
 	[Flags]
-	internal enum DrawingFlagsEnum
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public enum DrawingFlagsEnum
 	{
 		UseGdiDrawing = 0x01,
 		OwnsChildDrawing = 0x02,

@@ -3,7 +3,6 @@ using System.Drawing.Printing;
 using System.Reflection;
 using System.Security;
 using System.Security.Permissions;
-using C1.Design;
 using C1.FenleVel.Serialization;
 
 namespace C1.FenleVel

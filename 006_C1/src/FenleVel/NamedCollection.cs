@@ -10,7 +10,7 @@ namespace C1.FenleVel
 #if !EXPOSE_COLLECTIONS
 	[EditorBrowsable(EditorBrowsableState.Never)]
 #endif
-	public abstract class NamedCollectionItem : IOwnedCollectionItem
+	public abstract class NamedCollectionItem : IOwnedCollectionItem, ICloneable
 	{
 		private NamedCollection _owner;
 		private string _name;
@@ -53,15 +53,22 @@ namespace C1.FenleVel
 			_name = newName;
 		}
 
-		internal void SetNameInternal(string newName)
-		{
-			SetNameInt(newName);
-		}
-
 		/// <summary>
 		/// Assigns the properties of source, except the name, to this item.
 		/// </summary>
 		public abstract void AssignFrom(NamedCollectionItem source);
+
+		/// <summary>
+		/// Creates a copy of the item that is in no collection: a new item of the same type with
+		/// the same name, assigned from this one.
+		/// </summary>
+		public object Clone()
+		{
+			NamedCollectionItem item = (NamedCollectionItem)Activator.CreateInstance(GetType(), true);
+			item.SetNameInt(_name);
+			item.AssignFrom(this);
+			return item;
+		}
 
 		object IOwnedCollectionItem.Owner
 		{
@@ -117,24 +124,6 @@ namespace C1.FenleVel
 			int index = IndexOfName(name);
 			if (index != -1 && InnerList[index] != item)
 				throw new ArgumentException(string.Format(Strings.NamedCollection.Errors.NameAlreadyExists, name));
-		}
-
-		/// <summary>
-		/// Replaces the items of this collection with copies of the items of source: a new item
-		/// of the same type with the same name, assigned from the source item.
-		/// </summary>
-		public override void AssignFrom(OwnedCollection source)
-		{
-			Clear();
-			if (source == null)
-				return;
-			foreach (NamedCollectionItem sourceItem in source)
-			{
-				NamedCollectionItem item = (NamedCollectionItem)Activator.CreateInstance(sourceItem.GetType(), true);
-				item.SetNameInternal(sourceItem.Name);
-				item.AssignFrom(sourceItem);
-				AddInt(item);
-			}
 		}
 
 		protected override void OnInsert(int index, object value)

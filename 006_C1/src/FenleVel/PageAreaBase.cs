@@ -25,6 +25,14 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
+		/// Gets the document of the page.
+		/// </summary>
+		public C1PrintDocument Document
+		{
+			get { return Page.Document; }
+		}
+
+		/// <summary>
 		/// Gets the bounds of the area, in page coordinates.
 		/// </summary>
 		public RectangleD Bounds

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using System.Xml.Serialization;
 using C1.FenleVel.Serialization;
-using C1.Design;
 using C1.Util;
 using System.Globalization;
 

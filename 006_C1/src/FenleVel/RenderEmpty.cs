@@ -21,7 +21,7 @@ namespace C1.FenleVel
 		/// <summary>
 		/// Initializes a new instance of Empty with empty size.
 		/// </summary>
-		public RenderEmpty() : this( null )
+		public RenderEmpty() : this( (C1PrintDocument)null )
 		{
 		}
 		/// <summary>
@@ -29,7 +29,7 @@ namespace C1.FenleVel
 		/// </summary>
 		/// <param name="width">The width of the new Empty.</param>
 		/// <param name="height">The height of the new Empty</param>
-		public RenderEmpty( Unit width, Unit height )  : this( null)
+		public RenderEmpty( Unit width, Unit height )  : this( (C1PrintDocument)null)
 		{
 			// Chains through the document constructor with null, then overrides the default empty
 			// size.
@@ -41,7 +41,7 @@ namespace C1.FenleVel
 		/// Initializes a new instance of Empty element with specified height and empty width.
 		/// </summary>
 		/// <param name="height">The height of the new Empty</param>
-		public RenderEmpty( Unit height ) : this( null)
+		public RenderEmpty( Unit height ) : this( (C1PrintDocument)null)
 		{
 			// Only the height is set, so the width keeps its default of Unit.Empty.
 			Height = height;

@@ -25,7 +25,7 @@ namespace C1.FenleVel
 		/// Constructor.
 		/// </summary>
 		public RenderParagraph()
-			: this(null)
+			: this((C1PrintDocument)null)
 		{
 		}
 
@@ -131,7 +131,7 @@ namespace C1.FenleVel
 		/// Constructor.
 		/// </summary>
 		public RenderParagraph(AlignHorzEnum horzAlign)
-			:this(null, horzAlign)
+			:this((C1PrintDocument)null, horzAlign)
 		{
 		}
 

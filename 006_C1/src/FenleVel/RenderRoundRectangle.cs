@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using C1.FenleVel.Serialization;
 using C1.FenleVel.DataBinding;
-using C1.FenleVel.DataBinding.Serialization;
 using Color = System.Windows.Media.Color;
 using Brush = System.Windows.Media.Brush;
 using Size = System.Drawing.Size;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using C1.FenleVel.Internal;
 using C1.FenleVel.Serialization;
 using AnchorEnum = C1.TalleRen.AnchorEnum;
 using GrowShrinkModeEnum = C1.TalleRen.GrowShrinkModeEnum;

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
-using C1.FenleVel.Resources;
 
 namespace C1.FenleVel
 {

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.Windows.Media;
 using System.Reflection;
 
-using C1.FenleVel.Rendering;
 using C1.FenleVel.Serialization;
 using C1.FenleVel.Scripting;
 

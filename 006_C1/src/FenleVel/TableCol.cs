@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using C1.FenleVel.DataBinding.Serialization;
 using C1.FenleVel.DataBinding;
 using System.Xml.Serialization;
 using C1.FenleVel.Scripting;

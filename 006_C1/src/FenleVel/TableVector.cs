@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using C1.FenleVel.Serialization;
-using C1.FenleVel.DataBinding.Serialization;
 using C1.FenleVel.DataBinding;
 using System.Xml.Serialization;
 using C1.FenleVel.Scripting;

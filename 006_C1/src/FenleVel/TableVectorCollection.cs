@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using C1.FenleVel.DataBinding;
 using C1.FenleVel.Serialization;
-using C1.FenleVel.DataBinding.Serialization;
 using System.Xml.Serialization;
 using C1.FenleVel.Util;
 

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace C1.FenleVel
 {
-  internal static partial class Utils
+  public static partial class Utils
   {
     /// <summary>
     /// Invariant number format used when floats are written to and read from strings.
@@ -218,6 +218,38 @@ namespace C1.FenleVel
           return UnitTypeEnum.Pixel;
       }
       throw new ArgumentException("unit");
+    }
+
+    /// <summary>
+    /// Converts with one dpi for both sides (used when converting from or to pixels).
+    /// </summary>
+    public static double ConvertUnits(double value, UnitTypeEnum sourceUnit, UnitTypeEnum destUnit, float dpi)
+    {
+      return ConvertUnits(value, sourceUnit, destUnit, dpi, dpi);
+    }
+
+    /// <summary>
+    /// Converts a point; X uses the horizontal and Y the vertical dpi values.
+    /// </summary>
+    public static PointD ConvertUnits(PointD value, UnitTypeEnum sourceUnit, UnitTypeEnum destUnit,
+      float sourceDpiX, float sourceDpiY, float destDpiX, float destDpiY)
+    {
+      return new PointD(
+        ConvertUnits(value.X, sourceUnit, destUnit, sourceDpiX, destDpiX),
+        ConvertUnits(value.Y, sourceUnit, destUnit, sourceDpiY, destDpiY));
+    }
+
+    /// <summary>
+    /// Converts a rectangle; X and Width use the horizontal, Y and Height the vertical dpi values.
+    /// </summary>
+    public static RectangleD ConvertUnits(RectangleD value, UnitTypeEnum sourceUnit, UnitTypeEnum destUnit,
+      float sourceDpiX, float sourceDpiY, float destDpiX, float destDpiY)
+    {
+      return new RectangleD(
+        ConvertUnits(value.X, sourceUnit, destUnit, sourceDpiX, destDpiX),
+        ConvertUnits(value.Y, sourceUnit, destUnit, sourceDpiY, destDpiY),
+        ConvertUnits(value.Width, sourceUnit, destUnit, sourceDpiX, destDpiX),
+        ConvertUnits(value.Height, sourceUnit, destUnit, sourceDpiY, destDpiY));
     }
 
     /// <summary>
@@ -438,7 +470,7 @@ namespace C1.FenleVel
     /// <summary>
     /// Compares doubles with a tolerance: values closer than ComparePrecision are equal.
     /// </summary>
-    internal class FC
+    public class FC
     {
       private double _comparePrecision;
 

@@ -3,7 +3,8 @@ using System.Globalization;
 
 namespace C1.FenleVel
 {
-  internal static partial class Utils
+  [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+  public static partial class Utils
   {
     /// <summary>
     /// Returns the text after the last colon, or the whole string when it has no colon; null stays

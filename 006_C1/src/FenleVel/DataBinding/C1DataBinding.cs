@@ -10,7 +10,12 @@ namespace C1.FenleVel.DataBinding
     public enum DataBindingModeEnum
     {
         None = 0,
-        List = 1
+        List = 1,
+        /// <summary>
+        /// The object is bound to data through a data binding of its own children (a table with bound
+        /// rows or columns).
+        /// </summary>
+        Internal = 2
     }
     #endregion
 
