@@ -25,7 +25,7 @@ namespace C1.FenleVel
 		/// Constructor.
 		/// </summary>
 		public RenderParagraph()
-			: this(null)
+			: this((C1PrintDocument)null)
 		{
 		}
 
@@ -131,7 +131,7 @@ namespace C1.FenleVel
 		/// Constructor.
 		/// </summary>
 		public RenderParagraph(AlignHorzEnum horzAlign)
-			:this(null, horzAlign)
+			:this((C1PrintDocument)null, horzAlign)
 		{
 		}
 
@@ -367,7 +367,7 @@ namespace C1.FenleVel
 		{
 			// Nothing is reported when font handling is off. Only ParagraphText runs are reported,
 			// each with its own resolved font.
-			if (this.Document.FontHandling != FontHandlingEnum.None && this.HasContent)
+			if (this.Document.FontHandling != FontHandling.None && this.HasContent)
 			{
 				foreach (ParagraphObject parObject in this.Content)
 				{

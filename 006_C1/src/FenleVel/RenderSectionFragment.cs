@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using C1.FenleVel.Internal;
 using C1.FenleVel.Serialization;
+using AnchorEnum = C1.TalleRen.AnchorEnum;
+using GrowShrinkModeEnum = C1.TalleRen.GrowShrinkModeEnum;
 
 namespace C1.FenleVel
 {
