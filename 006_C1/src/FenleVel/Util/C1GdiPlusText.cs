@@ -6,7 +6,7 @@ using System.Drawing.Text;
 using C1.Util.Win;
 using C1.FenleVel.Util;
 using System.Collections.Generic;
-using Utils = C1.FenleVel.Util.GraphicsUtils;
+using Utils = C1.FenleVel.Utils;
 using C1.WPF.TalleRen;
 
 namespace C1.FenleVel.Util
@@ -1797,7 +1797,7 @@ namespace C1.FenleVel.Util
 							else 
 								if (range.Item.Style != Style)
 							{
-								Utils.FillRect(graphics, range.Item.Style, Context, (float)rangeBounds.X, (float)rangeBounds.Y, (float)rangeBounds.Width, (float)rangeBounds.Height);
+								GraphicsUtils.FillRect(graphics, range.Item.Style, Context, (float)rangeBounds.X, (float)rangeBounds.Y, (float)rangeBounds.Width, (float)rangeBounds.Height);
 							}
 
 							if (range is LineTextRange)
@@ -1841,7 +1841,7 @@ namespace C1.FenleVel.Util
 			}
 		}
 
-		protected override void InternalDraw(C1.Util.Win.GraphicsUtils.GdiDc dc, int X, int Y, System.Drawing.Rectangle clip)
+		protected override void InternalDraw(GraphicsUtils.GdiDc dc, int X, int Y, System.Drawing.Rectangle clip)
 		{
 			//not implemented
 		}

@@ -424,7 +424,7 @@ namespace C1.FenleVel.Util
                 else
                     CharSpacing = 0;
 
-                using (var gdiFont = GetFont(c1Text.MeasurementDc, this, (float)c1Text.NormalAngle, true, false, c1Text.DocumentCreationDpi, c1Text.DocumentCreationDpi, c1Text.VerticalText))
+                using (var gdiFont = C1Text.GetFont(c1Text.MeasurementDc, this, (float)c1Text.NormalAngle, true, false, c1Text.DocumentCreationDpi, c1Text.DocumentCreationDpi, c1Text.VerticalText))
                 {
                     IntPtr oldFont = Win32.SelectObject(c1Text.MeasurementDc, gdiFont.Font);
                     Win32.TEXTMETRIC tm = new Win32.TEXTMETRIC();
@@ -447,7 +447,7 @@ namespace C1.FenleVel.Util
                 // reduced font, and the line metrics, including the line gap, come from the font
                 // at normal size.
                 if (TextPosition == TextPositionEnum.Subscript || TextPosition == TextPositionEnum.Superscript)
-                    using (var gdiFont = GetFont(c1Text.MeasurementDc, this, (float)c1Text.NormalAngle, false, false, c1Text.DocumentCreationDpi, c1Text.DocumentCreationDpi, c1Text.VerticalText))
+                    using (var gdiFont = C1Text.GetFont(c1Text.MeasurementDc, this, (float)c1Text.NormalAngle, false, false, c1Text.DocumentCreationDpi, c1Text.DocumentCreationDpi, c1Text.VerticalText))
                     {
                         IntPtr oldFont = Win32.SelectObject(c1Text.MeasurementDc, gdiFont.Font);
                         Win32.TEXTMETRIC tm = new Win32.TEXTMETRIC();
@@ -1827,7 +1827,9 @@ namespace C1.FenleVel.Util
 
         protected override void InternalDraw(Graphics graphics, int X, int Y, System.Drawing.Rectangle clip)
         {
-            // Not implemented
+            // GDI text is drawn on the device context of the graphics.
+            using (GraphicsUtils.GdiDc dc = new GraphicsUtils.GdiDc(graphics, true))
+                InternalDraw(dc, X, Y, clip);
         }
 
         protected override PointD[] InternalGetCharPoints(int charIndex, int lineIndexOfChar, int rangeIndex, int charIndexInLine, int charIndexInRange)
