@@ -573,10 +573,10 @@ namespace C1.Util.Win
 		}
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
-		internal static extern bool GetTextExtentPoint32(IntPtr hdc, string text, int count, ref SIZE size);
+		internal static extern bool GetTextExtentPoint32(IntPtr hdc, string text, int count, ref Size size);
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
-		internal static extern unsafe bool GetTextExtentExPoint(IntPtr hdc, string text, int count, int maxExtent, int* fit, int* dx, ref SIZE size);
+		internal static extern unsafe bool GetTextExtentExPoint(IntPtr hdc, string text, int count, int maxExtent, int* fit, int* dx, ref Size size);
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
 		internal static extern unsafe bool ExtTextOut(IntPtr hdc, int x, int y, uint options, RECT* rect, string text, int count, int* dx);
