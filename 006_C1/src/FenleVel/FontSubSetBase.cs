@@ -186,23 +186,22 @@ namespace C1.FenleVel
 				if (data == null || data.Length < 12)
 					throw new InvalidDataException();
 
-				// A collection holds several fonts; the first one is read.
+				// A collection holds several fonts: the one named as this font is read, else the first.
 				_fontOffset = 0;
 				if (GetTag(data, 0) == "ttcf")
-					_fontOffset = (int)ReadUInt32(data, 12);
-
-				int numTables = ReadUInt16(data, _fontOffset + 4);
-				_tables = new Dictionary<string, TableEntry>(numTables);
-				for (int i = 0; i < numTables; i++)
 				{
-					int rec = _fontOffset + 12 + i * 16;
-					TableEntry te = new TableEntry();
-					te.Offset = (int)ReadUInt32(data, rec + 8);
-					te.Length = (int)ReadUInt32(data, rec + 12);
-					if (te.Offset < 0 || te.Length < 0 || te.Offset + te.Length > data.Length)
-						throw new InvalidDataException();
-					_tables[GetTag(data, rec)] = te;
+					int numFonts = (int)ReadUInt32(data, 8);
+					for (int i = numFonts - 1; i >= 0; i--)
+					{
+						_fontOffset = (int)ReadUInt32(data, 12 + i * 4);
+						ReadTableDirectory(data);
+						string family, full;
+						GetNames(data, out family, out full);
+						if (IsNamed(family) || IsNamed(full))
+							break;
+					}
 				}
+				ReadTableDirectory(data);
 
 				TableEntry head = GetTable("head");
 				TableEntry hhea = GetTable("hhea");
@@ -852,12 +851,45 @@ namespace C1.FenleVel
 		/// </summary>
 		private void ReadNames(byte[] data)
 		{
+			string family, full;
+			GetNames(data, out family, out full);
+			if (string.IsNullOrEmpty(_familyName))
+				_familyName = family;
+			if (string.IsNullOrEmpty(_fontName))
+				_fontName = full ?? family;
+		}
+
+		private bool IsNamed(string name)
+		{
+			return name != null && (string.Equals(name, _fontName, StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(name, _familyName, StringComparison.OrdinalIgnoreCase));
+		}
+
+		private void ReadTableDirectory(byte[] data)
+		{
+			int numTables = ReadUInt16(data, _fontOffset + 4);
+			_tables = new Dictionary<string, TableEntry>(numTables);
+			for (int i = 0; i < numTables; i++)
+			{
+				int rec = _fontOffset + 12 + i * 16;
+				TableEntry te = new TableEntry();
+				te.Offset = (int)ReadUInt32(data, rec + 8);
+				te.Length = (int)ReadUInt32(data, rec + 12);
+				if (te.Offset < 0 || te.Length < 0 || te.Offset + te.Length > data.Length)
+					throw new InvalidDataException();
+				_tables[GetTag(data, rec)] = te;
+			}
+		}
+
+		private void GetNames(byte[] data, out string family, out string full)
+		{
+			family = null;
+			full = null;
 			TableEntry name = GetTable("name");
 			if (name == null)
 				return;
 			int count = ReadUInt16(data, name.Offset + 2);
 			int storage = name.Offset + ReadUInt16(data, name.Offset + 4);
-			string family = null, full = null;
 			for (int i = 0; i < count; i++)
 			{
 				int rec = name.Offset + 6 + i * 12;
@@ -880,10 +912,6 @@ namespace C1.FenleVel
 				else if (nameId == 4 && (full == null || platform == 3))
 					full = s;
 			}
-			if (string.IsNullOrEmpty(_familyName))
-				_familyName = family;
-			if (string.IsNullOrEmpty(_fontName))
-				_fontName = full ?? family;
 		}
 
 		private static uint CheckSum(byte[] data, int offset, int length)
