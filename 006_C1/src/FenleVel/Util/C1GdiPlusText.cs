@@ -6,7 +6,7 @@ using System.Drawing.Text;
 using C1.Util.Win;
 using C1.FenleVel.Util;
 using System.Collections.Generic;
-using Utils = C1.FenleVel.GraphicsUtils;
+using Utils = C1.FenleVel.Utils;
 using C1.WPF.TalleRen;
 
 namespace C1.FenleVel.Util
