@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using C1.C1Pdf;
@@ -148,6 +149,42 @@ namespace C1.Tests
 				Match dest = Regex.Match(pdf, @"/D \[(\d+) 0 R/Fit\]");
 				Assert.True(dest.Success);
 				Assert.Equal(kids.Groups[2].Value, dest.Groups[1].Value);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void BookmarksAreSortedIntoATreeAndLinksFindTheirTargets()
+		{
+			C1PdfDocument doc = new C1PdfDocument();
+			doc.NewPage();
+			doc.AddTarget("end", 1, new RectangleF(72, 300, 1, 1));
+			// added out of order: the tree follows page and position, levels give the nesting
+			doc.AddBookmark("Chapter 2", 1, 1, 100);
+			doc.AddBookmark("Section 1.1", 2, 0, 400);
+			doc.AddBookmark("Chapter 1", 1, 0, 50);
+			doc.CurrentPage = 0;
+			doc.AddLink("#end", new RectangleF(72, 72, 100, 20));
+			string path = TempPdf();
+			try
+			{
+				doc.Save(path);
+				string pdf = Latin1(path);
+				Match kids = Regex.Match(pdf, @"/Kids \[(\d+) 0 R (\d+) 0 R\]");
+				Assert.Contains("/Dest [" + kids.Groups[2].Value + " 0 R /XYZ 72 492 null]", pdf);
+
+				int rc;
+				string outlines = Run("qpdf", "--json --json-key=outlines \"" + path + "\"", out rc);
+				if (outlines == null)
+					return;
+				string[] titles = Regex.Matches(outlines, "\"title\": \"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+				// qpdf lists each item after its kids
+				Assert.Equal(new[] { "Section 1.1", "Chapter 1", "Chapter 2" }, titles);
+				string chapter2 = outlines.Substring(0, outlines.IndexOf("\"title\": \"Chapter 2\""));
+				Assert.Equal("2", Regex.Match(chapter2, "\"destpageposfrom1\": (\\d+)", RegexOptions.RightToLeft).Groups[1].Value);
 			}
 			finally
 			{

@@ -269,9 +269,9 @@ namespace C1.C1Pdf
 			lock (_measureBitmap)
 			{
 				using (Graphics g = Graphics.FromImage(_measureBitmap))
+				using (StringFormat sf = new StringFormat(StringFormat.GenericTypographic))
 				{
 					g.PageUnit = GraphicsUnit.Point;
-					StringFormat sf = new StringFormat(StringFormat.GenericTypographic);
 					sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap;
 					SizeF sz = g.MeasureString(text, font, PointF.Empty, sf);
 					return new SizeF(sz.Width, Math.Max(sz.Height, GetLineSpacingOf(font)));
