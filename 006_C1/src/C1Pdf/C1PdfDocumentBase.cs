@@ -549,7 +549,7 @@ namespace C1.C1Pdf
 			for (int pass = 0; pass < 2; pass++)
 			{
 				_pass = new CurrentPass(pass, length);
-				_stream = pass == 0 ? (Stream)new MemoryStream() : stream;
+				_stream = _pass.PassCount == 0 ? (Stream)new MemoryStream() : stream;
 				_position = 0;
 				_offsets = new ArrayList();
 				WriteDocument();
