@@ -217,7 +217,8 @@ namespace C1.C1Pdf
 				if (pf.NeedBoldEmulation)
 					Content.AppendFormat("2 Tr {0} w {1} RG\r\n", FormatNumber(size / 30), FormatColor(color));
 				Content.AppendFormat("/F{0} {1} Tf {2} rg\r\n", index, FormatNumber(size), FormatColor(color));
-				float rx = x + width * cos, ry = baseline - width * sin;
+				// the baseline starts an ascent below the top left corner, across the text direction
+				float rx = x - (baseline - y) * sin + width * cos, ry = y + (baseline - y) * cos + width * sin;
 				Content.AppendFormat("{0} {1} {2} {3} {4} {5} Tm\r\n", FormatNumber(cos), FormatNumber(-sin),
 					FormatNumber(cos * skew + sin), FormatNumber(cos - sin * skew), FormatNumber(rx), FormatNumber(h - ry));
 				Content.AppendFormat("{0} Tj\r\nET\r\n", FmtTextBytes(pf, run));

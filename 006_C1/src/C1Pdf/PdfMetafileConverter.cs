@@ -356,13 +356,13 @@ namespace C1.C1Pdf
 			Shape(path, false);
 		}
 
-		// inside a path bracket the shape joins the path; otherwise it is filled with the brush
-		// (closed shapes) and outlined with the pen
+		// inside a path bracket the shape joins the path (open lines and curves continue its
+		// figure); otherwise it is filled with the brush (closed shapes) and outlined with the pen
 		void Shape(GraphicsPath path, bool fill)
 		{
 			if (_inPath)
 			{
-				_path.AddPath(path, false);
+				_path.AddPath(path, !fill);
 				return;
 			}
 			if (fill)
