@@ -46,7 +46,7 @@ namespace C1.C1Rtf
 
 		unsafe public void Load( string fileName)
 		{
-			using (C1.C1Zip.C1ZipFile zipFile = new C1.C1Zip.C1ZipFile(fileName, true))
+			using (C1.C1Zip.C1ZipFile zipFile = new C1.C1Zip.C1ZipFile(fileName, false))
 			{
 				zipFile.CompressionLevel = CompressionLevelEnum.BestCompression;
 				Load( zipFile);

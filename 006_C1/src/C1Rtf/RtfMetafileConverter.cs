@@ -7,7 +7,6 @@ using System.Collections;
 using C1.C1Rtf.Object;
 using C1.Util;
 using C1.TalleRen;
-using C1.Win.TalleRen;
 
 namespace C1.C1Rtf
 {
@@ -117,16 +116,16 @@ namespace C1.C1Rtf
         protected override void EmfExtTextOut(PointF pt, RectangleF rc, RectangleF rcl, string text, int fOptions, int[] lpdx, PointF[] pscl)
         {
             StringAlignment stringAlignment = StringAlignment.Near;
-            if ((_textAlign & (int)TextAlignFlags.Center) == (int)TextAlignFlags.Center)
+            if ((_textAlign & TA_CENTER) == TA_CENTER)
             {
                 stringAlignment = StringAlignment.Center;
             }
-            else if ((_textAlign & (int)TextAlignFlags.Right) == (int)TextAlignFlags.Right)
+            else if ((_textAlign & TA_RIGHT) == TA_RIGHT)
             {
                 stringAlignment = StringAlignment.Far;
             }
-            bool bClipped = ((fOptions & (int)ImageLib.ExtTextOutOptions.Clipped) != 0);
-            bool topTextAlignment = ((_textAlign & (int)TextAlignFlags.Baseline) != 0);
+            bool bClipped = ((fOptions & ETO_CLIPPED) != 0);
+            bool topTextAlignment = ((_textAlign & TA_BASELINE) != 0);
 
             StringFormat formatSF = new StringFormat();
             formatSF.Alignment = stringAlignment;

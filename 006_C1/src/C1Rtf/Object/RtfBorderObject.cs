@@ -179,7 +179,7 @@ namespace C1.C1Rtf.Object
 					clr = Document.GetColorByIndex(((RtfNumberElement)reader.Element).Number - 1);
 				}
                 else if (reader.ElementType == RtfElementType.NameAttribure &&
-                    (newStyle = C1RtfDocument.GetBorderStyle(reader.Name)) != RtfBorderStyleEnum.None)
+                    (newStyle = C1RtfDocument.GetBorderStyle(reader.Name)) != RtfBorderStyleEnum.Undefined)
                 {
                     // The enclosing condition already checked this, so the test cannot fail here.
                     C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NameAttribure);

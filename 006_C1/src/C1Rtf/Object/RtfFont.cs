@@ -293,7 +293,7 @@ namespace C1.C1Rtf.Object
         {
             get 
             {
-                if ((_tm.otmTextMetrics.tmPitchAndFamily & Win32.TMPF.TMPF_FIXED_PITCH) == Win32.TMPF.TMPF_FIXED_PITCH) 
+                if ((_tm.otmTextMetrics.tmPitchAndFamily & Win32.FIXED_PITCH) == Win32.FIXED_PITCH) 
                     return true;
                 return false;
             }
@@ -305,15 +305,15 @@ namespace C1.C1Rtf.Object
             {  
                 // The high nibble of tmPitchAndFamily holds the family; the low bits hold pitch
                 // flags.
-                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.TMPF.FF_ROMAN)
+                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.FF_ROMAN)
                     return "roman"; //Proportionally spaced, serif.
-                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.TMPF.FF_SWISS) 
+                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.FF_SWISS) 
                     return "swiss"; //Proportionally spaced, sans serif.
-                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.TMPF.FF_MODERN) 
+                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.FF_MODERN) 
                     return "modern"; //Monospaced, with or without serifs.
-                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.TMPF.FF_SCRIPT) 
+                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.FF_SCRIPT) 
                     return "script"; //Script (Cursive) fonts.
-                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.TMPF.FF_DECORATIVE) 
+                if ((_tm.otmTextMetrics.tmPitchAndFamily & 0xF0) == Win32.FF_DECORATIVE) 
                     return "decor"; //Decorative (eg: "Old English")
                 // Symbol charset fonts with no recognised family are reported as tech.
                 if (_tm.otmTextMetrics.tmCharSet == Win32.SYMBOL_CHARSET) 

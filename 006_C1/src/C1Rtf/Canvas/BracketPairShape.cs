@@ -1,0 +1,45 @@
+using System.Drawing;
+
+namespace C1.C1Rtf.Canvas
+{
+	/// <summary>
+	/// The ShapeType.BracketPair autoshape. The default constructor uses start (0,0) and end (-1,-1) with
+	/// a null container.
+	/// </summary>
+	internal class BracketPairShape : FilledShape
+	{
+		public BracketPairShape() : this(null, 0, 0, -1 , -1)
+		{
+		}
+
+		public BracketPairShape(Point pt1, Point pt2) : this(null, pt1.X, pt1.Y, pt2.X, pt2.Y)
+		{
+		}
+
+		public BracketPairShape(int x1, int y1, int x2, int y2) : this(null, x1, y1, x2, y2)
+		{
+		}
+
+		public BracketPairShape(IShapeContainer container, int x1, int y1, int x2, int y2) : base(container)
+		{
+			this.StartPoint = new Point(x1, y1);
+			this.EndPoint = new Point(x2, y2);
+		}
+
+		internal override ShapeType ShapeType
+		{
+			get
+			{
+				return ShapeType.BracketPair;
+			}
+		}
+
+		internal override AnchorType AnchorType
+		{
+			get
+			{
+				return AnchorType.Default;
+			}
+		}
+	}
+}

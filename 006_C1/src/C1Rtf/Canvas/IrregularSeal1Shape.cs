@@ -1,0 +1,45 @@
+using System.Drawing;
+
+namespace C1.C1Rtf.Canvas
+{
+	/// <summary>
+	/// The ShapeType.IrregularSeal1 autoshape. The default constructor uses start (0,0) and end (-1,-1) with
+	/// a null container.
+	/// </summary>
+	internal class IrregularSeal1Shape : FilledShape
+	{
+		public IrregularSeal1Shape() : this(null, 0, 0, -1 , -1)
+		{
+		}
+
+		public IrregularSeal1Shape(Point pt1, Point pt2) : this(null, pt1.X, pt1.Y, pt2.X, pt2.Y)
+		{
+		}
+
+		public IrregularSeal1Shape(int x1, int y1, int x2, int y2) : this(null, x1, y1, x2, y2)
+		{
+		}
+
+		public IrregularSeal1Shape(IShapeContainer container, int x1, int y1, int x2, int y2) : base(container)
+		{
+			this.StartPoint = new Point(x1, y1);
+			this.EndPoint = new Point(x2, y2);
+		}
+
+		internal override ShapeType ShapeType
+		{
+			get
+			{
+				return ShapeType.IrregularSeal1;
+			}
+		}
+
+		internal override AnchorType AnchorType
+		{
+			get
+			{
+				return AnchorType.Default;
+			}
+		}
+	}
+}

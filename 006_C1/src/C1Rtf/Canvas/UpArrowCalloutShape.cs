@@ -1,0 +1,45 @@
+using System.Drawing;
+
+namespace C1.C1Rtf.Canvas
+{
+	/// <summary>
+	/// The ShapeType.UpArrowCallout autoshape. The default constructor uses start (0,0) and end (-1,-1) with
+	/// a null container.
+	/// </summary>
+	internal class UpArrowCalloutShape : FilledShape
+	{
+		public UpArrowCalloutShape() : this(null, 0, 0, -1 , -1)
+		{
+		}
+
+		public UpArrowCalloutShape(Point pt1, Point pt2) : this(null, pt1.X, pt1.Y, pt2.X, pt2.Y)
+		{
+		}
+
+		public UpArrowCalloutShape(int x1, int y1, int x2, int y2) : this(null, x1, y1, x2, y2)
+		{
+		}
+
+		public UpArrowCalloutShape(IShapeContainer container, int x1, int y1, int x2, int y2) : base(container)
+		{
+			this.StartPoint = new Point(x1, y1);
+			this.EndPoint = new Point(x2, y2);
+		}
+
+		internal override ShapeType ShapeType
+		{
+			get
+			{
+				return ShapeType.UpArrowCallout;
+			}
+		}
+
+		internal override AnchorType AnchorType
+		{
+			get
+			{
+				return AnchorType.Default;
+			}
+		}
+	}
+}
