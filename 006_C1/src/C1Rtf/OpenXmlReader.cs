@@ -32,6 +32,17 @@ namespace C1.C1Rtf
 		private CultureInfo _ci;
 		private string _fontFamily;
         private C1RtfDocument _document;
+		// State of LoadDocument: the paragraph being read, the properties of the current run, a
+		// page or column break met in the paragraph, and the tables being read (rows of cells of
+		// the objects they hold), innermost last.
+		private RtfParagraph _paragraph;
+		private RtfObject _break;
+		private string _runFontName;
+		private float _runSize;
+		private FontStyle _runStyle;
+		private RtfUnderlineEnum _runUnderline;
+		private Color _runColor;
+		private ArrayList _tables = new ArrayList();
 
 		public OpenXmlReader(C1RtfDocument document)
 		{
@@ -68,6 +79,30 @@ namespace C1.C1Rtf
 			using (Stream stream = zipEntry.OpenReader())
 				using (XmlReader xmlReader = CreateXmlReader(stream))
 					LoadRelationships( xmlReader, "");
+
+			// The styles and the main document part are found by their content types.
+			zipEntry = GetPart(OpenXmlWriter.StylesContentType);
+			if (zipEntry != null)
+				using (Stream stream = zipEntry.OpenReader())
+					using (XmlReader xmlReader = CreateXmlReader(stream))
+						LoadStyles( xmlReader);
+
+			zipEntry = GetPart(OpenXmlWriter.DocumentContentType);
+			C1RtfDocument.DocxTest( zipEntry != null);
+			using (Stream stream = zipEntry.OpenReader())
+				using (XmlReader xmlReader = CreateXmlReader(stream))
+					LoadDocument( xmlReader);
+		}
+		/// <summary>
+		/// The zip entry of the part that [Content_Types].xml gives the content type; null if
+		/// there is none.
+		/// </summary>
+		private C1ZipEntry GetPart( string contentType)
+		{
+			foreach (DictionaryEntry de in _relations)
+				if ((string)de.Value == contentType)
+					return _zipFile.Entries[((string)de.Key).TrimStart('/')];
+			return null;
 		}
 		private static XmlReader CreateXmlReader( Stream stream)
 		{
@@ -329,6 +364,79 @@ namespace C1.C1Rtf
 											break;
 									}
 								break;
+							case "w:document":
+							case "w:body":
+							case "w:pPr":
+							case "w:rPr":
+								break;
+							case "w:p":
+								_paragraph = new RtfParagraph();
+								_break = null;
+								if (reader.IsEmptyElement)
+									EndParagraph();
+								break;
+							case "w:jc":
+								if (_paragraph != null)
+									_paragraph.Alignment = GetAlignment(reader.GetAttribute("w:val"));
+								break;
+							case "w:r":
+								Font font = _document.CurrentFont;
+								_runFontName = _fontFamily != null ? _fontFamily : font.Name;
+								_runSize = font.SizeInPoints;
+								_runStyle = FontStyle.Regular;
+								_runUnderline = RtfUnderlineEnum.None;
+								_runColor = Color.Black;
+								break;
+							case "w:rFonts":
+								if (reader.GetAttribute("w:ascii") != null)
+									_runFontName = reader.GetAttribute("w:ascii");
+								break;
+							case "w:b":
+								SetRunStyle(FontStyle.Bold, reader.GetAttribute("w:val"));
+								break;
+							case "w:i":
+								SetRunStyle(FontStyle.Italic, reader.GetAttribute("w:val"));
+								break;
+							case "w:strike":
+								SetRunStyle(FontStyle.Strikeout, reader.GetAttribute("w:val"));
+								break;
+							case "w:u":
+								_runUnderline = GetUnderline(reader.GetAttribute("w:val"));
+								break;
+							case "w:sz":
+								_runSize = ToInterger(reader.GetAttribute("w:val")) / 2f;
+								break;
+							case "w:color":
+								string color = reader.GetAttribute("w:val");
+								if (color != null && color != "auto")
+									_runColor = Color.FromArgb(255, Color.FromArgb(ToInterger(color, 16)));
+								break;
+							case "w:t":
+								if (!reader.IsEmptyElement)
+									AddRun(reader.ReadString());
+								break;
+							case "w:tab":
+								AddRun("\t");
+								break;
+							case "w:br":
+								string type = reader.GetAttribute("w:type");
+								if (type == "page")
+									_break = new RtfPageBreak();
+								else if (type == "column")
+									_break = new RtfColumnBreak();
+								else if (_paragraph != null)
+									_paragraph.Add(new RtfLineBreak());
+								break;
+							case "w:tbl":
+								_tables.Add(new ArrayList());
+								break;
+							case "w:tr":
+								((ArrayList)_tables[_tables.Count - 1]).Add(new ArrayList());
+								break;
+							case "w:tc":
+								ArrayList rows = (ArrayList)_tables[_tables.Count - 1];
+								((ArrayList)rows[rows.Count - 1]).Add(new ArrayList());
+								break;
 							default:
 								XmlFormat(reader);
 								while (reader.MoveToNextAttribute())
@@ -336,10 +444,89 @@ namespace C1.C1Rtf
 								break;
 						}
 						break;
+					case XmlNodeType.EndElement:
+						switch (reader.Name)
+						{
+							case "w:p":
+								EndParagraph();
+								break;
+							case "w:tbl":
+								EndTable();
+								break;
+						}
+						break;
 					default:
 						XmlFormat(reader);
 						break;
 				}
+		}
+		/// <summary>
+		/// w:b, w:i and w:strike switch their style on unless their value is 0, false or off.
+		/// </summary>
+		private void SetRunStyle( FontStyle style, string value)
+		{
+			if (value == "0" || value == "false" || value == "off")
+				_runStyle &= ~style;
+			else
+				_runStyle |= style;
+		}
+		private void AddRun( string text)
+		{
+			if (_paragraph == null)
+				return;
+			Font font = new Font(_runFontName, _runSize, _runStyle);
+			RtfString str = new RtfString(text, font, _runUnderline);
+			str.ForeColor = _runColor;
+			_paragraph.Add(str);
+		}
+		/// <summary>
+		/// Puts the paragraph read, and after it a page or column break it held, in the cell being
+		/// read or else in the document. A paragraph that held only the break is dropped.
+		/// </summary>
+		private void EndParagraph()
+		{
+			if (_paragraph == null)
+				return;
+			if (_break == null || _paragraph.Count > 0)
+				AddObject(_paragraph);
+			if (_break != null)
+				AddObject(_break);
+			_paragraph = null;
+			_break = null;
+		}
+		private void AddObject( RtfObject obj)
+		{
+			if (_tables.Count == 0)
+			{
+				_document.Add(obj);
+				return;
+			}
+			ArrayList rows = (ArrayList)_tables[_tables.Count - 1];
+			DocxText(rows.Count > 0);
+			ArrayList cells = (ArrayList)rows[rows.Count - 1];
+			DocxText(cells.Count > 0);
+			((ArrayList)cells[cells.Count - 1]).Add(obj);
+		}
+		/// <summary>
+		/// Builds the table read, as wide as its widest row, and puts it where its paragraphs
+		/// would go.
+		/// </summary>
+		private void EndTable()
+		{
+			ArrayList rows = (ArrayList)_tables[_tables.Count - 1];
+			_tables.RemoveAt(_tables.Count - 1);
+			int cols = 0;
+			foreach (ArrayList cells in rows)
+				cols = Math.Max(cols, cells.Count);
+			RtfTable table = new RtfTable(rows.Count, cols);
+			for (int row = 0; row < rows.Count; row++)
+			{
+				ArrayList cells = (ArrayList)rows[row];
+				for (int col = 0; col < cells.Count; col++)
+					foreach (RtfObject obj in (ArrayList)cells[col])
+						table[row, col].Content.Add(obj);
+			}
+			AddObject(table);
 		}
 
 		unsafe private static void DocxText(bool condition)
