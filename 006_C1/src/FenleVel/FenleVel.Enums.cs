@@ -673,40 +673,41 @@ namespace C1.FenleVel
 	/// <summary>
 	/// A resolved dimension of a fragment: its position and size, the position relative to the
 	/// parent, the extent of the children, the spacing, border, padding and corner radii, and the
-	/// auto size.
+	/// auto size. The values are bit flags, so a set of dimensions is reset in one call.
 	/// </summary>
+	[Flags]
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public enum RefDim
 	{
-		None,
-		Left,
-		Top,
-		Right,
-		Bottom,
-		Width,
-		Height,
-		RelLeft,
-		RelTop,
-		RelRight,
-		RelBottom,
-		ChildRight,
-		ChildBottom,
-		SpacingLeft,
-		SpacingTop,
-		SpacingRight,
-		SpacingBottom,
-		BorderLeft,
-		BorderTop,
-		BorderRight,
-		BorderBottom,
-		PaddingLeft,
-		PaddingTop,
-		PaddingRight,
-		PaddingBottom,
-		RadiusX,
-		RadiusY,
-		AutoWidth,
-		AutoHeight,
+		None = 0,
+		Left = 1 << 0,
+		Top = 1 << 1,
+		Right = 1 << 2,
+		Bottom = 1 << 3,
+		Width = 1 << 4,
+		Height = 1 << 5,
+		RelLeft = 1 << 6,
+		RelTop = 1 << 7,
+		RelRight = 1 << 8,
+		RelBottom = 1 << 9,
+		ChildRight = 1 << 10,
+		ChildBottom = 1 << 11,
+		SpacingLeft = 1 << 16,
+		SpacingTop = 1 << 17,
+		SpacingRight = 1 << 18,
+		SpacingBottom = 1 << 19,
+		BorderLeft = 1 << 12,
+		BorderTop = 1 << 13,
+		BorderRight = 1 << 14,
+		BorderBottom = 1 << 15,
+		PaddingLeft = 1 << 24,
+		PaddingTop = 1 << 25,
+		PaddingRight = 1 << 26,
+		PaddingBottom = 1 << 27,
+		RadiusX = 1 << 22,
+		RadiusY = 1 << 23,
+		AutoWidth = 1 << 20,
+		AutoHeight = 1 << 21,
 	}
 
 	#endregion
