@@ -532,11 +532,22 @@ namespace C1.FenleVel
 				}
 				RenderFragment head = rf.Split(p);
 				PutFragment(head, pageArea, x, y, head.Bounds.Width, head.Bounds.Height);
-				C1Page page;
-				NewPage(PageDirectionEnum.Horizontal, pageArea.Page, out page);
-				if (page == null)
+				// The rest continues on the page to the right, or where the actions of a break
+				// inside the object lead.
+				PageAreaBase next;
+				if (pos.HardBreak && context.CurSplit != null && context.CurSplit.PageActions != null && context.CurSplit.PageActions.Count > 0)
+				{
+					bool sizeChanged;
+					DoPageActions(context.CurSplit.PageActions, pageArea, out next, out sizeChanged);
+				}
+				else
+				{
+					C1Page page;
+					NewPage(PageDirectionEnum.Horizontal, pageArea.Page, out page);
+					next = page == null ? null : GetSameArea(page, pageArea);
+				}
+				if (next == null || _document.GenerationStopped)
 					return;
-				PageAreaBase next = GetSameArea(page, pageArea);
 				x = next.Bounds.Left;
 				pageArea = next;
 				if (p.NeedReresolving)
@@ -598,7 +609,7 @@ namespace C1.FenleVel
 					{
 						if (!areaEmpty)
 						{
-							if (!MoveToNextArea(ref pageArea, ref x, ref y, autoPos, rf))
+							if (!MoveToNextArea(ref pageArea, ref x, ref y, autoPos))
 								return;
 							continue;
 						}
@@ -610,7 +621,7 @@ namespace C1.FenleVel
 					}
 					if (!areaEmpty)
 					{
-						if (!MoveToNextArea(ref pageArea, ref x, ref y, autoPos, rf))
+						if (!MoveToNextArea(ref pageArea, ref x, ref y, autoPos))
 							return;
 						continue;
 					}
@@ -637,7 +648,7 @@ namespace C1.FenleVel
 					next = GetNextArea(pageArea);
 				if (next == null || _document.GenerationStopped)
 					return;
-				x = next.Bounds.Left + (x - pageArea.Bounds.Left);
+				x = GetContinuationX(next, pageArea, x, autoPos);
 				y = next.Bounds.Top;
 				pageArea = next;
 				if (autoPos && pageArea is PageColumn)
@@ -646,16 +657,13 @@ namespace C1.FenleVel
 					ReresolveRest(rf, p);
 			}
 
-			double lastY = y;
-			double height = rf.Bounds.Height;
-			double width = rf.Bounds.Width;
 			PlaceHorz(rf, ref pageArea, ref x, y);
 			if (_document.GenerationStopped)
 				return;
 			ro.ResolvingFinished();
 
 			if (autoPos)
-				MoveFlowPast(rf, width, height, lastY);
+				MoveFlowPast(rf, x, y, rf.Bounds.Width, rf.Bounds.Height);
 			if (ri.PageActionsAfter != null && ri.PageActionsAfter.Count > 0)
 			{
 				PageAreaBase pa;
@@ -668,12 +676,12 @@ namespace C1.FenleVel
 		/// Moves a fragment that does not fit to the top of the next column (or the same area of
 		/// the next page). Returns false when no more pages may be added.
 		/// </summary>
-		private bool MoveToNextArea(ref PageAreaBase pageArea, ref double x, ref double y, bool autoPos, RenderFragment rf)
+		private bool MoveToNextArea(ref PageAreaBase pageArea, ref double x, ref double y, bool autoPos)
 		{
 			PageAreaBase next = GetNextArea(pageArea);
 			if (next == null || _document.GenerationStopped)
 				return false;
-			x = next.Bounds.Left + (x - pageArea.Bounds.Left);
+			x = GetContinuationX(next, pageArea, x, autoPos);
 			y = next.Bounds.Top;
 			pageArea = next;
 			if (autoPos && pageArea is PageColumn)
@@ -682,28 +690,42 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Moves the current point of the flow past the last part of a fragment just placed.
+		/// Returns the left of a fragment continued in the area next: in a line flow it starts the
+		/// line, otherwise it keeps its offset from the left of the area.
 		/// </summary>
-		private void MoveFlowPast(RenderFragment rf, double width, double height, double top)
+		private double GetContinuationX(PageAreaBase next, PageAreaBase pageArea, double x, bool autoPos)
+		{
+			if (autoPos && _document.Stacking != StackingRulesEnum.BlockTopToBottom)
+				return next.Bounds.Left;
+			return next.Bounds.Left + (x - pageArea.Bounds.Left);
+		}
+
+		/// <summary>
+		/// Moves the current point of the flow past the last part of a fragment just placed at
+		/// (x, top).
+		/// </summary>
+		private void MoveFlowPast(RenderFragment rf, double x, double top, double width, double height)
 		{
 			PageColumn column = _curDocPoint.Column;
 			PageColumn fragmentColumn = rf.PageArea as PageColumn;
-			// The flow stays on the main page: a part placed on a page to the right does not
-			// move it there.
-			if (fragmentColumn != null && fragmentColumn.Page == column.Page)
+			// The flow stays on the main page: when the last part went to a page on the right,
+			// the line of the flow is full.
+			bool onFlowPage = fragmentColumn != null && fragmentColumn.Page == column.Page;
+			if (onFlowPage)
 				column = fragmentColumn;
+			double right = onFlowPage ? x + width : column.Bounds.Right;
 			switch (_document.Stacking)
 			{
 				case StackingRulesEnum.InlineLeftToRight:
 					{
-						double lineHeight = _curDocPoint.Column == column && FC.EQ(_curDocPoint.Y, top) ? Math.Max(_lineHeight, height) : height;
-						double left = (_curDocPoint.Column == column && FC.EQ(_curDocPoint.Y, top)) ? _curDocPoint.X : column.Bounds.Left;
-						_curDocPoint = new DocPoint(column, left + width, top);
+						bool sameLine = _curDocPoint.Column == column && FC.EQ(_curDocPoint.Y, top);
+						double lineHeight = sameLine ? Math.Max(_lineHeight, height) : height;
+						_curDocPoint = new DocPoint(column, right, top);
 						_lineHeight = lineHeight;
 						break;
 					}
 				case StackingRulesEnum.BlockLeftToRight:
-					_curDocPoint = new DocPoint(column, _curDocPoint.X + width, _curDocPoint.Y);
+					_curDocPoint = new DocPoint(column, right, _curDocPoint.Y);
 					break;
 				default:
 					SetCurDocPoint(new DocPoint(column, column.Bounds.Left, top + height));

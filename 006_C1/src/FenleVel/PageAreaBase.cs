@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Xml.Serialization;
 using C1.FenleVel.Serialization;
 
 namespace C1.FenleVel
@@ -11,6 +12,7 @@ namespace C1.FenleVel
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public abstract class PageAreaBase
 	{
+		[XmlAttribute("Bounds")]
 		private RectangleD _bounds;
 
 		internal PageAreaBase()
@@ -22,6 +24,14 @@ namespace C1.FenleVel
 		public abstract C1Page Page
 		{
 			get;
+		}
+
+		/// <summary>
+		/// Gets the document of the page the area belongs to.
+		/// </summary>
+		internal C1PrintDocument Document
+		{
+			get { return Page.Document; }
 		}
 
 		/// <summary>
