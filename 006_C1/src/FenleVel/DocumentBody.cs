@@ -33,6 +33,7 @@ namespace C1.FenleVel
 		#endregion
 
 		#region data members
+		[C1ParentReference]
 		private C1PrintDocument _document;
 		[C1TypeSerialization(C1TypeSerializationEnum.None)]
 		[XmlElement("Children")]
@@ -206,10 +207,12 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Starts the imperative generation (RenderBlock..., RenderDirect..., RenderInline...).
+		/// Starts the imperative generation (RenderBlock..., RenderDirect..., RenderInline...): the
+		/// body then holds what is rendered until EndDoc.
 		/// </summary>
 		internal void StartDoc(C1Page firstPage)
 		{
+			Clear();
 			_inlineInfo = null;
 			_blockGraphics = null;
 			_directGraphics = null;
@@ -595,8 +598,10 @@ namespace C1.FenleVel
 				context.CurLeft = x;
 				context.CurTop = y;
 				context.IsPageAreaEmpty = areaEmpty;
-				context.ColumnStarted = areaEmpty;
 				context.GetSplitPos(ref pos, avail, FC);
+				// Column headers and footers of tables are reprinted when the rest goes on in the
+				// next column of the same page, page headers and footers when it goes to a new page.
+				context.ColumnStarted = ContinuesInNextColumn(pageArea, pos.HardBreak ? context.CurSplit : null);
 				SplitParams p;
 				if (!rf.FindSplitPos(true, pos, context, out p))
 				{
@@ -670,6 +675,28 @@ namespace C1.FenleVel
 				bool sizeChanged;
 				DoPageActions(ri.PageActionsAfter, null, out pa, out sizeChanged);
 			}
+		}
+
+		/// <summary>
+		/// Returns true if content split in pageArea goes on in the next column of the same page:
+		/// at a soft split when there is a next column, at a break only if the break just starts
+		/// a new column.
+		/// </summary>
+		private static bool ContinuesInNextColumn(PageAreaBase pageArea, Split hardSplit)
+		{
+			PageColumn column = pageArea as PageColumn;
+			if (column == null || column.Next == null)
+				return false;
+			if (hardSplit == null)
+				return true;
+			if (hardSplit.PageActions == null)
+				return false;
+			foreach (PageActionBase action in hardSplit.PageActions)
+			{
+				if (!(action is PageActionNewColumn))
+					return false;
+			}
+			return true;
 		}
 
 		/// <summary>
