@@ -1,8 +1,8 @@
 namespace C1.FenleVel
 {
 	/// <summary>
-	/// A point of the document flow: the page column where the next block of the document body
-	/// goes, and the position in it, in page coordinates.
+	/// The current position while the document body is laid out: a page column and a point in it
+	/// (in page coordinates).
 	/// </summary>
 	internal class DocPoint
 	{
@@ -17,13 +17,17 @@ namespace C1.FenleVel
 			_y = y;
 		}
 
-		/// <summary>Gets the column the point lies in.</summary>
+		/// <summary>
+		/// Gets the column the position is in.
+		/// </summary>
 		public PageColumn Column
 		{
 			get { return _column; }
 		}
 
-		/// <summary>Gets the page the point lies on.</summary>
+		/// <summary>
+		/// Gets the page the position is on.
+		/// </summary>
 		public C1Page Page
 		{
 			get { return _column.Page; }
@@ -32,20 +36,26 @@ namespace C1.FenleVel
 		public double X
 		{
 			get { return _x; }
+			set { _x = value; }
 		}
 
 		public double Y
 		{
 			get { return _y; }
+			set { _y = value; }
 		}
 
-		/// <summary>Gets the width left in the column to the right of the point.</summary>
+		/// <summary>
+		/// Gets the width left in the column to the right of the position.
+		/// </summary>
 		public double AvailWidth
 		{
 			get { return _column.Bounds.Right - _x; }
 		}
 
-		/// <summary>Gets the height left in the column below the point.</summary>
+		/// <summary>
+		/// Gets the height left in the column below the position.
+		/// </summary>
 		public double AvailHeight
 		{
 			get { return _column.Bounds.Bottom - _y; }

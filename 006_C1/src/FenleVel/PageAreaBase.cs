@@ -27,9 +27,9 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Gets the document of the page the area belongs to.
+		/// Gets the document of the page.
 		/// </summary>
-		internal C1PrintDocument Document
+		public C1PrintDocument Document
 		{
 			get { return Page.Document; }
 		}
