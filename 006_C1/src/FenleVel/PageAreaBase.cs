@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Xml.Serialization;
 using C1.FenleVel.Serialization;
 
 namespace C1.FenleVel
@@ -11,6 +12,7 @@ namespace C1.FenleVel
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public abstract class PageAreaBase
 	{
+		[XmlAttribute("Bounds")]
 		private RectangleD _bounds;
 
 		internal PageAreaBase()
