@@ -287,7 +287,7 @@ namespace C1.TalleRen
 			if (ro == null)
 				return null;
 			string name = g.GroupBy;
-			if (name==null || name.Length == 0 || g.Sort == SortEnum.None)
+			if (name==null || name.Length == 0 || g.Sort == SortEnum.NoSort)
 				return null;
 			string[] fields = ro.GetFieldNames();
 			if (fields==null)

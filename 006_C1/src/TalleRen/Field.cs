@@ -12,7 +12,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using C1.TalleRen.Util;
 using C1.TalleRen.Design;
-using C1.TalleRen.Expressions;
 using C1.TalleRen.Util.ScriptEngine;
 using C1.FenleVel;
 using C1.FenleVel.Localization;

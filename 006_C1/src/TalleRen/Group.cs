@@ -63,7 +63,7 @@ namespace C1.TalleRen
 				// sections at or above that header. The header is looked up whether or not it is
 				// visible.
 				if( f._section == SectionTypeEnum.Detail || 
-					((int)f._section <= (int)SectionTypeEnum.Detail || (int)f._section >= (int)SectionTypeEnum.GroupHeader0)  && 
+					((int)f._section <= (int)SectionTypeEnum.Detail || (int)f._section >= (int)SectionTypeEnum.GroupHeader1)  && 
 					(sectionPageHeader == null || (int)f._section > sectionPageHeader._index))
 				{
 					// turns out that when we clear SumOverAll fields, we don't
@@ -190,7 +190,7 @@ namespace C1.TalleRen
 				return null;
 
 			// find the section
-			int pos = (int)SectionTypeEnum.GroupHeader0 + 2*_index;
+			int pos = (int)SectionTypeEnum.GroupHeader1 + 2*_index;
 			if (!header) pos++;
 			// Null when the section list has not yet grown to cover this group.
 			if (pos >= _ownerReport._sections.Count) return null;
@@ -458,8 +458,8 @@ namespace C1.TalleRen
 				System.Collections.ArrayList sections = _ownerReport._sections;
 				// Section indices are worked out from the group indices before the move and apply
 				// only while sections still mirror the group order.
-				int oldHeaderIndex = (int)SectionTypeEnum.GroupHeader0 + 2*groupIndex;
-				int newHeaderIndex = (int)SectionTypeEnum.GroupHeader0 + 2*newIndex;
+				int oldHeaderIndex = (int)SectionTypeEnum.GroupHeader1 + 2*groupIndex;
+				int newHeaderIndex = (int)SectionTypeEnum.GroupHeader1 + 2*newIndex;
 				Section gh = (Section)sections[oldHeaderIndex];
 				Section gf = (Section)sections[oldHeaderIndex + 1];
 				sections.Remove(gh);

@@ -91,7 +91,7 @@ namespace C1.TalleRen
 			int groupIndex = _ownerReport._groups.IndexOf(group);
 
 			// calculate the sections
-			int headerSect = (int)SectionTypeEnum.GroupHeader0 + 2 * groupIndex;
+			int headerSect = (int)SectionTypeEnum.GroupHeader1 + 2 * groupIndex;
 			int footerSect = headerSect + 1;
 
 			// remove fields in this group and shift fields of the following groups

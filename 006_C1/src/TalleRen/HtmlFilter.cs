@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Windows.Media;
 using C1.FenleVel;
-using Format = C1.TalleRen.Util.Format;
 
 namespace C1.TalleRen {
 	/// <summary>
@@ -392,7 +391,7 @@ namespace C1.TalleRen {
 
 			// adjust for border
 			int cx = 0, cy = 0;
-			if (field.BorderStyle != LineEnum.None) {
+			if (field.BorderStyle != BorderStyleEnum.Transparent) {
 				// The border is counted on both sides, hence twice the line width, and the result
 				// is clamped at zero so small fields do not get negative sizes.
 				cx = cy = (int)field.LineWidth * 2;
@@ -444,7 +443,7 @@ namespace C1.TalleRen {
 				}
 			}
 			// clear undrawable line
-			if (field.LineSlant != LineSlantEnum.None) {
+			if (field.LineSlant != LineSlantEnum.NoLine) {
 				// Slanted line fields cannot be drawn in HTML, so their text is blanked and only
 				// the span remains.
 				text = String.Empty;

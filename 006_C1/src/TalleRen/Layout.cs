@@ -1772,7 +1772,7 @@ namespace C1.TalleRen
                 Field f = (Field)_ownerReport._fields[i];
                 // With pageOnly set, running-sum fields keep their last values across pages, while
                 // other fields are cleared.
-                if (!pageOnly || f._runningSum == RunningSumEnum.None) f._lastValue = null;
+                if (!pageOnly || f._runningSum == RunningSumEnum.NoRunningSum) f._lastValue = null;
             }
         }
 

@@ -136,7 +136,7 @@ namespace C1.TalleRen
 					// only on non-transparent fill or visible borders...
 					if (
 						!ColorUtil.IsColorTransparent(field.BackColor)
-						|| field.BorderStyle != BorderStyleEnum.NoBorder
+						|| field.BorderStyle != BorderStyleEnum.Transparent
 						)
 					{
 						// draw the bitmap
@@ -150,7 +150,7 @@ namespace C1.TalleRen
 								g.FillRectangle(br, 0, 0, wid, hei);
 
 							// draw border...
-							if (field.BorderStyle != BorderStyleEnum.NoBorder)
+							if (field.BorderStyle != BorderStyleEnum.Transparent)
 							{
 								using (Pen pen = new Pen(ColorUtil.ColorToWinColor(field.BorderColor), 1))
 								{

@@ -447,7 +447,7 @@ namespace C1.TalleRen
 						if (!f._mustKeepTogether)
 						{
 							// must to it for vert.oriented text or non-wrapping text
-							if (!f.WordWrap || f.TextDirection != TextDirEnum.Horz)
+							if (!f.WordWrap || f.TextDirection != TextDirectionEnum.Normal)
 							{
 								// Non-wrapping or vertical text cannot be cut into lines, so it is
 								// never split.
@@ -493,12 +493,12 @@ namespace C1.TalleRen
 			if (layout.Columns > 1)
 			{
 				// Indexes 1 to 4 span all columns in a multicolumn layout; higher indexes span
-				// them only when the column layout is not RowsThenDown.
+				// them only when the column layout is not Down.
 				if (_index >= 1 && _index <= 4)
 				{
 					rc.Width *= layout.Columns;
 				}
-				else if (layout.ColumnLayout != ColumnLayoutEnum.RowsThenDown &&
+				else if (layout.ColumnLayout != ColumnLayoutEnum.Down &&
 					_index >= 5)
 				{
 					rc.Width *= layout.Columns;

@@ -72,9 +72,9 @@ namespace C1.TalleRen
         /// </summary>
         internal static LineDef BorderToLineDef(double borderWidthTw, Color borderColor, BorderStyleEnum borderStyle)
         {
-            // A zero or negative width or the None style means no border, signalled to the caller
+            // A zero or negative width or the Transparent style means no border, signalled to the caller
             // by null.
-            if (borderWidthTw <= 0 || borderStyle == BorderStyleEnum.None)
+            if (borderWidthTw <= 0 || borderStyle == BorderStyleEnum.Transparent)
                 return null;
 
             switch (borderStyle)

@@ -511,7 +511,7 @@ namespace C1.TalleRen
             }
             // XLSX format doesn't care about the default font. 
             // CheckBox fields are stored in Wingdings, so use the report font instead
-            if (field.CheckBox != CheckBoxEnum.None && style.Font.Name == "Wingdings")
+            if (field.CheckBox != CheckBoxEnum.NoCheckBox && style.Font.Name == "Wingdings")
                 style.Font = (Font)_ownerReport.Font;
 
             _styles[key] = style;

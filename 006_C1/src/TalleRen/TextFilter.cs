@@ -1,0 +1,236 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace C1.TalleRen
+{
+	/// <summary>
+	/// Filter that generates plain text output.
+	/// </summary>
+	/// <remarks>
+	/// The text of each field is placed on a character grid of 12 columns and 6 lines to the
+	/// inch, at the field's position on the page. Paged output separates pages with a form feed;
+	/// with <see cref="Paged"/> set to false the report is written as one continuous page.
+	/// </remarks>
+	public class TextFilter : ExportFilter
+	{
+		/// <summary>Width of a character cell, in twips (12 characters per inch).</summary>
+		internal const int CellWidth = 120;
+		/// <summary>Height of a line, in twips (6 lines per inch).</summary>
+		internal const int CellHeight = 240;
+
+		TalleRen _ownerReport;
+		ExportStream _exportStream;
+		StreamWriter _sw;
+		bool _paged;
+		int _pageCount;
+		double _marginLeft;
+		double _marginTop;
+		// lines of the current page, as char arrays that grow to the right as needed
+		ArrayList _lines;
+
+		/// <summary>
+		/// Create a TextFilter given a file name.
+		/// </summary>
+		/// <param name="fileName">File to save the text to.</param>
+		public TextFilter(string fileName)
+		{
+			_exportStream = new ExportStream(fileName);
+			_paged = true;
+		}
+
+		/// <summary>
+		/// Create a TextFilter given a stream.
+		/// </summary>
+		/// <param name="stream">Stream to save the text to.</param>
+		public TextFilter(Stream stream)
+		{
+			_exportStream = new ExportStream(stream);
+			_paged = true;
+		}
+
+		/// <summary>
+		/// Gets or sets whether the text is broken into pages (separated by form feeds). Set it
+		/// before the report is rendered.
+		/// </summary>
+		public bool Paged
+		{
+			get { return _paged; }
+			set { if (!_disposed) _paged = value; }
+		}
+
+		#region Overrides
+
+		public override void StartReport(TalleRen report)
+		{
+			// options can no longer change
+			_disposed = true;
+			_ownerReport = report;
+			Layout layout = report.Layout;
+			_marginLeft = layout.MarginLeft;
+			_marginTop = layout.MarginTop;
+			_sw = _exportStream.GetStreamWriter();
+			_lines = new ArrayList();
+			_pageCount = 1;
+		}
+
+		public override bool IsPaged()
+		{
+			return _paged;
+		}
+
+		public override bool UsesImages()
+		{
+			return false;
+		}
+
+		public override void RenderField(Field field, Rectangle rc, string text, Image img)
+		{
+			if (_sw == null || text == null || text.Length == 0 || !field.Visible)
+				return;
+			if (field.RTF)
+				text = RtfUtil.RtfToPlainText(text);
+			PutText(field, rc, text);
+		}
+
+		public override void NewPage()
+		{
+			if (_sw == null || !_paged)
+				return;
+			FlushPage();
+			_sw.Write('\f');
+			_pageCount++;
+		}
+
+		public override void StartOverlays()
+		{
+			// page counts are filled in by the replacements when the stream is closed
+			EndReport();
+		}
+
+		public override void EndReport()
+		{
+			if (_sw == null)
+				return;
+			FlushPage();
+			_sw.Flush();
+			Layout layout = _ownerReport.GetLayout();
+			_exportStream.Close(layout.OverlayReplacements);
+			_sw = null;
+		}
+
+		public override void Dispose()
+		{
+			EndReport();
+		}
+
+		#endregion
+
+		#region Implementation
+
+		// write the field's text into the grid, wrapped and aligned within the field's cells
+		void PutText(Field field, Rectangle rc, string text)
+		{
+			int col = Math.Max(0, (int)Math.Round((rc.X - _marginLeft) / CellWidth));
+			int row = Math.Max(0, (int)Math.Round((rc.Y - _marginTop) / CellHeight));
+			int cols = Math.Max(1, (int)Math.Round((double)rc.Width / CellWidth));
+			int rows = Math.Max(1, (int)Math.Round((double)rc.Height / CellHeight));
+
+			// break into lines that fit the width
+			ArrayList lines = new ArrayList();
+			foreach (string para in text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'))
+			{
+				string p = para.Replace('\t', ' ');
+				if (!field.WordWrap)
+				{
+					lines.Add(p.Length > cols ? p.Substring(0, cols) : p);
+					continue;
+				}
+				while (p.Length > cols)
+				{
+					int brk = p.LastIndexOf(' ', cols);
+					if (brk <= 0)
+						brk = cols;
+					lines.Add(p.Substring(0, brk).TrimEnd());
+					p = p.Substring(brk).TrimStart();
+				}
+				lines.Add(p);
+			}
+			if (lines.Count > rows)
+				lines.RemoveRange(rows, lines.Count - rows);
+
+			// vertical alignment within the field
+			switch (field.Align)
+			{
+				case FieldAlignEnum.LeftBottom:
+				case FieldAlignEnum.CenterBottom:
+				case FieldAlignEnum.RightBottom:
+				case FieldAlignEnum.JustBottom:
+					row += rows - lines.Count;
+					break;
+				case FieldAlignEnum.LeftMiddle:
+				case FieldAlignEnum.CenterMiddle:
+				case FieldAlignEnum.RightMiddle:
+				case FieldAlignEnum.JustMiddle:
+					row += (rows - lines.Count) / 2;
+					break;
+			}
+
+			// horizontal alignment; General puts numbers on the right
+			int halign = 0;		// 0 left, 1 center, 2 right
+			switch (field.Align)
+			{
+				case FieldAlignEnum.General:
+					double d;
+					if (double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out d))
+						halign = 2;
+					break;
+				case FieldAlignEnum.CenterTop:
+				case FieldAlignEnum.CenterMiddle:
+				case FieldAlignEnum.CenterBottom:
+					halign = 1;
+					break;
+				case FieldAlignEnum.RightTop:
+				case FieldAlignEnum.RightMiddle:
+				case FieldAlignEnum.RightBottom:
+					halign = 2;
+					break;
+			}
+
+			for (int i = 0; i < lines.Count; i++)
+			{
+				string line = (string)lines[i];
+				int x = col;
+				if (halign == 1)
+					x += (cols - line.Length) / 2;
+				else if (halign == 2)
+					x += cols - line.Length;
+				PutLine(row + i, x, line);
+			}
+		}
+
+		void PutLine(int row, int col, string s)
+		{
+			while (_lines.Count <= row)
+				_lines.Add(new StringBuilder());
+			StringBuilder line = (StringBuilder)_lines[row];
+			if (line.Length < col + s.Length)
+				line.Append(' ', col + s.Length - line.Length);
+			for (int i = 0; i < s.Length; i++)
+				line[col + i] = s[i];
+		}
+
+		// write the lines of the page and clear it
+		void FlushPage()
+		{
+			foreach (StringBuilder line in _lines)
+				_sw.WriteLine(line.ToString().TrimEnd());
+			_lines.Clear();
+		}
+
+		#endregion
+	}
+}
