@@ -3554,6 +3554,15 @@ namespace C1.FenleVel
 			return GetLengthAbsValue(length, style, context, DefaultUnit, ResolvedUnit, CreationDpi);
 		}
 
+		/// <summary>
+		/// Same as the LengthAbs form, for a length read from a Unit (Unit.AsUnit); the length
+		/// must be absolute.
+		/// </summary>
+		public double GetLengthAbsValue(LengthBase length, Style style, IScriptContext context)
+		{
+			return GetLengthAbsValue((LengthAbs)length, style, context);
+		}
+
 		public C1AnchorInfo FindAnchor(string anchorName)
 		{
 			if (!_body.HasChildren)

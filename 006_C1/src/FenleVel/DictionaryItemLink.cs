@@ -27,7 +27,7 @@ namespace C1.FenleVel
 		///<param name="owner">
 		///<p>An object of IDictionaryItemLinkOwner type, which holds the DictionaryImageLink object.</p>
 		///</param>
-		public DictionaryImageLink(IDictionaryItemLinkOwner owner)
+		internal DictionaryImageLink(IDictionaryItemLinkOwner owner)
 			: base(owner){ }
 
 		#region C1dSerilization
@@ -204,7 +204,7 @@ namespace C1.FenleVel
 		///<param name="owner">
 		///<p>An object of IDictionaryItemLinkOwner type, holding the DictionatyIconLink object.</p>
 		///</param>
-		public DictionaryIconLink(IDictionaryItemLinkOwner owner)
+		internal DictionaryIconLink(IDictionaryItemLinkOwner owner)
 			: base(owner){}
 
 		#region C1dSerilization
@@ -289,4 +289,106 @@ namespace C1.FenleVel
 	}
 #endregion
 
+}
+
+namespace C1.FenleVel
+{
+#region ** DictionaryItemLink
+
+	///<summary>
+	///<p>The base class of the links to items of a document <see cref="Dictionary"/>. A link
+	///either holds its data itself or names a dictionary item (<see cref="ItemName"/>), in which
+	///case the data is taken from the dictionary of the owner.</p>
+	///</summary>
+	[C1.FenleVel.Serialization.C1ClassSerialization(true)]
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public abstract class DictionaryItemLink
+	{
+		[C1.FenleVel.Serialization.C1ParentReference]
+		private IDictionaryItemLinkOwner _owner;
+
+		[System.Xml.Serialization.XmlAttribute("ItemName")]
+		private string _itemName;
+
+		private object _data;
+
+		/// <summary>
+		/// Parameterless constructor used when loading; the owner is set by the loader.
+		/// </summary>
+		internal DictionaryItemLink()
+		{
+		}
+
+		internal DictionaryItemLink(IDictionaryItemLinkOwner owner)
+		{
+			_owner = owner;
+		}
+
+		/// <summary>
+		/// Gets the data of the dictionary item named by <see cref="ItemName"/>.
+		/// </summary>
+		protected abstract object GetItemData();
+
+		/// <summary>
+		/// Gets the object that holds the link.
+		/// </summary>
+		internal IDictionaryItemLinkOwner Owner
+		{
+			get { return _owner; }
+		}
+
+		/// <summary>
+		/// Gets or sets the data held by the link itself, without a lookup in the dictionary.
+		/// </summary>
+		internal object DataInt
+		{
+			get { return _data; }
+			set { _data = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets the name of the dictionary item the link refers to. Setting a name drops
+		/// the data held by the link.
+		/// </summary>
+		public string ItemName
+		{
+			get { return _itemName; }
+			set
+			{
+				_itemName = value;
+				if (!string.IsNullOrEmpty(value))
+					_data = null;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the data of the link: the data of the named dictionary item when
+		/// <see cref="ItemName"/> is set, otherwise the data held by the link. Setting data drops
+		/// the item name.
+		/// </summary>
+		public object Data
+		{
+			get
+			{
+				if (!string.IsNullOrEmpty(_itemName))
+					return GetItemData();
+				return _data;
+			}
+			set
+			{
+				_data = value;
+				_itemName = null;
+			}
+		}
+
+		/// <summary>
+		/// Copies the item name and the data of another link; the owner stays.
+		/// </summary>
+		public void AssignFrom(DictionaryItemLink source)
+		{
+			_itemName = source._itemName;
+			_data = source._data;
+		}
+	}
+#endregion
 }

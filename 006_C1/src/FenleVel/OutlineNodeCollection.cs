@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Design;
 using System.Drawing;
-using C1.Design;
 using System.ComponentModel.Design.Serialization;
 
 namespace C1.FenleVel

@@ -1,7 +1,6 @@
 using System;
 using C1.FenleVel;
 using System.Drawing;
-using C1.FenleVel.Interface;
 
 namespace C1.FenleVel
 {

@@ -102,7 +102,7 @@ namespace C1.FenleVel
 					{
 						foreach (RenderFragment fr in this.Children)
 						{
-							if (!ReferenceObject.ReferenceEquals(fr, frHeaderVert))
+							if (!object.ReferenceEquals(fr, frHeaderVert))
 							{
 								// Any other child starting before the split means real content
 								// follows the header on this page, so the header's height is
@@ -143,7 +143,7 @@ namespace C1.FenleVel
 					{
 						foreach (RenderFragment fr in this.Children)
 						{
-							if (!ReferenceObject.ReferenceEquals(fr, frHeaderHorz))
+							if (!object.ReferenceEquals(fr, frHeaderHorz))
 							{
 								if (FC.L(fr.Bounds.Left, p.ContentRealSplitPos))
 								{

@@ -1,6 +1,5 @@
 using System.Drawing;
 using C1.FenleVel.Util;
-using C1.Win.C1Document;
 
 namespace C1.FenleVel
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using C1.FenleVel.Internal;
 using C1.FenleVel.Serialization;
 using AnchorEnum = C1.TalleRen.AnchorEnum;
 using GrowShrinkModeEnum = C1.TalleRen.GrowShrinkModeEnum;
@@ -101,7 +100,7 @@ namespace C1.FenleVel
 					double prevDistY = double.MaxValue;
 					foreach (RenderFieldFragment fto in fieldsWithAutoSize)
 					{
-						if (!ReferenceObject.ReferenceEquals(fto, field)) // optimization
+						if (!object.ReferenceEquals(fto, field)) // optimization
 						{
 							if (fto.RenderObject.CanGrow || fto.RenderObject.CanShrink)
 							{
