@@ -1,3 +1,4 @@
+<<<<<<< HEAD
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -17,6 +18,19 @@ namespace C1.FenleVel.Debug
 		{
 			string message = args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args);
 			Trace.WriteLine(message, "C1.FenleVel");
+=======
+namespace C1.FenleVel.Debug
+{
+	/// <summary>
+	/// Diagnostic output of the document engine, written to the debug listeners (debug builds only).
+	/// </summary>
+	internal static class DebugUtils
+	{
+		[System.Diagnostics.Conditional("DEBUG")]
+		public static void WriteLine(string format, params object[] args)
+		{
+			System.Diagnostics.Debug.WriteLine(string.Format(format, args));
+>>>>>>> main
 		}
 	}
 }

@@ -258,11 +258,13 @@ namespace C1.FenleVel
 			foreach (IndexEntry entry in entries)
 				sorted.Add(entry);
 			// A stable order: equal terms keep the order they were added in.
-			System.Collections.Generic.List<IndexEntry> original = new System.Collections.Generic.List<IndexEntry>(sorted);
+			System.Collections.Generic.Dictionary<IndexEntry, int> order = new System.Collections.Generic.Dictionary<IndexEntry, int>(sorted.Count);
+			for (int i = 0; i < sorted.Count; i++)
+				order[sorted[i]] = i;
 			sorted.Sort(delegate(IndexEntry x, IndexEntry y)
 			{
 				int result = string.Compare(x.Text, y.Text, StringComparison.CurrentCultureIgnoreCase);
-				return result != 0 ? result : original.IndexOf(x).CompareTo(original.IndexOf(y));
+				return result != 0 ? result : order[x].CompareTo(order[y]);
 			});
 			return sorted;
 		}
