@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Reflection = System.Reflection;
 using Xml = System.Xml;
+using Expression = C1.FenleVel.DataBinding.Expression;
 
 
 namespace C1.FenleVel

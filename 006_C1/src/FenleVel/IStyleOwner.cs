@@ -6,7 +6,8 @@ namespace C1.FenleVel
 	/// An object that owns a Style and resolves style property values for it, taking ambient
 	/// values from its ambient parent.
 	/// </summary>
-	internal interface IStyleOwner
+	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+	public interface IStyleOwner
 	{
 		/// <summary>Gets the style of the object.</summary>
 		Style Style { get; }
@@ -27,7 +28,8 @@ namespace C1.FenleVel
 	/// <summary>
 	/// An owner of links to dictionary items.
 	/// </summary>
-	internal interface IDictionaryItemLinkOwner
+	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+	public interface IDictionaryItemLinkOwner
 	{
 		/// <summary>Gets the dictionary the linked items are in.</summary>
 		Dictionary Dictionary { get; }

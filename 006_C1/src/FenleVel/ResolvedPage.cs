@@ -738,10 +738,10 @@ namespace C1.FenleVel
 				return 0;
 			}
 			SizeF size = GraphicsUtils.GetImageSize(image, rf.Document.ResolvedUnit, rf.Document.CreationDpi, rf.Document.CreationDpi);
-			// Width scales with the height asked for only when the style allows both growing and
-			// shrinking, keeping the image aspect ratio.
-			if ((bool)rf.RenderObject.Style.GetPropValue(StylePropEnum.CanGrow, rf) &&
-				(bool)rf.RenderObject.Style.GetPropValue(StylePropEnum.CanShrink, rf))
+			// Width scales with the height asked for only when the image keeps its aspect ratio
+			// and stretches vertically, as in ImageUtils.
+			if ((bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignKeepAspectRatio, rf) &&
+				(bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignStretchVert, rf))
 			{
 				size.Width *= (float)(height / size.Height);
 			}
@@ -756,10 +756,10 @@ namespace C1.FenleVel
 				return 0;
 			}
 			SizeF size = GraphicsUtils.GetImageSize(image, rf.Document.ResolvedUnit, rf.Document.CreationDpi, rf.Document.CreationDpi);
-			// Height scales with the given width only when growing and auto height are both
-			// allowed.
-			if ((bool)rf.RenderObject.Style.GetPropValue(StylePropEnum.CanGrow, rf) &&
-				(bool)rf.RenderObject.Style.GetPropValue(StylePropEnum.AutoHeight, rf))
+			// Height scales with the given width only when the image keeps its aspect ratio and
+			// stretches horizontally.
+			if ((bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignKeepAspectRatio, rf) &&
+				(bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignStretchHorz, rf))
 			{
 				size.Height *= (float)(width / size.Width);
 			}

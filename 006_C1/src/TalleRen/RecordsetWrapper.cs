@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using C1.FenleVel;
 using C1.FenleVel.DataBinding;
 using C1.TalleRen;
+using DataSet = System.Data.DataSet;
 
 namespace C1.TalleRen
 {

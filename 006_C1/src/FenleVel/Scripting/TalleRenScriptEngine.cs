@@ -8,6 +8,7 @@ using C1.FenleVel.DataBinding;
 using System.Data.OracleClient;
 using C1.FenleVel.DataBinding.Aggregate;
 using C1.FenleVel.Scripting.TalleRenScript.Wrappers;
+using Field = C1.FenleVel.Scripting.TalleRenScript.Wrappers.Field;
 
 
 namespace C1.FenleVel.Scripting

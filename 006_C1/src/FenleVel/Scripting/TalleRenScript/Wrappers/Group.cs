@@ -5,6 +5,8 @@ using System.Globalization;
 using C1.FenleVel.Import;
 using C1.TalleRen;
 using C1.FenleVel;
+using SortEnum = C1.TalleRen.SortEnum;
+using KeepTogetherEnum = C1.TalleRen.KeepTogetherEnum;
 
 namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 {
