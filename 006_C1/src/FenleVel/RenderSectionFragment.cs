@@ -100,7 +100,7 @@ namespace C1.FenleVel
 					double prevDistY = double.MaxValue;
 					foreach (RenderFieldFragment fto in fieldsWithAutoSize)
 					{
-						if (!ReferenceObject.ReferenceEquals(fto, field)) // optimization
+						if (!object.ReferenceEquals(fto, field)) // optimization
 						{
 							if (fto.RenderObject.CanGrow || fto.RenderObject.CanShrink)
 							{

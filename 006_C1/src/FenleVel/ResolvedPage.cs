@@ -738,8 +738,8 @@ namespace C1.FenleVel
 				return 0;
 			}
 			SizeF size = GraphicsUtils.GetImageSize(image, rf.Document.ResolvedUnit, rf.Document.CreationDpi, rf.Document.CreationDpi);
-			// Width scales with the height asked for only when the image align keeps the aspect
-			// ratio and stretches vertically (as ImageUtils does).
+			// Width scales with the height asked for only when the image keeps its aspect ratio
+			// and stretches vertically, as in ImageUtils.
 			if ((bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignKeepAspectRatio, rf) &&
 				(bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignStretchVert, rf))
 			{
@@ -756,8 +756,8 @@ namespace C1.FenleVel
 				return 0;
 			}
 			SizeF size = GraphicsUtils.GetImageSize(image, rf.Document.ResolvedUnit, rf.Document.CreationDpi, rf.Document.CreationDpi);
-			// Height scales with the given width only when the image align keeps the aspect ratio
-			// and stretches horizontally.
+			// Height scales with the given width only when the image keeps its aspect ratio and
+			// stretches horizontally.
 			if ((bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignKeepAspectRatio, rf) &&
 				(bool)rf.RenderObject.Style.GetPropValue(Style.c_propImageAlignStretchHorz, rf))
 			{
