@@ -599,7 +599,7 @@ namespace C1.C1Rtf
 		/// </returns>
 		public String ToRtfText()
 		{
-			_mainSection.BeforeWrite(this);
+			BeforeWrite();
 			return _mainSection.ToString();
 		}
 		/// <summary>

@@ -138,14 +138,14 @@ namespace C1.C1Rtf
 	}
 
 	/// <summary>
-	/// Standard page sizes in twips.
+	/// Standard page sizes in points.
 	/// </summary>
 	internal static class RtfPageSize
 	{
 		/// <summary>
 		/// A4, 210 x 297 mm.
 		/// </summary>
-		public static readonly SizeF A4 = new SizeF(11906, 16838);
+		public static readonly SizeF A4 = new SizeF(595.3f, 841.9f);
 	}
 
 	/// <summary>
@@ -166,9 +166,9 @@ namespace C1.C1Rtf
 
 	/// <summary>
 	/// Content that holds a sequence of RTF objects: a document, section, paragraph, header,
-	/// footer or hyperlink.
+	/// footer or hyperlink; it may itself stand in a content.
 	/// </summary>
-	internal interface IRtfContent : IEnumerable
+	internal interface IRtfContent : IEnumerable, IContent
 	{
 		RtfObject Current { get; }
 		int Count { get; }
@@ -176,7 +176,8 @@ namespace C1.C1Rtf
 	}
 
 	/// <summary>
-	/// Marks an object that may stand in a content.
+	/// Marks an object that may stand in a content (a section's or a cell's); what may stand at
+	/// document level or inside a paragraph is one.
 	/// </summary>
 	internal interface IContent
 	{
@@ -185,14 +186,14 @@ namespace C1.C1Rtf
 	/// <summary>
 	/// Marks an object that may stand inside a paragraph.
 	/// </summary>
-	internal interface IParagraphContent
+	internal interface IParagraphContent : IContent
 	{
 	}
 
 	/// <summary>
 	/// Marks an object that may stand at document (section) level.
 	/// </summary>
-	internal interface IDocumentContent
+	internal interface IDocumentContent : IContent
 	{
 	}
 

@@ -235,9 +235,9 @@ namespace C1.C1Rtf.Object
             if (Table.NestedLevel < 2)
                 Clear();
 
-            // Cell definition words all start with "cl"; the first other control word ends the
-            // definitions.
-            while (reader.Name.Length > 2 && reader.Name.Substring(0, 2) == "cl")
+            // Cell definition words all start with "cl", or are the cellx that ends a definition;
+            // the first other control word ends the definitions.
+            while (reader.Name.Length > 2 && reader.Name.Substring(0, 2) == "cl" || reader.Name == "cellx")
             {
                 bool exist = index < Count;
                 RtfCell cell = exist ? this[index] : new RtfCell(this);

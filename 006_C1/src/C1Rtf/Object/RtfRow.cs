@@ -436,7 +436,14 @@ namespace C1.C1Rtf.Object
                             case "irowband":
                                 break;
                             default:
-                                if (!(p != null && p.ReadAttribure(reader) || row.ReadAttribure(reader)))
+                                // A cell definition may also start with a word that has a number
+                                // (clwWidth, or a bare cellx).
+                                if (reader.Name.StartsWith("cl") || reader.Name == "cellx")
+                                {
+                                    _cells.Read(reader);
+                                    reader.Repeat();
+                                }
+                                else if (!(p != null && p.ReadAttribure(reader) || row.ReadAttribure(reader)))
                                     RtfInnerDocument.RtfFormat(reader);
                                 break;
                         }
