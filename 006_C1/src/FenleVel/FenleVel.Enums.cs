@@ -672,6 +672,29 @@ namespace C1.FenleVel
 	}
 
 	/// <summary>
+	/// The fields of DocumentInfo, as flags: the fields an export format can store.
+	/// </summary>
+	[Flags]
+	public enum DocumentInfoFields
+	{
+		None = 0,
+		Title = 0x0001,
+		Author = 0x0002,
+		Operator = 0x0004,
+		CreationTime = 0x0008,
+		RevisionTime = 0x0010,
+		Subject = 0x0020,
+		Producer = 0x0040,
+		Creator = 0x0080,
+		Company = 0x0100,
+		Keywords = 0x0200,
+		Manager = 0x0400,
+		Comment = 0x0800,
+		All = Title | Author | Operator | CreationTime | RevisionTime | Subject | Producer | Creator |
+			Company | Keywords | Manager | Comment,
+	}
+
+	/// <summary>
 	/// A resolved dimension of a fragment: its position and size, the position relative to the
 	/// parent, the extent of the children, the spacing, border, padding and corner radii, and the
 	/// auto size.

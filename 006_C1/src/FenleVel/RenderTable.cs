@@ -10,6 +10,7 @@ namespace C1.FenleVel
 	using System.Xml.Serialization;
 	using C1.FenleVel.Scripting;
 	using C1.FenleVel.Serialization;
+	using C1.FenleVel.DataBinding;
 
 	// RenderTable is a general purpose render table object. The table can contain
 	// an arbitrary number of rows (RenderTable.Rows) and columns (RenderTable.Cols).
@@ -827,7 +828,7 @@ namespace C1.FenleVel
 		{
 			public RenderTable Original,
 				Result;
-			public Vector.VectorList Rows,
+			public VectorList Rows,
 				Cols;
 			public int CurrentRow,
 				CurrentCol,
