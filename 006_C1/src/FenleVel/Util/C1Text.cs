@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Text;
 using C1.Util.Win;
 using Win32Defs = C1.Util.Win.Win32.Win32Defs;
-using Win32UnsafeNativeMethods = C1.Util.Win.Win32.Win32UnsafeNativeMethods;
 
 namespace C1.FenleVel.Util
 {

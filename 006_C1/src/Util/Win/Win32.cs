@@ -131,13 +131,12 @@ namespace C1.Util.Win
 		}
 
 		/// <summary>Rich edit stream formats.</summary>
-		[Flags]
-		internal enum SF
+		internal static class SF
 		{
-			TEXT = 0x0001,
-			RTF = 0x0002,
-			RTFNOOBJS = 0x0003,
-			SELECTION = 0x8000,
+			internal const uint TEXT = 0x0001;
+			internal const uint RTF = 0x0002;
+			internal const uint RTFNOOBJS = 0x0003;
+			internal const uint SELECTION = 0x8000;
 		}
 
 		/// <summary>Structured storage modes.</summary>
@@ -573,10 +572,10 @@ namespace C1.Util.Win
 		}
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
-		internal static extern bool GetTextExtentPoint32(IntPtr hdc, string text, int count, ref SIZE size);
+		internal static extern bool GetTextExtentPoint32(IntPtr hdc, string text, int count, ref Size size);
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
-		internal static extern unsafe bool GetTextExtentExPoint(IntPtr hdc, string text, int count, int maxExtent, int* fit, int* dx, ref SIZE size);
+		internal static extern unsafe bool GetTextExtentExPoint(IntPtr hdc, string text, int count, int maxExtent, int* fit, int* dx, ref Size size);
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
 		internal static extern unsafe bool ExtTextOut(IntPtr hdc, int x, int y, uint options, RECT* rect, string text, int count, int* dx);
