@@ -2260,6 +2260,11 @@ namespace C1.FenleVel
 			return Utils.Round(Utils.ConvertUnits(value, _resolvedUnit, UnitTypeEnum.Pixel, CreationDpi, destDpi));
 		}
 
+		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY)
+		{
+			return FromRU(value, destDpiX, destDpiY, false);
+		}
+
 		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY, bool truncate)
 		{
 			int left = FromRU(value.Left, destDpiX, truncate);

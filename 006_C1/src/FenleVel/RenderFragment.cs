@@ -213,7 +213,7 @@ namespace C1.FenleVel
         {
             if (colNo <= 0)
 			{
-                PageColumn column = DocumentPart.CurrentColumn;
+                PageAreaBase column = DocumentPart.CurrentColumn;
                 if (column == null)
                 {
                     Document.AddWarning(GenerateErrorEnum.ResolvingDimension, this, String.Format(Strings.RenderFragment.Errors.CurrentColumnIsNull, dim, length));

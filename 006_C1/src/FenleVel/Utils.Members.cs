@@ -71,6 +71,14 @@ namespace C1.FenleVel
       return (int)Math.Round((double)value, MidpointRounding.AwayFromZero);
     }
 
+    /// <summary>
+    /// Rounds each edge of the rectangle to the nearest integer.
+    /// </summary>
+    public static Rectangle Round(RectangleD value)
+    {
+      return value.ToRectangle();
+    }
+
     public static bool GetFlag(int flags, int flagMask)
     {
       return (flags & flagMask) != 0;
