@@ -131,13 +131,12 @@ namespace C1.Util.Win
 		}
 
 		/// <summary>Rich edit stream formats.</summary>
-		[Flags]
-		internal enum SF
+		internal static class SF
 		{
-			TEXT = 0x0001,
-			RTF = 0x0002,
-			RTFNOOBJS = 0x0003,
-			SELECTION = 0x8000,
+			internal const uint TEXT = 0x0001;
+			internal const uint RTF = 0x0002;
+			internal const uint RTFNOOBJS = 0x0003;
+			internal const uint SELECTION = 0x8000;
 		}
 
 		/// <summary>Structured storage modes.</summary>
