@@ -2280,6 +2280,11 @@ namespace C1.FenleVel
 			return new System.Drawing.Rectangle(left, top, width, height);
 		}
 
+		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY)
+		{
+			return FromRU(value, destDpiX, destDpiY, false);
+		}
+
 		public OffsetsI FromRU(OffsetsD value, float destDpiX, float destDpiY, bool truncate)
 		{
 			return new OffsetsI(FromRU(value.Left, destDpiX, truncate), FromRU(value.Top, destDpiY, truncate),
