@@ -3053,7 +3053,7 @@ namespace C1.FenleVel
 				// Children are cloned deeply and parented to this fragment; all other fields are
 				// shared, reference-type offsets included.
 				Children.Clear();
-				foreach (var item in source.Children)
+				foreach (RenderFragment item in source.Children)
 				{
 					var newItem = item.Clone();
 					newItem.ParentInt = this;
