@@ -827,7 +827,7 @@ namespace C1.FenleVel
 		{
 			public RenderTable Original,
 				Result;
-			public Vector.VectorList Rows,
+			public VectorList Rows,
 				Cols;
 			public int CurrentRow,
 				CurrentCol,
