@@ -499,7 +499,7 @@ namespace C1.FenleVel
 		/// is split and continues on the pages to the right. Returns the area and position of the
 		/// last part placed.
 		/// </summary>
-		private void PlaceHorz(RenderFragment rf, ref PageAreaBase pageArea, ref double x, double y)
+		private void PlaceHorz(RenderFragment rf, ref PageAreaBase pageArea, ref double x, double y, bool autoPos)
 		{
 			FragmentResolvedInfo ri = rf.RenderObject.ResolvedInfo;
 			SplitContext context = new SplitContext();
@@ -507,7 +507,7 @@ namespace C1.FenleVel
 			context.ResetSplit();
 			while (!_document.GenerationStopped)
 			{
-				double avail = pageArea.Bounds.Right - x;
+				double avail = GetLimitArea(pageArea, autoPos).Bounds.Right - x;
 				bool hardSplit = context.Splits != null && context.CurSplitIndex < context.Splits.Count;
 				if (!hardSplit && FC.LEQ(rf.Bounds.Width, avail))
 					break;
@@ -515,7 +515,7 @@ namespace C1.FenleVel
 				context.CurPageArea = pageArea;
 				context.CurLeft = x;
 				context.CurTop = y;
-				context.IsPageAreaEmpty = FC.LEQ(x, pageArea.Bounds.Left);
+				context.IsPageAreaEmpty = FC.LEQ(x, GetLimitArea(pageArea, autoPos).Bounds.Left);
 				context.GetSplitPos(ref pos, avail, FC);
 				SplitParams p;
 				if (!rf.FindSplitPos(false, pos, context, out p))
@@ -567,6 +567,8 @@ namespace C1.FenleVel
 		/// split, and the rest continues at the top of the next column or page. A fragment that
 		/// cannot be split there moves to the next column as a whole, or, in an empty column, is
 		/// placed as it is. Then the flow moves past the fragment and its page actions after run.
+		/// An object placed at a position of its own is bounded by the printable area of the page
+		/// and continues on the next page; it does not move the flow.
 		/// </summary>
 		internal void AcceptFragment(RenderFragment rf)
 		{
@@ -588,11 +590,12 @@ namespace C1.FenleVel
 			{
 				if (_document.GenerationStopped)
 					return;
-				double avail = pageArea.Bounds.Bottom - y;
+				PageAreaBase limitArea = GetLimitArea(pageArea, autoPos);
+				double avail = limitArea.Bounds.Bottom - y;
 				bool hardSplit = context.Splits != null && context.CurSplitIndex < context.Splits.Count;
 				if (!hardSplit && FC.LEQ(rf.Bounds.Height, avail))
 					break;
-				bool areaEmpty = FC.LEQ(y, pageArea.Bounds.Top);
+				bool areaEmpty = FC.LEQ(y, limitArea.Bounds.Top);
 				SplitPos pos = new SplitPos();
 				context.CurPageArea = pageArea;
 				context.CurLeft = x;
@@ -637,7 +640,7 @@ namespace C1.FenleVel
 				RenderFragment head = rf.Split(p);
 				PageAreaBase headArea = pageArea;
 				double headX = x;
-				PlaceHorz(head, ref headArea, ref headX, y);
+				PlaceHorz(head, ref headArea, ref headX, y, autoPos);
 				if (_document.GenerationStopped)
 					return;
 
@@ -650,7 +653,10 @@ namespace C1.FenleVel
 					DoPageActions(context.CurSplit.PageActions, pageArea, out next, out sizeChanged);
 				}
 				else
+				{
+					pageArea = GetLimitArea(pageArea, autoPos);
 					next = GetNextArea(pageArea);
+				}
 				if (next == null || _document.GenerationStopped)
 					return;
 				x = GetContinuationX(next, pageArea, x, autoPos);
@@ -662,7 +668,7 @@ namespace C1.FenleVel
 					ReresolveRest(rf, p);
 			}
 
-			PlaceHorz(rf, ref pageArea, ref x, y);
+			PlaceHorz(rf, ref pageArea, ref x, y, autoPos);
 			if (_document.GenerationStopped)
 				return;
 			ro.ResolvingFinished();
@@ -705,6 +711,7 @@ namespace C1.FenleVel
 		/// </summary>
 		private bool MoveToNextArea(ref PageAreaBase pageArea, ref double x, ref double y, bool autoPos)
 		{
+			pageArea = GetLimitArea(pageArea, autoPos);
 			PageAreaBase next = GetNextArea(pageArea);
 			if (next == null || _document.GenerationStopped)
 				return false;
@@ -714,6 +721,15 @@ namespace C1.FenleVel
 			if (autoPos && pageArea is PageColumn)
 				SetCurDocPoint(new DocPoint((PageColumn)pageArea, pageArea.Bounds.Left, y));
 			return true;
+		}
+
+		/// <summary>
+		/// Returns the area that bounds a fragment in pageArea: the area itself for an object of
+		/// the flow, the printable area of the page for an object placed at a position of its own.
+		/// </summary>
+		private static PageAreaBase GetLimitArea(PageAreaBase pageArea, bool autoPos)
+		{
+			return autoPos ? pageArea : pageArea.Page.ResolvedPage;
 		}
 
 		/// <summary>
