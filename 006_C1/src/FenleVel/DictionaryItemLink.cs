@@ -27,7 +27,7 @@ namespace C1.FenleVel
 		///<param name="owner">
 		///<p>An object of IDictionaryItemLinkOwner type, which holds the DictionaryImageLink object.</p>
 		///</param>
-		internal DictionaryImageLink(IDictionaryItemLinkOwner owner)
+		public DictionaryImageLink(IDictionaryItemLinkOwner owner)
 			: base(owner){ }
 
 		#region C1dSerilization
@@ -204,7 +204,7 @@ namespace C1.FenleVel
 		///<param name="owner">
 		///<p>An object of IDictionaryItemLinkOwner type, holding the DictionatyIconLink object.</p>
 		///</param>
-		internal DictionaryIconLink(IDictionaryItemLinkOwner owner)
+		public DictionaryIconLink(IDictionaryItemLinkOwner owner)
 			: base(owner){}
 
 		#region C1dSerilization
