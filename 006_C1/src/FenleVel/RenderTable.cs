@@ -10,6 +10,7 @@ namespace C1.FenleVel
 	using System.Xml.Serialization;
 	using C1.FenleVel.Scripting;
 	using C1.FenleVel.Serialization;
+	using C1.FenleVel.DataBinding;
 
 	// RenderTable is a general purpose render table object. The table can contain
 	// an arbitrary number of rows (RenderTable.Rows) and columns (RenderTable.Cols).
@@ -947,12 +948,12 @@ namespace C1.FenleVel
 				{
 					switch (aggregate.Running)
 					{
-						case DataBinding.RunningEnum.Group:
+						case RunningEnum.Group:
 							if (aggregate.DataBinding == dataBinding || dataBinding.IsParentFor(aggregate.DataBinding))
 								aggregate.ResetValue();
 							break;
 
-						case DataBinding.RunningEnum.Document:
+						case RunningEnum.Document:
 							foreach (RenderObject child in renderObjects)
 								if (child.ChildrenContainsAggregate(aggregate))
 									aggregate.ResetValue();
