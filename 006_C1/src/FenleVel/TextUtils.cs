@@ -353,7 +353,7 @@ namespace C1.FenleVel
     public static bool FindVertSplitPosContent(RenderFragment rf, SplitParams p)
     {
       IRenderTextFragment rText  = (IRenderTextFragment)rf;
-      ITextSplitParams    spl    = p;
+      ITextSplitParams    spl    = (ITextSplitParams)p;
 
       using (C1TextBase tb = rText.BuildC1Text(false))
       {
@@ -418,7 +418,7 @@ namespace C1.FenleVel
     public static bool FindHorzSplitPosContent(RenderFragment rf, SplitParams p)
     {
       IRenderTextFragment rText = (IRenderTextFragment)rf;
-      ITextSplitParams    spl   = p;
+      ITextSplitParams    spl   = (ITextSplitParams)p;
 
       using (C1TextBase tb = rText.BuildC1Text(false))
       {
@@ -496,7 +496,7 @@ namespace C1.FenleVel
         return;
       }
 
-      ITextSplitParams textParams = p;
+      ITextSplitParams textParams = (ITextSplitParams)p;
 
       newFrag.FirstCharIndex = frag.FirstCharIndex;
       // Length -1 means "to the end". When everything fits, the new fragment takes all of it and
@@ -532,7 +532,7 @@ namespace C1.FenleVel
         return;
       }
 
-      ITextSplitParams textParams = p;
+      ITextSplitParams textParams = (ITextSplitParams)p;
 
       newFrag.FirstCharIndex = frag.FirstCharIndex;
       newFrag.Length         = textParams.AllCharsFitted ? -1 : textParams.FittedCharCount;
