@@ -2260,6 +2260,11 @@ namespace C1.FenleVel
 			return Utils.Round(Utils.ConvertUnits(value, _resolvedUnit, UnitTypeEnum.Pixel, CreationDpi, destDpi));
 		}
 
+		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY)
+		{
+			return FromRU(value, destDpiX, destDpiY, false);
+		}
+
 		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY, bool truncate)
 		{
 			int left = FromRU(value.Left, destDpiX, truncate);
@@ -2279,11 +2284,6 @@ namespace C1.FenleVel
 			height = Math.Max(height, bottom - top);
 			width = Math.Max(width, right - left);
 			return new System.Drawing.Rectangle(left, top, width, height);
-		}
-
-		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY)
-		{
-			return FromRU(value, destDpiX, destDpiY, false);
 		}
 
 		public OffsetsI FromRU(OffsetsD value, float destDpiX, float destDpiY, bool truncate)
