@@ -222,7 +222,7 @@ namespace C1.FenleVel
 			c1Text.LinesDirection = IsLinesVertical ? C1TextBase.LinesDirectionEnum.LinesVert : C1TextBase.LinesDirectionEnum.LinesHorz;
 			// The first fragment of the object always starts a paragraph; later fragments do so
 			// only when flagged.
-			c1Text.IsNewParagraph = RenderObject.FirstFragment == null || ReferenceObject.ReferenceEquals(RenderObject.FirstFragment, this) || IsNewParagraph;
+			c1Text.IsNewParagraph = RenderObject.FirstFragment == null || object.ReferenceEquals(RenderObject.FirstFragment, this) || IsNewParagraph;
 			c1Text.TextIndent = _leftIndent;
 			// A fragment with an explicit length was cut by a split, so its last line is justified
 			// like an inner line.
