@@ -80,6 +80,14 @@ namespace C1.FenleVel
 			}
 		}
 
+		/// <summary>
+		/// An area keeps the state of its auto size while its children are laid out.
+		/// </summary>
+		internal override FragmentResolvedInfo CreateResolvedInfo()
+		{
+			return new AreaResolvedInfo();
+		}
+
 		internal override RenderFragment InternalBuildFragment()
 		{
 			RenderAreaFragment fragment = new RenderAreaFragment(this);

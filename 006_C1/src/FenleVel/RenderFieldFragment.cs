@@ -15,7 +15,7 @@ namespace C1.FenleVel
 	/// line instead of its content.
 	/// </summary>
 	[C1ClassSerialization(true)]
-	public class RenderFieldFragment : RenderFragment, IRenderTextFragment, IRichRenderTextFragment
+	public class RenderFieldFragment : RenderFragment, IRenderTextFragment, IRichRenderTextFragment, IAreaFragment
 	{
 		#region Constants and fields
 		/// <summary>
@@ -254,10 +254,22 @@ namespace C1.FenleVel
 				base.GetContentAutoSize(ref width, ref height);
 		}
 
+		/// <summary>
+		/// A field with children (a sub-report) sizes itself to them as an area does.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		protected internal override void CalcLength(RefDim dim)
+		{
+			AreaUtils.CalcLength(this, dim);
+		}
+
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected override void ResolveChildrenLayout(LengthBase width, LengthBase height)
 		{
-			base.ResolveChildrenLayout(width, height);
+			if (HasChildren)
+				AreaUtils.ResolveChildrenLayout(this, width, height);
+			else
+				base.ResolveChildrenLayout(width, height);
 			if (IsTextContent)
 				TextUtils.CheckTextPropsResolved(this);
 		}
@@ -482,6 +494,18 @@ namespace C1.FenleVel
 		void IRenderTextFragment.BaseSplitVertContent(RenderFragment newFragment, SplitParams p)
 		{
 			base.SplitVertContent(newFragment, p);
+		}
+		#endregion
+
+		#region IAreaFragment
+		void IAreaFragment.BaseCalcLength(RefDim dim)
+		{
+			base.CalcLength(dim);
+		}
+
+		void IAreaFragment.BaseResolveChildrenLayout(LengthBase width, LengthBase height)
+		{
+			base.ResolveChildrenLayout(width, height);
 		}
 		#endregion
 
