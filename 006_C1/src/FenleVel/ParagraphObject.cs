@@ -82,7 +82,6 @@ namespace C1.FenleVel
 		private C1Hyperlink _hyperlink;
 
 		private ParagraphObjectCollection _owner;
-		private ParagraphObject _original;
 		private CalculatedValuesHashtable _calculatedValues;
 
 		#region Constructors
@@ -304,15 +303,31 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Creates a copy of the item; the copy remembers the item as its original, from which it
-		/// takes style values overriding its own.
+		/// Creates a copy of the item.
 		/// </summary>
 		public ParagraphObject Clone()
 		{
 			ParagraphObject result = (ParagraphObject)Activator.CreateInstance(GetType(), true);
 			result.AssignFrom(this);
-			result._original = _original == null ? this : _original;
 			return result;
+		}
+
+		/// <summary>
+		/// Gets the item this item is a copy of: in a data bound copy of a paragraph, the item at
+		/// the same position in the content of the original paragraph; else null.
+		/// </summary>
+		private ParagraphObject GetOriginal()
+		{
+			RenderParagraph paragraph = Paragraph;
+			if (paragraph == null)
+				return null;
+			RenderParagraph originalParagraph = paragraph.Original as RenderParagraph;
+			if (originalParagraph == null || !originalParagraph.HasContent)
+				return null;
+			int index = _owner.IndexOf(this);
+			if (index < 0 || index >= originalParagraph.Content.Count)
+				return null;
+			return originalParagraph.Content[index];
 		}
 
 		object ICloneable.Clone()
@@ -351,13 +366,15 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// A copy takes the values (and expressions) of its original's style.
+		/// An item of a data bound copy takes the values (and expressions) of its original's
+		/// style, as render objects do.
 		/// </summary>
 		object IStyleOwner.GetProp(int propKey, IScriptContext context)
 		{
-			if (_original == null || _original._style == null)
+			ParagraphObject original = GetOriginal();
+			if (original == null || original._style == null)
 				return null;
-			return _original._style.InternalGetPropValue(propKey, context);
+			return original._style.InternalGetPropValue(propKey, context);
 		}
 
 		/// <summary>
