@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using C1.Util.Win;
-using GraphicsUtils = C1.Util.Win.Drawing;
+using GraphicsUtils = C1.FenleVel.GraphicsUtils;
 
 namespace C1.FenleVel
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Xml.Serialization;
-using C1.Win.C1RichText;
 using C1.FenleVel.Util;
 using GraphicsUtils = C1.FenleVel.GraphicsUtils;
 
