@@ -213,7 +213,11 @@ namespace C1.FenleVel
         {
             if (colNo <= 0)
 			{
+<<<<<<< ours
                 PageColumn column = DocumentPart.CurrentColumn as PageColumn;
+=======
+                PageAreaBase column = DocumentPart.CurrentColumn;
+>>>>>>> theirs
                 if (column == null)
                 {
                     Document.AddWarning(GenerateErrorEnum.ResolvingDimension, this, String.Format(Strings.RenderFragment.Errors.CurrentColumnIsNull, dim, length));
@@ -3053,7 +3057,7 @@ namespace C1.FenleVel
 				// Children are cloned deeply and parented to this fragment; all other fields are
 				// shared, reference-type offsets included.
 				Children.Clear();
-				foreach (var item in source.Children)
+				foreach (RenderFragment item in source.Children)
 				{
 					var newItem = item.Clone();
 					newItem.ParentInt = this;

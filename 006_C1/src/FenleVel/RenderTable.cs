@@ -948,12 +948,12 @@ namespace C1.FenleVel
 				{
 					switch (aggregate.Running)
 					{
-						case DataBinding.RunningEnum.Group:
+						case RunningEnum.Group:
 							if (aggregate.DataBinding == dataBinding || dataBinding.IsParentFor(aggregate.DataBinding))
 								aggregate.ResetValue();
 							break;
 
-						case DataBinding.RunningEnum.Document:
+						case RunningEnum.Document:
 							foreach (RenderObject child in renderObjects)
 								if (child.ChildrenContainsAggregate(aggregate))
 									aggregate.ResetValue();
