@@ -220,6 +220,17 @@ namespace C1.TalleRen
                 rf.HidePicture = (pictureScale == PictureScaleEnum.Hide);
         }
 
+        /// <summary>
+        /// Applies picture alignment and scaling to a style, using its image property keys.
+        /// </summary>
+        internal static void PicturePropsToImageAlign(PictureAlignEnum pictureAlign, PictureScaleEnum pictureScale, Style style)
+        {
+            PicturePropsToImageAlign(pictureAlign, pictureScale, style,
+                 Style.c_propImageAlignAlignHorz, Style.c_propImageAlignAlignVert,
+                 Style.c_propImageAlignStretchHorz, Style.c_propImageAlignStretchVert,
+                 Style.c_propImageAlignKeepAspectRatio, Style.c_propImageAlignTileHorz, Style.c_propImageAlignTileVert);
+        }
+
         internal static void PicturePropsToImageAlign(PictureAlignEnum pictureAlign, PictureScaleEnum pictureScale, Style style, int alignHorz, int alignVert, int stretchHorz, int stretchVert, int keepAspectRatio, int tileHorz, int tileVert)
         {
             // Convert old picture align enums:
