@@ -121,8 +121,12 @@ namespace C1.TalleRen
 				string value = FormatValue(p);
 				if (p._type == typeof(IList))
 					stmt = ReplaceName(stmt, "(" + p._name + ")", value, false);
-				stmt = ReplaceName(stmt, "[" + p._name + "]", value, false);
-				stmt = ReplaceName(stmt, p._name, value, true);
+				// where the statement names the parameter in brackets, a bare name is a column
+				string bracketed = "[" + p._name + "]";
+				if (stmt.IndexOf(bracketed, StringComparison.OrdinalIgnoreCase) > -1)
+					stmt = ReplaceName(stmt, bracketed, value, false);
+				else
+					stmt = ReplaceName(stmt, p._name, value, true);
 			}
 			return stmt;
 		}
