@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Reflection = System.Reflection;
 using Xml = System.Xml;
+using Expression = C1.FenleVel.DataBinding.Expression;
 
 
 namespace C1.FenleVel
@@ -2278,6 +2279,11 @@ namespace C1.FenleVel
 			height = Math.Max(height, bottom - top);
 			width = Math.Max(width, right - left);
 			return new System.Drawing.Rectangle(left, top, width, height);
+		}
+
+		public System.Drawing.Rectangle FromRU(RectangleD value, float destDpiX, float destDpiY)
+		{
+			return FromRU(value, destDpiX, destDpiY, false);
 		}
 
 		public OffsetsI FromRU(OffsetsD value, float destDpiX, float destDpiY, bool truncate)
