@@ -2492,7 +2492,7 @@ namespace C1.TalleRen
 			if (str != null && str.IndexOf("#\u0008Pages\u0008#") > -1)
 			{
 				if (export != null)
-					export.RenderField(this, Utils.Round(rect), str);
+					export.RenderField(this, rect.ToRectangle(), str);
 				FieldOverlay field = new FieldOverlay(this, str, layout._currPage, x, y);
 				layout._fieldOverlays.Add(field);
 				return rect.Height;
@@ -2504,7 +2504,7 @@ namespace C1.TalleRen
 			{
 				RenderLine(layout, rect, lineWidthTw);
 				if (export != null)
-					export.RenderField(this, Utils.Round(rect), string.Empty);
+					export.RenderField(this, rect.ToRectangle(), string.Empty);
 				return rect.Height;
 			}
 
@@ -2527,7 +2527,7 @@ namespace C1.TalleRen
 			if (img != null)
 			{
 				if (export != null)
-					export.RenderField(this, Utils.Round(rect), string.Empty, img);
+					export.RenderField(this, rect.ToRectangle(), string.Empty, img);
 				if (export == null || export.UsesImages())
 				{
 					RenderImage(layout, rect, img, lineWidthTw);
@@ -2556,7 +2556,7 @@ namespace C1.TalleRen
 				// buid new field without vertical/horizontal
 				// alignment
 				if (export != null)
-					export.RenderField(this, Utils.Round(rect), str);
+					export.RenderField(this, rect.ToRectangle(), str);
 				if (export == null || export.UsesImages())
 				{
 					RenderText(layout, rect, str, RTF && str.StartsWith("{\\rtf1"), lineWidthTw);
@@ -2741,7 +2741,7 @@ namespace C1.TalleRen
 					layout._pageBrkBottom = Math.Max(bounds.Bottom, layout._pageBrkBottom);
 
 					if (export != null)
-						export.RenderField(this, Utils.Round(bounds), str.Substring(startIndex));
+						export.RenderField(this, bounds.ToRectangle(), str.Substring(startIndex));
 					RenderText(layout, bounds, rtf, str, startIndex, -1, lineWidthTw);
 					return bounds.Bottom;
 				}
@@ -2778,7 +2778,7 @@ namespace C1.TalleRen
 						if (startIndex > -1 && len > -1 && startIndex + len <= str.Length)
 						{
 							string test = str.Substring(startIndex, len);
-							export.RenderField(this, Utils.Round(tempRect), test);
+							export.RenderField(this, tempRect.ToRectangle(), test);
 						}
 					}
 
