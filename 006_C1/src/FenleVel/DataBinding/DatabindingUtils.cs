@@ -205,11 +205,11 @@ namespace C1.FenleVel.DataBinding
 
     // create a new Dataset
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static DataSet CreateDataSet()
+		public static System.Data.DataSet CreateDataSet()
 		{
 			// The locale ends up as CurrentCulture, because the second assignment overrides the
 			// first.
-			DataSet ds = new DataSet();
+			System.Data.DataSet ds = new System.Data.DataSet();
 			// ensure we're reading the file in invariant mode to avoif problems with number and date formatting
 			ds.Locale = CultureInfo.InvariantCulture;
 
@@ -225,9 +225,9 @@ namespace C1.FenleVel.DataBinding
 
     // read the XML in the specified file into a Dataset
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static DataSet ReadXmlDataSet(string fileName)
+		public static System.Data.DataSet ReadXmlDataSet(string fileName)
 		{
-			DataSet ds = CreateDataSet();
+			System.Data.DataSet ds = CreateDataSet();
 
 			Stream stream = PrepareXml(fileName);
 			// Null means the file could not be filtered, so it is read unfiltered, and errors from
@@ -242,9 +242,9 @@ namespace C1.FenleVel.DataBinding
 
     // read a schema into a dataset
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static DataSet ReadXmlSchema(string fileName)
+		public static System.Data.DataSet ReadXmlSchema(string fileName)
 		{
-			DataSet ds = CreateDataSet();
+			System.Data.DataSet ds = CreateDataSet();
 
 			Stream stream = PrepareXml(fileName);
 			if (stream == null)

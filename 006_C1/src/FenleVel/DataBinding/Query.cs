@@ -68,11 +68,11 @@ namespace C1.FenleVel.DataBinding
 			switch (_commandType)
 			{
 				case CommandTypeEnum.Text:
-          res.CommandType = CommandType.Text;
+          res.CommandType = System.Data.CommandType.Text;
 					res.CommandText = CommandText;
 					break;
 				case CommandTypeEnum.TableDirect:
-          res.CommandType = CommandType.TableDirect;
+          res.CommandType = System.Data.CommandType.TableDirect;
 					res.CommandText = CommandText;
 					break;
 			}
@@ -101,7 +101,7 @@ namespace C1.FenleVel.DataBinding
 		}
 
 		// Load a Dataset from the underlying XML file
-		internal DataSet LoadDataSet(C1PrintDocument doc)
+		internal System.Data.DataSet LoadDataSet(C1PrintDocument doc)
 		{
 			// Only XML file sources load here. Any other provider gives null without a warning.
 			if (_dataSource.ConnectionProperties.DataProvider != DataProviderEnum.XmlFile)
@@ -110,7 +110,7 @@ namespace C1.FenleVel.DataBinding
 			// load XML
 			try
 			{
-				DataSet ds = DatabindingUtils.ReadXmlDataSet(_dataSource.ConnectionProperties.ConnectString);
+				System.Data.DataSet ds = DatabindingUtils.ReadXmlDataSet(_dataSource.ConnectionProperties.ConnectString);
 				return ds;
 			}
 			catch (Exception ex)
@@ -127,7 +127,7 @@ namespace C1.FenleVel.DataBinding
 		}
 
 		// Load a Datatable from the underlying XML file, it's used only for field initialization
-		internal DataTable LoadDataTable(C1PrintDocument doc, out DataSet ds)
+		internal DataTable LoadDataTable(C1PrintDocument doc, out System.Data.DataSet ds)
 		{
 
 			ds = LoadDataSet(doc);
@@ -153,7 +153,7 @@ namespace C1.FenleVel.DataBinding
 		internal DataTable LoadDataTable(C1PrintDocument doc)
 		{
 			// The data set is not disposed here, because the returned table still belongs to it.
-			DataSet ds;
+			System.Data.DataSet ds;
 			return LoadDataTable(doc, out ds);
 		}
 
@@ -166,7 +166,7 @@ namespace C1.FenleVel.DataBinding
     {
       if (_dataSource.ConnectionProperties.DataProvider == DataProviderEnum.XmlFile)
       {
-        DataSet ds;
+        System.Data.DataSet ds;
         DataTable tb = LoadDataTable(doc, out ds);
         try
         {

@@ -28,7 +28,7 @@ namespace C1.FenleVel.Design
 					// When the component is not a C1PrintDocument, the as cast passes null here.
 					_actionLists.Add(new DocumentViewersActionList(Component as C1PrintDocument));
 					_actionLists.Add(new LocalizeActionList(Component, this));
-					_actionLists.Add(new Util.Design.C1AboutActionList(Component, Component));
+					_actionLists.Add(new C1.Util.Design.C1AboutActionList(Component, Component));
 				}
 				return _actionLists;
 			}

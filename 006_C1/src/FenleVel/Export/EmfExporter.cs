@@ -38,14 +38,14 @@ namespace C1.FenleVel.Export
 				{
 					// Written from the range, so it matches the number of pages only if every page
 					// in the range is processed.
-					C1.FenleVel.Export.Utils.WriteInt(OutputStream, this.Range.PageCount);
+					ExportUtil.WriteInt(OutputStream, this.Range.PageCount);
 				}
 				
 				//prepare each page in memory
 				Byte[] pageData = GraphicsUtils.WriteMetafileToMemory(pageImage);
 
 				//write out the page data stream length, so reader can reconstitute it.
-				C1.FenleVel.Export.Utils.WriteInt(OutputStream, pageData.Length);
+				ExportUtil.WriteInt(OutputStream, pageData.Length);
 							
 				//write out the stream, length prefixed
 				OutputStream.Write((byte[])pageData, 0, pageData.Length);

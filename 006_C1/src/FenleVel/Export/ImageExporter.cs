@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using C1.FenleVel.Export.Strings;
+using C1.FenleVel;
 
 namespace C1.FenleVel.Export
 {

@@ -8,26 +8,6 @@ using System.CodeDom;
 
 namespace C1.FenleVel.Scripting
 {
-	#region Strings class
-
-	static partial class Strings
-	{
-		public static class ScriptingOptions
-		{
-			public static class Errors
-			{
-				public static string InvalidLanguage
-				{
-					get
-					{
-						return Utils.GetString("ScriptingOptions.Errors.InvalidLanguage");
-					}
-				}
-			}
-		}
-	}
-	#endregion
-
 	#region ScriptingOptions
 
 	/// <summary>

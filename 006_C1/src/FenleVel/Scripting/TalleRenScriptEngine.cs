@@ -6,8 +6,9 @@ using System.Drawing.Drawing2D;
 using System.Data.Common;
 using C1.FenleVel.DataBinding;
 using System.Data.OracleClient;
-using C1.FenleVel.DataBinding.Aggregate;
+using static C1.FenleVel.DataBinding.Aggregate;
 using C1.FenleVel.Scripting.TalleRenScript.Wrappers;
+using Field = C1.FenleVel.Scripting.TalleRenScript.Wrappers.Field;
 
 
 namespace C1.FenleVel.Scripting

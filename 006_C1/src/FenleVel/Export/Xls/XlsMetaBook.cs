@@ -372,6 +372,19 @@ namespace C1.FenleVel.Export.Xls
 		/// <param name="path">Path to new file. (Extension entry is not required.)</param>
 		public void Save(string path)
 		{
+			Save(path, null, false);
+		}
+
+		/// <summary>
+		/// Save book to a stream, as .xlsx when <paramref name="openXml"/> is set, else as .xls.
+		/// </summary>
+		internal void Save(Stream stream, bool openXml)
+		{
+			Save(null, stream, openXml);
+		}
+
+		private void Save(string path, Stream stream, bool openXml)
+		{
 			if (_book == null) return;	// book was closed
 
 			// apply hyperlinks to created book
@@ -405,7 +418,10 @@ namespace C1.FenleVel.Export.Xls
 				sheet[row, col].Hyperlink = local;
 			}
 
-			_book.Save(path);
+			if (stream != null)
+				_book.Save(stream, openXml ? C1.C1Excel.FileFormat.OpenXml : C1.C1Excel.FileFormat.Biff8);
+			else
+				_book.Save(path);
 
 			// release cached objects
 			_book = null;

@@ -1,5 +1,5 @@
 using System;
-using C1.Win.FenleVel;
+using C1.FenleVel;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Drawing;

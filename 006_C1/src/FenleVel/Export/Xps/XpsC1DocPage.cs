@@ -181,7 +181,7 @@ namespace C1.FenleVel.Export.Xps
       {
         FragmentRectangles fr = null;
         RenderFragment rf = fragments[f];
-        if (rf.RenderObject.Visibility == RenderObject.VisibilityEnum.Visible)
+        if (rf.RenderObject.Visibility == VisibilityEnum.Visible)
         {
           fr = new FragmentRectangles(rf, XpsDpi);
           if (!parentClip.IsEmpty)
@@ -202,7 +202,7 @@ namespace C1.FenleVel.Export.Xps
       for (int f = 0; f < fragments.Count; f++)
       {
         RenderFragment rf = fragments[f];
-        if (rf.RenderObject.Visibility == RenderObject.VisibilityEnum.Visible)
+        if (rf.RenderObject.Visibility == VisibilityEnum.Visible)
         {
           XpsRenderFragmentWriter fw = XpsRenderFragmentWriter.CreateFragmentWriter(rf, _xc1mw);
 

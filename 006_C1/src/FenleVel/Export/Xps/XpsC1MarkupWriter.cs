@@ -150,7 +150,7 @@ namespace C1.FenleVel.Export.Xps
 			// A clip is only needed when it is round or differs from the drawing rectangle. An
 			// empty clip never clips.
 			bool needClip = !clip.IsEmpty && (!clip.Rectangle.Equals(draw) || clip.IsRound);
-			Color color = (Color)style.GetPropValue(StyleAttrEnum.BackColor, context);
+			Color color = (Color)style.GetPropValue(Style.c_propBackColor, context);
 			// A back color takes priority over a back brush; the brush is only looked at when the
 			// color is empty.
 			if (!GraphicsUtils.IsColorEmpty(color))
@@ -170,7 +170,7 @@ namespace C1.FenleVel.Export.Xps
 			}
 			else
 			{
-				object brushObj = style.GetPropValue(StyleAttrEnum.BackBrush, context);
+				object brushObj = style.GetPropValue(Style.c_propBrush, context);
 				if (brushObj != null)
 				{
 					using (Brush brush = Utils.FromWpfBrush((System.Windows.Media.Brush)brushObj))
@@ -206,7 +206,7 @@ namespace C1.FenleVel.Export.Xps
 					}
 				}
 			}
-			DictionaryImageLink link = (DictionaryImageLink)style.GetPropValue(StyleAttrEnum.BackgroundImage, context);
+			DictionaryImageLink link = (DictionaryImageLink)style.GetPropValue(Style.c_propBackgroundImage, context);
 			if (link != null && link.Image != null)
 			{
 				if (needClip)
@@ -365,7 +365,7 @@ namespace C1.FenleVel.Export.Xps
 
 									WriteGlyphs(fragStr, fragWidths, ffi.XpsFont, ffi.XpsFontBold, ffi.XpsFontItalic, sizeInPixels,
 										fontRef.Font.Bold, fontRef.Font.Italic, fontRef.Font.Underline, fontRef.Font.Strikeout, ffi.FontInfo,
-										fragAscent, rcFragDev.TopLeft, rcFragDev.Width, angle, (Color)lfr.Item.Style.GetPropValue(StyleAttrEnum.ForeColor, rf),
+										fragAscent, rcFragDev.TopLeft, rcFragDev.Width, angle, (Color)lfr.Item.Style.GetPropValue(Style.c_propTextColor, rf),
 										li);
 								}
 							}
@@ -530,22 +530,22 @@ namespace C1.FenleVel.Export.Xps
 		{
 			switch (style_prop)
 			{
-				case StyleAttrEnum.BorderLeft:
+				case Style.c_propBorderLeft:
 					// Inner edges of a split fragment get no border when the render object's split
 					// mode is None.
-					if (!rf.LeftEdge && rf.RenderObject.BordersSplitHorzMode == BordersSplitModeEnum.None)
+					if (!rf.LeftEdge && rf.RenderObject.BordersSplitHorzMode == BordersSplitMode.None)
 						return LineDef.Empty;
 					break;
-				case StyleAttrEnum.BorderTop:
-					if (!rf.TopEdge && rf.RenderObject.BordersSplitVertMode == BordersSplitModeEnum.None)
+				case Style.c_propBorderTop:
+					if (!rf.TopEdge && rf.RenderObject.BordersSplitVertMode == BordersSplitMode.None)
 						return LineDef.Empty;
 					break;
-				case StyleAttrEnum.BorderRight:
-					if (!rf.RightEdge && rf.RenderObject.BordersSplitHorzMode == BordersSplitModeEnum.None)
+				case Style.c_propBorderRight:
+					if (!rf.RightEdge && rf.RenderObject.BordersSplitHorzMode == BordersSplitMode.None)
 						return LineDef.Empty;
 					break;
-				case StyleAttrEnum.BorderBottom:
-					if (!rf.BottomEdge && rf.RenderObject.BordersSplitVertMode == BordersSplitModeEnum.None)
+				case Style.c_propBorderBottom:
+					if (!rf.BottomEdge && rf.RenderObject.BordersSplitVertMode == BordersSplitMode.None)
 						return LineDef.Empty;
 					break;
 				default:
@@ -596,13 +596,13 @@ namespace C1.FenleVel.Export.Xps
 		public void WriteC1Borders(RenderFragment rf, Rectangle bounds, OffsetsI borders)
 		{
 			Style s = rf.RenderObject.Style;
-			LineDef bl = _getBorder(rf, StyleAttrEnum.BorderLeft),
-				bt = _getBorder(rf, StyleAttrEnum.BorderTop),
-				br = _getBorder(rf, StyleAttrEnum.BorderRight),
-				bb = _getBorder(rf, StyleAttrEnum.BorderBottom);
+			LineDef bl = _getBorder(rf, Style.c_propBorderLeft),
+				bt = _getBorder(rf, Style.c_propBorderTop),
+				br = _getBorder(rf, Style.c_propBorderRight),
+				bb = _getBorder(rf, Style.c_propBorderBottom);
 
 			// Any non-solid dash style sends all four borders through FallbackWrite as a picture.
-			if (bl.DashStyle != DashStyleEnum.Solid || bt.DashStyle != DashStyleEnum.Solid || br.DashStyle != DashStyleEnum.Solid || bb.DashStyle != DashStyleEnum.Solid)
+			if (bl.DashStyle != System.Drawing.Drawing2D.DashStyle.Solid || bt.DashStyle != System.Drawing.Drawing2D.DashStyle.Solid || br.DashStyle != System.Drawing.Drawing2D.DashStyle.Solid || bb.DashStyle != System.Drawing.Drawing2D.DashStyle.Solid)
 			{
 				FallbackWrite(bounds, Rectangle.Empty, BordersPainter, new BordersPainterCookie(rf, bounds, borders), null);
 			}

@@ -107,7 +107,7 @@ namespace C1.FenleVel.Export.Xps
         {
             // A background that is not a DictionaryImageLink makes this cast throw an
             // InvalidCastException. A null value means the style has no background image.
-            DictionaryImageLink imageLink = (DictionaryImageLink)style.GetPropValue((int)StyleDef.BackgroundImage, context);
+            DictionaryImageLink imageLink = (DictionaryImageLink)style.GetPropValue(Style.c_propBackgroundImage, context);
             if (imageLink != null)
             {
                 _addImage(imageLink.Image, imageLink.ItemName, pageIndex);

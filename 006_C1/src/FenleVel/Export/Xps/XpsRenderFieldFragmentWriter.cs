@@ -21,7 +21,7 @@ namespace C1.FenleVel.Export.Xps
 			}
 			// The line width is converted to whole pixels at XPS DPI; a width that rounds to 0
 			// counts as no line.
-			int thickness = _xc1mw.Document.FromRU(_xc1mw.Document.GetLengthAbsValue(slantLine.Width.AsUnit, _rf.RenderObject.Style, _rf), _xc1mw.XpsC1DocPage.XpsDpi, false);
+			int thickness = _xc1mw.Document.FromRU(_xc1mw.Document.GetLengthAbsValue((LengthAbs)slantLine.Width.AsUnit, _rf.RenderObject.Style, _rf), _xc1mw.XpsC1DocPage.XpsDpi, false);
 			if (thickness == 0)
 			{
 				return false;

@@ -96,7 +96,7 @@ namespace C1.FenleVel.Scripting.NetScript
 		/// whose fields differ in count, order or name gets its own object, because field positions
 		/// are fixed when the object is created.
 		/// </summary>
-		protected override ScriptObjectBase FindScriptObject(C1.FenleVel.DataBinding.IDBDataHandler context, string script)
+		protected override ScriptManagerBase<DataBinding.IDBDataHandler>.ScriptObjectBase FindScriptObject(C1.FenleVel.DataBinding.IDBDataHandler context, string script)
 		{
 			ScriptingOptions scriptingOptions = context.Document.ScriptingOptions;
 			DataBinding.DataSet dataSet = context.DataSet;

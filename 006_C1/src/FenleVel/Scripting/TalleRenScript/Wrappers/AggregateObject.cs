@@ -1,8 +1,9 @@
 using C1.FenleVel.DataBinding;
-using C1.FenleVel.DataBinding.Aggregate;
+using static C1.FenleVel.DataBinding.Aggregate;
 using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using C1.TalleRen.Util.ScriptEngine;
+using Expression = C1.TalleRen.Util.ScriptEngine.Expression;
 
 namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 {

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Drawing.Printing;
 using C1.TalleRen;
 using C1.FenleVel;
+using C1.FenleVel.Import;
 
 namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 {

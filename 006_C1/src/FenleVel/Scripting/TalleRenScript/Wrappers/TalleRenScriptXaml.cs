@@ -73,7 +73,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers {
 		public bool Visible {
 			get { return _renderField.Visibility == VisibilityEnum.Visible; }
 			set {
-				// The field itself uses Hidden, but the rendered fragment uses None when hidden.
+				// The field itself uses Hidden, but the rendered fragment uses Collapse when hidden.
 				_renderField.Visibility = value ?
 					VisibilityEnum.Visible : VisibilityEnum.Hidden;
 				RenderField rf2 = AdditionalField;
@@ -81,7 +81,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers {
 					rf2.Visibility = _renderField.Visibility;
 				if (_renderFragment != null)
 					_renderFragment.RenderObject.Visibility = value ?
-						VisibilityEnum.Visible : VisibilityEnum.None;
+						VisibilityEnum.Visible : VisibilityEnum.Collapse;
 			}
 		}
 		public object Tag { get { return _renderField.UserData; } set { _renderField.UserData = value; RenderField rf2 = AdditionalField; if (rf2 != null) rf2.UserData = value; } }

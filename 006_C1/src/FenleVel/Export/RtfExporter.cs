@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using C1.C1Rtf;
+
+namespace C1.FenleVel.Export
+{
+	/// <summary>
+	/// Exports a document to Rich Text Format (.rtf) or, when
+	/// <see cref="ComplexExporter.OpenXmlDocument"/> is set, to Microsoft Word Open XML (.docx).
+	/// Each page image is replayed into a <see cref="C1RtfDocument"/>: on a drawing canvas, whose
+	/// shapes and text boxes Word can edit, or else as one picture per page.
+	/// </summary>
+	public class RtfExporter : ComplexExporter
+	{
+		#region ** fields
+		private bool? _useDrawingCanvas = null;
+		private C1RtfDocument _rtf;
+		#endregion
+
+		#region ** object model
+
+		/// <summary>
+		/// Gets or sets whether page content is written as shapes on a drawing canvas. Paginated
+		/// output always uses canvases.
+		/// </summary>
+		public bool UseDrawingCanvas
+		{
+			get { return Paginated || (_useDrawingCanvas.HasValue ? _useDrawingCanvas.Value : false); }
+			set { _useDrawingCanvas = value; }
+		}
+
+		public override ExportProvider ExportProvider
+		{
+			get { return OpenXmlDocument ? (ExportProvider)ExportProviders.DocxExportProvider : ExportProviders.RtfExportProvider; }
+		}
+
+		#endregion
+
+		#region ** implementation
+
+		internal override UnitTypeEnum UnitType
+		{
+			get { return UnitTypeEnum.Point; }
+		}
+
+		protected override void CopyPropertiesToOptionsForm(ExportOptionsFormBase f)
+		{
+			base.CopyPropertiesToOptionsForm(f);
+			((RtfOptionsForm)f).UseDrawingCanvas = UseDrawingCanvas;
+		}
+
+		protected override void CopyPropertiesFromOptionsForm(ExportOptionsFormBase f)
+		{
+			base.CopyPropertiesFromOptionsForm(f);
+			UseDrawingCanvas = ((RtfOptionsForm)f).UseDrawingCanvas;
+		}
+
+		protected override void InternalExport()
+		{
+			_rtf = new C1RtfDocument();
+			try
+			{
+				if (DocumentInfo != null && !string.IsNullOrEmpty(DocumentInfo.Creator))
+					_rtf.Creator = DocumentInfo.Creator;
+
+				PageIndex = 0;
+				EnumeratePages();
+
+				if (OutputStream != null)
+				{
+					if (OpenXmlDocument)
+					{
+						// The Open XML writer packs its parts into a file; the file is then copied
+						// to the stream.
+						string tempFile = Path.GetTempFileName();
+						try
+						{
+							_rtf.SaveToOpenXml(tempFile);
+							using (FileStream fs = new FileStream(tempFile, FileMode.Open, FileAccess.Read))
+								Utils.CopyStream(fs, OutputStream);
+						}
+						finally
+						{
+							File.Delete(tempFile);
+						}
+					}
+					else
+					{
+						_rtf.SaveToRtf(OutputStream);
+					}
+				}
+				else
+				{
+					if (OpenXmlDocument)
+						_rtf.SaveToOpenXml(OutputFileName);
+					else
+						using (FileStream fs = new FileStream(OutputFileName, FileMode.Create, FileAccess.Write))
+							_rtf.SaveToRtf(fs);
+					OutputFiles.Add(OutputFileName);
+				}
+			}
+			finally
+			{
+				_rtf = null;
+			}
+		}
+
+		protected override void ProcessPage(Metafile pageImage, C1MetafileInfo metafileInfo, int pageNo, bool firstPage)
+		{
+			if (!firstPage)
+				_rtf.PageBreak();
+
+			// The page size, in hundredths of an inch, comes from the page image, which already
+			// holds the page margins.
+			MetafileHeader mh = pageImage.GetMetafileHeader();
+			SizeF pageSize = new SizeF(mh.Bounds.Width * 100f / mh.DpiX, mh.Bounds.Height * 100f / mh.DpiY);
+			_rtf.SetPageSettings(pageSize, new Margins(0, 0, 0, 0));
+
+			// Each page gets a bookmark, the target of links to that page.
+			_rtf.AddBookmark(GetNewPageBookmark(pageNo, PageIndex));
+			if (UseDrawingCanvas)
+				_rtf.DrawMetafile(pageImage);
+			else
+				_rtf.AddPicture(pageImage);
+			PageIndex++;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.Globalization;
+using C1.FenleVel.Export.Xls;
+
+namespace C1.FenleVel.Export
+{
+	/// <summary>
+	/// Exports a document to a Microsoft Excel workbook (.xls, or .xlsx when
+	/// <see cref="ComplexExporter.OpenXmlDocument"/> is set). Each page image is replayed into an
+	/// <see cref="XlsMetaBook"/>, which turns its text and lines into cells, styles and borders.
+	/// </summary>
+	public class XlsExporter : ComplexExporter
+	{
+		#region ** fields
+		private XlsBookContentEnum _bookContent = XlsBookContentEnum.Auto;
+		private float _fontScaling = -1;
+		private int _tolerance = 4;
+		private bool _pagePerSheet = true;
+		private XlsMetaBook _book;
+		#endregion
+
+		#region ** object model
+
+		/// <summary>
+		/// Gets or sets how the page content is laid out in the sheet: as text, as a table, or
+		/// chosen from the content.
+		/// </summary>
+		public XlsBookContentEnum BookContent
+		{
+			get { return _bookContent; }
+			set { _bookContent = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets the font size offset, in points (-3.5 to 2.5), applied to cell fonts.
+		/// </summary>
+		public float FontScaling
+		{
+			get { return _fontScaling; }
+			set
+			{
+				if (value < -3.5f || value > 2.5f)
+					throw new ArgumentOutOfRangeException("value");
+				_fontScaling = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the distance, in points, within which edges of text and lines are taken as
+		/// one column or row edge.
+		/// </summary>
+		public int Tolerance
+		{
+			get { return _tolerance; }
+			set { _tolerance = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets whether each page goes to its own sheet; meaningful for paginated output
+		/// only, otherwise all pages are placed one below another on one sheet.
+		/// </summary>
+		public bool PagePerSheet
+		{
+			get { return Paginated && _pagePerSheet; }
+			set { _pagePerSheet = value; }
+		}
+
+		public override ExportProvider ExportProvider
+		{
+			get { return OpenXmlDocument ? (ExportProvider)ExportProviders.XlsxExportProvider : ExportProviders.XlsExportProvider; }
+		}
+
+		#endregion
+
+		#region ** implementation
+
+		internal override UnitTypeEnum UnitType
+		{
+			get { return UnitTypeEnum.Point; }
+		}
+
+		protected override void CopyPropertiesToOptionsForm(ExportOptionsFormBase f)
+		{
+			base.CopyPropertiesToOptionsForm(f);
+			XlsOptionsForm xf = (XlsOptionsForm)f;
+			xf.BookContent = BookContent;
+			xf.FontScaling = FontScaling;
+			xf.Tolerance = Tolerance;
+			xf.PagePerSheet = PagePerSheet;
+		}
+
+		protected override void CopyPropertiesFromOptionsForm(ExportOptionsFormBase f)
+		{
+			base.CopyPropertiesFromOptionsForm(f);
+			XlsOptionsForm xf = (XlsOptionsForm)f;
+			BookContent = xf.BookContent;
+			FontScaling = xf.FontScaling;
+			Tolerance = xf.Tolerance;
+			PagePerSheet = xf.PagePerSheet;
+		}
+
+		protected override void InternalExport()
+		{
+			_book = new XlsMetaBook();
+			try
+			{
+				_book.BookContent = BookContent;
+				_book.FontScale = FontScaling;
+				_book.Tolerance = Tolerance;
+				_book.OnePagePerSheet = PagePerSheet;
+				_book.DetectDataType = true;
+				// The page images already hold the page margins.
+				_book.UseMargins = false;
+				if (DocumentInfo != null && !string.IsNullOrEmpty(DocumentInfo.Author))
+					_book.Author = DocumentInfo.Author;
+
+				PageIndex = 0;
+				EnumeratePages();
+				_book.Create();
+
+				if (OutputStream != null)
+				{
+					_book.Save(OutputStream, OpenXmlDocument);
+				}
+				else
+				{
+					_book.Save(OutputFileName);
+					OutputFiles.Add(OutputFileName);
+				}
+			}
+			finally
+			{
+				_book = null;
+			}
+		}
+
+		protected override void ProcessPage(Metafile pageImage, C1MetafileInfo metafileInfo, int pageNo, bool firstPage)
+		{
+			if (!firstPage)
+			{
+				// A sheet is built from its own page before PageBreak clears the collected
+				// fields; on a single sheet everything is built once at the end.
+				if (_book.OnePagePerSheet)
+					_book.Create();
+				_book.PageBreak();
+			}
+
+			// The page size, in hundredths of an inch, comes from the page image itself.
+			MetafileHeader mh = pageImage.GetMetafileHeader();
+			int width = (int)Math.Round(mh.Bounds.Width * 100f / mh.DpiX);
+			int height = (int)Math.Round(mh.Bounds.Height * 100f / mh.DpiY);
+			PageSettings ps = new PageSettings();
+			ps.PaperSize = new PaperSize("Custom", width, height);
+			ps.Margins = new Margins(0, 0, 0, 0);
+			_book.SetPageSettings(ps);
+
+			_book.DrawMetafile(pageImage);
+			PageIndex++;
+		}
+
+		/// <summary>
+		/// Brings a cell text to the invariant form that <see cref="XlsMetaBook"/> matches
+		/// against: numbers with "." as decimal separator, "-" and "%" signs and no group
+		/// separators; dates as M/d/yyyy (with H:m:s when there is a time part). Text that is not
+		/// of the type is returned trimmed.
+		/// </summary>
+		internal static string ToText(string text, Type type)
+		{
+			if (text == null)
+				return string.Empty;
+			text = text.Trim();
+			if (text.Length == 0)
+				return text;
+
+			NumberFormatInfo nfi = NumberFormatInfo.CurrentInfo;
+			if (type == typeof(double))
+			{
+				StringBuilder sb = new StringBuilder(text);
+				if (nfi.NumberGroupSeparator.Trim().Length > 0)
+					sb.Replace(nfi.NumberGroupSeparator, string.Empty);
+				if (nfi.CurrencyGroupSeparator.Trim().Length > 0 && nfi.CurrencyGroupSeparator != nfi.NumberGroupSeparator)
+					sb.Replace(nfi.CurrencyGroupSeparator, string.Empty);
+				sb.Replace("\u00A0", string.Empty).Replace(" ", string.Empty);
+				if (nfi.NumberDecimalSeparator != NumberFormatInfo.InvariantInfo.NumberDecimalSeparator)
+					sb.Replace(nfi.NumberDecimalSeparator, NumberFormatInfo.InvariantInfo.NumberDecimalSeparator);
+				if (nfi.NegativeSign != "-")
+					sb.Replace(nfi.NegativeSign, "-");
+				if (nfi.PercentSymbol != "%")
+					sb.Replace(nfi.PercentSymbol, "%");
+				return sb.ToString();
+			}
+			if (type == typeof(DateTime))
+			{
+				DateTime dt;
+				if (DateTime.TryParse(text, DateTimeFormatInfo.CurrentInfo, DateTimeStyles.AllowWhiteSpaces, out dt))
+				{
+					string fmt = dt.TimeOfDay == TimeSpan.Zero ? "M/d/yyyy" : "M/d/yyyy H:m:s";
+					return dt.ToString(fmt, CultureInfo.InvariantCulture);
+				}
+				return text;
+			}
+			return text;
+		}
+
+		/// <summary>
+		/// Builds the Excel number format for currency values of the given culture, with the
+		/// culture's symbol placement and digits, and negative amounts in red, e.g.
+		/// <c>"$"#,##0.00;[Red]-"$"#,##0.00</c>.
+		/// </summary>
+		internal static string GetCurrencyFormat(NumberFormatInfo nfi)
+		{
+			string number = "#,##0";
+			if (nfi.CurrencyDecimalDigits > 0)
+				number += "." + new string('0', nfi.CurrencyDecimalDigits);
+			string symbol = "\"" + nfi.CurrencySymbol.Replace("\"", "\"\"") + "\"";
+			string positive;
+			switch (nfi.CurrencyPositivePattern)
+			{
+				case 1:
+					positive = number + symbol;
+					break;
+				case 2:
+					positive = symbol + " " + number;
+					break;
+				case 3:
+					positive = number + " " + symbol;
+					break;
+				default:
+					positive = symbol + number;
+					break;
+			}
+			return positive + ";[Red]-" + positive;
+		}
+
+		#endregion
+	}
+}
