@@ -1,0 +1,61 @@
+using System;
+using System.Data;
+using System.IO;
+using C1.FenleVel.DataBinding;
+using Xunit;
+
+namespace C1.Tests
+{
+	public class DataBindingTests
+	{
+		[Fact]
+		public void XmlDataFileIsReadWithoutItsXhtmlParts()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(file,
+					"<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
+					"<Products>\n" +
+					"  <Product><Name>Tea</Name><Price>1.5</Price></Product>\n" +
+					"  <Product><Name>Coffee</Name><Price>2.25</Price>" +
+					"<Note xmlns=\"http://www.w3.org/1999/xhtml\"><b>strong</b></Note></Product>\n" +
+					"</Products>\n");
+
+				DataSet ds = DatabindingUtils.ReadXmlDataSet(file);
+
+				DataTable t = ds.Tables["Product"];
+				Assert.Equal(2, t.Rows.Count);
+				Assert.Equal("Coffee", t.Rows[1]["Name"]);
+				Assert.Equal("2.25", t.Rows[1]["Price"]);
+				// The XHTML element and its content are dropped before the data set reads the file.
+				Assert.Null(ds.Tables["Note"]);
+				Assert.False(ds.EnforceConstraints);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void MissingFieldGivesNullAndNullFieldGivesDBNull()
+		{
+			DataTable t = new DataTable();
+			t.Columns.Add("Name", typeof(string));
+			t.Rows.Add(DBNull.Value);
+
+			Assert.Null(DatabindingUtils.GetFieldValue(t.Rows[0], "Price"));
+			Assert.Equal(DBNull.Value, DatabindingUtils.GetFieldValue(t.Rows[0], "Name"));
+			Assert.True(DatabindingUtils.IsNull(DatabindingUtils.GetFieldValue(t.DefaultView[0], "Price")));
+		}
+
+		[Fact]
+		public void StringWithoutTranslationFallsBackToItsDefaultText()
+		{
+			// No resource holds the string, so the lookup by the property's key returns the text
+			// written in the code.
+			Assert.Equal("Export to {0}", C1.FenleVel.Strings.ProgressForm.ExportToFile);
+		}
+	}
+}
