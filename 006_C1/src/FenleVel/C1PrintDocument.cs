@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Reflection = System.Reflection;
 using Xml = System.Xml;
+using Expression = C1.FenleVel.DataBinding.Expression;
 
 
 namespace C1.FenleVel
@@ -3552,6 +3553,15 @@ namespace C1.FenleVel
 		public double GetLengthAbsValue(LengthAbs length, Style style, IScriptContext context)
 		{
 			return GetLengthAbsValue(length, style, context, DefaultUnit, ResolvedUnit, CreationDpi);
+		}
+
+		/// <summary>
+		/// Same as the LengthAbs form, for a length read from a Unit (Unit.AsUnit); the length
+		/// must be absolute.
+		/// </summary>
+		public double GetLengthAbsValue(LengthBase length, Style style, IScriptContext context)
+		{
+			return GetLengthAbsValue((LengthAbs)length, style, context);
 		}
 
 		public C1AnchorInfo FindAnchor(string anchorName)
