@@ -8,6 +8,7 @@ using System.Reflection;
 
 using C1.FenleVel.Export;
 using C1.C1Pdf;
+using PdfFieldType = C1.FenleVel.RenderInputBase.AcrofieldTypeEnum;
 
 namespace C1.FenleVel.Export
 {

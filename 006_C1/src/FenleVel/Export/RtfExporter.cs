@@ -18,6 +18,8 @@ namespace C1.FenleVel.Export
 		#region ** fields
 		private bool? _useDrawingCanvas = null;
 		private C1RtfDocument _rtf;
+		// C1RtfDocument.SetPageSettings takes hundredths of an inch and stores them times 0.7.
+		private const float c_PageSettingsScale = 0.7f;
 		#endregion
 
 		#region ** object model
@@ -110,14 +112,22 @@ namespace C1.FenleVel.Export
 
 		protected override void ProcessPage(Metafile pageImage, C1MetafileInfo metafileInfo, int pageNo, bool firstPage)
 		{
-			if (!firstPage)
-				_rtf.PageBreak();
-
 			// The page size, in hundredths of an inch, comes from the page image, which already
 			// holds the page margins.
 			MetafileHeader mh = pageImage.GetMetafileHeader();
 			SizeF pageSize = new SizeF(mh.Bounds.Width * 100f / mh.DpiX, mh.Bounds.Height * 100f / mh.DpiY);
-			_rtf.SetPageSettings(pageSize, new Margins(0, 0, 0, 0));
+			if (firstPage)
+			{
+				// The first page is set on the document's own section (a section made by
+				// SetPageSettings starts only at a page break), scaled as SetPageSettings scales.
+				_rtf.PageSize = new SizeF(pageSize.Width * c_PageSettingsScale, pageSize.Height * c_PageSettingsScale);
+				_rtf.LeftMargin = _rtf.TopMargin = _rtf.RightMargin = _rtf.BottomMargin = 0;
+			}
+			else
+			{
+				_rtf.PageBreak();
+				_rtf.SetPageSettings(pageSize, new Margins(0, 0, 0, 0));
+			}
 
 			// Each page gets a bookmark, the target of links to that page.
 			_rtf.AddBookmark(GetNewPageBookmark(pageNo, PageIndex));

@@ -176,7 +176,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
             // The page footer does not sit in the body's children, so it is parsed separately from
             // the default page layout.
             if (document.PageLayouts.Default.PageFooter != null)
-                talleRen.ParseRenderSection(document.PageLayouts.Default.PageFooter);
+                talleRen.ParseRenderSection((RenderSection)document.PageLayouts.Default.PageFooter);
 
             // Sorting runs after the page footer is added so that it takes its place in type order
             // too.
