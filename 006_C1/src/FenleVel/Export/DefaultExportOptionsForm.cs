@@ -21,7 +21,7 @@ namespace C1.FenleVel.Export
 			base.Init();
 			// The title is built at Init rather than in the constructor, since it names the export
 			// provider's format.
-			this.Text = string.Format(Strings.Export.SaveAsFmt, ExportProvider.FormatName);
+			this.Text = string.Format(C1.FenleVel.Strings.Export.SaveAsFmt, ExportProvider.FormatName);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -36,7 +36,7 @@ namespace C1.FenleVel.Export
                 }
                 else
                 {
-                    throw new Exception(Strings.Export.ErrorUnknownDocType);
+                    throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
                 }
             }
         }
@@ -58,7 +58,7 @@ namespace C1.FenleVel.Export
                 C1PrintDocument doc = Utils.AsC1PrintDocument(document);
                 if (doc == null)
                 {
-                    throw new Exception(Strings.Export.ErrorUnknownDocType);
+                    throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
                 }
                 else if (pageNo <= doc.Pages.Count)
                 {
@@ -117,7 +117,7 @@ namespace C1.FenleVel.Export
                         metafile = pageMetafiles[pageNo - 1] as Metafile;
                     }
                     else
-                        throw new Exception(Strings.Export.ErrorUnknownDocType);
+                        throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
 
             return metafile;
         }
@@ -156,7 +156,7 @@ namespace C1.FenleVel.Export
                         return items;
                     }
                     else
-                        throw new Exception(Strings.Export.ErrorUnknownDocType);
+                        throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace C1.FenleVel.Export
                         return 0;
                     }
                     else
-                        throw new Exception(Strings.Export.ErrorUnknownDocType);
+                        throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
                 }
             }
         }
@@ -234,7 +234,7 @@ namespace C1.FenleVel.Export
                         }
                     }
                     else
-                        throw new Exception(Strings.Export.ErrorUnknownDocType);
+                        throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
                 }
             }
         }
@@ -264,7 +264,7 @@ namespace C1.FenleVel.Export
                     pageNumbers.Add(pageIndices[i] + 1);
             }
             else
-                throw new Exception(Strings.Export.ErrorUnknownDocType);
+                throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
             return pageNumbers.ToArray();
         }
 
@@ -281,7 +281,7 @@ namespace C1.FenleVel.Export
                 return pageIndex + 1;
             }
             else
-                throw new Exception(Strings.Export.ErrorUnknownDocType);
+                throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
         }
 
         /// <summary>

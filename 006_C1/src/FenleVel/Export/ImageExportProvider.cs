@@ -58,7 +58,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.BmpFormatName; }
+            get { return C1.FenleVel.Strings.Export.BmpFormatName; }
         }
     }
 
@@ -74,7 +74,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.GifFormatName; }
+            get { return C1.FenleVel.Strings.Export.GifFormatName; }
         }
     }
 
@@ -90,7 +90,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.JpegFormatName; }
+            get { return C1.FenleVel.Strings.Export.JpegFormatName; }
         }
     }
 
@@ -106,7 +106,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.PngFormatName; }
+            get { return C1.FenleVel.Strings.Export.PngFormatName; }
         }
     }
 
@@ -122,7 +122,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.TiffFormatName; }
+            get { return C1.FenleVel.Strings.Export.TiffFormatName; }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using C1.FenleVel;
 
 namespace C1.FenleVel.Export
 {

@@ -26,7 +26,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.RtfFormatName; }
+            get { return C1.FenleVel.Strings.Export.RtfFormatName; }
         }
 
         public override string DefaultExtension
@@ -90,7 +90,7 @@ namespace C1.FenleVel.Export
 
         public override string FormatName
         {
-            get { return Strings.Export.DocxFormatName; }
+            get { return C1.FenleVel.Strings.Export.DocxFormatName; }
         }
 
         public override string DefaultExtension
