@@ -283,5 +283,14 @@ namespace C1.FenleVel.Export
             else
                 throw new Exception(C1.FenleVel.Strings.Export.ErrorUnknownDocType);
         }
+
+        /// <summary>
+        /// Writes a 32-bit integer to the stream, low byte first (the length prefixes of a stream
+        /// export).
+        /// </summary>
+        internal static void WriteInt(System.IO.Stream stream, int value)
+        {
+            stream.Write(BitConverter.GetBytes(value), 0, 4);
+        }
     }
 }

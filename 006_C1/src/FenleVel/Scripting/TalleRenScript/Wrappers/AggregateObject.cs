@@ -1,5 +1,5 @@
 using C1.FenleVel.DataBinding;
-using C1.FenleVel.DataBinding.Aggregate;
+using static C1.FenleVel.DataBinding.Aggregate;
 using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using C1.TalleRen.Util.ScriptEngine;

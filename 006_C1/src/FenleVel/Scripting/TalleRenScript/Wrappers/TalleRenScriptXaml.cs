@@ -73,7 +73,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers {
 		public bool Visible {
 			get { return _renderField.Visibility == VisibilityEnum.Visible; }
 			set {
-				// The field itself uses Hidden, but the rendered fragment uses None when hidden.
+				// The field itself uses Hidden, but the rendered fragment uses Collapse when hidden.
 				_renderField.Visibility = value ?
 					VisibilityEnum.Visible : VisibilityEnum.Hidden;
 				RenderField rf2 = AdditionalField;

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using C1.FenleVel.ReportsExecute;
 using C1.FenleVel.Scripting;
 using C1.FenleVel.Scripting.TalleRenScript.Wrappers;
-using C1.FenleVel.Scripting.Runtime;
 using C1.FenleVel.Import;
 using C1.FenleVel.DataBinding;
 using C1.Util.Win;
@@ -178,7 +176,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
             // The page footer does not sit in the body's children, so it is parsed separately from
             // the default page layout.
             if (document.PageLayouts.Default.PageFooter != null)
-                talleRen.ParseRenderSection(document.PageLayouts.Default.PageFooter);
+                talleRen.ParseRenderSection((RenderSection)document.PageLayouts.Default.PageFooter);
 
             // Sorting runs after the page footer is added so that it takes its place in type order
             // too.
