@@ -97,7 +97,7 @@ namespace C1.FenleVel
       if (info.FittedCharsCount == 0)
         return false;
 
-      ITextSplitParams spl = p;
+      ITextSplitParams spl = (ITextSplitParams)p;
       spl.AllCharsFitted   = info.AllCharsFitted;
       spl.FittedCharCount  = info.FittedCharsCount;
 
@@ -170,7 +170,7 @@ namespace C1.FenleVel
         return;
       }
 
-      ITextSplitParams textParams = p;
+      ITextSplitParams textParams = (ITextSplitParams)p;
 
       // The new fragment takes the fitted head; this fragment keeps the remainder, starting right
       // after it.

@@ -11,9 +11,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 #if !WPF
-using C1.Win.FenleVel.Extended;
 #else
-using Extended = C1.Win.FenleVel;
 #endif
 
 namespace C1.FenleVel.Export
@@ -433,11 +431,11 @@ namespace C1.FenleVel.Export
             }
             return RectangleD.Empty;
         }
-        internal RectangleD GetTableCellBounds(C1.Win.FenleVel.Extended.TableCell cell)
+        internal RectangleD GetTableCellBounds(TableCell cell)
         {
             return GetTableCellBounds(cell, PageIndex);
         }
-        internal RectangleD GetTableCellBounds(C1.Win.FenleVel.Extended.TableCell cell, int pageIndex)
+        internal RectangleD GetTableCellBounds(TableCell cell, int pageIndex)
         {
             RenderTable rtbl = cell.Table;
             double width = 0;
@@ -539,7 +537,7 @@ namespace C1.FenleVel.Export
             {
                 return defaultValue;
             }
-            if (!(unit.AsUnit is Win.FenleVel.Extended.LengthAbs))
+            if (!(unit.AsUnit is LengthAbs))
             {
                 return defaultValue;
             }
@@ -605,7 +603,7 @@ namespace C1.FenleVel.Export
             {
                 return defaultValue;
             }
-            if (!(unit.AsUnit is Win.FenleVel.Extended.LengthAbs))
+            if (!(unit.AsUnit is LengthAbs))
             {
                 return defaultValue;
             }

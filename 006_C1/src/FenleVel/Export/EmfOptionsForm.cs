@@ -5,8 +5,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using System.Reflection;
-using C1.Win.FenleVel.Extended;
-using C1.Win.FenleVel;
 
 namespace C1.FenleVel.Export
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing.Imaging;
-using C1.Win.FenleVel;
 using C1.FenleVel.Export.Xls;
 
 namespace C1.FenleVel.Export

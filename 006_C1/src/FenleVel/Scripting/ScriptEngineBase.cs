@@ -219,7 +219,7 @@ namespace C1.FenleVel.Scripting
 			// Warnings are added only when the document is set to report script errors.
 			if ( !doc.AddWarningsWhenErrorInScript )
 			{ return; }
-			doc.AddWarning(GenerateErrorEnum.Scripting, documentLocation, string.Format(Strings.Script.Errors.InvalidExpression2, script, errorMessage));
+			doc.AddWarning(GenerateErrorEnum.Scripting, documentLocation, string.Format(C1.FenleVel.Strings.Script.Errors.InvalidExpression2, script, errorMessage));
 		}
 		protected abstract void InternalExecute(string script, IScriptContext context);
 

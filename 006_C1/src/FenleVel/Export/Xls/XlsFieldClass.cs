@@ -6,7 +6,6 @@ using System.Globalization;
 
 using C1.C1Excel;
 using C1.FenleVel;
-using C1.FenleVel.RenderObject;
 
 namespace C1.FenleVel.Export.Xls
 {

@@ -1,5 +1,4 @@
 using System;
-using C1.Win.FenleVel;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Drawing;

@@ -291,7 +291,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 			}
 			// Only the name indexer asks for the exception; otherwise -1 means not found.
 			if (throwOnError)
-				throw new ArgumentException(string.Format(Strings.GroupCollection.Errors.GroupNotFound, name));
+				throw new ArgumentException(string.Format(C1.FenleVel.Strings.GroupCollection.Errors.GroupNotFound, name));
 			return -1;
 		}
 

@@ -110,7 +110,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 					return;
 				// Zero or negative counts are rejected before the existing columns are cleared, so
 				// a bad value leaves the layout intact.
-				if (value <= 0) throw new ArgumentException(Strings.Layout.Errors.InvalidColumnCount);
+				if (value <= 0) throw new ArgumentException(C1.FenleVel.Strings.Layout.Errors.InvalidColumnCount);
 
 				// The current first column's width is captured before clearing and reused for
 				// every new column.

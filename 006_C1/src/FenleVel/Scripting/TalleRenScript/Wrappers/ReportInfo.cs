@@ -94,7 +94,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 		public override string ToString()
 		{
 			// An empty title shows as the localized "none" text.
-			return Title.Length > 0 ? Title : Strings.None;
+			return Title.Length > 0 ? Title : C1.FenleVel.Strings.None;
 		}
 	}
 }

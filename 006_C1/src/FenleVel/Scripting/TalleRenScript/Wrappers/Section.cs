@@ -327,7 +327,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 				Section s = FindBySectionType(index);
 				if (s != null)
 					return s;
-				throw new Exception(string.Format(Strings.SectionCollection.Errors.SectionNotExists, index));
+				throw new Exception(string.Format(C1.FenleVel.Strings.SectionCollection.Errors.SectionNotExists, index));
 			}
 		}
 
@@ -339,7 +339,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 				foreach (Section s in _list)
                     if (string.Compare(s.Name, name, true, System.Globalization.CultureInfo.CurrentCulture) == 0)
                         return s;
-				throw new Exception(string.Format(Strings.SectionCollection.Errors.SectionNotFound, name));
+				throw new Exception(string.Format(C1.FenleVel.Strings.SectionCollection.Errors.SectionNotFound, name));
 			}
 		}
 
