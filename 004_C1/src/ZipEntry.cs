@@ -157,10 +157,10 @@ internal class C1ZipEntry
 		Archive.ExtractEntry(this, path);
 	}
 
-	// Remove this entry from the archive
-	public void Remove()
+	// Extract to default file
+	public void Extract()
 	{
-		Archive.RemoveEntry(this);
+		Archive.Entries.Extract(Archive.Entries.IndexOfEntry(this));
 	}
 
 	// Read the entry from the local directory header
