@@ -91,11 +91,6 @@ namespace C1.C1Zip
 			set { _ownsBaseStream = value; }
 		}
 
-		public Stream BaseStream
-		{
-			get { return _baseStream; }
-		}
-
 		public override bool CanRead
 		{
 			get { return false; }
