@@ -224,13 +224,13 @@ namespace C1.C1Rtf
 				if (font.Strikeout)
 					writer.WriteElementString("w", "strike", OpenXmlReader.WordMain, null);
 			}
-			if (str.Underline != RtfUnderlineEnum.None)
-				WriteValue(writer, "u", GetUnderline(str.Underline));
 			Color color = str.ForeColor;
 			if (!color.IsEmpty && color != Color.Transparent)
 				WriteValue(writer, "color", string.Format("{0:X2}{1:X2}{2:X2}", color.R, color.G, color.B));
 			if (font != null)
 				WriteValue(writer, "sz", ((int)Math.Round(font.SizeInPoints * 2)).ToString(CultureInfo.InvariantCulture));
+			if (str.Underline != RtfUnderlineEnum.None)
+				WriteValue(writer, "u", GetUnderline(str.Underline));
 			writer.WriteEndElement();
 
 			// Tabs and line ends inside the text become their own elements.
@@ -274,6 +274,7 @@ namespace C1.C1Rtf
 		private void WriteTable(XmlWriter writer, RtfTable table)
 		{
 			writer.WriteStartElement("w", "tbl", OpenXmlReader.WordMain);
+			writer.WriteElementString("w", "tblPr", OpenXmlReader.WordMain, null);
 			writer.WriteStartElement("w", "tblGrid", OpenXmlReader.WordMain);
 			for (int col = 0; col < table.ColumnCount; col++)
 				writer.WriteElementString("w", "gridCol", OpenXmlReader.WordMain, null);
