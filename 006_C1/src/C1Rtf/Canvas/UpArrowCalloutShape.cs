@@ -12,14 +12,6 @@ namespace C1.C1Rtf.Canvas
 		{
 		}
 
-		public UpArrowCalloutShape(Point pt1, Point pt2) : this(null, pt1.X, pt1.Y, pt2.X, pt2.Y)
-		{
-		}
-
-		public UpArrowCalloutShape(int x1, int y1, int x2, int y2) : this(null, x1, y1, x2, y2)
-		{
-		}
-
 		public UpArrowCalloutShape(IShapeContainer container, int x1, int y1, int x2, int y2) : base(container)
 		{
 			this.StartPoint = new Point(x1, y1);
