@@ -15,7 +15,7 @@ internal class ZipCryptoStream : Stream
 	private string password;														// The password.
 	private uint[] keys;															// Key array.
 	private long crc;																// CRC32 accumulator.
-	private Crc32 checksum;
+	private IChecksumCalculator checksum;
 
 	internal ZipCryptoStream(C1ZipEntry entry, Stream stream)
 	{

@@ -112,7 +112,7 @@ internal class C1ZipEntry
 			l_istream = this.OpenReader();
 
 			// Create crc32 object
-			C1.C1Zip.Crc32 l_crc32 = new C1.C1Zip.Crc32();
+			Crc32 l_crc32 = new Crc32();
 
 			// Our length of stream to read and decrypt 
 			int l_len = this.CompressedSize;

@@ -4,7 +4,7 @@ namespace C1.C1Zip
 	/// Adler-32 checksum of the uncompressed data, which closes a zlib stream (RFC 1950). Starts
 	/// from 1 and is continued from the value passed in.
 	/// </summary>
-	internal class Adler32
+	internal class Adler32 : IChecksumCalculator
 	{
 		private const uint Base = 65521;
 		// Largest n such that 255n(n+1)/2 + (n+1)(Base-1) stays below 2^32, so the sums can be

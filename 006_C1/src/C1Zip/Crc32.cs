@@ -5,7 +5,7 @@ namespace C1.C1Zip
 	/// buffer is continued from the value passed in, so data can be processed in chunks starting
 	/// from 0.
 	/// </summary>
-	internal class Crc32
+	internal class Crc32 : IChecksumCalculator
 	{
 		/// <summary>
 		/// Table of the CRC of each byte value; the PKZIP cipher updates its keys with it too.
