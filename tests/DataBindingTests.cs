@@ -22,7 +22,7 @@ namespace C1.Tests
 					"<Note xmlns=\"http://www.w3.org/1999/xhtml\"><b>strong</b></Note></Product>\n" +
 					"</Products>\n");
 
-				DataSet ds = DatabindingUtils.ReadXmlDataSet(file);
+				System.Data.DataSet ds = DatabindingUtils.ReadXmlDataSet(file);
 
 				DataTable t = ds.Tables["Product"];
 				Assert.Equal(2, t.Rows.Count);

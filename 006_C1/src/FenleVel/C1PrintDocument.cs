@@ -4872,8 +4872,8 @@ namespace C1.FenleVel
 			ra.UserData = h;
 			this.PageLayout.Overlay = ra;
 			RenderParagraph rp = new RenderParagraph();
-			rp.X = new Unit(0);
-			rp.Y = new Unit(0);
+			rp.X = new Unit(0, UnitTypeEnum.Default);
+			rp.Y = new Unit(0, UnitTypeEnum.Default);
 			rp.Width = new Unit("100%parent");
 			rp.Height = new Unit("100%parent");
 

@@ -213,11 +213,7 @@ namespace C1.FenleVel
         {
             if (colNo <= 0)
 			{
-<<<<<<< ours
-                PageColumn column = DocumentPart.CurrentColumn as PageColumn;
-=======
                 PageAreaBase column = DocumentPart.CurrentColumn;
->>>>>>> theirs
                 if (column == null)
                 {
                     Document.AddWarning(GenerateErrorEnum.ResolvingDimension, this, String.Format(Strings.RenderFragment.Errors.CurrentColumnIsNull, dim, length));
@@ -1439,7 +1435,7 @@ namespace C1.FenleVel
                             // The GDI context does not inherit the GDI+ clip, so the rectangle and
                             // the rounded border region are set again on it.
                             if (borderClipRegion != IntPtr.Zero)
-                                gdi.SetClipRegion(borderClipRegion);
+                                gdi.SetClipRegion(borderClipRegion, global::C1.Util.Win.Win32.RGN_AND);
                             InternalDraw(gdi, cb, drawInnerBoundsPx, renderInputControls, renderChildren);
                         }
                     }

@@ -44,6 +44,7 @@ namespace C1.Util.Win
 		internal const int PS_SOLID = 0;
 		internal const int PS_NULL = 5;
 		internal const int TRANSPARENT = 1;
+		internal const int RGN_AND = 1;
 		internal const int RGN_DIFF = 4;
 		internal const int RGN_COPY = 5;
 		internal const uint ETO_CLIPPED = 0x0004;
