@@ -60,7 +60,7 @@ namespace C1.FenleVel.Localization
             }
             foreach (Type type in typeList)
             {
-                if (type.IsClass && type.Name == c_StringsClassName)
+                if (type != null && type.IsClass && type.Name == c_StringsClassName)
                 {
                     s_ResourceManagerPI = type.GetProperty(c_ResourceManagerPropertyName, BindingFlags.Static | BindingFlags.Public);
                     if (s_ResourceManagerPI != null && s_ResourceManagerPI.PropertyType == typeof(ResourceManager) && s_ResourceManagerPI.CanRead)
