@@ -31,10 +31,6 @@ internal interface UCOMIStorage
 }
 
 /// <summary>
-/// Takes a running checksum and returns the updated one, so a result can be passed back in to
-/// process a buffer in chunks.
-/// </summary>
-/// <summary>
 /// The COM ILockBytes interface: the byte array under a compound file, here supplied by a .NET
 /// stream. The vtable order must match the native interface.
 /// </summary>
@@ -58,6 +54,10 @@ internal interface ILockBytes
 	void Stat(out System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag);
 }
 
+/// <summary>
+/// Takes a running checksum and returns the updated one, so a result can be passed back in to
+/// process a buffer in chunks.
+/// </summary>
 internal interface IChecksumCalculator
 {
 	long ComputeChecksum(long checksum, byte[] buffer, int offset, int count);
