@@ -8,13 +8,11 @@ using System.Collections;
 internal static class ResourceStrings
 {
     /// <summary>
-    /// Fills the tables for the culture name given. The grid's texts are written in English, so
-    /// English and every culture without a table of its own leave the tables empty and each lookup
-    /// falls back to the text the caller holds.
+    /// Fills the tables for the culture name given. The grid's texts are written in English and
+    /// the tree holds no translated table for any culture, so the tables stay empty and each
+    /// lookup falls back to the text the caller holds.
     /// </summary>
     internal static void InitTables(Hashtable descriptions, Hashtable categories, Hashtable strings, Hashtable controls, string locale)
     {
-        if (locale == null || locale.Length == 0 || locale.StartsWith("en", StringComparison.OrdinalIgnoreCase))
-            return;
     }
 }
