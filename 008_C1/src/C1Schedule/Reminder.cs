@@ -117,28 +117,6 @@ namespace C1.C1Schedule
 				collection.OnReminderChanged(this);
 		}
 
-		/// <summary>
-		/// Fires the reminder again after the specified time.
-		/// </summary>
-		/// <param name="span">The time to wait.</param>
-		public void Snooze(TimeSpan span)
-		{
-			_nextReminderDate = DateTime.Now + span;
-			_fired = false;
-			if (collection != null)
-				collection.OnReminderSnoozed(this);
-		}
-
-		/// <summary>
-		/// Dismisses the reminder: it is removed from the reminder collection.
-		/// </summary>
-		public void Dismiss()
-		{
-			_fired = false;
-			if (collection != null)
-				collection.Remove(this);
-		}
-
 		internal bool IsDue(DateTime now)
 		{
 			return !_fired && _nextReminderDate <= now;
@@ -230,10 +208,6 @@ namespace C1.C1Schedule
 		/// Occurs when the time of a reminder changed.
 		/// </summary>
 		public event EventHandler<ReminderEventArgs> ReminderChanged;
-		/// <summary>
-		/// Occurs when a reminder is snoozed.
-		/// </summary>
-		public event EventHandler<ReminderEventArgs> ReminderSnooze;
 
 		/// <summary>
 		/// The reminder of an occurrence counts as present when a reminder of the same occurrence
@@ -316,13 +290,6 @@ namespace C1.C1Schedule
 			Reschedule();
 			if (ReminderChanged != null)
 				ReminderChanged(this, new ReminderEventArgs(reminder));
-		}
-
-		internal void OnReminderSnoozed(Reminder reminder)
-		{
-			Reschedule();
-			if (ReminderSnooze != null)
-				ReminderSnooze(this, new ReminderEventArgs(reminder));
 		}
 
 		/// <summary>
