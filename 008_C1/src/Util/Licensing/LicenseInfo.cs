@@ -11,31 +11,13 @@ namespace C1.Util.Licensing
 	/// </summary>
 	internal class LicenseInfo
 	{
-		private readonly Type _type;
 		private readonly LicenseCheckResult _result;
 		private readonly DateTime _expiry;
 
-		internal LicenseInfo(Type type, LicenseCheckResult result, DateTime expiry)
+		internal LicenseInfo(LicenseCheckResult result, DateTime expiry)
 		{
-			_type = type;
 			_result = result;
 			_expiry = expiry;
-		}
-
-		/// <summary>
-		/// Gets the checked type.
-		/// </summary>
-		internal Type Type
-		{
-			get { return _type; }
-		}
-
-		/// <summary>
-		/// Gets the result of the check.
-		/// </summary>
-		internal LicenseCheckResult Result
-		{
-			get { return _result; }
 		}
 
 		/// <summary>
@@ -83,9 +65,9 @@ namespace C1.Util.Licensing
 			if (license != null)
 			{
 				license.Dispose();
-				return new LicenseInfo(type, LicenseCheckResult.Licensed, DateTime.MaxValue);
+				return new LicenseInfo(LicenseCheckResult.Licensed, DateTime.MaxValue);
 			}
-			return new LicenseInfo(type, LicenseCheckResult.Unlicensed, DateTime.MinValue);
+			return new LicenseInfo(LicenseCheckResult.Unlicensed, DateTime.MinValue);
 		}
 
 		/// <summary>
