@@ -137,7 +137,9 @@ namespace C1.C1Schedule
 							ReadAppointments(reader);
 							break;
 						default:
-							reader.Skip();
+							// Like the lists above, an unknown element leaves the reader on its end,
+							// so the next Read moves to the following element (Skip would pass it).
+							reader.ReadSubtree().Close();
 							break;
 					}
 				}
