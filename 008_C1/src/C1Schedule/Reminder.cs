@@ -92,7 +92,7 @@ namespace C1.C1Schedule
 		}
 
 		/// <summary>
-		/// Gets a value indicating whether the reminder has fired and was neither snoozed nor dismissed.
+		/// Gets a value indicating whether the reminder has fired.
 		/// </summary>
 		public bool IsVisible
 		{
