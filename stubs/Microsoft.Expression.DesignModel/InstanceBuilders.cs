@@ -32,21 +32,6 @@ namespace Microsoft.Expression.DesignModel.InstanceBuilders
 			lock (_handlers)
 				_handlers[builder.BaseType] = builder;
 		}
-
-		/// <summary>The builder registered for the type or its nearest base type.</summary>
-		public ClrObjectInstanceBuilder GetBuilder(Type type)
-		{
-			lock (_handlers)
-			{
-				for (Type t = type; t != null; t = t.BaseType)
-				{
-					ClrObjectInstanceBuilder builder;
-					if (_handlers.TryGetValue(t, out builder))
-						return builder;
-				}
-			}
-			return null;
-		}
 	}
 
 	/// <summary>
