@@ -69,21 +69,6 @@ namespace C1.WPF.C1DataGrid
 			get;
 		}
 
-		public int ItemCount
-		{
-			get { return GetItemCount(); }
-		}
-
-		public ReadOnlyObservableCollection<object> Items
-		{
-			get { return GetChildItems(); }
-		}
-
-		public int Level
-		{
-			get { return GetLevelOffset(); }
-		}
-
 		public ObservableCollection<GridViewGroupBase> ChildGroups
 		{
 			get { return _childGroups; }
