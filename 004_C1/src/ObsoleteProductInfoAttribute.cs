@@ -12,8 +12,4 @@ internal class ObsoleteProductInfoAttribute : C1ProductInfoAttribute
         : base(null, v)
     {
     }
-    public ObsoleteProductInfoAttribute(string productId, string productName)
-        : base(productId, productName)
-    {
-    }
 }
