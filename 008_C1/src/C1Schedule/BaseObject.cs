@@ -487,12 +487,6 @@ namespace C1.C1Schedule
 		{
 		}
 
-		internal Category(Guid id, string text)
-			: base(text)
-		{
-			this.id = id;
-		}
-
 		/// <summary>
 		/// Initializes a new instance of the <see cref="Category"/> class from serialized data.
 		/// </summary>
