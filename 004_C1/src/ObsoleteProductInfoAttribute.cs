@@ -12,4 +12,8 @@ internal class ObsoleteProductInfoAttribute : C1ProductInfoAttribute
         : base(null, v)
     {
     }
+    public ObsoleteProductInfoAttribute(string productId, string productName)
+        : base(productId, productName)
+    {
+    }
 }
