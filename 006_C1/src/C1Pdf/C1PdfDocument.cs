@@ -109,11 +109,6 @@ namespace C1.C1Pdf
 
 		#region ** text
 
-		internal static float GetLineSpacing(Font font)
-		{
-			return GetLineSpacingOf(font);
-		}
-
 		internal SizeF MeasureString(string text, Font font)
 		{
 			return C1PdfDocumentBase.MeasureString(text, font);
@@ -126,7 +121,7 @@ namespace C1.C1Pdf
 		{
 			if (string.IsNullOrEmpty(text))
 				return;
-			float lineSpacing = GetLineSpacingOf(font);
+			float lineSpacing = GetLineSpacing(font);
 			float y = pt.Y;
 			foreach (string line in text.Replace("\r\n", "\n").Split('\n'))
 			{
@@ -147,7 +142,7 @@ namespace C1.C1Pdf
 				sf = StringFormat.GenericDefault;
 			bool wrap = (sf.FormatFlags & StringFormatFlags.NoWrap) == 0 && rc.Width > 0;
 			bool clip = (sf.FormatFlags & StringFormatFlags.NoClip) == 0 && rc.Width > 0 && rc.Height > 0;
-			float lineSpacing = GetLineSpacingOf(font);
+			float lineSpacing = GetLineSpacing(font);
 
 			ArrayList lines = new ArrayList();
 			foreach (string para in text.Replace("\r\n", "\n").Split('\n'))

@@ -274,7 +274,7 @@ namespace C1.C1Pdf
 					g.PageUnit = GraphicsUnit.Point;
 					sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap;
 					SizeF sz = g.MeasureString(text, font, PointF.Empty, sf);
-					return new SizeF(sz.Width, Math.Max(sz.Height, GetLineSpacingOf(font)));
+					return new SizeF(sz.Width, Math.Max(sz.Height, GetLineSpacing(font)));
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace C1.C1Pdf
 			return font.SizeInPoints * ff.GetCellAscent(font.Style) / ff.GetEmHeight(font.Style);
 		}
 
-		internal static float GetLineSpacingOf(Font font)
+		internal static float GetLineSpacing(Font font)
 		{
 			FontFamily ff = font.FontFamily;
 			return font.SizeInPoints * ff.GetLineSpacing(font.Style) / ff.GetEmHeight(font.Style);

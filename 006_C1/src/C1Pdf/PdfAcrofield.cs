@@ -375,7 +375,7 @@ namespace C1.C1Pdf
 			Font font = _field.Font;
 			int fontIndex = doc._fonts.IndexOf(_font);
 			float pad = Math.Max(1, (int)_field.BorderWidth) + 1;
-			float lineSpacing = C1PdfDocumentBase.GetLineSpacingOf(font);
+			float lineSpacing = C1PdfDocumentBase.GetLineSpacing(font);
 			float ascent = C1PdfDocumentBase.GetAscent(font);
 			sb.AppendFormat("/Tx BMC q {0} {0} {1} {2} re W n\r\n", C1PdfDocumentBase.FormatNumber(pad / 2),
 				C1PdfDocumentBase.FormatNumber(Math.Max(0, w - pad)), C1PdfDocumentBase.FormatNumber(Math.Max(0, h - pad)));
