@@ -58,7 +58,7 @@ namespace C1.Tests
 				zip = new C1ZipFile(path);
 				Assert.Throws<ZipException>(() => zip.Entries["s.txt"].OpenReader());
 				zip.Password = "wrong";
-				Assert.ThrowsAny<Exception>(() => ReadEntry(zip.Entries["s.txt"]));
+				Assert.Throws<ZipException>(() => zip.Entries["s.txt"].OpenReader());
 				zip.Password = "secret";
 				Assert.Equal("hidden text", ReadEntry(zip.Entries["s.txt"]));
 			}
