@@ -33,12 +33,7 @@ namespace C1.C1Zip
 			stream.Position = 0;
 			MemoryStream result = new MemoryStream();
 			using (C1ZStreamReader reader = new C1ZStreamReader(stream))
-			{
-				byte[] buffer = new byte[32768];
-				int read;
-				while ((read = reader.Read(buffer, 0, buffer.Length)) > 0)
-					result.Write(buffer, 0, read);
-			}
+				reader.CopyTo(result);
 			result.Position = 0;
 			return result;
 		}
