@@ -268,8 +268,8 @@ namespace C1.C1Rtf
 		}
 
 		/// <summary>
-		/// A table with its grid, rows and cells; every cell holds at least one paragraph, as the
-		/// format requires.
+		/// A table with its grid, rows and cells; every cell ends with a paragraph, as the format
+		/// requires.
 		/// </summary>
 		private void WriteTable(XmlWriter writer, RtfTable table)
 		{
@@ -295,7 +295,8 @@ namespace C1.C1Rtf
 					}
 					bool hasParagraph = false;
 					foreach (RtfObject obj in cell.Content)
-						hasParagraph |= obj is RtfParagraph || obj is RtfTable;
+						if (obj is RtfParagraph || obj is RtfTable)
+							hasParagraph = obj is RtfParagraph;
 					WriteContent(writer, cell.Content);
 					if (!hasParagraph)
 						writer.WriteElementString("w", "p", OpenXmlReader.WordMain, null);
