@@ -1,12 +1,24 @@
+using System.Xml;
 using C1.TalleRen;
 using Xunit;
 
 namespace C1.Tests
 {
-	// Parts of the report engine that need no WPF: the parameter clause of a record source or
-	// filter, and the plain text that text, HTML and Excel exports take from RTF fields.
+	// Parts of the report engine that need no WPF: the list of reports in a definition, the
+	// parameter clause of a record source or filter, and the plain text that text, HTML and Excel
+	// exports take from RTF fields.
 	public class TalleRenTests
 	{
+		[Fact]
+		internal void ListsTheReportsOfADefinition()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<Reports><Report><Name>Sales</Name></Report><Report><Name>Labels</Name></Report></Reports>");
+			Assert.Equal(new[] { "Sales", "Labels" }, C1.TalleRen.TalleRen.GetReportList(doc));
+			doc.LoadXml("<Reports />");
+			Assert.Null(C1.TalleRen.TalleRen.GetReportList(doc));
+		}
+
 		[Theory]
 		[InlineData("SELECT * FROM Orders", "SELECT * FROM Orders")]
 		[InlineData("PARAMETERS [Start Date] DateTime '1/1/2020', [Country] Text 'Spain'; SELECT Country FROM Orders WHERE OrderDate >= [Start Date] AND Country = [Country]",
