@@ -278,15 +278,6 @@ namespace C1.FenleVel
 			_pageView = pageView;
 		}
 
-		/// <summary>
-		/// Gets or sets the page view to switch to.
-		/// </summary>
-		public PageViewEnum PageView
-		{
-			get { return _pageView; }
-			set { _pageView = value; }
-		}
-
 		internal override string PdfMenuCommand
 		{
 			get { return _pageView.ToString(); }

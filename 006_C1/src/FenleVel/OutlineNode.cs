@@ -103,25 +103,6 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Gets or sets the name of the dictionary icon of the node.
-		/// </summary>
-		public string IconName
-		{
-			get { return _iconLink == null ? null : _iconLink.ItemName; }
-			set
-			{
-				if (string.IsNullOrEmpty(value))
-				{
-					_iconLink = null;
-					return;
-				}
-				if (_iconLink == null)
-					_iconLink = new DictionaryIconLink();
-				_iconLink.ItemName = value;
-			}
-		}
-
-		/// <summary>
 		/// Gets or sets whether the node was generated (by data binding); generated nodes are
 		/// removed when the document is generated again.
 		/// </summary>

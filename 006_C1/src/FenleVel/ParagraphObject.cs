@@ -32,14 +32,6 @@ namespace C1.FenleVel
 			}
 
 			/// <summary>
-			/// Gets the paragraph item.
-			/// </summary>
-			public ParagraphObject ParagraphObject
-			{
-				get { return _paragraphObject; }
-			}
-
-			/// <summary>
 			/// Gets the context of the paragraph (a fragment or a render object).
 			/// </summary>
 			public IScriptContext Context

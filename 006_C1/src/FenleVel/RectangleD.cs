@@ -203,18 +203,6 @@ namespace C1.FenleVel
 			return Empty;
 		}
 
-		/// <summary>
-		/// Returns the smallest rectangle that contains a and b.
-		/// </summary>
-		public static RectangleD Union(RectangleD a, RectangleD b)
-		{
-			double x1 = Math.Min(a._x, b._x);
-			double x2 = Math.Max(a.Right, b.Right);
-			double y1 = Math.Min(a._y, b._y);
-			double y2 = Math.Max(a.Bottom, b.Bottom);
-			return new RectangleD(x1, y1, x2 - x1, y2 - y1);
-		}
-
 		public RectangleF ToRectangleF()
 		{
 			return new RectangleF((float)_x, (float)_y, (float)_width, (float)_height);

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 
 namespace C1.FenleVel
@@ -279,25 +278,6 @@ namespace C1.FenleVel
         if (strings[i] != array[i])
           return false;
       return true;
-    }
-
-    /// <summary>
-    /// Gets the localized message named by a dotted path within Strings, such as
-    /// "ScriptingOptions.Errors.InvalidLanguage"; the path itself when there is no such message.
-    /// </summary>
-    public static string GetString(string path)
-    {
-      string[] names = path.Split('.');
-      Type type = typeof(Strings);
-      for (int i = 0; i < names.Length - 1 && type != null; i++)
-        type = type.GetNestedType(names[i], BindingFlags.Public | BindingFlags.NonPublic);
-      if (type != null)
-      {
-        PropertyInfo property = type.GetProperty(names[names.Length - 1], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-        if (property != null)
-          return (string)property.GetValue(null, null);
-      }
-      return path;
     }
   }
 }

@@ -642,11 +642,6 @@ namespace C1.FenleVel.Util
 			get { return m_TextAlign; }
 		}
 
-		public AlignmentEnum LinesAlign
-		{
-			get { return m_LinesAlign; }
-		}
-
 		public Graphics DocumentCreationGraphics
 		{
 			get { return m_DocumentCreationGraphics; }

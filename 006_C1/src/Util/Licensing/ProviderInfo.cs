@@ -10,21 +10,11 @@ namespace C1.Util.Licensing
 	/// </summary>
 	internal class LicenseInfo
 	{
-		private readonly Type _type;
 		private readonly bool _licensed;
 
-		internal LicenseInfo(Type type, bool licensed)
+		internal LicenseInfo(bool licensed)
 		{
-			_type = type;
 			_licensed = licensed;
-		}
-
-		/// <summary>
-		/// Gets the checked type.
-		/// </summary>
-		internal Type Type
-		{
-			get { return _type; }
 		}
 
 		/// <summary>
@@ -48,7 +38,7 @@ namespace C1.Util.Licensing
 		/// </summary>
 		internal static LicenseInfo Validate(Type type, object instance, Assembly callingAssembly, string runtimeKey)
 		{
-			return new LicenseInfo(type, false);
+			return new LicenseInfo(false);
 		}
 
 		/// <summary>

@@ -52,8 +52,6 @@ namespace C1.Util.Win
 
 		// LOGFONT
 		internal const int LF_FACESIZE = 32;
-		internal const byte OUT_DEFAULT_PRECIS = 0;
-		internal const byte CLIP_DEFAULT_PRECIS = 0;
 
 		// DrawText
 		internal const int DT_LEFT = 0x00000000;
