@@ -20,10 +20,6 @@ namespace C1.FenleVel
 		/// Resolution used to measure the image when the item is not in a document.
 		/// </summary>
 		private const float c_DefaultDpi = 96f;
-		/// <summary>
-		/// Number of Document units (1/300 inch) in an inch.
-		/// </summary>
-		private const float c_DocumentUnitsPerInch = 300f;
 
 		[XmlElement("Image")]
 		[C1TypeSerialization(C1TypeSerializationEnum.None)]
@@ -75,27 +71,28 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Gets how many units of the graphics' page unit one Document unit is.
+		/// Gets how many units of the graphics' page unit one unit of the corners is. The GDI+
+		/// text engine draws in GDI+ Document units and gives the corners in them; the GDI engine
+		/// gives them in <see cref="UnitTypeEnum.Document"/> units, which Utils.ConvertUnits takes
+		/// as inches.
 		/// </summary>
 		private static void GetPageUnitsPerDocumentUnit(Graphics graphics, out float kx, out float ky)
 		{
 			switch (graphics.PageUnit)
 			{
 				case GraphicsUnit.Document:
+				case GraphicsUnit.Inch:
 					kx = ky = 1f;
 					break;
-				case GraphicsUnit.Inch:
-					kx = ky = 1f / c_DocumentUnitsPerInch;
-					break;
 				case GraphicsUnit.Millimeter:
-					kx = ky = 25.4f / c_DocumentUnitsPerInch;
+					kx = ky = 25.4f;
 					break;
 				case GraphicsUnit.Point:
-					kx = ky = 72f / c_DocumentUnitsPerInch;
+					kx = ky = 72f;
 					break;
 				default:
-					kx = graphics.DpiX / c_DocumentUnitsPerInch;
-					ky = graphics.DpiY / c_DocumentUnitsPerInch;
+					kx = graphics.DpiX;
+					ky = graphics.DpiY;
 					break;
 			}
 		}
@@ -168,8 +165,8 @@ namespace C1.FenleVel
 
 		#region IC1TextInlineObject
 		/// <summary>
-		/// The natural size of the image in Document units (1/300 inch), measured at the
-		/// resolution the document is created for.
+		/// The natural size of the image in Document units, measured at the resolution the
+		/// document is created for.
 		/// </summary>
 		SizeD IC1TextInlineObject.GetSize()
 		{
@@ -183,8 +180,8 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Draws the image into the quadrilateral given in Document units, so that it follows
-		/// the rotation of the text.
+		/// Draws the image into the quadrilateral of the corners (see
+		/// <see cref="GetPageUnitsPerDocumentUnit"/>), so that it follows the rotation of the text.
 		/// </summary>
 		void IC1TextInlineObject.Draw(Graphics graphics, PointD topLeft, PointD topRight, PointD bottomRight, PointD bottomLeft)
 		{
