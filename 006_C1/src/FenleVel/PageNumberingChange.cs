@@ -51,15 +51,6 @@ namespace C1.FenleVel
 		}
 
 		/// <summary>
-		/// Gets or sets whether <see cref="Value"/> is the new page number or is added to it.
-		/// </summary>
-		public PageNumberingChangeModeEnum Mode
-		{
-			get { return _mode; }
-			set { _mode = value; }
-		}
-
-		/// <summary>
 		/// Gets or sets the new page number, or the increment.
 		/// </summary>
 		public int Value

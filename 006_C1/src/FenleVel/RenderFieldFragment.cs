@@ -87,12 +87,6 @@ namespace C1.FenleVel
 			get { return RenderObject.GetLineSlant() != null; }
 		}
 
-		internal int FirstCharIndex
-		{
-			get { return _firstCharIndex; }
-			set { _firstCharIndex = value; }
-		}
-
 		internal int Length
 		{
 			get { return _length; }
