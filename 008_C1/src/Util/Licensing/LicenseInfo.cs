@@ -61,12 +61,7 @@ namespace C1.Util.Licensing
 		/// </summary>
 		internal static LicenseInfo CreateChecker(Type type, FrameworkElement control, bool allowExceptions)
 		{
-			License license = new CalendarLicenseProvider().GetLicense(LicenseManager.CurrentContext, type, control, allowExceptions);
-			if (license != null)
-			{
-				license.Dispose();
-				return new LicenseInfo(LicenseCheckResult.Licensed, DateTime.MaxValue);
-			}
+			new CalendarLicenseProvider().GetLicense(LicenseManager.CurrentContext, type, control, allowExceptions);
 			return new LicenseInfo(LicenseCheckResult.Unlicensed, DateTime.MinValue);
 		}
 
