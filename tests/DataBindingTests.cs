@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.IO;
+using C1.FenleVel;
 using C1.FenleVel.DataBinding;
+using C1.FenleVel.Export;
 using Xunit;
 
 namespace C1.Tests
@@ -56,6 +58,20 @@ namespace C1.Tests
 			// No resource holds the string, so the lookup by the property's key returns the text
 			// written in the code.
 			Assert.Equal("Export to {0}", C1.FenleVel.Strings.ProgressForm.ExportToFile);
+		}
+
+		[Fact]
+		public void ExportProviderIsFoundByExtensionAndMakesItsExporter()
+		{
+			ExportProvider docx = ExportProviders.RegisteredProviders["DOCX"];
+			RtfExporter rtf = Assert.IsType<RtfExporter>(docx.NewExporter());
+			Assert.True(rtf.OpenXmlDocument);
+			Assert.Same(docx, rtf.ExportProvider);
+
+			C1dExporter c1d = Assert.IsType<C1dExporter>(ExportProviders.RegisteredProviders["c1d"].NewExporter());
+			Assert.Equal(C1DocumentFormatEnum.C1d, c1d.C1DocumentFormat);
+			Assert.Same(ExportProviders.XlsxExportProvider, ((XlsExporter)ExportProviders.RegisteredProviders["xlsx"].NewExporter()).ExportProvider);
+			Assert.Null(ExportProviders.RegisteredProviders["abc"]);
 		}
 	}
 }
