@@ -69,7 +69,7 @@ namespace C1.FenleVel
 					// are repositioned later from the final section height.
 					if (f.RenderObject.X.IsAbs && f.RenderObject.Y.IsAbs &&
 						f.RenderObject.Height.IsAbs && f.RenderObject.Width.IsAbs &&
-						f.RenderObject.Anchor == AnchorEnum.None)
+						f.RenderObject.Anchor == AnchorEnum.Top)
 					{
 						fieldsWithAutoSize.Add(f);
 						double fy = doc.GetLengthAbsValue(f.RenderObject.Y.AsUnit, f.RenderObject.Style, this);
@@ -173,7 +173,7 @@ namespace C1.FenleVel
 				// modify relH of field
 				foreach (RenderFieldFragment fieldFragment in this.Children)
 				{
-					if (fieldFragment.RenderObject.Y.IsAbs && fieldFragment.RenderObject.Height.IsAbs && fieldFragment.RenderObject.Anchor != AnchorEnum.None)
+					if (fieldFragment.RenderObject.Y.IsAbs && fieldFragment.RenderObject.Height.IsAbs && fieldFragment.RenderObject.Anchor != AnchorEnum.Top)
 					{
 						FieldResolvedInfo fftRes = fieldFragment.RenderObject.ResolvedInfo;
 						double fy = doc.GetLengthAbsValue(fieldFragment.RenderObject.Y.AsUnit, fieldFragment.RenderObject.Style, this);

@@ -351,7 +351,7 @@ namespace C1.TalleRen
 
 					double oldH = f._heightCG;
 
-					if (f.Anchor != AnchorEnum.None) hasAnchoredFields = true;
+					if (f.Anchor != AnchorEnum.Top) hasAnchoredFields = true;
 					if (f.CanGrow || f.CanShrink)
 					{
 						// In the subreport-only pass a non-subreport field keeps the height it

@@ -8,10 +8,6 @@ namespace C1.TalleRen
 		Top,
 		Bottom,
 		TopAndBottom,
-		/// <summary>
-		/// The field is not anchored to the bottom of its section.
-		/// </summary>
-		None,
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
