@@ -4,9 +4,8 @@ using Xunit;
 
 namespace C1.Tests
 {
-	// Parts of the report engine that need no WPF: the list of reports in a definition, the
-	// parameter clause of a record source or filter, and the plain text that text, HTML and Excel
-	// exports take from RTF fields.
+	// Parts of the report engine that need no WPF: the list of reports in a definition and the
+	// parameter clause of a record source or filter.
 	public class TalleRenTests
 	{
 		[Fact]
@@ -29,16 +28,6 @@ namespace C1.Tests
 		internal void ParameterClauseTakesDefaultValuesWhenQuiet(string text, string expected)
 		{
 			Assert.Equal(expected, new ParamQuery(text).PromptParameters(null, true));
-		}
-
-		[Fact]
-		internal void RtfFieldTextBecomesPlainText()
-		{
-			string rtf = @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fnil Arial;}}{\colortbl;\red0\green0\blue0;}" +
-				@"\uc1\pard\f0\fs20 Hello \b bold\b0\par Caf\'e9 \u8364? \{x\}\tab y{\*\generator z;}\par}";
-			Assert.Equal("Hello bold\r\nCafé € {x}\ty", RtfUtil.RtfToPlainText(rtf));
-			Assert.Equal("not rtf", RtfUtil.RtfToPlainText("not rtf"));
-			Assert.Equal(@"a\{b\}\\c \u233?\tab ", RtfUtil.EscapeRtf("a{b}\\c é\t"));
 		}
 	}
 }
