@@ -38,7 +38,7 @@ namespace C1.TalleRen
 		public override void RenderField(Field field, Rectangle rc, string text, Image img)
 		{
 			StreamWriter sw = StreamWriter;
-			if (sw == null || !field.Visible)
+			if (sw == null)
 				return;
 
 			string content;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Text;
+using C1.FenleVel;
 
 namespace C1.TalleRen
 {
@@ -26,10 +26,9 @@ namespace C1.TalleRen
 		ExportStream _exportStream;
 		StreamWriter _sw;
 		bool _paged;
-		int _pageCount;
 		double _marginLeft;
 		double _marginTop;
-		// lines of the current page, as char arrays that grow to the right as needed
+		// lines of the current page, each growing to the right as needed
 		ArrayList _lines;
 
 		/// <summary>
@@ -74,7 +73,6 @@ namespace C1.TalleRen
 			_marginTop = layout.MarginTop;
 			_sw = _exportStream.GetStreamWriter();
 			_lines = new ArrayList();
-			_pageCount = 1;
 		}
 
 		public override bool IsPaged()
@@ -89,7 +87,7 @@ namespace C1.TalleRen
 
 		public override void RenderField(Field field, Rectangle rc, string text, Image img)
 		{
-			if (_sw == null || text == null || text.Length == 0 || !field.Visible)
+			if (_sw == null || text == null || text.Length == 0)
 				return;
 			if (field.RTF)
 				text = RtfUtil.RtfToPlainText(text);
@@ -102,7 +100,6 @@ namespace C1.TalleRen
 				return;
 			FlushPage();
 			_sw.Write('\f');
-			_pageCount++;
 		}
 
 		public override void StartOverlays()
@@ -162,51 +159,22 @@ namespace C1.TalleRen
 			if (lines.Count > rows)
 				lines.RemoveRange(rows, lines.Count - rows);
 
-			// vertical alignment within the field
-			switch (field.Align)
-			{
-				case FieldAlignEnum.LeftBottom:
-				case FieldAlignEnum.CenterBottom:
-				case FieldAlignEnum.RightBottom:
-				case FieldAlignEnum.JustBottom:
-					row += rows - lines.Count;
-					break;
-				case FieldAlignEnum.LeftMiddle:
-				case FieldAlignEnum.CenterMiddle:
-				case FieldAlignEnum.RightMiddle:
-				case FieldAlignEnum.JustMiddle:
-					row += (rows - lines.Count) / 2;
-					break;
-			}
-
-			// horizontal alignment; General puts numbers on the right
-			int halign = 0;		// 0 left, 1 center, 2 right
-			switch (field.Align)
-			{
-				case FieldAlignEnum.General:
-					double d;
-					if (double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out d))
-						halign = 2;
-					break;
-				case FieldAlignEnum.CenterTop:
-				case FieldAlignEnum.CenterMiddle:
-				case FieldAlignEnum.CenterBottom:
-					halign = 1;
-					break;
-				case FieldAlignEnum.RightTop:
-				case FieldAlignEnum.RightMiddle:
-				case FieldAlignEnum.RightBottom:
-					halign = 2;
-					break;
-			}
+			// alignment within the field; General puts numbers on the right
+			AlignHorzEnum horz;
+			AlignVertEnum vert;
+			TalleRenUtils.GetTextAlignment(field.Align, text, out horz, out vert);
+			if (vert == AlignVertEnum.Bottom)
+				row += rows - lines.Count;
+			else if (vert == AlignVertEnum.Center)
+				row += (rows - lines.Count) / 2;
 
 			for (int i = 0; i < lines.Count; i++)
 			{
 				string line = (string)lines[i];
 				int x = col;
-				if (halign == 1)
+				if (horz == AlignHorzEnum.Center)
 					x += (cols - line.Length) / 2;
-				else if (halign == 2)
+				else if (horz == AlignHorzEnum.Right)
 					x += cols - line.Length;
 				PutLine(row + i, x, line);
 			}
