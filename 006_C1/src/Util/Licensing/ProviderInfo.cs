@@ -10,19 +10,12 @@ namespace C1.Util.Licensing
 	/// </summary>
 	internal class LicenseInfo
 	{
-		private readonly bool _licensed;
-
-		internal LicenseInfo(bool licensed)
-		{
-			_licensed = licensed;
-		}
-
 		/// <summary>
 		/// Gets whether the component must show its unlicensed notice.
 		/// </summary>
 		internal bool ShouldNag
 		{
-			get { return !_licensed; }
+			get { return true; }
 		}
 	}
 
@@ -38,7 +31,7 @@ namespace C1.Util.Licensing
 		/// </summary>
 		internal static LicenseInfo Validate(Type type, object instance, Assembly callingAssembly, string runtimeKey)
 		{
-			return new LicenseInfo(false);
+			return new LicenseInfo();
 		}
 
 		/// <summary>
@@ -51,9 +44,7 @@ namespace C1.Util.Licensing
 			Assembly assembly = product.GetType().Assembly;
 			AssemblyProductAttribute productName = (AssemblyProductAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyProductAttribute));
 			string name = productName != null ? productName.Product : assembly.GetName().Name;
-			LicenseInfo info = Validate(product.GetType(), product, assembly, null);
-			string text = string.Format("{0}\r\nVersion {1}\r\n\r\n{2}", name, assembly.GetName().Version,
-				info.ShouldNag ? "This copy is not licensed." : "This copy is licensed.");
+			string text = string.Format("{0}\r\nVersion {1}\r\n\r\nThis copy is not licensed.", name, assembly.GetName().Version);
 			MessageBox.Show(text, name, MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 	}
