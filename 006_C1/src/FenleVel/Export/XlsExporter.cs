@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -196,8 +197,14 @@ namespace C1.FenleVel.Export
 			}
 			if (type == typeof(DateTime))
 			{
+				// Only a date (or date and time) in one of the culture's own patterns is a date: a
+				// free parse would take numbers such as "2.25" for dates.
+				DateTimeFormatInfo dtfi = DateTimeFormatInfo.CurrentInfo;
+				List<string> patterns = new List<string>(dtfi.GetAllDateTimePatterns('d'));
+				patterns.AddRange(dtfi.GetAllDateTimePatterns('g'));
+				patterns.AddRange(dtfi.GetAllDateTimePatterns('G'));
 				DateTime dt;
-				if (DateTime.TryParse(text, DateTimeFormatInfo.CurrentInfo, DateTimeStyles.AllowWhiteSpaces, out dt))
+				if (DateTime.TryParseExact(text, patterns.ToArray(), dtfi, DateTimeStyles.AllowWhiteSpaces, out dt))
 				{
 					string fmt = dt.TimeOfDay == TimeSpan.Zero ? "M/d/yyyy" : "M/d/yyyy H:m:s";
 					return dt.ToString(fmt, CultureInfo.InvariantCulture);
