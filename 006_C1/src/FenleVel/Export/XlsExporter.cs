@@ -43,12 +43,7 @@ namespace C1.FenleVel.Export
 		public float FontScaling
 		{
 			get { return _fontScaling; }
-			set
-			{
-				if (value < -3.5f || value > 2.5f)
-					throw new ArgumentOutOfRangeException("value");
-				_fontScaling = value;
-			}
+			set { _fontScaling = value; }
 		}
 
 		/// <summary>
