@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Drawing.Design;
 using System.Windows.Forms;
-using System.Windows.Forms.Design;
 
 namespace C1.FenleVel.Design
 {
@@ -31,10 +31,14 @@ namespace C1.FenleVel.Design
 		}
 
 		/// <summary>
-		/// Fills the list; the current name is selected.
+		/// Fills the list with the classes derived from the base class the property's editor
+		/// names; the current name is selected.
 		/// </summary>
-		internal void Fill(string baseClassName)
+		private void Fill()
 		{
+			PropertyDescriptor pd = TypeDescriptorContext != null ? TypeDescriptorContext.PropertyDescriptor : null;
+			DropDownFormClassNameEditor editor = pd != null ? pd.GetEditor(typeof(UITypeEditor)) as DropDownFormClassNameEditor : null;
+			string baseClassName = editor != null ? editor.GetBaseFormClassName(TypeDescriptorContext, ServiceProvider) : null;
 			BeginUpdate();
 			try
 			{
@@ -56,7 +60,12 @@ namespace C1.FenleVel.Design
 		public override object Value
 		{
 			get { return _value; }
-			set { _value = value as string; }
+			set
+			{
+				_value = value as string;
+				// The base editor sets the services and the context before the value.
+				Fill();
+			}
 		}
 
 		private void Accept()
@@ -98,26 +107,12 @@ namespace C1.FenleVel.Design
 		/// </summary>
 		protected abstract string GetBaseFormClassNameEx(ITypeDescriptorContext context, IServiceProvider provider, object instance);
 
-		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		/// <summary>
+		/// The base class of the edited property, for the drop-down list.
+		/// </summary>
+		internal string GetBaseFormClassName(ITypeDescriptorContext context, IServiceProvider provider)
 		{
-			// Without an editor service no drop-down can be shown, so the value comes back
-			// unchanged.
-			if (provider == null)
-				return value;
-			IWindowsFormsEditorService service = provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
-			if (service == null)
-				return value;
-
-			using (FormClassNameListControl ctrl = new FormClassNameListControl())
-			{
-				ctrl.EditorService = service;
-				ctrl.ServiceProvider = provider;
-				ctrl.TypeDescriptorContext = context;
-				ctrl.Value = value;
-				ctrl.Fill(GetBaseFormClassNameEx(context, provider, context != null ? context.Instance : null));
-				service.DropDownControl(ctrl);
-				return ctrl.Value;
-			}
+			return GetBaseFormClassNameEx(context, provider, context != null ? context.Instance : null);
 		}
 
 		/// <summary>
