@@ -420,15 +420,16 @@ namespace C1.FenleVel.Export
 			// if there was such pageKey before from another page , we should compare it with index of the current page,
 			// if they index are not same, it means there are 2 or more pages which have the same bookmarks. It will
 			// lead to troubles for destination Viewer. So we should generate new unique key for such page.
-			if (pageIdx >= 0 && _bookmarks.ContainsKey(pageKey) && _bookmarks[pageKey] != pageIdx)
+			if (pageIdx >= 0 && _bookmarks.ContainsKey(pageKey) && _bookmarks[pageKey] >= 0 && _bookmarks[pageKey] != pageIdx)
 			{
 				return string.Format("page{0}_{1}", pageNo, pageIdx);
 			}
 
-			// if there were no such pageKey before, or index of page coincides, just return pageKey.
-			if (!_bookmarks.ContainsKey(pageKey))
+			// if there were no such pageKey before, or only a link asked for it (index -1), or index of page
+			// coincides, the page takes pageKey.
+			if (!_bookmarks.ContainsKey(pageKey) || _bookmarks[pageKey] < 0)
 			{
-				_bookmarks.Add(pageKey, pageIdx);
+				_bookmarks[pageKey] = pageIdx;
 			}
 			return pageKey;
 		}
