@@ -91,6 +91,29 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void XlsxRoundTripKeepsLinkIntoTheBookBordersAndColumnWidth()
+		{
+			C1XLBook book = new C1XLBook();
+			XLSheet sheet = book.Sheets[0];
+			sheet.Columns[1].Width = 1440;
+			sheet[0, 0].Value = "Page 2";
+			sheet[0, 0].Hyperlink = "#" + sheet.Name + "!A3";
+			XLStyle style = new XLStyle(book);
+			style.BorderLeft = XLLineStyleEnum.Medium;
+			style.BorderColorLeft = Color.Red;
+			sheet[0, 1].Style = style;
+
+			XLSheet s = SaveAndLoad(book, true).Sheets[0];
+
+			Assert.Equal("#" + sheet.Name + "!A3", s[0, 0].Hyperlink);
+			Assert.Equal("Page 2", s[0, 0].Value);
+			Assert.Equal(1440, s.Columns[1].Width);
+			Assert.Equal(XLLineStyleEnum.Medium, s[0, 1].Style.BorderLeft);
+			Assert.Equal(Color.Red.ToArgb(), s[0, 1].Style.BorderColorLeft.ToArgb());
+			Assert.Equal(XLLineStyleEnum.None, s[0, 1].Style.BorderRight);
+		}
+
+		[Fact]
 		public void LoadWithoutFillingSheetsReadsOnlyNames()
 		{
 			C1XLBook book = new C1XLBook();

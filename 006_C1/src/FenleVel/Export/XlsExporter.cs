@@ -12,7 +12,9 @@ namespace C1.FenleVel.Export
 {
 	/// <summary>
 	/// Exports a document to a Microsoft Excel workbook (.xls, or .xlsx when
-	/// <see cref="ComplexExporter.OpenXmlDocument"/> is set). Each page image is replayed into an
+	/// <see cref="ComplexExporter.OpenXmlDocument"/> is set). A <see cref="C1PrintDocument"/> that is
+	/// not exported paginated goes to one sheet from its render object tree
+	/// (<see cref="XlsRenderTreeWriter"/>); otherwise each page image is replayed into an
 	/// <see cref="XlsMetaBook"/>, which turns its text and lines into cells, styles and borders.
 	/// </summary>
 	public class XlsExporter : ComplexExporter
@@ -102,6 +104,13 @@ namespace C1.FenleVel.Export
 
 		protected override void InternalExport()
 		{
+			C1PrintDocument doc = Utils.AsC1PrintDocument(Document);
+			if (!Paginated && doc != null)
+			{
+				ExportRenderTree(doc);
+				return;
+			}
+
 			_book = new XlsMetaBook();
 			try
 			{
@@ -133,6 +142,36 @@ namespace C1.FenleVel.Export
 			{
 				_book = null;
 			}
+		}
+
+		/// <summary>
+		/// Writes the document body to one sheet from the render object tree.
+		/// </summary>
+		private void ExportRenderTree(C1PrintDocument doc)
+		{
+			C1.C1Excel.C1XLBook book = new C1.C1Excel.C1XLBook();
+			if (DocumentInfo != null && !string.IsNullOrEmpty(DocumentInfo.Author))
+				book.Author = DocumentInfo.Author;
+			PageIndex = 0;
+			new XlsRenderTreeWriter(this, doc, book.Sheets[0]).Write();
+
+			if (OutputStream != null)
+			{
+				book.Save(OutputStream, OpenXmlDocument ? C1.C1Excel.FileFormat.OpenXml : C1.C1Excel.FileFormat.Biff8);
+			}
+			else
+			{
+				book.Save(OutputFileName);
+				OutputFiles.Add(OutputFileName);
+			}
+		}
+
+		/// <summary>
+		/// The bookmark of a page, for the first row of the page on the sheet.
+		/// </summary>
+		internal string NewPageBookmark(int pageNo, int pageIdx)
+		{
+			return GetNewPageBookmark(pageNo, pageIdx);
 		}
 
 		protected override void ProcessPage(Metafile pageImage, C1MetafileInfo metafileInfo, int pageNo, bool firstPage)
