@@ -92,6 +92,9 @@ namespace C1.FenleVel.Export.Xls
 			for (int i = 0; i < _bands.Count; i++)
 				_sheet.Rows[i].Height = _bands[i] > 0 ? Math.Min(c_MaxRowHeight, Twips(_bands[i])) : -1;
 
+			// the page bookmarks are made before any link asks for one
+			foreach (Item item in _items)
+				RecordPage(item);
 			foreach (Item item in _items)
 				Place(item);
 
@@ -394,7 +397,6 @@ namespace C1.FenleVel.Export.Xls
 			if (r2 > r1 || c2 > c1)
 				_sheet.MergedCells.Add(r1, c1, r2 - r1 + 1, c2 - c1 + 1);
 
-			RecordPage(item, r1);
 			IScriptContext context = GetContext(item);
 			if (item.Rf != null)
 				_exporter.PageIndex = Math.Max(0, item.Rf.PageIndex);
@@ -434,14 +436,14 @@ namespace C1.FenleVel.Export.Xls
 		/// <summary>
 		/// Notes the first row of each page, the target of links into the document.
 		/// </summary>
-		private void RecordPage(Item item, int row)
+		private void RecordPage(Item item)
 		{
 			if (item.Rf == null || item.Rf.PageIndex < 0 || item.Rf.PageIndex == _lastPageIndex || item.Rf.PageIndex >= _doc.Pages.Count)
 				return;
 			_lastPageIndex = item.Rf.PageIndex;
 			string key = _exporter.NewPageBookmark(_doc.Pages[_lastPageIndex].PageNo, _lastPageIndex);
 			if (!_pageRows.ContainsKey(key))
-				_pageRows.Add(key, row);
+				_pageRows.Add(key, item.Band);
 		}
 
 		private static IScriptContext GetContext(Item item)
@@ -522,22 +524,29 @@ namespace C1.FenleVel.Export.Xls
 		}
 
 		/// <summary>
-		/// A report field: its value typed when it is a number or date, its text, its image, or a
-		/// picture of its rich text.
+		/// A report field: its value when it is a number or date, its text, its image, or a picture
+		/// of its rich text or line.
 		/// </summary>
 		private void WriteField(RenderField field, IScriptContext context, int row, int col, double width, double height, XLStyle style, C1Hyperlink hyperlink)
 		{
+			// a line field is drawn as it is
+			if (field.GetLineSlant() != null && field.FirstFragment != null)
+			{
+				AddFragmentPicture(field.FirstFragment, row, col, width, height, hyperlink);
+				return;
+			}
 			switch (field.ContentType)
 			{
 				case RenderField.ContentTypeEnum.Text:
 				case RenderField.ContentTypeEnum.CheckBox:
-					object value = field.GetRenderedValue(context);
+					// an unformatted number or date goes as it is; a formatted one is read back from
+					// its text, which carries the currency, percent or date form
+					object value = string.IsNullOrEmpty(field.Format) ? field.GetRenderedValue(context) : null;
 					if (value is DateTime || (value != null && Utils.IsNumber(value)))
 					{
 						_sheet[row, col].Value = value is DateTime ? value : Utils.AsNumber(value);
-						style.Format = string.IsNullOrEmpty(field.Format)
-							? (value is DateTime ? XLStyle.FormatDotNetToXL(DateTimeFormatInfo.CurrentInfo.ShortDatePattern, typeof(DateTime)) : string.Empty)
-							: XLStyle.FormatDotNetToXL(field.Format, value.GetType());
+						if (value is DateTime)
+							style.Format = XLStyle.FormatDotNetToXL(DateTimeFormatInfo.CurrentInfo.ShortDatePattern, typeof(DateTime));
 						break;
 					}
 					SetText(row, col, style, ReplaceTags(field.GetRenderedText(context), hyperlink), true);
@@ -564,16 +573,16 @@ namespace C1.FenleVel.Export.Xls
 		{
 			string text = null;
 			if (ro is RenderText)
-				text = ((RenderText)ro).GetRenderedText();
+				text = Format(((RenderText)ro).GetRenderedText(), ro.FirstFragment);
 			else if (ro is RenderParagraph)
-				text = ((RenderParagraph)ro).Text;
+				text = Format(((RenderParagraph)ro).Text, ro.FirstFragment);
 			else if (ro is RenderField)
 				text = ((RenderField)ro).GetRenderedText(ro);
 			if (!string.IsNullOrEmpty(text))
 			{
 				if (sb.Length > 0)
 					sb.Append('\n');
-				sb.Append(ReplaceTags(Format(text, ro.FirstFragment), ro.Hyperlink));
+				sb.Append(ReplaceTags(text, ro.Hyperlink));
 			}
 			if (ro.HasChildren && !(ro is RenderText) && !(ro is RenderParagraph))
 			{
