@@ -9,11 +9,12 @@ using System.Globalization;
 namespace C1.FenleVel.Export
 {
 	/// <summary>
-	/// Exports a document to HTML: one .htm file that shows each page as an image (kept in a
+	/// Exports a document to HTML: one .htm file. Paginated, it shows each page as an image (kept in a
 	/// folder named after the file, with the suffix "_files"), with an anchor per page and, for a
-	/// <see cref="C1PrintDocument"/>, an image map over the page's hyperlinks.
+	/// <see cref="C1PrintDocument"/>, an image map over the page's hyperlinks. A C1PrintDocument that
+	/// is not paginated is written from its render objects (see HtmlExporter.Flow.cs).
 	/// </summary>
-	public class HtmlExporter : ComplexExporter
+	public partial class HtmlExporter : ComplexExporter
 	{
 		#region ** fields
 		private const string c_ImagesFolderSuffix = "_files";
@@ -48,7 +49,11 @@ namespace C1.FenleVel.Export
 			_pageCount = 0;
 			try
 			{
-				EnumeratePages();
+				C1PrintDocument doc = Utils.AsC1PrintDocument(Document);
+				if (!Paginated && doc != null)
+					WriteDocument(doc);
+				else
+					EnumeratePages();
 
 				string title = DocumentInfo != null ? DocumentInfo.Title : null;
 				if (string.IsNullOrEmpty(title))
@@ -73,8 +78,17 @@ namespace C1.FenleVel.Export
 				// Paginated output keeps the document's pages when printed.
 				if (Paginated)
 					html.AppendLine("@media print { body { background-color: #ffffff; padding: 0; } div.page { margin: 0; page-break-after: always; } }");
+				else if (doc != null && FixedPositioning)
+				{
+					html.AppendLine("div.page { position: relative; overflow: hidden; }");
+					html.AppendLine("@media print { body { background-color: #ffffff; padding: 0; } div.page { margin: 0; page-break-after: always; } }");
+				}
+				else if (doc != null)
+					html.AppendLine("body { background-color: #ffffff; }");
 				else
 					html.AppendLine("@media print { body { background-color: #ffffff; padding: 0; } div.page { margin: 0; } }");
+				if (doc != null && !Paginated)
+					html.Append(FlowCss);
 				html.AppendLine("</style>");
 				html.AppendLine("</head>");
 				html.AppendLine("<body>");
@@ -89,6 +103,10 @@ namespace C1.FenleVel.Export
 			finally
 			{
 				_body = null;
+				_css = null;
+				_cssClasses = null;
+				_images = null;
+				_anchors = null;
 			}
 		}
 
