@@ -74,7 +74,7 @@ namespace C1.FenleVel.Export
 				html.AppendLine("<style type=\"text/css\">");
 				html.AppendLine("body { background-color: #808080; margin: 0; padding: 8px; }");
 				html.AppendLine("div.page { margin: 0 auto 8px auto; background-color: #ffffff; }");
-				html.AppendLine("div.page img { display: block; border: 0; }");
+				html.AppendLine("div.page > img { display: block; border: 0; }");
 				// Paginated output keeps the document's pages when printed.
 				if (Paginated)
 					html.AppendLine("@media print { body { background-color: #ffffff; padding: 0; } div.page { margin: 0; page-break-after: always; } }");

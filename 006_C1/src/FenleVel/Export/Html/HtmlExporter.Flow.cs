@@ -109,13 +109,17 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
-		/// Writes an object of the body; watermarks and overlays are not part of the flow.
+		/// Writes an object of the body; watermarks and overlays are not part of the flow. With
+		/// pageIdx (fixed positioning) the object is placed on that page.
 		/// </summary>
 		private void WriteTopObject(RenderObject ro, int pageIdx)
 		{
 			if (!InPage(ro, pageIdx >= 0) || IsWatermarkOverlay(ro.FirstFragment))
 				return;
-			WriteObject(ro, pageIdx, pageIdx >= 0);
+			if (pageIdx >= 0)
+				WritePlaced(ro, null, pageIdx);
+			else
+				WriteFlow(ro, -1);
 		}
 
 		/// <summary>
@@ -154,11 +158,12 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
-		/// Writes a render object with its children. Placed (fixed positioning), each fragment on
-		/// page pageIdx is a block at its position on the page and the children follow as blocks of
-		/// their own; otherwise the object is one block in the flow holding its children.
+		/// Writes a render object in the flow: one block holding the content of its fragments and
+		/// its children. Children that the layout places themselves (a position of their own, or
+		/// stacking other than top to bottom) are placed in a block of the parent's laid-out height
+		/// per fragment.
 		/// </summary>
-		private void WriteObject(RenderObject ro, int pageIdx, bool positioned)
+		private void WriteFlow(RenderObject ro, int pageIdx)
 		{
 			if (ro is RenderEmpty || ro.Visibility != VisibilityEnum.Visible)
 				return;
@@ -166,42 +171,13 @@ namespace C1.FenleVel.Export
 			if (frags.Count == 0)
 				return;
 
-			C1PrintDocument doc = ro.Document;
-			if (!positioned && pageIdx < 0)
-				WritePageBookmarks(doc, frags[0].PageIndex);
+			if (pageIdx < 0)
+				WritePageBookmarks(ro.Document, frags[0].PageIndex);
 			PageIndex = frags[0].PageIndex;
 			WriteAnchors(ro);
 
 			string url = ro.Hyperlink != null && _linkDepth == 0 ? GetLinkUrl(ro.Hyperlink) : null;
-			bool text = ro is RenderTextBase || (ro is RenderField && IsFieldText(frags[0]));
-			if (positioned)
-			{
-				foreach (RenderFragment rf in frags)
-				{
-					PageIndex = rf.PageIndex;
-					RectangleD b = rf.BoundsOnPage;
-					StringBuilder css = new StringBuilder();
-					css.AppendFormat(CultureInfo.InvariantCulture, "position: absolute; left: {0}px; top: {1}px; width: {2}px; height: {3}px; ",
-						Px(GetUnitValue(b.Left + rf.Spacing.Left)), Px(GetUnitValue(b.Top + rf.Spacing.Top)),
-						Px(GetUnitValue(b.Width - rf.Spacing.Left - rf.Spacing.Right)), Px(GetUnitValue(b.Height - rf.Spacing.Top - rf.Spacing.Bottom)));
-					css.Append(BoxCss(rf, false));
-					if (text)
-						css.Append(TextCss(ro.Style, rf)).Append("white-space: pre; overflow: hidden; ");
-					OpenLink(url);
-					_body.AppendFormat("<div class=\"{0}\">", GetCssClass(css.ToString()));
-					WriteContent(ro, rf, true);
-					_body.AppendLine("</div>");
-					CloseLink(url);
-				}
-				if (!(ro is RenderTable) && ro.HasChildren)
-				{
-					foreach (RenderObject child in ro.Children)
-						foreach (RenderObject roCopy in Expand(child))
-							WriteObject(roCopy, pageIdx, true);
-				}
-				return;
-			}
-
+			bool text = IsText(ro, frags[0]);
 			StringBuilder blockCss = new StringBuilder(BoxCss(frags[0], true));
 			double width = GetUnitValue(ro.Width, -1);
 			if (width >= 0)
@@ -212,6 +188,21 @@ namespace C1.FenleVel.Export
 			if (ro is RenderTable)
 			{
 				WriteTable((RenderTable)ro, frags, blockCss.ToString(), false);
+			}
+			else if (HasPlacedChildren(ro))
+			{
+				foreach (RenderFragment rf in frags)
+				{
+					PageIndex = rf.PageIndex;
+					double height = GetUnitValue(rf.Bounds.Height - rf.Spacing.Top - rf.Spacing.Bottom);
+					_body.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"{0}\">",
+						GetCssClass(blockCss.ToString() + "position: relative; height: " + Px(height) + "px; "));
+					WriteContent(ro, rf, false);
+					foreach (RenderObject child in ro.Children)
+						foreach (RenderObject roCopy in Expand(child))
+							WritePlaced(roCopy, rf, rf.PageIndex);
+					_body.AppendLine("</div>");
+				}
 			}
 			else
 			{
@@ -230,11 +221,82 @@ namespace C1.FenleVel.Export
 				{
 					foreach (RenderObject child in ro.Children)
 						foreach (RenderObject roCopy in Expand(child))
-							WriteObject(roCopy, pageIdx, false);
+							WriteFlow(roCopy, pageIdx);
 				}
 				_body.AppendLine("</div>");
 			}
 			CloseLink(url);
+		}
+
+		/// <summary>
+		/// Whether the layout places the children of ro itself rather than stacking them top to
+		/// bottom.
+		/// </summary>
+		private static bool HasPlacedChildren(RenderObject ro)
+		{
+			if (!ro.HasChildren)
+				return false;
+			if (ro.Stacking != StackingRulesEnum.BlockTopToBottom)
+				return true;
+			foreach (RenderObject child in ro.Children)
+			{
+				if (!child.X.IsAuto || !child.Y.IsAuto)
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Writes the fragments of a render object that lie on page pageIdx inside parent (on the
+		/// page itself when parent is null) as blocks at their laid-out position and size, each with
+		/// the fragments of its children placed inside it. The text keeps the lines of the layout.
+		/// </summary>
+		private void WritePlaced(RenderObject ro, RenderFragment parent, int pageIdx)
+		{
+			if (ro is RenderEmpty || ro.Visibility != VisibilityEnum.Visible)
+				return;
+			List<RenderFragment> frags = GetFragments(ro, pageIdx);
+			frags.RemoveAll(rf => rf.Parent != parent);
+			if (frags.Count == 0)
+				return;
+
+			PageIndex = pageIdx;
+			WriteAnchors(ro);
+			string url = ro.Hyperlink != null && _linkDepth == 0 ? GetLinkUrl(ro.Hyperlink) : null;
+			bool text = IsText(ro, frags[0]);
+			// A child's bounds are relative to the content of its parent, which lies inside the
+			// parent's padding; the block itself begins after the spacing.
+			double offsetX = parent == null ? 0 : parent.Padding.Left;
+			double offsetY = parent == null ? 0 : parent.Padding.Top;
+			foreach (RenderFragment rf in frags)
+			{
+				RectangleD b = rf.Bounds;
+				StringBuilder css = new StringBuilder();
+				css.AppendFormat(CultureInfo.InvariantCulture, "position: absolute; left: {0}px; top: {1}px; width: {2}px; height: {3}px; ",
+					Px(GetUnitValue(b.Left + rf.Spacing.Left + offsetX)), Px(GetUnitValue(b.Top + rf.Spacing.Top + offsetY)),
+					Px(GetUnitValue(b.Width - rf.Spacing.Left - rf.Spacing.Right)), Px(GetUnitValue(b.Height - rf.Spacing.Top - rf.Spacing.Bottom)));
+				css.Append(BoxCss(rf, false));
+				if (ro.Clip)
+					css.Append("overflow: hidden; ");
+				if (text)
+					css.Append(TextCss(ro.Style, rf)).Append("white-space: pre; ");
+				OpenLink(url);
+				_body.AppendFormat("<div class=\"{0}\">", GetCssClass(css.ToString()));
+				WriteContent(ro, rf, true);
+				if (!(ro is RenderTable) && ro.HasChildren)
+				{
+					foreach (RenderObject child in ro.Children)
+						foreach (RenderObject roCopy in Expand(child))
+							WritePlaced(roCopy, rf, pageIdx);
+				}
+				_body.AppendLine("</div>");
+				CloseLink(url);
+			}
+		}
+
+		private static bool IsText(RenderObject ro, RenderFragment rf)
+		{
+			return ro is RenderTextBase || (ro is RenderField && IsFieldText(rf));
 		}
 
 		private static bool IsFieldText(RenderFragment rf)
@@ -251,7 +313,8 @@ namespace C1.FenleVel.Export
 		/// </summary>
 		private void WriteContent(RenderObject ro, RenderFragment rf, bool lines)
 		{
-			if (ro is RenderTextBase || (ro is RenderField && IsFieldText(rf)))
+			RenderFieldFragment ff = rf as RenderFieldFragment;
+			if (IsText(ro, rf))
 			{
 				WriteText(rf, lines);
 			}
@@ -265,12 +328,11 @@ namespace C1.FenleVel.Export
 			{
 				WriteImage(((RenderImage)ro).Image, rf);
 			}
-			else if (ro is RenderField && ((RenderFieldFragment)rf).ContentType == RenderField.ContentTypeEnum.Image
-				&& ((RenderField)ro).GetLineSlant() == null)
+			else if (ff != null && ff.ContentType == RenderField.ContentTypeEnum.Image && ff.RenderObject.GetLineSlant() == null)
 			{
-				WriteImage(((RenderField)ro).GetRenderedImage(), rf);
+				WriteImage(ff.RenderObject.GetRenderedImage(), rf);
 			}
-			else if (ro is RenderArea || (ro is RenderField && ((RenderFieldFragment)rf).ContentType == RenderField.ContentTypeEnum.Empty))
+			else if (ro is RenderArea || (ff != null && ff.ContentType == RenderField.ContentTypeEnum.Empty && ff.RenderObject.GetLineSlant() == null))
 			{
 				// an area has no content of its own, only its children
 			}
@@ -527,7 +589,7 @@ namespace C1.FenleVel.Export
 					{
 						int pageIdx = rowHeights ? ctx.PageIndex : -1;
 						foreach (RenderObject ro in Expand(cell.RenderObject))
-							WriteObject(ro, pageIdx, false);
+							WriteFlow(ro, pageIdx);
 					}
 					_body.AppendLine("</td>");
 				}
