@@ -23,6 +23,9 @@ namespace C1.Tests
 			Assert.Equal("page2_3", e.Page(2, 3));
 			Assert.Equal("page2_3", e.Link(2, 3));
 			Assert.Equal("page1", e.Page(1, 0));
+			// A link by page number only (index -1), written before its page, names the page's anchor.
+			Assert.Equal("page4", e.Link(4, -1));
+			Assert.Equal("page4", e.Page(4, 5));
 		}
 
 		// Only the pages of the output range are written.
