@@ -739,8 +739,9 @@ namespace C1.C1Rtf
 		private void BeforeWrite()
 		{
 			// The drawing canvas is added to the content once, on the first write after shapes
-			// were drawn.
-			if (_canvas.Shapes.Count > 0 && !_mainSection.Contains(_canvas))
+			// were drawn, unless it already stands in a content (a section's or a cell's); until
+			// then its owner is the section it was made for.
+			if (_canvas.Shapes.Count > 0 && !(_canvas.Owner is RtfContent))
 				Add(_canvas);
 			_mainSection.BeforeWrite(this);
 		}

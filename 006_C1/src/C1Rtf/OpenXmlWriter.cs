@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
 using System.Drawing;
 using System.Text;
 using System.Globalization;
@@ -15,8 +17,9 @@ namespace C1.C1Rtf
 	/// <summary>
 	/// Writes a document as a Word Open XML package (*.docx): the content types, the package
 	/// relationships, the main document part (paragraphs with their runs, line, column and page
-	/// breaks, tables) and the styles part with the document defaults, which is what
-	/// <see cref="OpenXmlReader"/> reads back.
+	/// breaks, tables, pictures, hyperlinks and bookmarks, the page size and margins) with its
+	/// relationships and pictures, and the styles part with the document defaults, which is what
+	/// <see cref="OpenXmlReader"/> reads back. Drawing canvases are not written.
 	/// </summary>
 	internal class OpenXmlWriter
 	{
@@ -27,8 +30,18 @@ namespace C1.C1Rtf
 		internal const string DocumentContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml";
 		internal const string StylesContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml";
 		internal const string RelationshipsContentType = "application/vnd.openxmlformats-package.relationships+xml";
+		internal const string ImageRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/image";
+		internal const string HyperlinkRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/hyperlink";
+		internal const string WordDrawing = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
+		internal const string DrawingMain = "http://schemas.openxmlformats.org/drawingml/2006/main";
+		internal const string DrawingPicture = "http://schemas.openxmlformats.org/drawingml/2006/picture";
 
 		private C1RtfDocument _document;
+		// Relationships of the document part after the styles (rId1): images and external links,
+		// each as { type, target, external }; the id is "rId" and 2 plus the index.
+		private List<string[]> _relations = new List<string[]>();
+		private List<RtfPicture> _pictures = new List<RtfPicture>();
+		private Dictionary<string, int> _bookmarks = new Dictionary<string, int>();
 
 		public OpenXmlWriter(C1RtfDocument document)
 		{
@@ -48,9 +61,19 @@ namespace C1.C1Rtf
 		{
 			AddPart(zipFile, "[Content_Types].xml", WriteContentTypes);
 			AddPart(zipFile, "_rels/.rels", WritePackageRelationships);
-			AddPart(zipFile, "word/_rels/document.xml.rels", WriteDocumentRelationships);
+			// The document is written first: it collects the relationships and pictures.
 			AddPart(zipFile, "word/document.xml", WriteDocument);
+			AddPart(zipFile, "word/_rels/document.xml.rels", WriteDocumentRelationships);
 			AddPart(zipFile, "word/styles.xml", WriteStyles);
+			for (int i = 0; i < _pictures.Count; i++)
+			{
+				using (MemoryStream ms = new MemoryStream())
+				{
+					RtfPicture.SaveImage(ms, _pictures[i].Image, _pictures[i].ImageFormat);
+					ms.Position = 0;
+					zipFile.Entries.Add(ms, "word/" + GetPictureName(i));
+				}
+			}
 		}
 
 		private delegate void PartWriter(XmlWriter writer);
@@ -84,6 +107,14 @@ namespace C1.C1Rtf
 			writer.WriteAttributeString("Extension", "xml");
 			writer.WriteAttributeString("ContentType", "application/xml");
 			writer.WriteEndElement();
+			// The formats pictures are saved in (RtfPicture.ImageFormat).
+			foreach (string[] image in new string[][] { new string[] { "emf", "image/x-emf" }, new string[] { "png", "image/png" }, new string[] { "jpeg", "image/jpeg" } })
+			{
+				writer.WriteStartElement("Default", ContentTypes);
+				writer.WriteAttributeString("Extension", image[0]);
+				writer.WriteAttributeString("ContentType", image[1]);
+				writer.WriteEndElement();
+			}
 			WriteOverride(writer, "/word/document.xml", DocumentContentType);
 			WriteOverride(writer, "/word/styles.xml", StylesContentType);
 			writer.WriteEndElement();
@@ -108,6 +139,8 @@ namespace C1.C1Rtf
 		{
 			writer.WriteStartElement("Relationships", PackageRelationships);
 			WriteRelationship(writer, 1, StylesRelationship, "styles.xml");
+			for (int i = 0; i < _relations.Count; i++)
+				WriteRelationship(writer, 2 + i, _relations[i][0], _relations[i][1], _relations[i][2] != null);
 			writer.WriteEndElement();
 		}
 
@@ -116,11 +149,37 @@ namespace C1.C1Rtf
 		/// </summary>
 		private static void WriteRelationship(XmlWriter writer, int id, string type, string target)
 		{
+			WriteRelationship(writer, id, type, target, false);
+		}
+
+		private static void WriteRelationship(XmlWriter writer, int id, string type, string target, bool external)
+		{
 			writer.WriteStartElement("Relationship", PackageRelationships);
 			writer.WriteAttributeString("Id", "rId" + id.ToString(CultureInfo.InvariantCulture));
 			writer.WriteAttributeString("Type", type);
 			writer.WriteAttributeString("Target", target);
+			if (external)
+				writer.WriteAttributeString("TargetMode", "External");
 			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Adds a relationship of the document part and returns its id.
+		/// </summary>
+		private string AddRelation(string type, string target, bool external)
+		{
+			_relations.Add(new string[] { type, target, external ? "External" : null });
+			return "rId" + (1 + _relations.Count).ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// The part name, under word/, of the picture at the index, with the extension of its format.
+		/// </summary>
+		private string GetPictureName(int index)
+		{
+			ImageFormat format = RtfPicture.GetBaseImageFormat(_pictures[index].ImageFormat);
+			string ext = format == ImageFormat.Emf ? "emf" : format == ImageFormat.Jpeg ? "jpeg" : "png";
+			return "media/image" + (index + 1).ToString(CultureInfo.InvariantCulture) + "." + ext;
 		}
 
 		/// <summary>
@@ -151,6 +210,31 @@ namespace C1.C1Rtf
 			writer.WriteAttributeString("xmlns", "r", null, OpenXmlReader.Relationships);
 			writer.WriteStartElement("w", "body", OpenXmlReader.WordMain);
 			WriteContent(writer, _document);
+			WriteSectionProperties(writer, _document.MainSection);
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// The page size and margins of the section, in twips.
+		/// </summary>
+		private static void WriteSectionProperties(XmlWriter writer, RtfSection section)
+		{
+			writer.WriteStartElement("w", "sectPr", OpenXmlReader.WordMain);
+			writer.WriteStartElement("w", "pgSz", OpenXmlReader.WordMain);
+			WriteTwips(writer, "w", section.PageSize.Width);
+			WriteTwips(writer, "h", section.PageSize.Height);
+			if (section.PageSize.Width > section.PageSize.Height)
+				writer.WriteAttributeString("w", "orient", OpenXmlReader.WordMain, "landscape");
+			writer.WriteEndElement();
+			writer.WriteStartElement("w", "pgMar", OpenXmlReader.WordMain);
+			WriteTwips(writer, "top", section.TopMargin);
+			WriteTwips(writer, "right", section.RightMargin);
+			WriteTwips(writer, "bottom", section.BottomMargin);
+			WriteTwips(writer, "left", section.LeftMargin);
+			WriteTwips(writer, "header", 36);
+			WriteTwips(writer, "footer", 36);
+			WriteTwips(writer, "gutter", 0);
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 		}
@@ -175,20 +259,70 @@ namespace C1.C1Rtf
 				}
 				else if (obj is RtfSection)
 					WriteContent(writer, ((RtfSection)obj).Content);
+				else if (obj is RtfBookmark)
+					WriteBookmark(writer, (RtfBookmark)obj);
+				else if (obj is RtfPicture || obj is RtfHyperlink)
+				{
+					// In-line content standing alone gets a paragraph of its own.
+					writer.WriteStartElement("w", "p", OpenXmlReader.WordMain);
+					if (obj is RtfPicture)
+						WriteParagraphProperties(writer, null, ((RtfPicture)obj).Alignment);
+					WriteRuns(writer, new RtfObject[] { obj });
+					writer.WriteEndElement();
+				}
 			}
 		}
 
 		private void WriteParagraph(XmlWriter writer, RtfParagraph paragraph)
 		{
 			writer.WriteStartElement("w", "p", OpenXmlReader.WordMain);
-			string jc = GetAlignment(paragraph.Alignment);
-			if (jc != null)
+			WriteParagraphProperties(writer, paragraph, paragraph.Alignment);
+			WriteRuns(writer, paragraph);
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Borders, shading, spacing, indents (of a paragraph, if given) and alignment, in the order
+		/// of the schema; nothing when none is set.
+		/// </summary>
+		private void WriteParagraphProperties(XmlWriter writer, RtfParagraph paragraph, RtfAlignmentEnum alignment)
+		{
+			string jc = GetAlignment(alignment);
+			bool borders = paragraph != null && HasBorders(paragraph);
+			Color fill = paragraph != null ? paragraph.BackFilling : Color.Transparent;
+			bool spacing = paragraph != null && (paragraph.SpacesBefore > 0 || paragraph.SpacesAfter > 0);
+			bool indents = paragraph != null && (paragraph.LeftIndent != 0 || paragraph.RightIndent != 0 || paragraph.FirstLineIndent != paragraph.LeftIndent);
+			if (jc == null && !borders && !IsColor(fill) && !spacing && !indents)
+				return;
+			writer.WriteStartElement("w", "pPr", OpenXmlReader.WordMain);
+			if (borders)
+				WriteBorders(writer, "pBdr", paragraph);
+			if (IsColor(fill))
+				WriteShading(writer, fill);
+			if (spacing)
 			{
-				writer.WriteStartElement("w", "pPr", OpenXmlReader.WordMain);
-				WriteValue(writer, "jc", jc);
+				writer.WriteStartElement("w", "spacing", OpenXmlReader.WordMain);
+				WriteTwips(writer, "before", paragraph.SpacesBefore);
+				WriteTwips(writer, "after", paragraph.SpacesAfter);
 				writer.WriteEndElement();
 			}
-			WriteRuns(writer, paragraph);
+			if (indents)
+			{
+				writer.WriteStartElement("w", "ind", OpenXmlReader.WordMain);
+				WriteTwips(writer, "left", paragraph.LeftIndent);
+				WriteTwips(writer, "right", paragraph.RightIndent);
+				// As in RTF, a first line indent equal to the left indent is none.
+				if (paragraph.FirstLineIndent != paragraph.LeftIndent)
+				{
+					if (paragraph.FirstLineIndent < 0)
+						WriteTwips(writer, "hanging", -paragraph.FirstLineIndent);
+					else
+						WriteTwips(writer, "firstLine", paragraph.FirstLineIndent);
+				}
+				writer.WriteEndElement();
+			}
+			if (jc != null)
+				WriteValue(writer, "jc", jc);
 			writer.WriteEndElement();
 		}
 
@@ -204,9 +338,115 @@ namespace C1.C1Rtf
 					WriteRun(writer, (RtfString)obj);
 				else if (obj is RtfLineBreak)
 					WriteBreak(writer, null);
+				else if (obj is RtfPicture)
+					WritePicture(writer, (RtfPicture)obj);
+				else if (obj is RtfBookmark)
+					WriteBookmark(writer, (RtfBookmark)obj);
+				else if (obj is RtfHyperlink)
+				{
+					// A link to a bookmark names it; any other target is an external relationship.
+					RtfHyperlink link = (RtfHyperlink)obj;
+					writer.WriteStartElement("w", "hyperlink", OpenXmlReader.WordMain);
+					if (link.Bookmark)
+						writer.WriteAttributeString("w", "anchor", OpenXmlReader.WordMain, link.Target.Trim());
+					else
+						writer.WriteAttributeString("r", "id", OpenXmlReader.Relationships, AddRelation(HyperlinkRelationship, link.Target.Trim(), true));
+					WriteRuns(writer, link);
+					writer.WriteEndElement();
+				}
 				else if (obj is IRtfContent)
 					WriteRuns(writer, (IRtfContent)obj);
 			}
+		}
+
+		/// <summary>
+		/// Bookmark ends take the id of the start with the same name.
+		/// </summary>
+		private void WriteBookmark(XmlWriter writer, RtfBookmark bookmark)
+		{
+			int id;
+			if (bookmark is RtfBookmarkStart)
+			{
+				id = _bookmarks.Count;
+				_bookmarks[bookmark.Name] = id;
+				writer.WriteStartElement("w", "bookmarkStart", OpenXmlReader.WordMain);
+				writer.WriteAttributeString("w", "id", OpenXmlReader.WordMain, id.ToString(CultureInfo.InvariantCulture));
+				writer.WriteAttributeString("w", "name", OpenXmlReader.WordMain, bookmark.Name);
+				writer.WriteEndElement();
+			}
+			else if (_bookmarks.TryGetValue(bookmark.Name, out id))
+			{
+				writer.WriteStartElement("w", "bookmarkEnd", OpenXmlReader.WordMain);
+				writer.WriteAttributeString("w", "id", OpenXmlReader.WordMain, id.ToString(CultureInfo.InvariantCulture));
+				writer.WriteEndElement();
+			}
+		}
+
+		/// <summary>
+		/// An in-line picture at its size (points, 12700 EMUs each), kept as a part of its own.
+		/// </summary>
+		private void WritePicture(XmlWriter writer, RtfPicture picture)
+		{
+			if (picture.Image == null)
+				return;
+			_pictures.Add(picture);
+			string rid = AddRelation(ImageRelationship, GetPictureName(_pictures.Count - 1), false);
+			string number = _pictures.Count.ToString(CultureInfo.InvariantCulture);
+			string cx = ((long)Math.Round(picture.Width * 12700)).ToString(CultureInfo.InvariantCulture);
+			string cy = ((long)Math.Round(picture.Height * 12700)).ToString(CultureInfo.InvariantCulture);
+
+			writer.WriteStartElement("w", "r", OpenXmlReader.WordMain);
+			writer.WriteStartElement("w", "drawing", OpenXmlReader.WordMain);
+			writer.WriteStartElement("wp", "inline", WordDrawing);
+			writer.WriteStartElement("wp", "extent", WordDrawing);
+			writer.WriteAttributeString("cx", cx);
+			writer.WriteAttributeString("cy", cy);
+			writer.WriteEndElement();
+			writer.WriteStartElement("wp", "docPr", WordDrawing);
+			writer.WriteAttributeString("id", number);
+			writer.WriteAttributeString("name", "Picture " + number);
+			writer.WriteEndElement();
+			writer.WriteStartElement("a", "graphic", DrawingMain);
+			writer.WriteStartElement("a", "graphicData", DrawingMain);
+			writer.WriteAttributeString("uri", DrawingPicture);
+			writer.WriteStartElement("pic", "pic", DrawingPicture);
+			writer.WriteStartElement("pic", "nvPicPr", DrawingPicture);
+			writer.WriteStartElement("pic", "cNvPr", DrawingPicture);
+			writer.WriteAttributeString("id", number);
+			writer.WriteAttributeString("name", "Picture " + number);
+			writer.WriteEndElement();
+			writer.WriteElementString("pic", "cNvPicPr", DrawingPicture, null);
+			writer.WriteEndElement();
+			writer.WriteStartElement("pic", "blipFill", DrawingPicture);
+			writer.WriteStartElement("a", "blip", DrawingMain);
+			writer.WriteAttributeString("r", "embed", OpenXmlReader.Relationships, rid);
+			writer.WriteEndElement();
+			writer.WriteStartElement("a", "stretch", DrawingMain);
+			writer.WriteElementString("a", "fillRect", DrawingMain, null);
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteStartElement("pic", "spPr", DrawingPicture);
+			writer.WriteStartElement("a", "xfrm", DrawingMain);
+			writer.WriteStartElement("a", "off", DrawingMain);
+			writer.WriteAttributeString("x", "0");
+			writer.WriteAttributeString("y", "0");
+			writer.WriteEndElement();
+			writer.WriteStartElement("a", "ext", DrawingMain);
+			writer.WriteAttributeString("cx", cx);
+			writer.WriteAttributeString("cy", cy);
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteStartElement("a", "prstGeom", DrawingMain);
+			writer.WriteAttributeString("prst", "rect");
+			writer.WriteElementString("a", "avLst", DrawingMain, null);
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteEndElement();
 		}
 
 		private void WriteRun(XmlWriter writer, RtfString str)
@@ -226,11 +466,15 @@ namespace C1.C1Rtf
 			}
 			Color color = str.ForeColor;
 			if (!color.IsEmpty && color != Color.Transparent)
-				WriteValue(writer, "color", string.Format("{0:X2}{1:X2}{2:X2}", color.R, color.G, color.B));
+				WriteValue(writer, "color", ToHex(color));
 			if (font != null)
 				WriteValue(writer, "sz", ((int)Math.Round(font.SizeInPoints * 2)).ToString(CultureInfo.InvariantCulture));
 			if (str.Underline != RtfUnderlineEnum.None)
 				WriteValue(writer, "u", GetUnderline(str.Underline));
+			if (IsColor(str.BackColor))
+				WriteShading(writer, str.BackColor);
+			if (str.Superscript || str.Subscript)
+				WriteValue(writer, "vertAlign", str.Superscript ? "superscript" : "subscript");
 			writer.WriteEndElement();
 
 			// Tabs and line ends inside the text become their own elements.
@@ -268,16 +512,26 @@ namespace C1.C1Rtf
 		}
 
 		/// <summary>
-		/// A table with its grid, rows and cells; every cell ends with a paragraph, as the format
-		/// requires.
+		/// A table with its grid (the column widths of the first row), rows and cells; every cell
+		/// ends with a paragraph, as the format requires. A merged cell spans its columns; a cell it
+		/// covers in its own row is left out, and one in a row below continues it (vMerge).
 		/// </summary>
 		private void WriteTable(XmlWriter writer, RtfTable table)
 		{
 			writer.WriteStartElement("w", "tbl", OpenXmlReader.WordMain);
-			writer.WriteElementString("w", "tblPr", OpenXmlReader.WordMain, null);
+			writer.WriteStartElement("w", "tblPr", OpenXmlReader.WordMain);
+			if (HasBorders(table))
+				WriteBorders(writer, "tblBorders", table);
+			writer.WriteEndElement();
 			writer.WriteStartElement("w", "tblGrid", OpenXmlReader.WordMain);
+			RtfCellCollection firstCells = table.Rows.Count > 0 ? table.Rows[0].Cells : null;
 			for (int col = 0; col < table.ColumnCount; col++)
-				writer.WriteElementString("w", "gridCol", OpenXmlReader.WordMain, null);
+			{
+				writer.WriteStartElement("w", "gridCol", OpenXmlReader.WordMain);
+				if (firstCells != null && col < firstCells.Count && firstCells[col].WidthInternal > 0)
+					WriteTwips(writer, "w", firstCells[col].WidthInternal);
+				writer.WriteEndElement();
+			}
 			writer.WriteEndElement();
 			for (int row = 0; row < table.Rows.Count; row++)
 			{
@@ -286,18 +540,43 @@ namespace C1.C1Rtf
 				for (int col = 0; col < cells.Count; col++)
 				{
 					RtfCell cell = cells[col];
-					writer.WriteStartElement("w", "tc", OpenXmlReader.WordMain);
-					if (cell.MergedColumns > 1)
+					bool continued = false;
+					if (!cell.IsVisible)
 					{
-						writer.WriteStartElement("w", "tcPr", OpenXmlReader.WordMain);
-						WriteValue(writer, "gridSpan", cell.MergedColumns.ToString(CultureInfo.InvariantCulture));
+						RtfCell origin = cell.MergedCell;
+						if (origin.Row == cell.Row || origin.Index != col)
+							continue;
+						continued = true;
+						cell = origin;
+					}
+					writer.WriteStartElement("w", "tc", OpenXmlReader.WordMain);
+					writer.WriteStartElement("w", "tcPr", OpenXmlReader.WordMain);
+					if (cell.Width > 0)
+					{
+						writer.WriteStartElement("w", "tcW", OpenXmlReader.WordMain);
+						WriteTwips(writer, "w", cell.Width);
+						writer.WriteAttributeString("w", "type", OpenXmlReader.WordMain, "dxa");
 						writer.WriteEndElement();
 					}
+					if (cell.MergedColumns > 1)
+						WriteValue(writer, "gridSpan", cell.MergedColumns.ToString(CultureInfo.InvariantCulture));
+					if (continued)
+						writer.WriteElementString("w", "vMerge", OpenXmlReader.WordMain, null);
+					else if (cell.MergedRows > 1)
+						WriteValue(writer, "vMerge", "restart");
+					if (HasBorders(cell))
+						WriteBorders(writer, "tcBorders", cell);
+					if (IsColor(cell.BackFilling))
+						WriteShading(writer, cell.BackFilling);
+					writer.WriteEndElement();
 					bool hasParagraph = false;
-					foreach (RtfObject obj in cell.Content)
-						if (obj is RtfParagraph || obj is RtfTable)
-							hasParagraph = obj is RtfParagraph;
-					WriteContent(writer, cell.Content);
+					if (!continued)
+					{
+						foreach (RtfObject obj in cell.Content)
+							if (obj is RtfParagraph || obj is RtfTable)
+								hasParagraph = obj is RtfParagraph;
+						WriteContent(writer, cell.Content);
+					}
 					if (!hasParagraph)
 						writer.WriteElementString("w", "p", OpenXmlReader.WordMain, null);
 					writer.WriteEndElement();
@@ -313,6 +592,87 @@ namespace C1.C1Rtf
 		{
 			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
 			writer.WriteAttributeString("w", "val", OpenXmlReader.WordMain, value);
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// An attribute holding a length in points as twips.
+		/// </summary>
+		private static void WriteTwips(XmlWriter writer, string name, float points)
+		{
+			writer.WriteAttributeString("w", name, OpenXmlReader.WordMain, ((int)Math.Round(points * 20)).ToString(CultureInfo.InvariantCulture));
+		}
+
+		private static bool IsColor(Color color)
+		{
+			return color != Color.Transparent && !color.IsEmpty;
+		}
+
+		private static string ToHex(Color color)
+		{
+			return string.Format("{0:X2}{1:X2}{2:X2}", color.R, color.G, color.B);
+		}
+
+		private static void WriteShading(XmlWriter writer, Color fill)
+		{
+			writer.WriteStartElement("w", "shd", OpenXmlReader.WordMain);
+			writer.WriteAttributeString("w", "val", OpenXmlReader.WordMain, "clear");
+			writer.WriteAttributeString("w", "color", OpenXmlReader.WordMain, "auto");
+			writer.WriteAttributeString("w", "fill", OpenXmlReader.WordMain, ToHex(fill));
+			writer.WriteEndElement();
+		}
+
+		private static bool HasBorders(RtfBorderObject obj)
+		{
+			return obj.TopBorderWidth > 0 || obj.LeftBorderWidth > 0 || obj.BottomBorderWidth > 0 || obj.RightBorderWidth > 0;
+		}
+
+		/// <summary>
+		/// The borders of an object (top, left, bottom, right, in the order of the schema) in an
+		/// element of the given name; the width is in eighths of a point, from 2 to 96.
+		/// </summary>
+		private static void WriteBorders(XmlWriter writer, string name, RtfBorderObject obj)
+		{
+			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
+			WriteBorder(writer, "top", obj.TopBorderWidth, obj.TopBorderColor, obj.TopBorderStyle);
+			WriteBorder(writer, "left", obj.LeftBorderWidth, obj.LeftBorderColor, obj.LeftBorderStyle);
+			WriteBorder(writer, "bottom", obj.BottomBorderWidth, obj.BottomBorderColor, obj.BottomBorderStyle);
+			WriteBorder(writer, "right", obj.RightBorderWidth, obj.RightBorderColor, obj.RightBorderStyle);
+			writer.WriteEndElement();
+		}
+
+		private static void WriteBorder(XmlWriter writer, string side, float width, Color color, RtfBorderStyleEnum style)
+		{
+			if (width <= 0)
+				return;
+			string val;
+			switch (style)
+			{
+				case RtfBorderStyleEnum.Dotted:
+					val = "dotted";
+					break;
+				case RtfBorderStyleEnum.Dashed:
+				case RtfBorderStyleEnum.DashSmall:
+					val = "dashed";
+					break;
+				case RtfBorderStyleEnum.DotDash:
+					val = "dotDash";
+					break;
+				case RtfBorderStyleEnum.DotDotDash:
+					val = "dotDotDash";
+					break;
+				case RtfBorderStyleEnum.Double:
+					val = "double";
+					break;
+				default:
+					val = "single";
+					break;
+			}
+			writer.WriteStartElement("w", side, OpenXmlReader.WordMain);
+			writer.WriteAttributeString("w", "val", OpenXmlReader.WordMain, val);
+			writer.WriteAttributeString("w", "sz", OpenXmlReader.WordMain, Math.Max(2, Math.Min(96, (int)Math.Round(width * 8))).ToString(CultureInfo.InvariantCulture));
+			writer.WriteAttributeString("w", "space", OpenXmlReader.WordMain, "0");
+			writer.WriteAttributeString("w", "color", OpenXmlReader.WordMain, IsColor(color) ? ToHex(color) : "auto");
 			writer.WriteEndElement();
 		}
 

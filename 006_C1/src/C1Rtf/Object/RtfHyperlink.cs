@@ -6,9 +6,9 @@ namespace C1.C1Rtf.Object
     #region RtfHyperlink ...
     /// <summary>
     /// Writes a HYPERLINK field: the instruction group carries the target and the result group
-    /// carries the visible content.
+    /// carries the visible content. It may stand inside a paragraph, around some of its runs.
     /// </summary>
-    internal class RtfHyperlink : RtfField, IRtfContent
+    internal class RtfHyperlink : RtfField, IRtfContent, IParagraphContent
     {
         private bool _bookmark = false;
         private string _target;

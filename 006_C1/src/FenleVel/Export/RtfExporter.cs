@@ -10,10 +10,11 @@ namespace C1.FenleVel.Export
 	/// <summary>
 	/// Exports a document to Rich Text Format (.rtf) or, when
 	/// <see cref="ComplexExporter.OpenXmlDocument"/> is set, to Microsoft Word Open XML (.docx).
-	/// Each page image is replayed into a <see cref="C1RtfDocument"/>: on a drawing canvas, whose
-	/// shapes and text boxes Word can edit, or else as one picture per page.
+	/// A <see cref="C1PrintDocument"/> exported unpaginated flows from its render objects (see
+	/// RtfExporter.Flow.cs). Otherwise each page image is replayed into a <see cref="C1RtfDocument"/>:
+	/// on a drawing canvas, whose shapes and text boxes Word can edit, or else as one picture per page.
 	/// </summary>
-	public class RtfExporter : ComplexExporter
+	public partial class RtfExporter : ComplexExporter
 	{
 		#region ** fields
 		private bool? _useDrawingCanvas = null;
@@ -68,8 +69,13 @@ namespace C1.FenleVel.Export
 				if (DocumentInfo != null && !string.IsNullOrEmpty(DocumentInfo.Creator))
 					_rtf.Creator = DocumentInfo.Creator;
 
-				PageIndex = 0;
-				EnumeratePages();
+				if (!Paginated && Utils.IsC1PrintDocument(Document))
+					ExportFlow();
+				else
+				{
+					PageIndex = 0;
+					EnumeratePages();
+				}
 
 				if (OutputStream != null)
 				{
@@ -131,7 +137,8 @@ namespace C1.FenleVel.Export
 
 			// Each page gets a bookmark, the target of links to that page.
 			_rtf.AddBookmark(GetNewPageBookmark(pageNo, PageIndex));
-			if (UseDrawingCanvas)
+			// The Open XML writer writes pictures but no drawing canvases.
+			if (UseDrawingCanvas && !OpenXmlDocument)
 				_rtf.DrawMetafile(pageImage);
 			else
 				_rtf.AddPicture(pageImage);

@@ -1,0 +1,591 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Text;
+using C1.C1Rtf;
+using C1.C1Rtf.Object;
+using C1.FenleVel.Scripting;
+
+namespace C1.FenleVel.Export
+{
+	/// <summary>
+	/// The flowing export of a <see cref="C1PrintDocument"/> (<see cref="ComplexExporter.Paginated"/>
+	/// false): the render objects of the body become paragraphs with styled runs, tables and pictures,
+	/// on pages sized by the document's page layout. Objects with no text form (graphics, bar codes,
+	/// shapes, input controls) and, with <see cref="ComplexExporter.FixedPositioning"/>, objects placed
+	/// at a given X or Y are drawn from their fragment: as shapes on a drawing canvas when
+	/// <see cref="RtfExporter.UseDrawingCanvas"/> is set (RTF only), else as in-line pictures.
+	/// </summary>
+	public partial class RtfExporter
+	{
+		#region ** fields
+		private C1PrintDocument _flowDoc;
+		// Index of the last page whose bookmark has been written.
+		private int _bookmarkedPage;
+		private bool _flowCanvases;
+		#endregion
+
+		#region ** document
+		private void ExportFlow()
+		{
+			_flowDoc = Utils.AsC1PrintDocument(Document);
+			// The fragments give the objects' pages, bounds and pictures.
+			EnsureGeneratedDocument();
+			_flowCanvases = UseDrawingCanvas && !OpenXmlDocument;
+			_bookmarkedPage = -1;
+			PageIndex = 0;
+			try
+			{
+				SetFlowPageSettings();
+				WriteChildren(_rtf, _flowDoc.Body.Children);
+				// Pages that no object starts on still get the bookmark links may point to.
+				MarkPages(_rtf, _flowDoc.Pages.Count - 1);
+			}
+			finally
+			{
+				_flowDoc = null;
+			}
+		}
+
+		/// <summary>
+		/// The page size and margins of the document's default page layout, in points (the unit of
+		/// <see cref="C1RtfDocument"/>); nothing is set the empty document does not already have.
+		/// </summary>
+		private void SetFlowPageSettings()
+		{
+			PageLayout pl = _flowDoc.PageLayout;
+			C1PageSettings ps = pl != null ? pl.PageSettings : null;
+			if (ps == null)
+				return;
+			float width = (float)GetUnitValue(ps.Width, 0);
+			float height = (float)GetUnitValue(ps.Height, 0);
+			if (width > 0 && height > 0)
+				_rtf.PageSize = new SizeF(width, height);
+			_rtf.LeftMargin = (float)GetUnitValue(ps.LeftMargin, _rtf.LeftMargin);
+			_rtf.TopMargin = (float)GetUnitValue(ps.TopMargin, _rtf.TopMargin);
+			_rtf.RightMargin = (float)GetUnitValue(ps.RightMargin, _rtf.RightMargin);
+			_rtf.BottomMargin = (float)GetUnitValue(ps.BottomMargin, _rtf.BottomMargin);
+		}
+
+		/// <summary>
+		/// Writes the bookmarks of the pages up to <paramref name="pageIndex"/> that have none yet,
+		/// so page links (<see cref="ComplexExporter.BuildLinkURL"/>) land where the page's content
+		/// starts.
+		/// </summary>
+		private void MarkPages(IRtfContent content, int pageIndex)
+		{
+			while (_bookmarkedPage < pageIndex)
+			{
+				_bookmarkedPage++;
+				AddBookmark(content, GetNewPageBookmark(_flowDoc.Pages[_bookmarkedPage].PageNo, _bookmarkedPage));
+			}
+		}
+
+		private static void AddBookmark(IRtfContent content, string name)
+		{
+			content.Add(new RtfBookmarkStart(name));
+			content.Add(new RtfBookmarkEnd(name));
+		}
+		#endregion
+
+		#region ** render objects
+		private void WriteChildren(IRtfContent content, RenderObjectCollection children)
+		{
+			foreach (RenderObject child in children)
+				WriteWithCopies(content, child);
+		}
+
+		/// <summary>
+		/// An object with data-bound copies is written as its copies, as the fragments are built.
+		/// </summary>
+		private void WriteWithCopies(IRtfContent content, RenderObject ro)
+		{
+			if (ro.Copies != null)
+			{
+				foreach (RenderObject copy in ro.Copies)
+					WriteWithCopies(content, copy);
+			}
+			else
+				WriteObject(content, ro);
+		}
+
+		private void WriteObject(IRtfContent content, RenderObject ro)
+		{
+			// Empty objects, objects not laid out and hidden ones write nothing.
+			if (!InPage(ro) || ro.Visibility != VisibilityEnum.Visible)
+				return;
+			RenderFragment rf = ro.FirstFragment;
+			if (IsWatermarkOverlay(rf))
+				return;
+
+			if (ro.BreakBefore == BreakEnum.Page && content == _rtf)
+				_rtf.PageBreak();
+			MarkPages(content, rf.PageIndex);
+			PageIndex = rf.PageIndex;
+			if (ro.HasAnchors)
+			{
+				foreach (C1Anchor anchor in ro.Anchors)
+					AddBookmark(content, anchor.Name);
+			}
+
+			if (FixedPositioning && (!ro.X.IsAuto || !ro.Y.IsAuto))
+			{
+				// Placed content keeps its place only as a drawing; its children are in the drawing.
+				WriteFragmentDrawing(content, ro, true);
+				return;
+			}
+			RenderField field = ro as RenderField;
+			if (ro is RenderTable)
+				WriteTable(content, (RenderTable)ro);
+			else if (ro is RenderParagraph)
+				WriteParagraph(content, (RenderParagraph)ro);
+			else if (ro is RenderText)
+				WriteText(content, ro, ((RenderText)ro).GetRenderedText(), ro.Style.GetTextAlignHorz(ro));
+			else if (ro is RenderImage)
+				WriteImage(content, ro, ((RenderImage)ro).Image);
+			else if (field != null)
+				WriteField(content, field, rf);
+			else if (ro is RenderArea && !(ro is RenderC1Printable))
+			{
+				// A container has no content of its own: its children follow in their order.
+				WriteChildren(content, ro.Children);
+				return;
+			}
+			else
+			{
+				// No text form: the fragment is drawn, children included.
+				WriteFragmentDrawing(content, ro, false);
+				return;
+			}
+			if (!(ro is RenderTable) && ro.HasChildren)
+				WriteChildren(content, ro.Children);
+		}
+
+		private void WriteField(IRtfContent content, RenderField field, RenderFragment rf)
+		{
+			if (field.GetLineSlant() != null)
+			{
+				WriteFragmentDrawing(content, field, false);
+				return;
+			}
+			switch (field.ContentType)
+			{
+				case RenderField.ContentTypeEnum.Text:
+				case RenderField.ContentTypeEnum.CheckBox:
+					AlignHorzEnum horz;
+					AlignVertEnum vert;
+					field.GetRenderedTextAlignment(rf, out horz, out vert);
+					WriteText(content, field, field.GetRenderedText(rf), horz);
+					break;
+				case RenderField.ContentTypeEnum.Image:
+					WriteImage(content, field, field.GetRenderedImage());
+					break;
+				case RenderField.ContentTypeEnum.Rtf:
+					WriteFragmentDrawing(content, field, false);
+					break;
+			}
+		}
+
+		private void WriteText(IRtfContent content, RenderObject ro, string text, AlignHorzEnum align)
+		{
+			RtfParagraph para = NewParagraph(content, ro, align);
+			IRtfContent target = AddLink(para, ro.Hyperlink);
+			AddRuns(target, text, ro.Style, ro, ro.Hyperlink, Color.Transparent);
+		}
+
+		/// <summary>
+		/// The runs of the paragraph, each with its own style, link and in-line images; a link of the
+		/// whole paragraph holds the runs that have none of their own.
+		/// </summary>
+		private void WriteParagraph(IRtfContent content, RenderParagraph rp)
+		{
+			RtfParagraph para = NewParagraph(content, rp, rp.Style.GetTextAlignHorz(rp));
+			IRtfContent paraTarget = AddLink(para, rp.Hyperlink);
+			Color paraBack = Utils.FromWpfColor(rp.Style.GetBackColor(rp));
+			foreach (ParagraphObject po in rp.Content)
+			{
+				IRtfContent target = po.Hyperlink != null ? AddLink(para, po.Hyperlink) : paraTarget;
+				ParagraphText pt = po as ParagraphText;
+				if (pt != null)
+				{
+					AddRuns(target, pt.GetRenderedText(), po.Style, rp, po.Hyperlink ?? rp.Hyperlink, paraBack);
+					continue;
+				}
+				ParagraphImage pi = po as ParagraphImage;
+				if (pi != null && pi.Image != null)
+					target.Add(new RtfPicture(OwnerOf(target), pi.Image));
+			}
+		}
+
+		private void WriteImage(IRtfContent content, RenderObject ro, Image image)
+		{
+			if (image == null)
+				return;
+			RectangleD bounds = GetRenderBounds(ro, ro.FirstFragment.PageIndex);
+			WritePicture(content, ro, image, new SizeF((float)bounds.Width, (float)bounds.Height));
+		}
+
+		/// <summary>
+		/// A picture in a paragraph of its own, sized to the object's bounds and linked as the object is.
+		/// </summary>
+		private void WritePicture(IRtfContent content, RenderObject ro, Image image, SizeF size)
+		{
+			RtfParagraph para = NewParagraph(content, ro, ro.Style.GetTextAlignHorz(ro));
+			IRtfContent target = AddLink(para, ro.Hyperlink);
+			RtfPicture picture = new RtfPicture(OwnerOf(target), image);
+			if (size.Width > 0 && size.Height > 0)
+			{
+				picture.Width = size.Width;
+				picture.Height = size.Height;
+			}
+			target.Add(picture);
+		}
+		#endregion
+
+		#region ** tables
+		/// <summary>
+		/// The table's grid with its column widths; a cell spanning several rows or columns is
+		/// merged over them; grid lines and the cell objects' borders and backgrounds become cell
+		/// borders and shading; each cell's object is written into the cell.
+		/// </summary>
+		private void WriteTable(IRtfContent content, RenderTable table)
+		{
+			bool[,] flags;
+			List<TableCell> cells = table.Cells.BuildVisibleCellsList(out flags);
+			int rows = table.Rows.Count, cols = table.Cols.Count;
+			foreach (TableCell cell in cells)
+			{
+				rows = Math.Max(rows, cell.LastRow + 1);
+				cols = Math.Max(cols, cell.LastCol + 1);
+			}
+			if (rows == 0 || cols == 0)
+				return;
+
+			RtfTable rt = new RtfTable(rows, cols);
+			// Added first, so that all it holds belongs to the document.
+			content.Add(rt);
+			SetBorders(rt, table.Style, table);
+			float[] widths = GetColumnWidths(table, cols);
+			for (int r = 0; r < rows; r++)
+			{
+				for (int c = 0; c < cols; c++)
+				{
+					RtfCell rc = rt[r, c];
+					rc.Width = widths[c];
+					SetBorder(rc, c == 0 ? table.Style.GetGridLineLeft(table) : table.Style.GetGridLineVert(table), Side.Left);
+					SetBorder(rc, r == 0 ? table.Style.GetGridLineTop(table) : table.Style.GetGridLineHorz(table), Side.Top);
+					SetBorder(rc, c == cols - 1 ? table.Style.GetGridLineRight(table) : table.Style.GetGridLineVert(table), Side.Right);
+					SetBorder(rc, r == rows - 1 ? table.Style.GetGridLineBottom(table) : table.Style.GetGridLineHorz(table), Side.Bottom);
+				}
+			}
+			foreach (TableCell cell in cells)
+			{
+				RtfCell rc = rt[cell.Row, cell.Col];
+				if (cell.SpanRows > 1 || cell.SpanCols > 1)
+					rc.SetMerged(Math.Min(cell.SpanRows, rows - cell.Row), Math.Min(cell.SpanCols, cols - cell.Col));
+				RenderObject ro = cell.RenderObject;
+				if (ro == null)
+					continue;
+				Color back = Utils.FromWpfColor(ro.Style.GetBackColor(ro));
+				if (back.A != 0)
+					rc.BackFilling = back;
+				SetBorders(rc, ro.Style, ro);
+				WriteWithCopies(rc.Content, ro);
+			}
+		}
+
+		/// <summary>
+		/// Column widths in points: as laid out on the table's first page, else as set on the column,
+		/// else an equal share of what is left of the page width.
+		/// </summary>
+		private float[] GetColumnWidths(RenderTable table, int cols)
+		{
+			float[] widths = new float[cols];
+			RenderTableFragment frt = table.FirstFragment as RenderTableFragment;
+			if (frt != null && frt.ColsOrdinals != null)
+			{
+				for (int i = 0; i < frt.ColsOrdinals.Length; i++)
+				{
+					int col = frt.ColsOrdinals[i];
+					if (col >= 0 && col < cols)
+						widths[col] = (float)GetUnitValue(frt.ColsSizes[i]);
+				}
+			}
+			float used = 0;
+			int unset = 0;
+			for (int c = 0; c < cols; c++)
+			{
+				if (widths[c] <= 0)
+				{
+					TableCol col = table.Cols.FindCol(c);
+					if (col != null)
+						widths[c] = (float)GetUnitValue(col.Width, 0);
+				}
+				if (widths[c] > 0)
+					used += widths[c];
+				else
+					unset++;
+			}
+			if (unset > 0)
+			{
+				float share = Math.Max(_rtf.ClientRectangle.Width - used, 0) / unset;
+				for (int c = 0; c < cols; c++)
+				{
+					if (widths[c] <= 0)
+						widths[c] = Math.Max(share, 1f);
+				}
+			}
+			return widths;
+		}
+		#endregion
+
+		#region ** drawings
+		/// <summary>
+		/// Draws the object's fragment (with its children) into a metafile: on a drawing canvas when
+		/// canvases are used, else as an in-line picture. A placed object's canvas keeps its offset
+		/// in its container.
+		/// </summary>
+		private void WriteFragmentDrawing(IRtfContent content, RenderObject ro, bool placed)
+		{
+			RenderFragment rf = ro.FirstFragment;
+			Metafile image = MakeFragmentImage(rf);
+			if (image == null)
+				return;
+			RectangleD bounds = GetRenderBounds(ro, rf.PageIndex);
+			SizeF size = new SizeF((float)bounds.Width, (float)bounds.Height);
+			if (!_flowCanvases)
+			{
+				WritePicture(content, ro, image, size);
+				return;
+			}
+			RectangleF client = _rtf.ClientRectangle;
+			RectangleF rc = new RectangleF(client.Left, client.Top, size.Width, size.Height);
+			if (placed)
+				rc.Offset((float)bounds.Left, (float)bounds.Top);
+			string link = ro.Hyperlink != null ? BuildLinkURL(ro.Hyperlink) : null;
+			_rtf.Hyperlink = link ?? string.Empty;
+			try
+			{
+				if (_rtf.MetafileToCanvas(image, rc, size, RtfPicture.GetImageSizeInPoints(image)))
+					content.Add(_rtf.CurrentCanvas);
+			}
+			finally
+			{
+				_rtf.Hyperlink = string.Empty;
+			}
+		}
+
+		/// <summary>
+		/// The fragment drawn as on the page, at the creation resolution of the document, in a
+		/// metafile the size of the fragment's bounds; null for an empty fragment.
+		/// </summary>
+		private Metafile MakeFragmentImage(RenderFragment rf)
+		{
+			Graphics gCreation = _flowDoc.CreationGraphics;
+			Rectangle bounds = _flowDoc.FromRU(rf.Bounds, gCreation.DpiX, gCreation.DpiY);
+			if (bounds.Width <= 0 || bounds.Height <= 0)
+				return null;
+			Rectangle rc = new Rectangle(0, 0, bounds.Width, bounds.Height);
+			Metafile image;
+			IntPtr hdc = gCreation.GetHdc();
+			try { image = new Metafile(hdc, rc, MetafileFrameUnit.Pixel, EmfType.EmfPlusDual); }
+			finally { gCreation.ReleaseHdc(hdc); }
+			using (Graphics g = Graphics.FromImage(image))
+			{
+				g.PageUnit = GraphicsUnit.Pixel;
+				rf.Draw(g, rc, rc, true, true);
+			}
+			return image;
+		}
+		#endregion
+
+		#region ** paragraphs and runs
+		/// <summary>
+		/// A paragraph added to <paramref name="content"/> with the object's alignment, padding (as
+		/// indents and spacing), borders and background.
+		/// </summary>
+		private RtfParagraph NewParagraph(IRtfContent content, RenderObject ro, AlignHorzEnum align)
+		{
+			RtfParagraph para = new RtfParagraph(OwnerOf(content));
+			content.Add(para);
+			switch (align)
+			{
+				case AlignHorzEnum.Center:
+					para.Alignment = RtfAlignmentEnum.Center;
+					break;
+				case AlignHorzEnum.Right:
+					para.Alignment = RtfAlignmentEnum.Right;
+					break;
+				case AlignHorzEnum.Justify:
+					para.Alignment = RtfAlignmentEnum.Justify;
+					break;
+				default:
+					para.Alignment = RtfAlignmentEnum.Left;
+					break;
+			}
+			Style style = ro.Style;
+			para.LeftIndent = GetLength(style.GetPaddingLeft(ro), style, ro);
+			para.RightIndent = GetLength(style.GetPaddingRight(ro), style, ro);
+			para.FirstLineIndent = para.LeftIndent;
+			para.SpacesBefore = GetLength(style.GetPaddingTop(ro), style, ro);
+			para.SpacesAfter = GetLength(style.GetPaddingBottom(ro), style, ro);
+			// The borders and shading of a cell's object are the cell's.
+			if (ro.TableCell == null)
+			{
+				SetBorders(para, style, ro);
+				Color back = Utils.FromWpfColor(style.GetBackColor(ro));
+				if (back.A != 0)
+					para.BackFilling = back;
+			}
+			return para;
+		}
+
+		/// <summary>
+		/// A link target holding the runs that follow, added to the paragraph; without a link (or
+		/// with one that leads nowhere) the paragraph itself.
+		/// </summary>
+		private IRtfContent AddLink(RtfParagraph para, C1Hyperlink hyperlink)
+		{
+			if (hyperlink == null)
+				return para;
+			string url = BuildLinkURL(hyperlink);
+			if (string.IsNullOrEmpty(url) || url == "#")
+				return para;
+			RtfHyperlink link;
+			if (url.StartsWith("#"))
+			{
+				link = new RtfHyperlink(url.Substring(1));
+				link.Bookmark = true;
+			}
+			else
+				link = new RtfHyperlink(url);
+			para.Add(link);
+			return link;
+		}
+
+		/// <summary>
+		/// The text, its page tags replaced, as runs in the style's font, colour and position; line
+		/// ends become line breaks. The background is the run's only where it differs from the
+		/// paragraph's.
+		/// </summary>
+		private void AddRuns(IRtfContent target, string text, Style style, IScriptContext context, C1Hyperlink link, Color paraBack)
+		{
+			if (string.IsNullOrEmpty(text))
+				return;
+			StringBuilder sb = new StringBuilder(text);
+			TextReplaces(sb, link);
+			string[] lines = sb.ToString().Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
+			Font font;
+			using (Style.FontRef fontRef = style.GetFont(context))
+				font = (Font)fontRef.Font.Clone();
+			Color color = Utils.FromWpfColor(style.GetTextColor(context));
+			Color back = Utils.FromWpfColor(style.GetBackColor(context));
+			TextPositionEnum position = style.GetTextPosition(context);
+			RtfObject owner = OwnerOf(target);
+			for (int i = 0; i < lines.Length; i++)
+			{
+				if (i > 0)
+					target.Add(new RtfLineBreak(owner));
+				if (lines[i].Length == 0)
+					continue;
+				RtfString str = new RtfString(lines[i], font);
+				if (color.A != 0)
+					str.ForeColor = color;
+				if (back.A != 0 && back != paraBack)
+					str.BackColor = back;
+				str.Subscript = position == TextPositionEnum.Subscript;
+				str.Superscript = position == TextPositionEnum.Superscript;
+				target.Add(str);
+			}
+		}
+
+		/// <summary>
+		/// The object that owns what is added to the content: a document adds to its current section.
+		/// </summary>
+		private RtfObject OwnerOf(IRtfContent content)
+		{
+			return content == _rtf ? _rtf.CurrentSection : (RtfObject)content;
+		}
+		#endregion
+
+		#region ** lengths and borders
+		private enum Side { Left, Top, Right, Bottom }
+
+		/// <summary>
+		/// A length of the style in points.
+		/// </summary>
+		private float GetLength(LengthAbs length, Style style, IScriptContext context)
+		{
+			if (length == null || length.IsEmpty)
+				return 0;
+			return (float)GetUnitValue(_flowDoc.GetLengthAbsValue(length, style, context));
+		}
+
+		private void SetBorders(RtfBorderObject obj, Style style, IScriptContext context)
+		{
+			SetBorder(obj, style.GetBorderLeft(context), Side.Left);
+			SetBorder(obj, style.GetBorderTop(context), Side.Top);
+			SetBorder(obj, style.GetBorderRight(context), Side.Right);
+			SetBorder(obj, style.GetBorderBottom(context), Side.Bottom);
+		}
+
+		/// <summary>
+		/// One border side from a line: its width in points, colour and dash style; an empty line
+		/// leaves the side as it is.
+		/// </summary>
+		private void SetBorder(RtfBorderObject obj, LineDef line, Side side)
+		{
+			if (line == null || line.IsEmpty())
+				return;
+			float width = (float)GetUnitValue(line.Width, 0);
+			if (width <= 0)
+				return;
+			Color color = Utils.FromWpfColor(line.Color);
+			RtfBorderStyleEnum borderStyle;
+			switch (line.DashStyle)
+			{
+				case DashStyle.Dot:
+					borderStyle = RtfBorderStyleEnum.Dotted;
+					break;
+				case DashStyle.Dash:
+					borderStyle = RtfBorderStyleEnum.Dashed;
+					break;
+				case DashStyle.DashDot:
+					borderStyle = RtfBorderStyleEnum.DotDash;
+					break;
+				case DashStyle.DashDotDot:
+					borderStyle = RtfBorderStyleEnum.DotDotDash;
+					break;
+				default:
+					borderStyle = RtfBorderStyleEnum.Single;
+					break;
+			}
+			switch (side)
+			{
+				case Side.Left:
+					obj.LeftBorderWidth = width;
+					obj.LeftBorderColor = color;
+					obj.LeftBorderStyle = borderStyle;
+					break;
+				case Side.Top:
+					obj.TopBorderWidth = width;
+					obj.TopBorderColor = color;
+					obj.TopBorderStyle = borderStyle;
+					break;
+				case Side.Right:
+					obj.RightBorderWidth = width;
+					obj.RightBorderColor = color;
+					obj.RightBorderStyle = borderStyle;
+					break;
+				case Side.Bottom:
+					obj.BottomBorderWidth = width;
+					obj.BottomBorderColor = color;
+					obj.BottomBorderStyle = borderStyle;
+					break;
+			}
+		}
+		#endregion
+	}
+}
