@@ -30,6 +30,10 @@ namespace C1.C1Rtf
 		internal const string DocumentContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml";
 		internal const string StylesContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml";
 		internal const string RelationshipsContentType = "application/vnd.openxmlformats-package.relationships+xml";
+		internal const string HeaderRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/header";
+		internal const string FooterRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/footer";
+		internal const string HeaderContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.header+xml";
+		internal const string FooterContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.footer+xml";
 		internal const string ImageRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/image";
 		internal const string HyperlinkRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/hyperlink";
 		internal const string WordDrawing = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
@@ -37,11 +41,13 @@ namespace C1.C1Rtf
 		internal const string DrawingPicture = "http://schemas.openxmlformats.org/drawingml/2006/picture";
 
 		private C1RtfDocument _document;
-		// Relationships of the document part after the styles (rId1): images and external links,
-		// each as { type, target, external }; the id is "rId" and 2 plus the index.
+		// Relationships of the document part after the styles (rId1): header, footer, images and
+		// external links, each as { type, target, external }; the id is "rId" and 2 plus the index.
 		private List<string[]> _relations = new List<string[]>();
 		private List<RtfPicture> _pictures = new List<RtfPicture>();
 		private Dictionary<string, int> _bookmarks = new Dictionary<string, int>();
+		// The relationship ids of the header and footer parts, null for none.
+		private string _headerId, _footerId;
 
 		public OpenXmlWriter(C1RtfDocument document)
 		{
@@ -59,11 +65,25 @@ namespace C1.C1Rtf
 
 		public void Save(C1ZipFile zipFile)
 		{
+			RtfSection section = _document.MainSection;
+			if (section.Header.Count > 0)
+				_headerId = AddRelation(HeaderRelationship, "header1.xml", false);
+			if (section.Footer.Count > 0)
+				_footerId = AddRelation(FooterRelationship, "footer1.xml", false);
 			AddPart(zipFile, "[Content_Types].xml", WriteContentTypes);
 			AddPart(zipFile, "_rels/.rels", WritePackageRelationships);
-			// The document is written first: it collects the relationships and pictures.
+			// The parts with content are written first: they collect the relationships and
+			// pictures, which the header and footer share with the document (all are in word/).
+			if (_headerId != null)
+				AddPart(zipFile, "word/header1.xml", delegate(XmlWriter writer) { WriteHeaderFooter(writer, "hdr", section.Header); });
+			if (_footerId != null)
+				AddPart(zipFile, "word/footer1.xml", delegate(XmlWriter writer) { WriteHeaderFooter(writer, "ftr", section.Footer); });
 			AddPart(zipFile, "word/document.xml", WriteDocument);
 			AddPart(zipFile, "word/_rels/document.xml.rels", WriteDocumentRelationships);
+			if (_headerId != null)
+				AddPart(zipFile, "word/_rels/header1.xml.rels", WritePartRelationships);
+			if (_footerId != null)
+				AddPart(zipFile, "word/_rels/footer1.xml.rels", WritePartRelationships);
 			AddPart(zipFile, "word/styles.xml", WriteStyles);
 			for (int i = 0; i < _pictures.Count; i++)
 			{
@@ -117,6 +137,10 @@ namespace C1.C1Rtf
 			}
 			WriteOverride(writer, "/word/document.xml", DocumentContentType);
 			WriteOverride(writer, "/word/styles.xml", StylesContentType);
+			if (_headerId != null)
+				WriteOverride(writer, "/word/header1.xml", HeaderContentType);
+			if (_footerId != null)
+				WriteOverride(writer, "/word/footer1.xml", FooterContentType);
 			writer.WriteEndElement();
 		}
 
@@ -141,6 +165,20 @@ namespace C1.C1Rtf
 			WriteRelationship(writer, 1, StylesRelationship, "styles.xml");
 			for (int i = 0; i < _relations.Count; i++)
 				WriteRelationship(writer, 2 + i, _relations[i][0], _relations[i][1], _relations[i][2] != null);
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// The relationships of a header or footer: the pictures and links, with the document's ids.
+		/// </summary>
+		private void WritePartRelationships(XmlWriter writer)
+		{
+			writer.WriteStartElement("Relationships", PackageRelationships);
+			for (int i = 0; i < _relations.Count; i++)
+			{
+				if (_relations[i][0] != HeaderRelationship && _relations[i][0] != FooterRelationship)
+					WriteRelationship(writer, 2 + i, _relations[i][0], _relations[i][1], _relations[i][2] != null);
+			}
 			writer.WriteEndElement();
 		}
 
@@ -216,11 +254,26 @@ namespace C1.C1Rtf
 		}
 
 		/// <summary>
-		/// The page size and margins of the section, in twips.
+		/// A header (hdr) or footer (ftr) part with the content given.
 		/// </summary>
-		private static void WriteSectionProperties(XmlWriter writer, RtfSection section)
+		private void WriteHeaderFooter(XmlWriter writer, string name, RtfHeaderFooter content)
+		{
+			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
+			writer.WriteAttributeString("xmlns", "r", null, OpenXmlReader.Relationships);
+			WriteContent(writer, content);
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// The header and footer, and the page size and margins of the section, in twips.
+		/// </summary>
+		private void WriteSectionProperties(XmlWriter writer, RtfSection section)
 		{
 			writer.WriteStartElement("w", "sectPr", OpenXmlReader.WordMain);
+			if (_headerId != null)
+				WriteReference(writer, "headerReference", _headerId);
+			if (_footerId != null)
+				WriteReference(writer, "footerReference", _footerId);
 			writer.WriteStartElement("w", "pgSz", OpenXmlReader.WordMain);
 			WriteTwips(writer, "w", section.PageSize.Width);
 			WriteTwips(writer, "h", section.PageSize.Height);
@@ -342,6 +395,19 @@ namespace C1.C1Rtf
 					WritePicture(writer, (RtfPicture)obj);
 				else if (obj is RtfBookmark)
 					WriteBookmark(writer, (RtfBookmark)obj);
+				else if (obj is RtfSimpleField)
+				{
+					// A field (page number, page count...) with its current value.
+					RtfSimpleField field = (RtfSimpleField)obj;
+					writer.WriteStartElement("w", "fldSimple", OpenXmlReader.WordMain);
+					writer.WriteAttributeString("w", "instr", OpenXmlReader.WordMain, field.UniqueName + field.AppendName);
+					writer.WriteStartElement("w", "r", OpenXmlReader.WordMain);
+					writer.WriteStartElement("w", "t", OpenXmlReader.WordMain);
+					writer.WriteString(field.ValueText);
+					writer.WriteEndElement();
+					writer.WriteEndElement();
+					writer.WriteEndElement();
+				}
 				else if (obj is RtfHyperlink)
 				{
 					// A link to a bookmark names it; any other target is an external relationship.
@@ -588,6 +654,14 @@ namespace C1.C1Rtf
 		#endregion
 
 		#region helpers
+		private static void WriteReference(XmlWriter writer, string name, string id)
+		{
+			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
+			writer.WriteAttributeString("w", "type", OpenXmlReader.WordMain, "default");
+			writer.WriteAttributeString("r", "id", OpenXmlReader.Relationships, id);
+			writer.WriteEndElement();
+		}
+
 		private static void WriteValue(XmlWriter writer, string name, string value)
 		{
 			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);

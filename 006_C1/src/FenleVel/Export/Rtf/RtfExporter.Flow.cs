@@ -25,6 +25,10 @@ namespace C1.FenleVel.Export
 		// Index of the last page whose bookmark has been written.
 		private int _bookmarkedPage;
 		private bool _flowCanvases;
+		// Set while the page header or footer is written: page tags become page fields.
+		private bool _inHeaderFooter;
+		// The pages of the output range, by index; null for all pages.
+		private bool[] _flowPages;
 		#endregion
 
 		#region ** document
@@ -36,9 +40,29 @@ namespace C1.FenleVel.Export
 			_flowCanvases = UseDrawingCanvas && !OpenXmlDocument;
 			_bookmarkedPage = -1;
 			PageIndex = 0;
+			_flowPages = null;
+			if (Range != null && Range.Type != OutputRangeTypeEnum.All)
+			{
+				// As when pages are replayed, the range runs up to the page count while enumerated.
+				int count = _flowDoc.Pages.Count;
+				_flowPages = new bool[count];
+				Range.MaxPageNumber = count;
+				foreach (int pageNo in Range)
+				{
+					if (pageNo >= 1 && pageNo <= count)
+						_flowPages[pageNo - 1] = true;
+				}
+				Range.MaxPageNumber = int.MaxValue;
+			}
 			try
 			{
 				SetFlowPageSettings();
+				PageLayout pl = _flowDoc.PageLayout;
+				if (pl != null)
+				{
+					WriteHeaderFooter(_rtf.MainSection.Header, pl.PageHeader);
+					WriteHeaderFooter(_rtf.MainSection.Footer, pl.PageFooter);
+				}
 				WriteChildren(_rtf, _flowDoc.Body.Children);
 				// Pages that no object starts on still get the bookmark links may point to.
 				MarkPages(_rtf, _flowDoc.Pages.Count - 1);
@@ -67,6 +91,25 @@ namespace C1.FenleVel.Export
 			_rtf.TopMargin = (float)GetUnitValue(ps.TopMargin, _rtf.TopMargin);
 			_rtf.RightMargin = (float)GetUnitValue(ps.RightMargin, _rtf.RightMargin);
 			_rtf.BottomMargin = (float)GetUnitValue(ps.BottomMargin, _rtf.BottomMargin);
+		}
+
+		/// <summary>
+		/// The page header or footer of the default page layout, written once into the section's
+		/// header or footer, with fields for the page number and count.
+		/// </summary>
+		private void WriteHeaderFooter(IRtfContent content, RenderObject ro)
+		{
+			if (ro == null)
+				return;
+			_inHeaderFooter = true;
+			try
+			{
+				WriteWithCopies(content, ro);
+			}
+			finally
+			{
+				_inHeaderFooter = false;
+			}
 		}
 
 		/// <summary>
@@ -114,7 +157,7 @@ namespace C1.FenleVel.Export
 		private void WriteObject(IRtfContent content, RenderObject ro)
 		{
 			// Empty objects, objects not laid out and hidden ones write nothing.
-			if (!InPage(ro) || ro.Visibility != VisibilityEnum.Visible)
+			if (!InPage(ro) || ro.Visibility != VisibilityEnum.Visible || !InRange(ro))
 				return;
 			RenderFragment rf = ro.FirstFragment;
 			if (IsWatermarkOverlay(rf))
@@ -122,9 +165,10 @@ namespace C1.FenleVel.Export
 
 			if (ro.BreakBefore == BreakEnum.Page && content == _rtf)
 				_rtf.PageBreak();
-			MarkPages(content, rf.PageIndex);
+			if (!_inHeaderFooter)
+				MarkPages(content, rf.PageIndex);
 			PageIndex = rf.PageIndex;
-			if (ro.HasAnchors)
+			if (ro.HasAnchors && !_inHeaderFooter)
 			{
 				foreach (C1Anchor anchor in ro.Anchors)
 					AddBookmark(content, anchor.Name);
@@ -146,7 +190,10 @@ namespace C1.FenleVel.Export
 			else if (ro is RenderImage)
 				WriteImage(content, ro, ((RenderImage)ro).Image);
 			else if (field != null)
-				WriteField(content, field, rf);
+			{
+				if (WriteField(content, field, rf))
+					return;
+			}
 			else if (ro is RenderArea && !(ro is RenderC1Printable))
 			{
 				// A container has no content of its own: its children follow in their order.
@@ -163,12 +210,30 @@ namespace C1.FenleVel.Export
 				WriteChildren(content, ro.Children);
 		}
 
-		private void WriteField(IRtfContent content, RenderField field, RenderFragment rf)
+		/// <summary>
+		/// Whether a fragment of the object lies on a page of the output range.
+		/// </summary>
+		private bool InRange(RenderObject ro)
+		{
+			if (_flowPages == null)
+				return true;
+			foreach (RenderFragment f in ro.Fragments)
+			{
+				if (f.PageIndex >= 0 && f.PageIndex < _flowPages.Length && _flowPages[f.PageIndex])
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Returns true when the field is drawn from its fragment, which holds its children.
+		/// </summary>
+		private bool WriteField(IRtfContent content, RenderField field, RenderFragment rf)
 		{
 			if (field.GetLineSlant() != null)
 			{
 				WriteFragmentDrawing(content, field, false);
-				return;
+				return true;
 			}
 			switch (field.ContentType)
 			{
@@ -184,8 +249,9 @@ namespace C1.FenleVel.Export
 					break;
 				case RenderField.ContentTypeEnum.Rtf:
 					WriteFragmentDrawing(content, field, false);
-					break;
+					return true;
 			}
+			return false;
 		}
 
 		private void WriteText(IRtfContent content, RenderObject ro, string text, AlignHorzEnum align)
@@ -474,6 +540,25 @@ namespace C1.FenleVel.Export
 		{
 			if (string.IsNullOrEmpty(text))
 				return;
+			if (_inHeaderFooter)
+			{
+				// The page number and count tags become fields, which show each page's own.
+				string tagPageNo = _flowDoc.TagOpenParen + "PageNo" + _flowDoc.TagCloseParen;
+				string tagPageCount = _flowDoc.TagOpenParen + "PageCount" + _flowDoc.TagCloseParen;
+				int iNo = text.IndexOf(tagPageNo, StringComparison.Ordinal);
+				int iCount = text.IndexOf(tagPageCount, StringComparison.Ordinal);
+				int i = iNo < 0 || (iCount >= 0 && iCount < iNo) ? iCount : iNo;
+				if (i >= 0)
+				{
+					// The text before the first tag holds none.
+					string tag = i == iNo ? tagPageNo : tagPageCount;
+					AddRuns(target, text.Substring(0, i), style, context, link, paraBack);
+					RtfObject fieldOwner = OwnerOf(target);
+					target.Add(i == iNo ? (RtfObject)new RtfPageField(fieldOwner) : new RtfNumPagesField(fieldOwner));
+					AddRuns(target, text.Substring(i + tag.Length), style, context, link, paraBack);
+					return;
+				}
+			}
 			StringBuilder sb = new StringBuilder(text);
 			TextReplaces(sb, link);
 			string[] lines = sb.ToString().Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
