@@ -26,8 +26,9 @@ namespace C1.FenleVel.Export
 		#region ** object model
 
 		/// <summary>
-		/// Gets or sets whether page content is written as shapes on a drawing canvas. Paginated
-		/// output always uses canvases.
+		/// Gets or sets whether drawings are written as shapes on a drawing canvas (RTF only; DOCX
+		/// gets pictures): the pages, which paginated output always draws so, else the objects with no
+		/// text form and, with <see cref="ComplexExporter.FixedPositioning"/>, the placed objects.
 		/// </summary>
 		public bool UseDrawingCanvas
 		{

@@ -173,7 +173,13 @@ namespace C1.FenleVel.Export
 				foreach (C1Anchor anchor in ro.Anchors)
 					AddBookmark(content, anchor.Name);
 			}
+			WriteObjectContent(content, ro, rf);
+			if (ro.BreakAfter == BreakEnum.Page && content == _rtf)
+				_rtf.PageBreak();
+		}
 
+		private void WriteObjectContent(IRtfContent content, RenderObject ro, RenderFragment rf)
+		{
 			if (FixedPositioning && (!ro.X.IsAuto || !ro.Y.IsAuto))
 			{
 				// Placed content keeps its place only as a drawing; its children are in the drawing.
