@@ -380,8 +380,9 @@ namespace C1.C1Rtf
 		}
 
 		/// <summary>
-		/// Writes the inline objects: text runs and line breaks; objects that hold inline content
-		/// of their own (hyperlinks) have their runs written in place.
+		/// Writes the inline objects: text runs, line breaks, pictures, bookmarks, fields and
+		/// hyperlinks around their runs; other objects that hold inline content of their own have
+		/// their runs written in place.
 		/// </summary>
 		private void WriteRuns(XmlWriter writer, IEnumerable content)
 		{
