@@ -339,10 +339,6 @@ namespace C1.FenleVel.Export
                         {
                             return @"#page" + targetDocLoc.DocumentLocation.Page.PageNo;
                         }
-                        else
-                        {
-                            return @"#" + GetExistPageBookmark(targetDocLoc.DocumentLocation.Page.PageNo, targetDocLoc.DocumentLocation.Page.Index);
-                        }
                     }
                 }
             }
