@@ -117,14 +117,17 @@ namespace C1.FenleVel.Export.Xls
 		#region ** layout
 
 		/// <summary>
-		/// Whether an object goes to the sheet: it has fragments, is visible and is not a page
-		/// watermark or overlay.
+		/// Whether an object goes to the sheet: it has fragments, is visible, lies on a page of
+		/// the output range and is not a page watermark or overlay.
 		/// </summary>
 		private bool IsExported(RenderObject ro)
 		{
 			if (!_exporter.InPage(ro) || ro.Visibility != VisibilityEnum.Visible)
 				return false;
-			return !_exporter.IsWatermarkOverlay(ro.FirstFragment);
+			bool inRange = _exporter.Range.Type == OutputRangeTypeEnum.All;
+			foreach (RenderFragment rf in ro.Fragments)
+				inRange |= _exporter.Range.Contains(rf.PageIndex + 1);
+			return inRange && !_exporter.IsWatermarkOverlay(ro.FirstFragment);
 		}
 
 		private static bool IsContainer(RenderObject ro)
