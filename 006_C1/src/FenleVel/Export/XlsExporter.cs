@@ -153,16 +153,24 @@ namespace C1.FenleVel.Export
 			if (DocumentInfo != null && !string.IsNullOrEmpty(DocumentInfo.Author))
 				book.Author = DocumentInfo.Author;
 			PageIndex = 0;
-			new XlsRenderTreeWriter(this, doc, book.Sheets[0]).Write();
-
-			if (OutputStream != null)
+			XlsRenderTreeWriter writer = new XlsRenderTreeWriter(this, doc, book.Sheets[0]);
+			try
 			{
-				book.Save(OutputStream, OpenXmlDocument ? C1.C1Excel.FileFormat.OpenXml : C1.C1Excel.FileFormat.Biff8);
+				writer.Write();
+				if (OutputStream != null)
+				{
+					book.Save(OutputStream, OpenXmlDocument ? C1.C1Excel.FileFormat.OpenXml : C1.C1Excel.FileFormat.Biff8);
+				}
+				else
+				{
+					book.Save(OutputFileName);
+					OutputFiles.Add(OutputFileName);
+				}
 			}
-			else
+			finally
 			{
-				book.Save(OutputFileName);
-				OutputFiles.Add(OutputFileName);
+				// the cell fonts and drawn pictures are held by the book until it is saved
+				writer.Dispose();
 			}
 		}
 

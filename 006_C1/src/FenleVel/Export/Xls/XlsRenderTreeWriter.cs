@@ -62,11 +62,14 @@ namespace C1.FenleVel.Export.Xls
 		private XLSheet _sheet;
 		private List<double> _bands = new List<double>();	// band (sheet row) heights, in points
 		private List<Item> _items = new List<Item>();
+		private List<Item> _areas = new List<Item>();		// containers with children, outer first
 		private List<double> _edges = new List<double>();	// column edges, in points
 		private HashSet<long> _used = new HashSet<long>();
 		private Dictionary<string, int> _pageRows = new Dictionary<string, int>();
 		private List<object[]> _links = new List<object[]>();
 		private int _lastPageIndex = -1;
+		private Dictionary<string, Font> _fonts = new Dictionary<string, Font>();
+		private List<Image> _pictures = new List<Image>();	// pictures made here, freed after saving
 
 		#endregion
 
@@ -97,6 +100,9 @@ namespace C1.FenleVel.Export.Xls
 				RecordPage(item);
 			foreach (Item item in _items)
 				Place(item);
+			// inner areas first: a cell keeps the background and borders nearest to it
+			for (int i = _areas.Count - 1; i >= 0; i--)
+				PlaceArea(_areas[i]);
 
 			// links into the document go to the first row of the target page; a link to a page
 			// that has no row is dropped
@@ -128,6 +134,32 @@ namespace C1.FenleVel.Export.Xls
 			foreach (RenderFragment rf in ro.Fragments)
 				inRange |= _exporter.Range.Contains(rf.PageIndex + 1);
 			return inRange && !_exporter.IsWatermarkOverlay(ro.FirstFragment);
+		}
+
+		/// <summary>
+		/// Frees the fonts and pictures made for the sheet; called once the book is saved.
+		/// </summary>
+		internal void Dispose()
+		{
+			foreach (Font font in _fonts.Values)
+				font.Dispose();
+			_fonts.Clear();
+			foreach (Image image in _pictures)
+				image.Dispose();
+			_pictures.Clear();
+		}
+
+		/// <summary>
+		/// Whether a container has a child that goes to the sheet.
+		/// </summary>
+		private bool HasExportedChildren(RenderObject ro)
+		{
+			foreach (RenderObject child in ro.Children)
+			{
+				if (IsExported(child))
+					return true;
+			}
+			return false;
 		}
 
 		private static bool IsContainer(RenderObject ro)
@@ -169,13 +201,15 @@ namespace C1.FenleVel.Export.Xls
 			foreach (int i in order)
 			{
 				RenderObject ro = list[i];
-				if (ro is RenderTable || IsContainer(ro))
+				// a container without children to export is placed like other objects, so its
+				// background and borders still show
+				if (ro is RenderTable || (IsContainer(ro) && HasExportedChildren(ro)))
 				{
 					AddLine(line);
 					if (ro is RenderTable)
 						AddTable((RenderTable)ro);
 					else
-						WalkChildren(ro.Children);
+						AddArea(ro);
 					continue;
 				}
 				if (line.Count > 0)
@@ -217,6 +251,24 @@ namespace C1.FenleVel.Export.Xls
 			}
 			_bands.Add(height);
 			line.Clear();
+		}
+
+		/// <summary>
+		/// Walks the children of a container; the rows they fill and the container's horizontal
+		/// extent are noted, to carry its background and outer borders onto those cells.
+		/// </summary>
+		private void AddArea(RenderObject ro)
+		{
+			Item area = new Item();
+			area.Ro = ro;
+			area.Rf = ro.FirstFragment;
+			area.Band = _bands.Count;
+			RectangleD bounds = area.Rf.BoundsOnPage;
+			area.X1 = Pt(bounds.Left);
+			area.X2 = Pt(bounds.Right);
+			_areas.Add(area);
+			WalkChildren(ro.Children);
+			area.BandSpan = _bands.Count - area.Band;
 		}
 
 		/// <summary>
@@ -334,6 +386,14 @@ namespace C1.FenleVel.Export.Xls
 				all.Add(item.X1);
 				all.Add(item.X2);
 			}
+			foreach (Item area in _areas)
+			{
+				if (area.BandSpan > 0)
+				{
+					all.Add(area.X1);
+					all.Add(area.X2);
+				}
+			}
 			all.Sort();
 			double tolerance = c_EdgeTolerance;
 			do
@@ -415,6 +475,54 @@ namespace C1.FenleVel.Export.Xls
 				_links.Add(new object[] { link, r1, c1 });
 		}
 
+		/// <summary>
+		/// Carries a container's background onto the cells of its range that have none, and its
+		/// borders onto the range's outer edges where the cells have none.
+		/// </summary>
+		private void PlaceArea(Item area)
+		{
+			if (area.BandSpan <= 0)
+				return;
+			int r1 = area.Band, r2 = area.Band + area.BandSpan - 1;
+			int c1 = Math.Min(EdgeIndex(area.X1), _edges.Count - 2), c2 = Math.Max(c1, EdgeIndex(area.X2) - 1);
+			Style style = area.Ro.Style;
+			Color back = Utils.FromWpfColor(style.GetBackColor(area.Rf));
+			Border[] borders = new Border[4];
+			SetBorder(ref borders[0], style.GetBorderLeft(area.Rf));
+			SetBorder(ref borders[1], style.GetBorderTop(area.Rf));
+			SetBorder(ref borders[2], style.GetBorderRight(area.Rf));
+			SetBorder(ref borders[3], style.GetBorderBottom(area.Rf));
+			for (int r = r1; r <= r2; r++)
+				for (int c = c1; c <= c2; c++)
+				{
+					XLCell cell = _sheet[r, c];
+					XLStyle st = cell.Style != null ? (XLStyle)cell.Style.Clone() : new XLStyle(_sheet.Book);
+					if (back.A != 0 && st.BackPattern == XLPatternEnum.None)
+						st.BackColor = back;
+					if (c == c1 && borders[0].Style != XLLineStyleEnum.None && st.BorderLeft == XLLineStyleEnum.None)
+					{
+						st.BorderLeft = borders[0].Style;
+						st.BorderColorLeft = borders[0].Color;
+					}
+					if (r == r1 && borders[1].Style != XLLineStyleEnum.None && st.BorderTop == XLLineStyleEnum.None)
+					{
+						st.BorderTop = borders[1].Style;
+						st.BorderColorTop = borders[1].Color;
+					}
+					if (c == c2 && borders[2].Style != XLLineStyleEnum.None && st.BorderRight == XLLineStyleEnum.None)
+					{
+						st.BorderRight = borders[2].Style;
+						st.BorderColorRight = borders[2].Color;
+					}
+					if (r == r2 && borders[3].Style != XLLineStyleEnum.None && st.BorderBottom == XLLineStyleEnum.None)
+					{
+						st.BorderBottom = borders[3].Style;
+						st.BorderColorBottom = borders[3].Color;
+					}
+					cell.Style = st;
+				}
+		}
+
 		private bool IsUsed(int row, int col)
 		{
 			return _used.Contains(Key(row, col));
@@ -437,7 +545,8 @@ namespace C1.FenleVel.Export.Xls
 		}
 
 		/// <summary>
-		/// Notes the first row of each page, the target of links into the document.
+		/// Notes the first row of each page, the target of links into the document (table cells
+		/// come in cell order, not row order, so the lowest row is kept).
 		/// </summary>
 		private void RecordPage(Item item)
 		{
@@ -445,8 +554,9 @@ namespace C1.FenleVel.Export.Xls
 				return;
 			_lastPageIndex = item.Rf.PageIndex;
 			string key = _exporter.NewPageBookmark(_doc.Pages[_lastPageIndex].PageNo, _lastPageIndex);
-			if (!_pageRows.ContainsKey(key))
-				_pageRows.Add(key, item.Band);
+			int row;
+			if (!_pageRows.TryGetValue(key, out row) || item.Band < row)
+				_pageRows[key] = item.Band;
 		}
 
 		private static IScriptContext GetContext(Item item)
@@ -494,6 +604,8 @@ namespace C1.FenleVel.Export.Xls
 						x += AddPicture(pi.Image, row, col, x, 0, Math.Max(0, width - x), height, size.Width, size.Height, hyperlink);
 					}
 				}
+				if (ro is RenderTocItem)
+					AppendTocPageNumber(sb, (RenderTocItem)ro, context);
 				string text = ReplaceTags(sb.ToString(), hyperlink);
 				if (text.Length > 0)
 					SetText(row, col, style, text, false);
@@ -518,12 +630,35 @@ namespace C1.FenleVel.Export.Xls
 				AppendText(sb, ro);
 				SetText(row, col, style, sb.ToString(), false);
 			}
+			else if (ro is RenderArea)
+			{
+				// a container without children: its background and borders are in the style
+			}
 			else if (item.Rf != null)
 			{
 				// no text form: a picture of the object as it is drawn
 				AddFragmentPicture(item.Rf, row, col, width, height, hyperlink);
 			}
 			return hyperlink != null ? _exporter.BuildLinkURL(hyperlink) : null;
+		}
+
+		/// <summary>
+		/// Adds the page number that the table of contents draws after an entry: the page of the
+		/// entry's link target, else the page number tag evaluated in the entry's context.
+		/// </summary>
+		private void AppendTocPageNumber(StringBuilder sb, RenderTocItem item, IScriptContext context)
+		{
+			RenderToc toc = item.RenderToc;
+			if (toc == null || !toc.ShowPageNumbers)
+				return;
+			string pageNo = null;
+			RenderFragment rf = context as RenderFragment;
+			if (item.Hyperlink != null && item.Hyperlink.LinkTarget != null)
+				pageNo = item.Hyperlink.LinkTarget.GetPageNoCaption(rf != null ? rf.Page : null, _doc);
+			if (pageNo == null)
+				pageNo = Format(item.PageNumberTag, context);
+			// a cell has no tab stops: a number placed at the right follows the text after a space
+			sb.Append(' ').Append(pageNo);
 		}
 
 		/// <summary>
@@ -578,7 +713,12 @@ namespace C1.FenleVel.Export.Xls
 			if (ro is RenderText)
 				text = Format(((RenderText)ro).GetRenderedText(), ro.FirstFragment);
 			else if (ro is RenderParagraph)
-				text = Format(((RenderParagraph)ro).Text, ro.FirstFragment);
+			{
+				StringBuilder psb = new StringBuilder(Format(((RenderParagraph)ro).Text, ro.FirstFragment));
+				if (ro is RenderTocItem)
+					AppendTocPageNumber(psb, (RenderTocItem)ro, ro.FirstFragment);
+				text = psb.ToString();
+			}
 			else if (ro is RenderField)
 				text = ((RenderField)ro).GetRenderedText(ro);
 			if (!string.IsNullOrEmpty(text))
@@ -742,6 +882,7 @@ namespace C1.FenleVel.Export.Xls
 				Rectangle bounds = new Rectangle(0, 0, pxWidth, pxHeight);
 				rf.Draw(g, bounds, bounds, false, true);
 			}
+			_pictures.Add(bmp);
 			AddPicture(bmp, row, col, 0, 0, boxWidth, boxHeight, width, height, hyperlink);
 		}
 
@@ -789,8 +930,15 @@ namespace C1.FenleVel.Export.Xls
 				Font font = fr.Font;
 				if (font != null)
 				{
-					int size = (int)(font.SizeInPoints + _exporter.FontScaling);
-					st.Font = new Font(font.FontFamily, Math.Max(size, 1), font.Style);
+					int size = Math.Max(1, (int)(font.SizeInPoints + _exporter.FontScaling));
+					string key = font.FontFamily.Name + "|" + size.ToString(CultureInfo.InvariantCulture) + "|" + ((int)font.Style).ToString(CultureInfo.InvariantCulture);
+					Font cellFont;
+					if (!_fonts.TryGetValue(key, out cellFont))
+					{
+						cellFont = new Font(font.FontFamily, size, font.Style);
+						_fonts.Add(key, cellFont);
+					}
+					st.Font = cellFont;
 				}
 			}
 			Color color = Utils.FromWpfColor(textStyle.GetTextColor(textContext));
