@@ -279,6 +279,7 @@ namespace C1.FenleVel.Export.Xls
 		{
 			SortedDictionary<int, double> rows = new SortedDictionary<int, double>();
 			SortedDictionary<int, double> cols = new SortedDictionary<int, double>();
+			HashSet<int> split = new HashSet<int>();	// rows cut at a page end, to be continued
 			double left = double.NaN;
 			foreach (RenderFragment rf in table.Fragments)
 			{
@@ -289,8 +290,14 @@ namespace C1.FenleVel.Export.Xls
 					left = Pt(tf.InnerBoundsOnPage.Left);
 				for (int i = 0; i < tf.RowsOrdinals.Length; i++)
 				{
-					if (!rows.ContainsKey(tf.RowsOrdinals[i]))
-						rows.Add(tf.RowsOrdinals[i], Pt(tf.RowsSizes[i]));
+					int ord = tf.RowsOrdinals[i];
+					bool cut = tf.SplitByBottomRow && i == tf.RowsOrdinals.Length - 1;
+					if (!rows.ContainsKey(ord))
+						rows.Add(ord, Pt(tf.RowsSizes[i]));
+					else if (tf.SplitByTopRow && !cut && split.Remove(ord))
+						rows[ord] += Pt(tf.RowsSizes[i]);	// the rest of a row cut on the page before
+					if (cut)
+						split.Add(ord);
 				}
 				for (int i = 0; i < tf.ColsOrdinals.Length; i++)
 				{
@@ -639,7 +646,15 @@ namespace C1.FenleVel.Export.Xls
 				// no text form: a picture of the object as it is drawn
 				AddFragmentPicture(item.Rf, row, col, width, height, hyperlink);
 			}
-			return hyperlink != null ? _exporter.BuildLinkURL(hyperlink) : null;
+			return LinkUrl(hyperlink);
+		}
+
+		/// <summary>
+		/// The URL of a link; a link without a target has none.
+		/// </summary>
+		private string LinkUrl(C1Hyperlink hyperlink)
+		{
+			return hyperlink != null && hyperlink.LinkTarget != null ? _exporter.BuildLinkURL(hyperlink) : null;
 		}
 
 		/// <summary>
@@ -853,12 +868,9 @@ namespace C1.FenleVel.Export.Xls
 			XLPictureShape picture = new XLPictureShape(image, Twips(x), Twips(y), Twips(width), Twips(height));
 			picture._row = row;
 			picture._col = col;
-			if (hyperlink != null)
-			{
-				string url = _exporter.BuildLinkURL(hyperlink);
-				if (!url.StartsWith("#"))
-					picture.Hyperlink = url;
-			}
+			string url = LinkUrl(hyperlink);
+			if (!string.IsNullOrEmpty(url) && !url.StartsWith("#"))
+				picture.Hyperlink = url;
 			_sheet.Shapes.Add(picture);
 			return width;
 		}
