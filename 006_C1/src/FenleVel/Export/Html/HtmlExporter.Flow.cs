@@ -63,20 +63,63 @@ namespace C1.FenleVel.Export
 					double height = doc.ConvertUnit(page.PageSettings.Height, UnitTypeEnum.Pixel, c_Dpi);
 					_body.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"page\" style=\"width: {0}px; height: {1}px;\">", Px(width), Px(height)).AppendLine();
 					_body.AppendFormat("<a id=\"{0}\" name=\"{0}\"></a>", GetNewPageBookmark(page.PageNo, pageIdx)).AppendLine();
+					// The page header and footer of each page are placed from their fragments on it.
+					RenderObject header = GetPageTitle(page, true);
+					if (header != null)
+						WritePlaced(header, null, pageIdx);
 					foreach (RenderObject ro in doc.Body.Children)
 						foreach (RenderObject roCopy in Expand(ro))
 							WriteTopObject(roCopy, pageIdx);
+					RenderObject footer = GetPageTitle(page, false);
+					if (footer != null)
+						WritePlaced(footer, null, pageIdx);
 					_body.AppendLine("</div>");
 				}
 			}
 			else
 			{
+				// The flow has the page header once at its top (as laid out on the first page of the
+				// output range that has one) and the page footer once at its end (from the last).
+				for (int pageIdx = 0; pageIdx < doc.Pages.Count; pageIdx++)
+				{
+					RenderObject header = IsPageInRange(pageIdx) ? GetPageTitle(doc.Pages[pageIdx], true) : null;
+					if (header != null)
+					{
+						WriteFlow(header, pageIdx);
+						break;
+					}
+				}
 				foreach (RenderObject ro in doc.Body.Children)
 					foreach (RenderObject roCopy in Expand(ro))
 						WriteTopObject(roCopy, -1);
 				// Pages with no body content still get their bookmark, so links to them resolve.
 				WritePageBookmarks(doc, doc.Pages.Count - 1);
+				for (int pageIdx = doc.Pages.Count - 1; pageIdx >= 0; pageIdx--)
+				{
+					RenderObject footer = IsPageInRange(pageIdx) ? GetPageTitle(doc.Pages[pageIdx], false) : null;
+					if (footer != null)
+					{
+						WriteFlow(footer, pageIdx);
+						break;
+					}
+				}
 			}
+		}
+
+		/// <summary>
+		/// The object laid out in the page header (header true) or page footer of a page, or null.
+		/// Each page has its own (data-bound) copy of the page layout's header and footer.
+		/// </summary>
+		private static RenderObject GetPageTitle(C1Page page, bool header)
+		{
+			if (!page.HasFragments)
+				return null;
+			foreach (RenderFragment rf in page.Fragments)
+			{
+				if (header ? rf.IsInPageHeader : rf.IsInPageFooter)
+					return rf.RenderObject;
+			}
+			return null;
 		}
 
 		/// <summary>
@@ -179,9 +222,11 @@ namespace C1.FenleVel.Export
 			string url = ro.Hyperlink != null && _linkDepth == 0 ? GetLinkUrl(ro.Hyperlink) : null;
 			bool text = IsText(ro, frags[0]);
 			StringBuilder blockCss = new StringBuilder(BoxCss(frags[0], true));
+			// The object's width includes its spacing, which the block has as margin.
 			double width = GetUnitValue(ro.Width, -1);
 			if (width >= 0)
-				blockCss.AppendFormat(CultureInfo.InvariantCulture, "width: {0}px; ", Px(width));
+				blockCss.AppendFormat(CultureInfo.InvariantCulture, "width: {0}px; ",
+					Px(Math.Max(0, width - GetUnitValue(frags[0].Spacing.Left + frags[0].Spacing.Right))));
 			if (text)
 				blockCss.Append(TextCss(ro.Style, frags[0]));
 			OpenLink(url);
@@ -210,13 +255,19 @@ namespace C1.FenleVel.Export
 				// The text keeps its spaces and line breaks; the children follow outside it.
 				if (text)
 					_body.AppendFormat("<div class=\"{0}\">", GetCssClass("white-space: pre-wrap; "));
+				int textStart = _body.Length;
 				foreach (RenderFragment rf in frags)
 				{
 					PageIndex = rf.PageIndex;
 					WriteContent(ro, rf, false);
 				}
 				if (text)
+				{
+					// An empty text keeps the height of one line, as in the layout.
+					if (_body.Length == textStart)
+						_body.Append("<br>");
 					_body.Append("</div>");
+				}
 				if (ro.HasChildren)
 				{
 					foreach (RenderObject child in ro.Children)
@@ -278,11 +329,31 @@ namespace C1.FenleVel.Export
 				css.Append(BoxCss(rf, false));
 				if (ro.Clip)
 					css.Append("overflow: hidden; ");
+				// Text aligned to the centre or bottom of the block goes in a box that the block
+				// (a column) moves there.
+				string alignVert = null;
 				if (text)
+				{
 					css.Append(TextCss(ro.Style, rf)).Append("white-space: pre; ");
+					switch (ro.Style.GetTextAlignVert(rf))
+					{
+						case AlignVertEnum.Center:
+							alignVert = "center";
+							break;
+						case AlignVertEnum.Bottom:
+							alignVert = "flex-end";
+							break;
+					}
+					if (alignVert != null)
+						css.Append("display: flex; flex-direction: column; justify-content: ").Append(alignVert).Append("; ");
+				}
 				OpenLink(url);
 				_body.AppendFormat("<div class=\"{0}\">", GetCssClass(css.ToString()));
+				if (alignVert != null)
+					_body.Append("<div>");
 				WriteContent(ro, rf, true);
+				if (alignVert != null)
+					_body.Append("</div>");
 				if (!(ro is RenderTable) && ro.HasChildren)
 				{
 					foreach (RenderObject child in ro.Children)
@@ -408,7 +479,7 @@ namespace C1.FenleVel.Export
 				}
 
 				if (tfb == null)
-					c1t.Measure(rf.Document, rf.InnerWidth, rf.InnerHeight, false, false);
+					c1t.Measure(rf.Document, rf.DrawInnerWidth, rf.DrawInnerHeight, false, false);
 				for (int lineIdx = 0; lineIdx < c1t.Lines.Count; lineIdx++)
 				{
 					if (lineIdx > 0)
@@ -523,11 +594,19 @@ namespace C1.FenleVel.Export
 				return;
 
 			// Each cell starts at the first of its rows and columns that is written here and spans
-			// those that follow it.
+			// those that follow it. Spanning cells go first: they cover the cells under their span,
+			// whatever the order of the cells in the collection.
 			TableCell[,] origins = new TableCell[rows.Count, cols.Count];
 			int[,] spans = new int[rows.Count, cols.Count * 2];
 			bool[,] covered = new bool[rows.Count, cols.Count];
+			List<TableCell> cells = new List<TableCell>();
 			foreach (TableCell cell in table.Cells)
+				if (cell.SpanRows > 1 || cell.SpanCols > 1)
+					cells.Add(cell);
+			foreach (TableCell cell in table.Cells)
+				if (cell.SpanRows == 1 && cell.SpanCols == 1)
+					cells.Add(cell);
+			foreach (TableCell cell in cells)
 			{
 				int r0 = FirstIndexIn(rows, cell.Row, cell.LastRow);
 				int c0 = FirstIndexIn(cols, cell.Col, cell.LastCol);
@@ -572,7 +651,7 @@ namespace C1.FenleVel.Export
 					TableCell cell = origins[r, c];
 					int rowSpan = cell == null ? 1 : spans[r, c * 2];
 					int colSpan = cell == null ? 1 : spans[r, c * 2 + 1];
-					StringBuilder ccss = new StringBuilder("vertical-align: top; padding: 0; ");
+					StringBuilder ccss = new StringBuilder(CellAlignCss(cell, ctx) + "padding: 0; ");
 					ccss.Append(BorderCss("left", c == 0 ? ts.GetGridLineLeft(ctx) : ts.GetGridLineVert(ctx)));
 					ccss.Append(BorderCss("top", r == 0 ? ts.GetGridLineTop(ctx) : ts.GetGridLineHorz(ctx)));
 					ccss.Append(BorderCss("right", c + colSpan == cols.Count ? ts.GetGridLineRight(ctx) : ts.GetGridLineVert(ctx)));
@@ -598,6 +677,24 @@ namespace C1.FenleVel.Export
 			_body.AppendLine("</table>");
 		}
 
+		/// <summary>
+		/// The vertical alignment of a cell: that of the text the cell holds, otherwise top.
+		/// </summary>
+		private static string CellAlignCss(TableCell cell, RenderFragment ctx)
+		{
+			if (cell != null && cell.RenderObject is RenderTextBase)
+			{
+				switch (cell.RenderObject.Style.GetTextAlignVert(ctx))
+				{
+					case AlignVertEnum.Center:
+						return "vertical-align: middle; ";
+					case AlignVertEnum.Bottom:
+						return "vertical-align: bottom; ";
+				}
+			}
+			return "vertical-align: top; ";
+		}
+
 		private static int FirstIndexIn(List<int> ordinals, int first, int last)
 		{
 			for (int i = 0; i < ordinals.Count; i++)
@@ -619,14 +716,18 @@ namespace C1.FenleVel.Export
 		#region ** images
 
 		/// <summary>
-		/// Writes an image in the laid-out size of the fragment's content.
+		/// Writes an image in the fragment's content as its image alignment sizes and places it
+		/// there (a tiled image is written once).
 		/// </summary>
 		private void WriteImage(Image image, RenderFragment rf)
 		{
 			if (image == null)
 				return;
 			Rectangle inner = GetInnerDraw(rf);
-			WriteImg(SaveImage(image), inner.Width, inner.Height);
+			GraphicsUtils.ImageAlignInfo ai = GraphicsUtils.AlignImage(GraphicsUtils.GetImageSize(image, UnitTypeEnum.Pixel, c_Dpi, c_Dpi),
+				rf.RenderObject.Style.GetImageAlign(rf), new RectangleF(0, 0, inner.Width, inner.Height));
+			_body.AppendFormat(CultureInfo.InvariantCulture, "<img src=\"{0}\" width=\"{1}\" height=\"{2}\" alt=\"\" style=\"border: 0; display: block; margin: {3}px 0 0 {4}px;\">",
+				SaveImage(image), Px(ai.ImageSize.Width), Px(ai.ImageSize.Height), Px(ai.OffsetY), Px(ai.OffsetX));
 		}
 
 		private void WriteImg(string src, double width, double height)
