@@ -34,6 +34,8 @@ namespace C1.C1Rtf
 		internal const string FooterRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/footer";
 		internal const string HeaderContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.header+xml";
 		internal const string FooterContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.footer+xml";
+		internal const string SettingsRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/settings";
+		internal const string SettingsContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.settings+xml";
 		internal const string ImageRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/image";
 		internal const string HyperlinkRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/hyperlink";
 		internal const string WordDrawing = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
@@ -46,8 +48,10 @@ namespace C1.C1Rtf
 		private List<string[]> _relations = new List<string[]>();
 		private List<RtfPicture> _pictures = new List<RtfPicture>();
 		private Dictionary<string, int> _bookmarks = new Dictionary<string, int>();
-		// The relationship ids of the header and footer parts, null for none.
-		private string _headerId, _footerId;
+		// The header and footer parts, each as { part name, relationship id, reference type, kind },
+		// and their contents.
+		private List<string[]> _hfParts = new List<string[]>();
+		private List<RtfHeaderFooter> _hfContents = new List<RtfHeaderFooter>();
 
 		public OpenXmlWriter(C1RtfDocument document)
 		{
@@ -66,24 +70,36 @@ namespace C1.C1Rtf
 		public void Save(C1ZipFile zipFile)
 		{
 			RtfSection section = _document.MainSection;
-			if (section.Header.Count > 0)
-				_headerId = AddRelation(HeaderRelationship, "header1.xml", false);
-			if (section.Footer.Count > 0)
-				_footerId = AddRelation(FooterRelationship, "footer1.xml", false);
+			AddHeaderFooter(section.Header, "header", "default", false);
+			AddHeaderFooter(section.Footer, "footer", "default", false);
+			// The first page's and the even pages' are written even when empty: they blank those pages.
+			if (section.TitlePage)
+			{
+				AddHeaderFooter(section.HeaderFirst, "header", "first", true);
+				AddHeaderFooter(section.FooterFirst, "footer", "first", true);
+			}
+			if (section.FacingPages)
+			{
+				AddHeaderFooter(section.HeaderLeft, "header", "even", true);
+				AddHeaderFooter(section.FooterLeft, "footer", "even", true);
+				AddRelation(SettingsRelationship, "settings.xml", false);
+			}
 			AddPart(zipFile, "[Content_Types].xml", WriteContentTypes);
 			AddPart(zipFile, "_rels/.rels", WritePackageRelationships);
 			// The parts with content are written first: they collect the relationships and
-			// pictures, which the header and footer share with the document (all are in word/).
-			if (_headerId != null)
-				AddPart(zipFile, "word/header1.xml", delegate(XmlWriter writer) { WriteHeaderFooter(writer, "hdr", section.Header); });
-			if (_footerId != null)
-				AddPart(zipFile, "word/footer1.xml", delegate(XmlWriter writer) { WriteHeaderFooter(writer, "ftr", section.Footer); });
+			// pictures, which the headers and footers share with the document (all are in word/).
+			for (int i = 0; i < _hfParts.Count; i++)
+			{
+				RtfHeaderFooter content = _hfContents[i];
+				string name = _hfParts[i][3] == "header" ? "hdr" : "ftr";
+				AddPart(zipFile, "word/" + _hfParts[i][0], delegate(XmlWriter writer) { WriteHeaderFooter(writer, name, content); });
+			}
 			AddPart(zipFile, "word/document.xml", WriteDocument);
 			AddPart(zipFile, "word/_rels/document.xml.rels", WriteDocumentRelationships);
-			if (_headerId != null)
-				AddPart(zipFile, "word/_rels/header1.xml.rels", WritePartRelationships);
-			if (_footerId != null)
-				AddPart(zipFile, "word/_rels/footer1.xml.rels", WritePartRelationships);
+			foreach (string[] part in _hfParts)
+				AddPart(zipFile, "word/_rels/" + part[0] + ".rels", WritePartRelationships);
+			if (section.FacingPages)
+				AddPart(zipFile, "word/settings.xml", WriteSettings);
 			AddPart(zipFile, "word/styles.xml", WriteStyles);
 			for (int i = 0; i < _pictures.Count; i++)
 			{
@@ -97,6 +113,20 @@ namespace C1.C1Rtf
 		}
 
 		private delegate void PartWriter(XmlWriter writer);
+
+		/// <summary>
+		/// Adds a header or footer part of the section, with the type of its reference; one with no
+		/// content only when <paramref name="always"/>.
+		/// </summary>
+		private void AddHeaderFooter(RtfHeaderFooter content, string kind, string type, bool always)
+		{
+			if (content.Count == 0 && !always)
+				return;
+			string name = kind + (_hfParts.Count + 1).ToString(CultureInfo.InvariantCulture) + ".xml";
+			string id = AddRelation(kind == "header" ? HeaderRelationship : FooterRelationship, name, false);
+			_hfParts.Add(new string[] { name, id, type, kind });
+			_hfContents.Add(content);
+		}
 
 		private static void AddPart(C1ZipFile zipFile, string name, PartWriter write)
 		{
@@ -137,10 +167,10 @@ namespace C1.C1Rtf
 			}
 			WriteOverride(writer, "/word/document.xml", DocumentContentType);
 			WriteOverride(writer, "/word/styles.xml", StylesContentType);
-			if (_headerId != null)
-				WriteOverride(writer, "/word/header1.xml", HeaderContentType);
-			if (_footerId != null)
-				WriteOverride(writer, "/word/footer1.xml", FooterContentType);
+			foreach (string[] part in _hfParts)
+				WriteOverride(writer, "/word/" + part[0], part[3] == "header" ? HeaderContentType : FooterContentType);
+			if (_document.MainSection.FacingPages)
+				WriteOverride(writer, "/word/settings.xml", SettingsContentType);
 			writer.WriteEndElement();
 		}
 
@@ -176,7 +206,7 @@ namespace C1.C1Rtf
 			writer.WriteStartElement("Relationships", PackageRelationships);
 			for (int i = 0; i < _relations.Count; i++)
 			{
-				if (_relations[i][0] != HeaderRelationship && _relations[i][0] != FooterRelationship)
+				if (_relations[i][0] != HeaderRelationship && _relations[i][0] != FooterRelationship && _relations[i][0] != SettingsRelationship)
 					WriteRelationship(writer, 2 + i, _relations[i][0], _relations[i][1], _relations[i][2] != null);
 			}
 			writer.WriteEndElement();
@@ -261,6 +291,19 @@ namespace C1.C1Rtf
 			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
 			writer.WriteAttributeString("xmlns", "r", null, OpenXmlReader.Relationships);
 			WriteContent(writer, content);
+			// A header or footer holds at least one paragraph.
+			if (content.Count == 0)
+				writer.WriteElementString("w", "p", OpenXmlReader.WordMain, null);
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// The settings part, written for different even and odd page headers and footers.
+		/// </summary>
+		private static void WriteSettings(XmlWriter writer)
+		{
+			writer.WriteStartElement("w", "settings", OpenXmlReader.WordMain);
+			writer.WriteElementString("w", "evenAndOddHeaders", OpenXmlReader.WordMain, null);
 			writer.WriteEndElement();
 		}
 
@@ -270,10 +313,8 @@ namespace C1.C1Rtf
 		private void WriteSectionProperties(XmlWriter writer, RtfSection section)
 		{
 			writer.WriteStartElement("w", "sectPr", OpenXmlReader.WordMain);
-			if (_headerId != null)
-				WriteReference(writer, "headerReference", _headerId);
-			if (_footerId != null)
-				WriteReference(writer, "footerReference", _footerId);
+			foreach (string[] part in _hfParts)
+				WriteReference(writer, part[3] + "Reference", part[2], part[1]);
 			writer.WriteStartElement("w", "pgSz", OpenXmlReader.WordMain);
 			WriteTwips(writer, "w", section.PageSize.Width);
 			WriteTwips(writer, "h", section.PageSize.Height);
@@ -289,6 +330,8 @@ namespace C1.C1Rtf
 			WriteTwips(writer, "footer", 36);
 			WriteTwips(writer, "gutter", 0);
 			writer.WriteEndElement();
+			if (section.TitlePage)
+				writer.WriteElementString("w", "titlePg", OpenXmlReader.WordMain, null);
 			writer.WriteEndElement();
 		}
 
@@ -655,10 +698,10 @@ namespace C1.C1Rtf
 		#endregion
 
 		#region helpers
-		private static void WriteReference(XmlWriter writer, string name, string id)
+		private static void WriteReference(XmlWriter writer, string name, string type, string id)
 		{
 			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
-			writer.WriteAttributeString("w", "type", OpenXmlReader.WordMain, "default");
+			writer.WriteAttributeString("w", "type", OpenXmlReader.WordMain, type);
 			writer.WriteAttributeString("r", "id", OpenXmlReader.Relationships, id);
 			writer.WriteEndElement();
 		}

@@ -94,11 +94,15 @@ namespace C1.C1Rtf.Object
     #region RtfHeader ...
     internal class RtfHeader : RtfHeaderFooter
     {
+        // The control word: header (all pages), headerf (first page), headerl or headerr (left or right pages).
+        private string _name = "header";
         internal RtfHeader(RtfObject owner) : base(owner) { }
+        internal RtfHeader(RtfObject owner, string name) : base(owner) { _name = name; }
+        internal string Name { get { return _name; } set { _name = value; } }
         internal override void Write(RtfWriter writer)
         {
             writer.WriteStartGroup();
-            writer.WriteName("header");
+            writer.WriteName(_name);
             base.Write(writer);
             writer.WriteEndGroup();
         }
@@ -109,11 +113,15 @@ namespace C1.C1Rtf.Object
     #region RtfFooter ...
     internal class RtfFooter : RtfHeaderFooter
     {
+        // The control word: footer (all pages), footerf (first page), footerl or footerr (left or right pages).
+        private string _name = "footer";
         internal RtfFooter(RtfObject owner) : base(owner) { }
+        internal RtfFooter(RtfObject owner, string name) : base(owner) { _name = name; }
+        internal string Name { get { return _name; } set { _name = value; } }
         internal override void Write(RtfWriter writer)
         {
             writer.WriteStartGroup();
-            writer.WriteName("footer");
+            writer.WriteName(_name);
             base.Write(writer);
             writer.WriteEndGroup();
         }

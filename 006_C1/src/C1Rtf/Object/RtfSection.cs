@@ -24,6 +24,14 @@ namespace C1.C1Rtf.Object
 		private float _footerY;
 		private RtfHeader _header;
 		private RtfFooter _footer;
+		// The first page's header and footer (written with titlepg) and the left pages' (written
+		// with facingp, the header and footer then being the right pages').
+		private RtfHeader _headerFirst;
+		private RtfFooter _footerFirst;
+		private RtfHeader _headerLeft;
+		private RtfFooter _footerLeft;
+		private bool _titlePage;
+		private bool _facingPages;
 		private int _scale;			// zoom factor for the document - percentage.
 		private int _sectionId;		// \sectrsid
 		private RtfSectionBreakEnum _break;
@@ -145,6 +153,45 @@ namespace C1.C1Rtf.Object
 		internal RtfFooter Footer
 		{
 			get	{	return _footer;	}
+		}
+		/// <summary>
+		/// Get the header and footer of the first page, used when <see cref="TitlePage"/> is set.
+		/// </summary>
+		internal RtfHeader HeaderFirst
+		{
+			get	{	return _headerFirst;	}
+		}
+		internal RtfFooter FooterFirst
+		{
+			get	{	return _footerFirst;	}
+		}
+		/// <summary>
+		/// Get the header and footer of the left (even) pages, used when <see cref="FacingPages"/> is set.
+		/// </summary>
+		internal RtfHeader HeaderLeft
+		{
+			get	{	return _headerLeft;	}
+		}
+		internal RtfFooter FooterLeft
+		{
+			get	{	return _footerLeft;	}
+		}
+		/// <summary>
+		/// Get or set whether the first page has its own header and footer (\titlepg).
+		/// </summary>
+		internal bool TitlePage
+		{
+			get	{	return _titlePage;	}
+			set	{	_titlePage = value;	}
+		}
+		/// <summary>
+		/// Get or set whether left and right pages have their own headers and footers (\facingp,
+		/// a document word written by the inner document).
+		/// </summary>
+		internal bool FacingPages
+		{
+			get	{	return _facingPages;	}
+			set	{	_facingPages = value;	}
 		}
 		/// <summary>
 		/// Specify the space between columns in twips. 
@@ -482,6 +529,8 @@ namespace C1.C1Rtf.Object
 			// The inner document writes the document-level fet word, while nested sections open
 			// with sect; both then reset section formatting with sectd.
 			bool inner = this is RtfInnerDocument;
+			if (inner && _facingPages)
+				writer.WriteName("facingp");
 			if (inner)
 				writer.WriteNumber("fet", 0);
 			else
@@ -527,7 +576,7 @@ namespace C1.C1Rtf.Object
 			// Landscape is taken from the page shape alone: a page wider than it is tall gets
 			// lndscpsxn.
 			bool landScape = (pageSize.Width > PageSize.Height);
-			bool containsHF = (_header.Content.Count > 0) || (_footer.Content.Count > 0);
+			bool containsHF = (_header.Content.Count > 0) || (_footer.Content.Count > 0) || _titlePage || _facingPages;
 			// The inner document writes the page property block only when it has columns,
 			// landscape or a header or footer; nested sections always write it.
 			if (!inner || (_columns.Count > 0) || landScape || containsHF)
@@ -535,6 +584,8 @@ namespace C1.C1Rtf.Object
 				// write page properties.
 				if (landScape)
 					writer.WriteName("lndscpsxn");
+				if (_titlePage)
+					writer.WriteName("titlepg");
 				writer.WriteNumber("linex", 0);
 				// With columns, the column collection writes its own layout and the header, footer
 				// and spacing words are left out.
@@ -558,10 +609,17 @@ namespace C1.C1Rtf.Object
 			// write  document.
 			if (inner && containsHF)
 			{
-				if (_header.Content.Count > 0)
-					_header.Write(writer);
-				if (_footer.Content.Count > 0)
-					_footer.Write(writer);
+				// With facing pages the header and footer are the right pages'.
+				_header.Name = _facingPages ? "headerr" : "header";
+				_footer.Name = _facingPages ? "footerr" : "footer";
+				foreach (RtfHeaderFooter hf in new RtfHeaderFooter[] { _header, _footer,
+					_titlePage ? _headerFirst : null, _titlePage ? _footerFirst : null,
+					_facingPages ? _headerLeft : null, _facingPages ? _footerLeft : null })
+				{
+					// An empty first-page or left-page one is written too: it blanks those pages.
+					if (hf != null && (hf.Content.Count > 0 || (hf != _header && hf != _footer)))
+						hf.Write(writer);
+				}
 			}
 			_content.Write(writer);
 		}
@@ -599,6 +657,11 @@ namespace C1.C1Rtf.Object
 			base.Reset();
 			_header = new RtfHeader(this);
 			_footer = new RtfFooter(this);
+			_headerFirst = new RtfHeader(this, "headerf");
+			_footerFirst = new RtfFooter(this, "footerf");
+			_headerLeft = new RtfHeader(this, "headerl");
+			_footerLeft = new RtfFooter(this, "footerl");
+			_titlePage = _facingPages = false;
 			_columns = new RtfColumnCollection(this);
 			_content = new RtfInnerContent(this);
 			_pageSize = RtfPageSize.A4;
@@ -622,10 +685,18 @@ namespace C1.C1Rtf.Object
 			base.BeforeWrite(document);
 			if (_header != null)
 				_header.BeforeWrite(document);
-			// BeforeWrite runs in document order: header, then body, then footer, then columns.
+			// BeforeWrite runs in document order: headers, then body, then footers, then columns.
+			if (_headerFirst != null)
+				_headerFirst.BeforeWrite(document);
+			if (_headerLeft != null)
+				_headerLeft.BeforeWrite(document);
 			_content.BeforeWrite(document);
 			if (_footer != null)
 				_footer.BeforeWrite(document);
+			if (_footerFirst != null)
+				_footerFirst.BeforeWrite(document);
+			if (_footerLeft != null)
+				_footerLeft.BeforeWrite(document);
 			_columns.BeforeWrite(document);
 		}
 	}

@@ -114,6 +114,7 @@ namespace C1.FenleVel.Export
 			finally
 			{
 				_rtf = null;
+				DisposeFlowResources();
 			}
 		}
 

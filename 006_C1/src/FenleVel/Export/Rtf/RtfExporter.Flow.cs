@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.Text;
 using C1.C1Rtf;
 using C1.C1Rtf.Object;
@@ -13,7 +14,10 @@ namespace C1.FenleVel.Export
 	/// <summary>
 	/// The flowing export of a <see cref="C1PrintDocument"/> (<see cref="ComplexExporter.Paginated"/>
 	/// false): the render objects of the body become paragraphs with styled runs, tables and pictures,
-	/// on pages sized by the document's page layout. Objects with no text form (graphics, bar codes,
+	/// on pages sized by the document's page layout, with the page layouts' headers and footers. Rich
+	/// text joins as the paragraphs and tables the RTF reader makes of it; containers with a
+	/// background or borders become one-cell tables, and objects laid out side by side the cells of
+	/// a one-row table. Objects with no text form (graphics, bar codes,
 	/// shapes, input controls) and, with <see cref="ComplexExporter.FixedPositioning"/>, objects placed
 	/// at a given X or Y are drawn from their fragment: as shapes on a drawing canvas when
 	/// <see cref="RtfExporter.UseDrawingCanvas"/> is set (RTF only), else as in-line pictures.
@@ -29,6 +33,11 @@ namespace C1.FenleVel.Export
 		private bool _inHeaderFooter;
 		// The pages of the output range, by index; null for all pages.
 		private bool[] _flowPages;
+		// The link of the object being written or, where it has none, of the nearest container that has one.
+		private C1Hyperlink _link;
+		// The fonts of the runs by their look, and the drawings made; disposed when the document is saved.
+		private Dictionary<string, Font> _flowFonts = new Dictionary<string, Font>();
+		private List<Image> _flowImages = new List<Image>();
 		#endregion
 
 		#region ** document
@@ -39,6 +48,7 @@ namespace C1.FenleVel.Export
 			EnsureGeneratedDocument();
 			_flowCanvases = UseDrawingCanvas && !OpenXmlDocument;
 			_bookmarkedPage = -1;
+			_link = null;
 			PageIndex = 0;
 			_flowPages = null;
 			if (Range != null && Range.Type != OutputRangeTypeEnum.All)
@@ -57,12 +67,7 @@ namespace C1.FenleVel.Export
 			try
 			{
 				SetFlowPageSettings();
-				PageLayout pl = _flowDoc.PageLayout;
-				if (pl != null)
-				{
-					WriteHeaderFooter(_rtf.MainSection.Header, pl.PageHeader);
-					WriteHeaderFooter(_rtf.MainSection.Footer, pl.PageFooter);
-				}
+				WriteHeadersFooters();
 				WriteChildren(_rtf, _flowDoc.Body.Children);
 				// Pages that no object starts on still get the bookmark links may point to.
 				MarkPages(_rtf, _flowDoc.Pages.Count - 1);
@@ -71,6 +76,19 @@ namespace C1.FenleVel.Export
 			{
 				_flowDoc = null;
 			}
+		}
+
+		/// <summary>
+		/// Disposes the fonts and drawings that the written document held until it was saved.
+		/// </summary>
+		private void DisposeFlowResources()
+		{
+			foreach (Font font in _flowFonts.Values)
+				font.Dispose();
+			_flowFonts.Clear();
+			foreach (Image image in _flowImages)
+				image.Dispose();
+			_flowImages.Clear();
 		}
 
 		/// <summary>
@@ -94,8 +112,55 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
-		/// The page header or footer of the default page layout, written once into the section's
-		/// header or footer, with fields for the page number and count.
+		/// The page headers and footers as the document's page layouts give them (a layout's own
+		/// over the default layout's): the odd pages' as the section's header and footer and, where
+		/// they differ from those, the first page's (none where the document prints none there)
+		/// and the even pages'. The last page's layout has no counterpart in the format.
+		/// </summary>
+		private void WriteHeadersFooters()
+		{
+			DocumentPageLayouts layouts = _flowDoc.PageLayouts;
+			PageLayout def = layouts.Default;
+			// The first page takes the odd pages' layout when it has none of its own.
+			PageLayout first = layouts.FirstPage ?? layouts.OddPages;
+			RenderObject oddHeader = GetLayoutPart(layouts.OddPages, def, true);
+			RenderObject oddFooter = GetLayoutPart(layouts.OddPages, def, false);
+			RenderObject firstHeader = layouts.PrintHeaderOnFirstPage ? GetLayoutPart(first, def, true) : null;
+			RenderObject firstFooter = layouts.PrintFooterOnFirstPage ? GetLayoutPart(first, def, false) : null;
+			RenderObject evenHeader = GetLayoutPart(layouts.EvenPages, def, true);
+			RenderObject evenFooter = GetLayoutPart(layouts.EvenPages, def, false);
+			RtfSection section = _rtf.MainSection;
+			WriteHeaderFooter(section.Header, oddHeader);
+			WriteHeaderFooter(section.Footer, oddFooter);
+			if (firstHeader != oddHeader || firstFooter != oddFooter)
+			{
+				section.TitlePage = true;
+				WriteHeaderFooter(section.HeaderFirst, firstHeader);
+				WriteHeaderFooter(section.FooterFirst, firstFooter);
+			}
+			if (evenHeader != oddHeader || evenFooter != oddFooter)
+			{
+				section.FacingPages = true;
+				WriteHeaderFooter(section.HeaderLeft, evenHeader);
+				WriteHeaderFooter(section.FooterLeft, evenFooter);
+			}
+		}
+
+		/// <summary>
+		/// The page header or footer of a layout, else of the default layout, as the document
+		/// mixes them for a page.
+		/// </summary>
+		private static RenderObject GetLayoutPart(PageLayout layout, PageLayout def, bool header)
+		{
+			RenderObject ro = layout == null ? null : header ? layout.PageHeader : layout.PageFooter;
+			if (ro == null && def != null)
+				ro = header ? def.PageHeader : def.PageFooter;
+			return ro;
+		}
+
+		/// <summary>
+		/// A page header or footer, written into the section's header or footer, with fields for
+		/// the page number and count.
 		/// </summary>
 		private void WriteHeaderFooter(IRtfContent content, RenderObject ro)
 		{
@@ -134,10 +199,102 @@ namespace C1.FenleVel.Export
 		#endregion
 
 		#region ** render objects
+		/// <summary>
+		/// The children in their order. Without <see cref="ComplexExporter.FixedPositioning"/>,
+		/// children laid out beside each other (stacked left to right, or placed on one line) go side
+		/// by side, in the cells of a borderless one-row table.
+		/// </summary>
 		private void WriteChildren(IRtfContent content, RenderObjectCollection children)
 		{
+			List<RenderObject> list = new List<RenderObject>();
 			foreach (RenderObject child in children)
-				WriteWithCopies(content, child);
+				AddWithCopies(list, child);
+			int i = 0;
+			while (i < list.Count)
+			{
+				int end = FixedPositioning ? i + 1 : GetLineEnd(list, i);
+				if (end - i < 2 || !WriteLine(content, list.GetRange(i, end - i)))
+				{
+					for (int j = i; j < end; j++)
+						WriteObject(content, list[j]);
+				}
+				i = end;
+			}
+		}
+
+		private static void AddWithCopies(List<RenderObject> list, RenderObject ro)
+		{
+			if (ro.Copies != null)
+			{
+				foreach (RenderObject copy in ro.Copies)
+					AddWithCopies(list, copy);
+			}
+			else
+				list.Add(ro);
+		}
+
+		/// <summary>
+		/// The end (exclusive) of the line of objects that starts at <paramref name="start"/>: the
+		/// objects after it whose first fragments lie on its page and share a band of height with
+		/// the line.
+		/// </summary>
+		private int GetLineEnd(List<RenderObject> list, int start)
+		{
+			if (!IsWritten(list[start]))
+				return start + 1;
+			RenderFragment first = list[start].FirstFragment;
+			double top = first.Bounds.Top, bottom = first.Bounds.Bottom;
+			int end = start + 1;
+			for (; end < list.Count; end++)
+			{
+				RenderObject ro = list[end];
+				if (!IsWritten(ro) || ro.FirstFragment.PageIndex != first.PageIndex)
+					break;
+				RectangleD b = ro.FirstFragment.Bounds;
+				if (b.Top >= bottom || b.Bottom <= top)
+					break;
+				top = Math.Min(top, b.Top);
+				bottom = Math.Max(bottom, b.Bottom);
+			}
+			return end;
+		}
+
+		/// <summary>
+		/// Objects beside each other as the cells of a borderless one-row table, left to right, each
+		/// cell as wide as its object and the gaps before them as empty cells; false when objects
+		/// overlap, which a row cannot show.
+		/// </summary>
+		private bool WriteLine(IRtfContent content, List<RenderObject> line)
+		{
+			line.Sort(delegate(RenderObject a, RenderObject b) { return a.FirstFragment.Bounds.Left.CompareTo(b.FirstFragment.Bounds.Left); });
+			List<float> widths = new List<float>();
+			List<RenderObject> objects = new List<RenderObject>();
+			double right = 0;
+			foreach (RenderObject ro in line)
+			{
+				RectangleD b = ro.FirstFragment.Bounds;
+				float gap = (float)GetUnitValue(b.Left - right);
+				if (gap < -0.5f)
+					return false;
+				if (gap >= 1f)
+				{
+					widths.Add(gap);
+					objects.Add(null);
+				}
+				widths.Add(Math.Max((float)GetUnitValue(b.Width), 1f));
+				objects.Add(ro);
+				right = b.Right;
+			}
+			RtfTable rt = new RtfTable(1, widths.Count);
+			content.Add(rt);
+			for (int c = 0; c < widths.Count; c++)
+			{
+				RtfCell rc = rt[0, c];
+				rc.Width = widths[c];
+				if (objects[c] != null)
+					WriteObject(rc.Content, objects[c]);
+			}
+			return true;
 		}
 
 		/// <summary>
@@ -154,14 +311,20 @@ namespace C1.FenleVel.Export
 				WriteObject(content, ro);
 		}
 
+		/// <summary>
+		/// Whether the object writes anything: empty objects, objects not laid out, hidden ones, those
+		/// off the output range and the watermark and overlay write nothing.
+		/// </summary>
+		private bool IsWritten(RenderObject ro)
+		{
+			return InPage(ro) && ro.Visibility == VisibilityEnum.Visible && InRange(ro) && !IsWatermarkOverlay(ro.FirstFragment);
+		}
+
 		private void WriteObject(IRtfContent content, RenderObject ro)
 		{
-			// Empty objects, objects not laid out and hidden ones write nothing.
-			if (!InPage(ro) || ro.Visibility != VisibilityEnum.Visible || !InRange(ro))
+			if (!IsWritten(ro))
 				return;
 			RenderFragment rf = ro.FirstFragment;
-			if (IsWatermarkOverlay(rf))
-				return;
 
 			if (ro.BreakBefore == BreakEnum.Page && content == _rtf)
 				_rtf.PageBreak();
@@ -173,7 +336,17 @@ namespace C1.FenleVel.Export
 				foreach (C1Anchor anchor in ro.Anchors)
 					AddBookmark(content, anchor.Name);
 			}
-			WriteObjectContent(content, ro, rf);
+			C1Hyperlink outerLink = _link;
+			if (ro.Hyperlink != null)
+				_link = ro.Hyperlink;
+			try
+			{
+				WriteObjectContent(content, ro, rf);
+			}
+			finally
+			{
+				_link = outerLink;
+			}
 			if (ro.BreakAfter == BreakEnum.Page && content == _rtf)
 				_rtf.PageBreak();
 		}
@@ -195,6 +368,14 @@ namespace C1.FenleVel.Export
 				WriteText(content, ro, ((RenderText)ro).GetRenderedText(), ro.Style.GetTextAlignHorz(ro));
 			else if (ro is RenderImage)
 				WriteImage(content, ro, ((RenderImage)ro).Image);
+			else if (ro is RenderRichText)
+			{
+				if (!WriteRichText(content, ((RenderRichText)ro).Rtf))
+				{
+					WriteFragmentDrawing(content, ro, false);
+					return;
+				}
+			}
 			else if (field != null)
 			{
 				if (WriteField(content, field, rf))
@@ -203,7 +384,7 @@ namespace C1.FenleVel.Export
 			else if (ro is RenderArea && !(ro is RenderC1Printable))
 			{
 				// A container has no content of its own: its children follow in their order.
-				WriteChildren(content, ro.Children);
+				WriteArea(content, ro);
 				return;
 			}
 			else
@@ -254,6 +435,8 @@ namespace C1.FenleVel.Export
 					WriteImage(content, field, field.GetRenderedImage());
 					break;
 				case RenderField.ContentTypeEnum.Rtf:
+					if (WriteRichText(content, field.GetRenderedText(rf)))
+						break;
 					WriteFragmentDrawing(content, field, false);
 					return true;
 			}
@@ -263,8 +446,64 @@ namespace C1.FenleVel.Export
 		private void WriteText(IRtfContent content, RenderObject ro, string text, AlignHorzEnum align)
 		{
 			RtfParagraph para = NewParagraph(content, ro, align);
-			IRtfContent target = AddLink(para, ro.Hyperlink);
-			AddRuns(target, text, ro.Style, ro, ro.Hyperlink, Color.Transparent);
+			IRtfContent target = AddLink(para, _link);
+			AddRuns(target, text, ro.Style, ro, _link, Color.Transparent);
+		}
+
+		/// <summary>
+		/// RTF text read by the tree's RTF reader into paragraphs, runs and tables, which join the
+		/// content in place; false when the reader cannot take the text.
+		/// </summary>
+		private bool WriteRichText(IRtfContent content, string rtf)
+		{
+			if (string.IsNullOrEmpty(rtf))
+				return true;
+			// Text that is not a whole RTF group is wrapped in one, as the rich text objects do.
+			int i = rtf.Length - 1;
+			while (i >= 0 && rtf[i] <= ' ')
+				i--;
+			if (!rtf.StartsWith(@"{\rtf") || i < 0 || rtf[i] != '}')
+				rtf = @"{\rtf1" + rtf + "}";
+			C1RtfDocument part = new C1RtfDocument();
+			try
+			{
+				part.ParseRtfText(rtf);
+			}
+			catch (FormatException)
+			{
+				return false;
+			}
+			if (part.MainSection.Count == 0)
+				return false;
+			_rtf.Merging(part, content);
+			return true;
+		}
+
+		/// <summary>
+		/// A container's children, in a one-cell table that carries the container's background,
+		/// borders and padding where it has any (in a table cell, the cell carries them).
+		/// </summary>
+		private void WriteArea(IRtfContent content, RenderObject ro)
+		{
+			Style style = ro.Style;
+			Color back = Utils.FromWpfColor(style.GetBackColor(ro));
+			if (ro.TableCell == null && (back.A != 0 || HasBorder(style, ro)))
+			{
+				RtfTable box = new RtfTable(1, 1);
+				content.Add(box);
+				RtfCell cell = box[0, 0];
+				RectangleD bounds = GetRenderBounds(ro, ro.FirstFragment.PageIndex);
+				cell.Width = bounds.Width > 0 ? (float)bounds.Width : _rtf.ClientRectangle.Width;
+				if (back.A != 0)
+					cell.BackFilling = back;
+				SetBorders(cell, style, ro);
+				cell.LeftPadding = GetLength(style.GetPaddingLeft(ro), style, ro);
+				cell.TopPadding = GetLength(style.GetPaddingTop(ro), style, ro);
+				cell.RightPadding = GetLength(style.GetPaddingRight(ro), style, ro);
+				cell.BottomPadding = GetLength(style.GetPaddingBottom(ro), style, ro);
+				content = cell.Content;
+			}
+			WriteChildren(content, ro.Children);
 		}
 
 		/// <summary>
@@ -274,7 +513,7 @@ namespace C1.FenleVel.Export
 		private void WriteParagraph(IRtfContent content, RenderParagraph rp)
 		{
 			RtfParagraph para = NewParagraph(content, rp, rp.Style.GetTextAlignHorz(rp));
-			IRtfContent paraTarget = AddLink(para, rp.Hyperlink);
+			IRtfContent paraTarget = AddLink(para, _link);
 			Color paraBack = Utils.FromWpfColor(rp.Style.GetBackColor(rp));
 			foreach (ParagraphObject po in rp.Content)
 			{
@@ -282,7 +521,7 @@ namespace C1.FenleVel.Export
 				ParagraphText pt = po as ParagraphText;
 				if (pt != null)
 				{
-					AddRuns(target, pt.GetRenderedText(), po.Style, rp, po.Hyperlink ?? rp.Hyperlink, paraBack);
+					AddRuns(target, pt.GetRenderedText(), po.Style, rp, po.Hyperlink ?? _link, paraBack);
 					continue;
 				}
 				ParagraphImage pi = po as ParagraphImage;
@@ -305,7 +544,7 @@ namespace C1.FenleVel.Export
 		private void WritePicture(IRtfContent content, RenderObject ro, Image image, SizeF size)
 		{
 			RtfParagraph para = NewParagraph(content, ro, ro.Style.GetTextAlignHorz(ro));
-			IRtfContent target = AddLink(para, ro.Hyperlink);
+			IRtfContent target = AddLink(para, _link);
 			RtfPicture picture = new RtfPicture(OwnerOf(target), image);
 			if (size.Width > 0 && size.Height > 0)
 			{
@@ -357,12 +596,22 @@ namespace C1.FenleVel.Export
 				RtfCell rc = rt[cell.Row, cell.Col];
 				if (cell.SpanRows > 1 || cell.SpanCols > 1)
 					rc.SetMerged(Math.Min(cell.SpanRows, rows - cell.Row), Math.Min(cell.SpanCols, cols - cell.Col));
+				// The backgrounds of the row, the column and the cell paint over each other in
+				// that order, as the table draws them, and the cell object's own over them.
+				TableRow row = table.Rows.FindRow(cell.Row);
+				TableCol col = table.Cols.FindCol(cell.Col);
 				RenderObject ro = cell.RenderObject;
+				Style[] styles = { row != null ? row.Style : null, col != null ? col.Style : null, cell.Style, ro != null ? ro.Style : null };
+				for (int i = 0; i < styles.Length; i++)
+				{
+					if (styles[i] == null)
+						continue;
+					Color back = Utils.FromWpfColor(styles[i].GetBackColor(i == 3 ? (IScriptContext)ro : table));
+					if (back.A != 0)
+						rc.BackFilling = back;
+				}
 				if (ro == null)
 					continue;
-				Color back = Utils.FromWpfColor(ro.Style.GetBackColor(ro));
-				if (back.A != 0)
-					rc.BackFilling = back;
 				SetBorders(rc, ro.Style, ro);
 				WriteWithCopies(rc.Content, ro);
 			}
@@ -436,7 +685,7 @@ namespace C1.FenleVel.Export
 			RectangleF rc = new RectangleF(client.Left, client.Top, size.Width, size.Height);
 			if (placed)
 				rc.Offset((float)bounds.Left, (float)bounds.Top);
-			string link = ro.Hyperlink != null ? BuildLinkURL(ro.Hyperlink) : null;
+			string link = _link != null ? BuildLinkURL(_link) : null;
 			_rtf.Hyperlink = link ?? string.Empty;
 			try
 			{
@@ -464,6 +713,7 @@ namespace C1.FenleVel.Export
 			IntPtr hdc = gCreation.GetHdc();
 			try { image = new Metafile(hdc, rc, MetafileFrameUnit.Pixel, EmfType.EmfPlusDual); }
 			finally { gCreation.ReleaseHdc(hdc); }
+			_flowImages.Add(image);
 			using (Graphics g = Graphics.FromImage(image))
 			{
 				g.PageUnit = GraphicsUnit.Pixel;
@@ -570,7 +820,7 @@ namespace C1.FenleVel.Export
 			string[] lines = sb.ToString().Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
 			Font font;
 			using (Style.FontRef fontRef = style.GetFont(context))
-				font = (Font)fontRef.Font.Clone();
+				font = GetRunFont(fontRef.Font);
 			Color color = Utils.FromWpfColor(style.GetTextColor(context));
 			Color back = Utils.FromWpfColor(style.GetBackColor(context));
 			TextPositionEnum position = style.GetTextPosition(context);
@@ -593,6 +843,22 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
+		/// One font object for each look the runs use, kept until the document is saved.
+		/// </summary>
+		private Font GetRunFont(Font source)
+		{
+			string key = string.Join("|", source.Name, source.Size.ToString("R", CultureInfo.InvariantCulture),
+				source.Style, source.Unit, source.GdiCharSet, source.GdiVerticalFont);
+			Font font;
+			if (!_flowFonts.TryGetValue(key, out font))
+			{
+				font = (Font)source.Clone();
+				_flowFonts.Add(key, font);
+			}
+			return font;
+		}
+
+		/// <summary>
 		/// The object that owns what is added to the content: a document adds to its current section.
 		/// </summary>
 		private RtfObject OwnerOf(IRtfContent content)
@@ -612,6 +878,17 @@ namespace C1.FenleVel.Export
 			if (length == null || length.IsEmpty)
 				return 0;
 			return (float)GetUnitValue(_flowDoc.GetLengthAbsValue(length, style, context));
+		}
+
+		private static bool HasBorder(Style style, IScriptContext context)
+		{
+			LineDef[] lines = { style.GetBorderLeft(context), style.GetBorderTop(context), style.GetBorderRight(context), style.GetBorderBottom(context) };
+			foreach (LineDef line in lines)
+			{
+				if (line != null && !line.IsEmpty())
+					return true;
+			}
+			return false;
 		}
 
 		private void SetBorders(RtfBorderObject obj, Style style, IScriptContext context)
