@@ -92,13 +92,17 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
-		/// The page size and margins of the document's default page layout, in points (the unit of
-		/// <see cref="C1RtfDocument"/>); nothing is set the empty document does not already have.
+		/// The page size and margins of the document's default page layout (else of its first page),
+		/// in points (the unit of <see cref="C1RtfDocument"/>); nothing is set the empty document
+		/// does not already have.
 		/// </summary>
 		private void SetFlowPageSettings()
 		{
 			PageLayout pl = _flowDoc.PageLayout;
 			C1PageSettings ps = pl != null ? pl.PageSettings : null;
+			// A layout with no settings of its own lays out on the settings its pages were given.
+			if (ps == null && _flowDoc.Pages.Count > 0)
+				ps = _flowDoc.Pages[0].PageSettings;
 			if (ps == null)
 				return;
 			float width = (float)GetUnitValue(ps.Width, 0);
@@ -236,7 +240,7 @@ namespace C1.FenleVel.Export
 		/// <summary>
 		/// The end (exclusive) of the line of objects that starts at <paramref name="start"/>: the
 		/// objects after it whose first fragments lie on its page and share a band of height with
-		/// the line.
+		/// the line, and those between them that write nothing.
 		/// </summary>
 		private int GetLineEnd(List<RenderObject> list, int start)
 		{
@@ -248,7 +252,9 @@ namespace C1.FenleVel.Export
 			for (; end < list.Count; end++)
 			{
 				RenderObject ro = list[end];
-				if (!IsWritten(ro) || ro.FirstFragment.PageIndex != first.PageIndex)
+				if (!IsWritten(ro))
+					continue;
+				if (ro.FirstFragment.PageIndex != first.PageIndex)
 					break;
 				RectangleD b = ro.FirstFragment.Bounds;
 				if (b.Top >= bottom || b.Bottom <= top)
@@ -266,6 +272,9 @@ namespace C1.FenleVel.Export
 		/// </summary>
 		private bool WriteLine(IRtfContent content, List<RenderObject> line)
 		{
+			line.RemoveAll(delegate(RenderObject ro) { return !IsWritten(ro); });
+			if (line.Count < 2)
+				return false;
 			line.Sort(delegate(RenderObject a, RenderObject b) { return a.FirstFragment.Bounds.Left.CompareTo(b.FirstFragment.Bounds.Left); });
 			List<float> widths = new List<float>();
 			List<RenderObject> objects = new List<RenderObject>();
@@ -513,11 +522,24 @@ namespace C1.FenleVel.Export
 		private void WriteParagraph(IRtfContent content, RenderParagraph rp)
 		{
 			RtfParagraph para = NewParagraph(content, rp, rp.Style.GetTextAlignHorz(rp));
-			IRtfContent paraTarget = AddLink(para, _link);
+			// The paragraph's link, opened again after each run with a link of its own, so the runs
+			// keep their order.
+			IRtfContent paraTarget = null;
 			Color paraBack = Utils.FromWpfColor(rp.Style.GetBackColor(rp));
 			foreach (ParagraphObject po in rp.Content)
 			{
-				IRtfContent target = po.Hyperlink != null ? AddLink(para, po.Hyperlink) : paraTarget;
+				IRtfContent target;
+				if (po.Hyperlink != null)
+				{
+					target = AddLink(para, po.Hyperlink);
+					paraTarget = null;
+				}
+				else
+				{
+					if (paraTarget == null)
+						paraTarget = AddLink(para, _link);
+					target = paraTarget;
+				}
 				ParagraphText pt = po as ParagraphText;
 				if (pt != null)
 				{
