@@ -454,7 +454,7 @@ namespace C1.FenleVel.Export
 
 		private void WriteText(IRtfContent content, RenderObject ro, string text, AlignHorzEnum align)
 		{
-			RtfParagraph para = NewParagraph(content, ro, align);
+			RtfParagraph para = NewParagraph(content, ro, align, true);
 			IRtfContent target = AddLink(para, _link);
 			AddRuns(target, text, ro.Style, ro, _link, Color.Transparent);
 		}
@@ -521,7 +521,7 @@ namespace C1.FenleVel.Export
 		/// </summary>
 		private void WriteParagraph(IRtfContent content, RenderParagraph rp)
 		{
-			RtfParagraph para = NewParagraph(content, rp, rp.Style.GetTextAlignHorz(rp));
+			RtfParagraph para = NewParagraph(content, rp, rp.Style.GetTextAlignHorz(rp), true);
 			// The paragraph's link, opened again after each run with a link of its own, so the runs
 			// keep their order.
 			IRtfContent paraTarget = null;
@@ -556,16 +556,22 @@ namespace C1.FenleVel.Export
 		{
 			if (image == null)
 				return;
-			RectangleD bounds = GetRenderBounds(ro, ro.FirstFragment.PageIndex);
-			WritePicture(content, ro, image, new SizeF((float)bounds.Width, (float)bounds.Height));
+			// Sized as drawn: stretched or scaled by the image alignment within the box inside the
+			// padding and borders (which the paragraph carries), and cut to that box.
+			RenderFragment rf = ro.FirstFragment;
+			RectangleD inner = rf.InnerBounds;
+			RectangleF box = new RectangleF(0, 0, (float)GetUnitValue(inner.Width), (float)GetUnitValue(inner.Height));
+			SizeF size = GraphicsUtils.AlignImage(RtfPicture.GetImageSizeInPoints(image), ro.Style.GetImageAlign(rf), box).ImageSize;
+			WritePicture(content, ro, image, new SizeF(Math.Min(size.Width, box.Width), Math.Min(size.Height, box.Height)), false);
 		}
 
 		/// <summary>
 		/// A picture in a paragraph of its own, sized to the object's bounds and linked as the object is.
 		/// </summary>
-		private void WritePicture(IRtfContent content, RenderObject ro, Image image, SizeF size)
+		private void WritePicture(IRtfContent content, RenderObject ro, Image image, SizeF size, bool drawn)
 		{
-			RtfParagraph para = NewParagraph(content, ro, ro.Style.GetTextAlignHorz(ro));
+			// A drawing of the fragment holds the object's borders, background and padding itself.
+			RtfParagraph para = NewParagraph(content, ro, drawn ? AlignHorzEnum.Left : ro.Style.GetTextAlignHorz(ro), !drawn);
 			IRtfContent target = AddLink(para, _link);
 			RtfPicture picture = new RtfPicture(OwnerOf(target), image);
 			if (size.Width > 0 && size.Height > 0)
@@ -700,7 +706,7 @@ namespace C1.FenleVel.Export
 			SizeF size = new SizeF((float)bounds.Width, (float)bounds.Height);
 			if (!_flowCanvases)
 			{
-				WritePicture(content, ro, image, size);
+				WritePicture(content, ro, image, size, true);
 				return;
 			}
 			RectangleF client = _rtf.ClientRectangle;
@@ -747,10 +753,11 @@ namespace C1.FenleVel.Export
 
 		#region ** paragraphs and runs
 		/// <summary>
-		/// A paragraph added to <paramref name="content"/> with the object's alignment, padding (as
-		/// indents and spacing), borders and background.
+		/// A paragraph added to <paramref name="content"/> with the alignment given and, when
+		/// <paramref name="styled"/>, the object's padding (as indents and spacing), borders and
+		/// background.
 		/// </summary>
-		private RtfParagraph NewParagraph(IRtfContent content, RenderObject ro, AlignHorzEnum align)
+		private RtfParagraph NewParagraph(IRtfContent content, RenderObject ro, AlignHorzEnum align, bool styled)
 		{
 			RtfParagraph para = new RtfParagraph(OwnerOf(content));
 			content.Add(para);
@@ -769,6 +776,8 @@ namespace C1.FenleVel.Export
 					para.Alignment = RtfAlignmentEnum.Left;
 					break;
 			}
+			if (!styled)
+				return para;
 			Style style = ro.Style;
 			para.LeftIndent = GetLength(style.GetPaddingLeft(ro), style, ro);
 			para.RightIndent = GetLength(style.GetPaddingRight(ro), style, ro);
