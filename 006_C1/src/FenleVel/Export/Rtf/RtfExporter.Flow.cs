@@ -239,8 +239,8 @@ namespace C1.FenleVel.Export
 
 		/// <summary>
 		/// The end (exclusive) of the line of objects that starts at <paramref name="start"/>: the
-		/// objects after it whose first fragments lie on its page and share a band of height with
-		/// the line, and those between them that write nothing.
+		/// objects after it whose first fragments lie in its page (and page column) and share a band
+		/// of height with the line, and those between them that write nothing.
 		/// </summary>
 		private int GetLineEnd(List<RenderObject> list, int start)
 		{
@@ -254,7 +254,8 @@ namespace C1.FenleVel.Export
 				RenderObject ro = list[end];
 				if (!IsWritten(ro))
 					continue;
-				if (ro.FirstFragment.PageIndex != first.PageIndex)
+				// Objects in another page column are not beside these.
+				if (ro.FirstFragment.PageIndex != first.PageIndex || ro.FirstFragment.PageArea != first.PageArea)
 					break;
 				RectangleD b = ro.FirstFragment.Bounds;
 				if (b.Top >= bottom || b.Bottom <= top)
