@@ -48,6 +48,7 @@ namespace C1.Tests
 			book.Sheets.Add("Hidden").Visible = false;
 			Bitmap bmp = new Bitmap(8, 4);
 			sheet.Shapes.Add(new XLPictureShape(bmp, 100, 50, 1500, 600));
+			sheet.Shapes[0].Hyperlink = "http://example.com/pic";
 			sheet.Shapes[0]._row = 2;
 			sheet.Shapes[0]._col = 1;
 
@@ -82,6 +83,7 @@ namespace C1.Tests
 			Assert.Equal(new Rectangle(100, 50, 1500, 600), pic.Rectangle);
 			Assert.Equal(2, pic.Row);
 			Assert.Equal(1, pic.Column);
+			Assert.Equal("http://example.com/pic", pic.Hyperlink);
 
 			Assert.Equal(1, s.MergedCells.Count);
 			XLCellRange range = s.MergedCells[0];
@@ -111,6 +113,26 @@ namespace C1.Tests
 			Assert.Equal(XLLineStyleEnum.Medium, s[0, 1].Style.BorderLeft);
 			Assert.Equal(Color.Red.ToArgb(), s[0, 1].Style.BorderColorLeft.ToArgb());
 			Assert.Equal(XLLineStyleEnum.None, s[0, 1].Style.BorderRight);
+		}
+
+		[Fact]
+		public void BiffRecordsKeepLinkIntoTheBookAndBuildDrawingGroup()
+		{
+			// the location of a link goes without its '#', which the reader puts back
+			MemoryStream ms = new MemoryStream();
+			BiffWriter bw = new BiffWriter(ms);
+			bw.Open(BiffCode.HLINK);
+			new XLHyperlink(4, 0, "#Sheet1!A2").Save(bw);
+			bw.Close();
+			ms.Position = 0;
+			BiffReader br = new BiffReader(ms);
+			br.Read();
+			Assert.Equal("#Sheet1!A2", new XLHyperlink(br).Link);
+
+			// a book with a picture gets its drawing group record
+			C1XLBook book = new C1XLBook();
+			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
+			Assert.Null(Record.Exception(() => book.OpaqueCreate()));
 		}
 
 		[Fact]

@@ -484,8 +484,10 @@ namespace C1.C1Excel
 						bw2.Write((int)(1 + (int)htCounts[i]));
 					}
 				}
-				bw.Write((int)ms.Length);
-				bw.Write(ms.ToArray());
+				// closing the writer closed the stream: its length is read from the bytes
+				byte[] dgg = ms.ToArray();
+				bw.Write(dgg.Length);
+				bw.Write(dgg);
 			}
 
 			if (images.Count > 0)

@@ -102,7 +102,8 @@ namespace C1.C1Excel
 			foreach (XmlElement e in doc.SelectNodes("/p:Relationships/p:Relationship", _ns))
 			{
 				string target = e.GetAttribute("Target");
-				if (e.GetAttribute("TargetMode") != "External")
+				// a link into the book ("#Sheet1!A1") is kept as it is
+				if (e.GetAttribute("TargetMode") != "External" && !target.StartsWith("#"))
 				{
 					target = target.StartsWith("/") ? target.Substring(1) : folder + target;
 					// resolve "../" against the folder
@@ -530,6 +531,9 @@ namespace C1.C1Excel
 				picture._col = col;
 				picture._id = 1 + sheet.Shapes.Count;
 				picture.Rectangle = new Rectangle(x - sheet.GetColumnWidth(col), y - sheet.GetRowHeight(row), x2 - x, y2 - y);
+				XmlElement link = (XmlElement)anchor.SelectSingleNode("xdr:pic/xdr:nvPicPr/xdr:cNvPr/a:hlinkClick", _ns);
+				if (link != null && rels[link.GetAttribute("id", OpenXmlWriter.NsRel)] is string)
+					picture.Hyperlink = (string)rels[link.GetAttribute("id", OpenXmlWriter.NsRel)];
 				sheet.Shapes.Add(picture);
 			}
 		}

@@ -809,6 +809,7 @@ namespace C1.C1Excel
 		private void WriteDrawing(C1ZipFile zip, XLSheet sheet, ArrayList pictures, string drawing)
 		{
 			ArrayList media = new ArrayList();
+			ArrayList links = new ArrayList();	// picture links, by relationships after the images'
 			foreach (XLPictureShape picture in pictures)
 			{
 				_images++;
@@ -827,7 +828,7 @@ namespace C1.C1Excel
 				w.WriteAttributeString("xmlns", "r", null, NsRel);
 				for (int i = 0; i < pictures.Count; i++)
 				{
-					WriteAnchor(w, sheet, (XLPictureShape)pictures[i], i + 1);
+					WriteAnchor(w, sheet, (XLPictureShape)pictures[i], i + 1, pictures.Count, links);
 				}
 				w.WriteEndElement();
 			});
@@ -838,15 +839,21 @@ namespace C1.C1Excel
 				{
 					WriteRelationship(w, "rId" + (i + 1), RelImage, "../media/" + media[i], false);
 				}
+				for (int i = 0; i < links.Count; i++)
+				{
+					string link = (string)links[i];
+					WriteRelationship(w, "rId" + (media.Count + i + 1), RelHyperlink, link, !link.StartsWith("#"));
+				}
 				w.WriteEndElement();
 			});
 		}
 
 		/// <summary>
 		/// Writes a picture anchored from the cell its top left corner is in to the cell of its
-		/// bottom right corner (the shape's rectangle is relative to its own cell, in twips).
+		/// bottom right corner (the shape's rectangle is relative to its own cell, in twips); a
+		/// picture link is noted for the drawing's relationships, which follow its images'.
 		/// </summary>
-		private static void WriteAnchor(XmlWriter w, XLSheet sheet, XLPictureShape picture, int index)
+		private static void WriteAnchor(XmlWriter w, XLSheet sheet, XLPictureShape picture, int index, int images, ArrayList links)
 		{
 			Rectangle rc = picture.Rectangle;
 			int x = sheet.GetColumnWidth(picture.Column) + rc.X;
@@ -860,6 +867,13 @@ namespace C1.C1Excel
 			w.WriteStartElement("xdr", "cNvPr", NsDrawing);
 			w.WriteAttributeString("id", (index + 1).ToString(CultureInfo.InvariantCulture));
 			w.WriteAttributeString("name", string.IsNullOrEmpty(picture.Name) ? "Picture " + index : picture.Name);
+			if (picture.Hyperlink.Length > 0)
+			{
+				links.Add(picture.Hyperlink);
+				w.WriteStartElement("a", "hlinkClick", NsDrawingMain);
+				w.WriteAttributeString("id", NsRel, "rId" + (images + links.Count));
+				w.WriteEndElement();
+			}
 			w.WriteEndElement();
 			w.WriteElementString("xdr", "cNvPicPr", NsDrawing, string.Empty);
 			w.WriteEndElement();

@@ -216,12 +216,12 @@ namespace C1.C1Excel
             }
             string s = link != null ? link : string.Empty;
             string t = string.Empty;
-            // Everything from the last '#' onward is written as the text mark, and the '#' itself
-            // is kept.
+            // Everything after the last '#' is written as the text mark; the reader puts the '#'
+            // back.
             int nTag = s.LastIndexOf('#');
             if (nTag > -1)
             {
-                t = s.Substring(nTag);
+                t = s.Substring(nTag + 1);
                 s = s.Substring(0, nTag);
             }
             if ((options & Options.UncPath) == Options.UncPath)
@@ -271,7 +271,7 @@ namespace C1.C1Excel
                     WriteText(bw, sCpy, false);
                 }
             }
-            if (t.Length > 0)
+            if ((options & Options.TextMark) == Options.TextMark)
             {
                 bw.Write(t.Length + 1);
                 WriteText(bw, t, true);
