@@ -1,7 +1,10 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using C1.C1Excel;
+using C1.FenleVel.Export.Xls;
 using Xunit;
 
 namespace C1.Tests
@@ -133,6 +136,32 @@ namespace C1.Tests
 			C1XLBook book = new C1XLBook();
 			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
 			Assert.Null(Record.Exception(() => book.OpaqueCreate()));
+		}
+
+		[Fact]
+		public void FlowingExportTypesOnlyTextsThatReadAsTheCultureWritesThem()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				object value;
+				string format;
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+				Assert.True(XlsRenderTreeWriter.GetTypedValue("1,234.50", out value, out format));
+				Assert.Equal(1234.5, value);
+				Assert.Equal("#,##0.00", format);
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("1,5", out value, out format));
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("12,5 %", out value, out format));
+
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				Assert.True(XlsRenderTreeWriter.GetTypedValue("01.03.2024", out value, out format));
+				Assert.Equal(new DateTime(2024, 3, 1), value);
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("3/1/2024", out value, out format));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -807,9 +807,12 @@ namespace C1.FenleVel.Export.Xls
 			if (text.Length == 0 || text.IndexOf('\n') >= 0)
 				return false;
 
-			DateTime date;
+			// a text that is in none of the culture's patterns comes back from ToText as it is: it
+			// must not be read in the invariant order ("3/1/2024" is not March 1 in German)
+			DateTime date, exact;
 			if (DateTime.TryParse(text, DateTimeFormatInfo.CurrentInfo, DateTimeStyles.AllowWhiteSpaces, out date)
-				&& DateTime.TryParseExact(XlsExporter.ToText(text, typeof(DateTime)), new string[] { "M/d/yyyy", "M/d/yyyy H:m:s" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+				&& DateTime.TryParseExact(XlsExporter.ToText(text, typeof(DateTime)), new string[] { "M/d/yyyy", "M/d/yyyy H:m:s" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out exact)
+				&& exact == date)
 			{
 				DateTimeFormatInfo dtfi = DateTimeFormatInfo.CurrentInfo;
 				value = date;
@@ -829,6 +832,8 @@ namespace C1.FenleVel.Export.Xls
 			double d;
 			if (!double.TryParse(number, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
 				return false;
+			if (!IsGrouped((currency ? text.Replace(nfi.CurrencySymbol, string.Empty) : text).Replace(nfi.PercentSymbol, string.Empty).Trim(), nfi))
+				return false;
 
 			if (currency)
 			{
@@ -847,6 +852,28 @@ namespace C1.FenleVel.Export.Xls
 				}
 			}
 			value = d;
+			return true;
+		}
+
+		/// <summary>
+		/// Whether the group separators (or spaces) of a number in the culture's form stand only
+		/// between groups of three digits before the decimal separator: "1,5" or "1.234,50" in an
+		/// English culture is no number.
+		/// </summary>
+		private static bool IsGrouped(string text, NumberFormatInfo nfi)
+		{
+			string[] separators = { nfi.NumberGroupSeparator, nfi.CurrencyGroupSeparator, " ", "\u00A0" };
+			int point = text.IndexOf(nfi.NumberDecimalSeparator, StringComparison.Ordinal);
+			if (point >= 0 && text.Substring(point + 1).Split(separators, StringSplitOptions.None).Length > 1)
+				return false;
+			string[] groups = (point >= 0 ? text.Substring(0, point) : text).Split(separators, StringSplitOptions.None);
+			if (groups.Length > 1 && groups[0].TrimStart('-', '+').Length > 3)
+				return false;
+			for (int i = 1; i < groups.Length; i++)
+			{
+				if (groups[i].Length != 3)
+					return false;
+			}
 			return true;
 		}
 
