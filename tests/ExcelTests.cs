@@ -48,6 +48,7 @@ namespace C1.Tests
 			sheet.Rows.Frozen = 1;
 			sheet[4, 0].Hyperlink = "http://example.com/";
 			sheet[4, 1].Formula = "=A2*2";
+			sheet[5, 0].Value = "a\vb_x0041_";
 			book.Sheets.Add("Hidden").Visible = false;
 			Bitmap bmp = new Bitmap(8, 4);
 			sheet.Shapes.Add(new XLPictureShape(bmp, 100, 50, 1500, 600));
@@ -71,6 +72,7 @@ namespace C1.Tests
 			Assert.Equal("http://example.com/", s[4, 0].Hyperlink);
 			Assert.Equal("http://example.com/", s[4, 0].Value);
 			Assert.Equal("=A2*2", s[4, 1].Formula);
+			Assert.Equal("a\vb_x0041_", s[5, 0].Value);
 
 			XLStyle st = s[1, 1].Style;
 			Assert.NotNull(st);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Drawing;
 using System.Collections;
 using System.Globalization;
+using System.Text;
 using System.Xml;
 using C1.C1Zip;
 
@@ -204,7 +205,34 @@ namespace C1.C1Excel
 			{
 				s += t.InnerText;
 			}
-			return s;
+			// characters written as _xHHHH_
+			StringBuilder sb = new StringBuilder(s.Length);
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (IsEscape(s, i))
+				{
+					sb.Append((char)int.Parse(s.Substring(i + 2, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
+					i += 6;
+				}
+				else
+					sb.Append(s[i]);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Whether an escaped character (_xHHHH_) starts at a position of a text.
+		/// </summary>
+		internal static bool IsEscape(string s, int i)
+		{
+			if (i + 7 > s.Length || s[i] != '_' || s[i + 1] != 'x' || s[i + 6] != '_')
+				return false;
+			for (int k = i + 2; k < i + 6; k++)
+			{
+				if (!Uri.IsHexDigit(s[k]))
+					return false;
+			}
+			return true;
 		}
 
 		private static string PartOfType(Hashtable rels, string fileName)

@@ -256,7 +256,18 @@ namespace C1.C1Excel
 		{
 			w.WriteStartElement("t", NsMain);
 			w.WriteAttributeString("xml", "space", null, "preserve");
-			w.WriteString(s);
+			// characters XML cannot hold are written as _xHHHH_, and so is the '_' of a text that
+			// reads like such an escape
+			StringBuilder sb = new StringBuilder(s.Length);
+			for (int i = 0; i < s.Length; i++)
+			{
+				char c = s[i];
+				if ((c < ' ' && c != '\t' && c != '\n' && c != '\r') || c == '\uFFFE' || c == '\uFFFF' || (c == '_' && OpenXmlReader.IsEscape(s, i)))
+					sb.AppendFormat("_x{0:X4}_", (int)c);
+				else
+					sb.Append(c);
+			}
+			w.WriteString(sb.ToString());
 			w.WriteEndElement();
 		}
 
