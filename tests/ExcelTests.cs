@@ -121,7 +121,7 @@ namespace C1.Tests
 		}
 
 		[Fact]
-		public void BiffRecordsKeepLinkIntoTheBookAndBuildDrawingGroup()
+		public void BiffRecordsKeepLinksInPlaceAndBuildDrawingGroup()
 		{
 			// the location of a link goes without its '#', which the reader puts back
 			MemoryStream ms = new MemoryStream();
@@ -133,6 +133,25 @@ namespace C1.Tests
 			BiffReader br = new BiffReader(ms);
 			br.Read();
 			Assert.Equal("#Sheet1!A2", new XLHyperlink(br).Link);
+
+			// a sheet's link records follow its merged ranges, not its cells
+			C1XLBook linked = new C1XLBook();
+			XLSheet sheet = linked.Sheets[0];
+			sheet[0, 0].Value = "x";
+			sheet[0, 0].Hyperlink = "http://example.com/";
+			sheet.MergedCells.Add(1, 0, 1, 2);
+			ms = new MemoryStream();
+			sheet.Save(ms);
+			byte[] data = ms.ToArray();
+			int merged = -1, hlink = -1;
+			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
+			{
+				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.MERGEDCELLS)
+					merged = p;
+				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.HLINK)
+					hlink = p;
+			}
+			Assert.True(merged > 0 && hlink > merged);
 
 			// a book with a picture gets its drawing group record
 			C1XLBook book = new C1XLBook();

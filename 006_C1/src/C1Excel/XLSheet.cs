@@ -493,14 +493,25 @@ namespace C1.C1Excel
 			bw.Write((ushort)0);
 			bw.Close();
 
-			// rows, then cells
+			// rows, then cells; the cells' link records (HLINK) follow the merged ranges, where
+			// BIFF8 has them
 			_rows.Save(bw);
+			MemoryStream cells = new MemoryStream();
+			BiffWriter cw = new BiffWriter(cells);
 			for (int r = 0; r < _rows.Count; r++)
 			{
 				for (int c = 0; c < _cols.Count; )
 				{
-					c += XLCell.WriteRecord(this, bw, r, c);
+					c += XLCell.WriteRecord(this, cw, r, c);
 				}
+			}
+			MemoryStream links = new MemoryStream();
+			byte[] data = cells.ToArray();
+			for (int p = 0; p < data.Length; )
+			{
+				int length = 4 + BitConverter.ToUInt16(data, p + 2);
+				(BitConverter.ToUInt16(data, p) == (ushort)BiffCode.HLINK ? links : stream).Write(data, p, length);
+				p += length;
 			}
 
 			// drawings and kept records
@@ -552,6 +563,7 @@ namespace C1.C1Excel
 				}
 				bw.Close();
 			}
+			links.WriteTo(stream);
 
 			bw.Open(BiffCode.EOF);
 			bw.Close();
