@@ -1,7 +1,10 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using C1.C1Excel;
+using C1.FenleVel.Export.Xls;
 using Xunit;
 
 namespace C1.Tests
@@ -45,9 +48,11 @@ namespace C1.Tests
 			sheet.Rows.Frozen = 1;
 			sheet[4, 0].Hyperlink = "http://example.com/";
 			sheet[4, 1].Formula = "=A2*2";
+			sheet[5, 0].Value = "a\vb_x0041_";
 			book.Sheets.Add("Hidden").Visible = false;
 			Bitmap bmp = new Bitmap(8, 4);
 			sheet.Shapes.Add(new XLPictureShape(bmp, 100, 50, 1500, 600));
+			sheet.Shapes[0].Hyperlink = "http://example.com/pic";
 			sheet.Shapes[0]._row = 2;
 			sheet.Shapes[0]._col = 1;
 
@@ -67,6 +72,7 @@ namespace C1.Tests
 			Assert.Equal("http://example.com/", s[4, 0].Hyperlink);
 			Assert.Equal("http://example.com/", s[4, 0].Value);
 			Assert.Equal("=A2*2", s[4, 1].Formula);
+			Assert.Equal("a\vb_x0041_", s[5, 0].Value);
 
 			XLStyle st = s[1, 1].Style;
 			Assert.NotNull(st);
@@ -82,6 +88,7 @@ namespace C1.Tests
 			Assert.Equal(new Rectangle(100, 50, 1500, 600), pic.Rectangle);
 			Assert.Equal(2, pic.Row);
 			Assert.Equal(1, pic.Column);
+			Assert.Equal("http://example.com/pic", pic.Hyperlink);
 
 			Assert.Equal(1, s.MergedCells.Count);
 			XLCellRange range = s.MergedCells[0];
@@ -111,6 +118,71 @@ namespace C1.Tests
 			Assert.Equal(XLLineStyleEnum.Medium, s[0, 1].Style.BorderLeft);
 			Assert.Equal(Color.Red.ToArgb(), s[0, 1].Style.BorderColorLeft.ToArgb());
 			Assert.Equal(XLLineStyleEnum.None, s[0, 1].Style.BorderRight);
+		}
+
+		[Fact]
+		public void BiffRecordsKeepLinksInPlaceAndBuildDrawingGroup()
+		{
+			// the location of a link goes without its '#', which the reader puts back
+			MemoryStream ms = new MemoryStream();
+			BiffWriter bw = new BiffWriter(ms);
+			bw.Open(BiffCode.HLINK);
+			new XLHyperlink(4, 0, "#Sheet1!A2").Save(bw);
+			bw.Close();
+			ms.Position = 0;
+			BiffReader br = new BiffReader(ms);
+			br.Read();
+			Assert.Equal("#Sheet1!A2", new XLHyperlink(br).Link);
+
+			// a sheet's link records follow its merged ranges, not its cells
+			C1XLBook linked = new C1XLBook();
+			XLSheet sheet = linked.Sheets[0];
+			sheet[0, 0].Value = "x";
+			sheet[0, 0].Hyperlink = "http://example.com/";
+			sheet.MergedCells.Add(1, 0, 1, 2);
+			ms = new MemoryStream();
+			sheet.Save(ms);
+			byte[] data = ms.ToArray();
+			int merged = -1, hlink = -1;
+			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
+			{
+				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.MERGEDCELLS)
+					merged = p;
+				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.HLINK)
+					hlink = p;
+			}
+			Assert.True(merged > 0 && hlink > merged);
+
+			// a book with a picture gets its drawing group record
+			C1XLBook book = new C1XLBook();
+			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
+			Assert.Null(Record.Exception(() => book.OpaqueCreate()));
+		}
+
+		[Fact]
+		public void FlowingExportTypesOnlyTextsThatReadAsTheCultureWritesThem()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				object value;
+				string format;
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+				Assert.True(XlsRenderTreeWriter.GetTypedValue("1,234.50", out value, out format));
+				Assert.Equal(1234.5, value);
+				Assert.Equal("#,##0.00", format);
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("1,5", out value, out format));
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("12,5 %", out value, out format));
+
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				Assert.True(XlsRenderTreeWriter.GetTypedValue("01.03.2024", out value, out format));
+				Assert.Equal(new DateTime(2024, 3, 1), value);
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("3/1/2024", out value, out format));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Drawing;
 using System.Collections;
 using System.Globalization;
+using System.Text;
 using System.Xml;
 using C1.C1Zip;
 
@@ -102,7 +103,8 @@ namespace C1.C1Excel
 			foreach (XmlElement e in doc.SelectNodes("/p:Relationships/p:Relationship", _ns))
 			{
 				string target = e.GetAttribute("Target");
-				if (e.GetAttribute("TargetMode") != "External")
+				// a link into the book ("#Sheet1!A1") is kept as it is
+				if (e.GetAttribute("TargetMode") != "External" && !target.StartsWith("#"))
 				{
 					target = target.StartsWith("/") ? target.Substring(1) : folder + target;
 					// resolve "../" against the folder
@@ -203,7 +205,34 @@ namespace C1.C1Excel
 			{
 				s += t.InnerText;
 			}
-			return s;
+			// characters written as _xHHHH_
+			StringBuilder sb = new StringBuilder(s.Length);
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (IsEscape(s, i))
+				{
+					sb.Append((char)int.Parse(s.Substring(i + 2, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
+					i += 6;
+				}
+				else
+					sb.Append(s[i]);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Whether an escaped character (_xHHHH_) starts at a position of a text.
+		/// </summary>
+		internal static bool IsEscape(string s, int i)
+		{
+			if (i + 7 > s.Length || s[i] != '_' || s[i + 1] != 'x' || s[i + 6] != '_')
+				return false;
+			for (int k = i + 2; k < i + 6; k++)
+			{
+				if (!Uri.IsHexDigit(s[k]))
+					return false;
+			}
+			return true;
 		}
 
 		private static string PartOfType(Hashtable rels, string fileName)
@@ -530,6 +559,9 @@ namespace C1.C1Excel
 				picture._col = col;
 				picture._id = 1 + sheet.Shapes.Count;
 				picture.Rectangle = new Rectangle(x - sheet.GetColumnWidth(col), y - sheet.GetRowHeight(row), x2 - x, y2 - y);
+				XmlElement link = (XmlElement)anchor.SelectSingleNode("xdr:pic/xdr:nvPicPr/xdr:cNvPr/a:hlinkClick", _ns);
+				if (link != null && rels[link.GetAttribute("id", OpenXmlWriter.NsRel)] is string)
+					picture.Hyperlink = (string)rels[link.GetAttribute("id", OpenXmlWriter.NsRel)];
 				sheet.Shapes.Add(picture);
 			}
 		}
