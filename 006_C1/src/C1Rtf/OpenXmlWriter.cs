@@ -291,8 +291,12 @@ namespace C1.C1Rtf
 			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
 			writer.WriteAttributeString("xmlns", "r", null, OpenXmlReader.Relationships);
 			WriteContent(writer, content);
-			// A header or footer holds at least one paragraph.
-			if (content.Count == 0)
+			// A header or footer ends with a paragraph, as a table cell does.
+			bool hasParagraph = false;
+			foreach (RtfObject obj in content)
+				if (obj is RtfParagraph || obj is RtfTable)
+					hasParagraph = obj is RtfParagraph;
+			if (!hasParagraph)
 				writer.WriteElementString("w", "p", OpenXmlReader.WordMain, null);
 			writer.WriteEndElement();
 		}
@@ -326,8 +330,8 @@ namespace C1.C1Rtf
 			WriteTwips(writer, "right", section.RightMargin);
 			WriteTwips(writer, "bottom", section.BottomMargin);
 			WriteTwips(writer, "left", section.LeftMargin);
-			WriteTwips(writer, "header", 36);
-			WriteTwips(writer, "footer", 36);
+			WriteTwips(writer, "header", section.HeaderY);
+			WriteTwips(writer, "footer", section.FooterY);
 			WriteTwips(writer, "gutter", 0);
 			writer.WriteEndElement();
 			if (section.TitlePage)
@@ -369,11 +373,36 @@ namespace C1.C1Rtf
 			}
 		}
 
+		/// <summary>
+		/// A paragraph as read from RTF holds a paragraph mark (an empty run) at the end of each of
+		/// its paragraphs: each part up to a mark becomes a w:p with the paragraph's properties.
+		/// </summary>
 		private void WriteParagraph(XmlWriter writer, RtfParagraph paragraph)
+		{
+			List<RtfObject> part = new List<RtfObject>();
+			int left = paragraph.Count;
+			foreach (RtfObject obj in paragraph)
+			{
+				left--;
+				RtfString str = obj as RtfString;
+				bool mark = str != null && str.Text.Length == 0;
+				if (!mark)
+					part.Add(obj);
+				if (mark || left == 0)
+				{
+					WriteParagraph(writer, paragraph, part);
+					part.Clear();
+				}
+			}
+			if (paragraph.Count == 0)
+				WriteParagraph(writer, paragraph, part);
+		}
+
+		private void WriteParagraph(XmlWriter writer, RtfParagraph paragraph, List<RtfObject> runs)
 		{
 			writer.WriteStartElement("w", "p", OpenXmlReader.WordMain);
 			WriteParagraphProperties(writer, paragraph, paragraph.Alignment);
-			WriteRuns(writer, paragraph);
+			WriteRuns(writer, runs);
 			writer.WriteEndElement();
 		}
 
@@ -678,6 +707,15 @@ namespace C1.C1Rtf
 						WriteBorders(writer, "tcBorders", cell);
 					if (IsColor(cell.BackFilling))
 						WriteShading(writer, cell.BackFilling);
+					if (cell.LeftPadding > 0 || cell.TopPadding > 0 || cell.RightPadding > 0 || cell.BottomPadding > 0)
+					{
+						writer.WriteStartElement("w", "tcMar", OpenXmlReader.WordMain);
+						WriteCellMargin(writer, "top", cell.TopPadding);
+						WriteCellMargin(writer, "left", cell.LeftPadding);
+						WriteCellMargin(writer, "bottom", cell.BottomPadding);
+						WriteCellMargin(writer, "right", cell.RightPadding);
+						writer.WriteEndElement();
+					}
 					writer.WriteEndElement();
 					bool hasParagraph = false;
 					if (!continued)
@@ -703,6 +741,14 @@ namespace C1.C1Rtf
 			writer.WriteStartElement("w", name, OpenXmlReader.WordMain);
 			writer.WriteAttributeString("w", "type", OpenXmlReader.WordMain, type);
 			writer.WriteAttributeString("r", "id", OpenXmlReader.Relationships, id);
+			writer.WriteEndElement();
+		}
+
+		private static void WriteCellMargin(XmlWriter writer, string side, float points)
+		{
+			writer.WriteStartElement("w", side, OpenXmlReader.WordMain);
+			WriteTwips(writer, "w", points);
+			writer.WriteAttributeString("w", "type", OpenXmlReader.WordMain, "dxa");
 			writer.WriteEndElement();
 		}
 

@@ -454,6 +454,8 @@ namespace C1.C1Rtf.Object
 		internal void ReadContent(RtfReader reader)
 		{
 			bool access;
+			// The paragraph a field was added to: the text after the field goes on in it.
+			RtfParagraph open = null;
 
 			do
 			{
@@ -500,6 +502,42 @@ namespace C1.C1Rtf.Object
 							{
 								Document.CurrentReset();
 								access = true;
+								open = null;
+							}
+							break;
+
+							// A field (a link, a page number) stands in the paragraph it is read in,
+							// as in a section.
+							case "field":
+							{
+								open = (Content.Count > 0 ? Content[Content.Count - 1] : null) as RtfParagraph;
+								if (open == null)
+								{
+									open = new RtfParagraph(this);
+									Content.Add(open);
+								}
+								RtfField field = RtfField.ReadField(reader, open);
+								if (field != null)
+									open.Add(field);
+							}
+							break;
+
+							// A bookmark before the cell's first paragraph stands in the cell, as
+							// it does in a section.
+							case "bkmkstart":
+							{
+								RtfBookmarkStart bookmark = new RtfBookmarkStart(this);
+								bookmark.Read(reader);
+								Document.MainSection.Bookmarks.Add(bookmark);
+								Content.Add(bookmark);
+							}
+							break;
+
+							case "bkmkend":
+							{
+								RtfBookmarkEnd bookmark = new RtfBookmarkEnd(this);
+								bookmark.Read(reader);
+								Content.Add(bookmark);
 							}
 							break;
 
@@ -540,7 +578,7 @@ namespace C1.C1Rtf.Object
 				{	
 					int pos = reader.Position;
 
-					RtfParagraph paragraph = new RtfParagraph(this);
+					RtfParagraph paragraph = open ?? new RtfParagraph(this);
 					paragraph.Read(reader);
 
 					// A paragraph at a deeper table level than this table starts a nested table.
@@ -554,7 +592,7 @@ namespace C1.C1Rtf.Object
 						table.NestedRead(reader);
 						Content.Add(table);
 					}
-					else
+					else if (paragraph != open)
 					{
 						Content.Add(paragraph);
 					}

@@ -72,6 +72,18 @@ namespace C1.C1Rtf.Object
             // The space separates the preceding control word from the first content token.
             writer.WriteSpace();
             _content.Write(writer);
+            // A header or footer ends with a paragraph: after a table one is written, or the
+            // table's rows would run on into the rows that follow the group.
+            RtfObject last = null;
+            foreach (RtfObject obj in _content)
+                if (obj is RtfParagraph || obj is RtfTable)
+                    last = obj;
+            if (last is RtfTable)
+            {
+                writer.WriteName("pard");
+                writer.WriteName("plain");
+                writer.WriteName("par");
+            }
         }
         internal override void Read(System.Xml.XmlReader reader) { }
         internal override void Write(System.Xml.XmlWriter writer) { }

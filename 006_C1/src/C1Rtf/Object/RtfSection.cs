@@ -339,6 +339,12 @@ namespace C1.C1Rtf.Object
 						case "nogrowautofit":
 						case "endnhere":
 							break;
+						case "titlepg":
+							_titlePage = true;
+							break;
+						case "facingp":
+							_facingPages = true;
+							break;
 						case "pgbrdrt":
 						case "pgbrdrl":
 						case "pgbrdrb":
@@ -451,16 +457,34 @@ namespace C1.C1Rtf.Object
 								Add(section);
 								break;
 							case "header":
-								RtfHeader header = new RtfHeader(this);
+							case "headerr":
+							case "headerf":
+							case "headerl":
+								string headerName = reader.Name;
+								RtfHeader header = new RtfHeader(this, headerName == "headerr" ? "header" : headerName);
 								header.Read(reader);
 								// A later header or footer group replaces any earlier one; only
-								// the last one read is kept.
-								_header = header;
+								// the last one read is kept. The right pages' are the section's own.
+								if (headerName == "headerf")
+									_headerFirst = header;
+								else if (headerName == "headerl")
+									_headerLeft = header;
+								else
+									_header = header;
 								break;
 							case "footer":
-								RtfFooter footer = new RtfFooter(this);
+							case "footerr":
+							case "footerf":
+							case "footerl":
+								string footerName = reader.Name;
+								RtfFooter footer = new RtfFooter(this, footerName == "footerr" ? "footer" : footerName);
 								footer.Read(reader);
-								_footer = footer;
+								if (footerName == "footerf")
+									_footerFirst = footer;
+								else if (footerName == "footerl")
+									_footerLeft = footer;
+								else
+									_footer = footer;
 								break;
 							case "sbkodd":
 								_break = RtfSectionBreakEnum.Odd;

@@ -148,7 +148,9 @@ namespace C1.C1Rtf.Object
           for (int c=0; c<cells; c++)
           {
             RtfCell cell = _rows[r].Cells[c];
-            if (cell.ReadMerge != RtfMergeCellEnum.HorizontalFirst)
+            // A first merged cell that no merged cell follows ends at its own edge.
+            if (cell.ReadMerge != RtfMergeCellEnum.HorizontalFirst || c == cells-1
+              || _rows[r].Cells[c+1].ReadMerge != RtfMergeCellEnum.HorizontalPrevious)
             {
               bool found = false;
               foreach (float pos in coords)
@@ -161,8 +163,9 @@ namespace C1.C1Rtf.Object
             }
           }
         }
-        // If rows have more cells than there are distinct edges, the last edge is repeated so
-        // every column index has a position.
+        // The edges from left to right, whichever rows bring them. If rows have more cells than
+        // there are distinct edges, the last edge is repeated so every column index has a position.
+        coords.Sort();
         _columnCount = cols = Math.Max(cols, coords.Count);
         while (coords.Count < cols) coords.Add(coords[coords.Count-1]);
         for (int r=0; r<rows; r++)
@@ -170,6 +173,14 @@ namespace C1.C1Rtf.Object
           RtfRow row = _rows[r];
           for (int c=0; c<cols; c++)
           {
+            // A row that ends before the table's last edge (rows of tables written one after
+            // the other are one table in RTF) gets empty cells up to the edges it lacks.
+            if (c >= row.Cells.Count)
+            {
+              RtfCell pad = new RtfCell(row.Cells);
+              pad.RightInternal = (float)coords[c];
+              row.Cells.Add(pad);
+            }
             RtfCell cell = row.Cells[c];
             RtfMergeCellEnum merge = cell.ReadMerge;
             if (cell.IsVisible)
