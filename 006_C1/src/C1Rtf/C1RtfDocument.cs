@@ -778,14 +778,15 @@ namespace C1.C1Rtf
 		public void Merging(C1RtfDocument other, IRtfContent content)
 		{
 			// Fonts and colors of the other document are registered through SetFont and
-			// GetColorIndex, so duplicates map to existing entries. Styles are appended without
-			// any check for duplicates.
+			// GetColorIndex, so duplicates map to existing entries. Styles are appended unless
+			// one with the same number is already there (a stylesheet holds each number once).
 			foreach (RtfFont font in other.MainSection.Fonts)
 				SetFont(font.Font);
 			foreach (RtfColor color in other.MainSection.Colors)
 				GetColorIndex(color.Color);
 			foreach (RtfStyle style in other.MainSection.Styles)
-				_mainSection.Styles.Add(style);
+				if (_mainSection.Styles[style.Prefix + style.Id] == null)
+					_mainSection.Styles.Add(style);
 			foreach (RtfObject obj in other.MainSection.Content)
 			{
 				if (content != null) content.Add(obj);
