@@ -268,7 +268,7 @@ namespace C1.C1Rtf
 
 		/// <summary>
 		/// Compares text starting from the character just read. On a mismatch the position is
-		/// restored; on a match it ends after the text.
+		/// restored; on a match it ends after the text and the space that may delimit it.
 		/// </summary>
 		private bool ReadTest(string text)
 		{
@@ -283,6 +283,9 @@ namespace C1.C1Rtf
 					return false;
 				}
 			}
+			// A space after the word is its delimiter, not text.
+			if (_br.BaseStream.Position < _br.BaseStream.Length && _br.ReadChar() != ' ')
+				_br.BaseStream.Position -= 1L;
 			return true;
 		}
 

@@ -211,35 +211,43 @@ namespace C1.C1Rtf
 				if (ch == '\\' || ch == '{' || ch == '}')
 					_bw.Write('\\');
 
+				// A control word for a character ends with a space, or the text after it would
+				// run on into the word.
 				if (ch == '\t')
 				{
 					_bw.Write('\\');
 					_bw.Write("tab".ToCharArray());
+					_bw.Write(' ');
 				}
 				else if (ch == '\x0097')
 				{
 					_bw.Write('\\');
 					_bw.Write("emdash".ToCharArray());
+					_bw.Write(' ');
 				}
 				else if (ch == '\x0096')
 				{
 					_bw.Write('\\');
 					_bw.Write("endash".ToCharArray());
+					_bw.Write(' ');
 				}
 				else if (ch == '\x0095')
 				{
 					_bw.Write('\\');
 					_bw.Write("bullet".ToCharArray());
+					_bw.Write(' ');
 				}
 				else if (ch == '\x0091')
 				{
 					_bw.Write('\\');
 					_bw.Write("lquote".ToCharArray());
+					_bw.Write(' ');
 				}
 				else if (ch == '\x0092')
 				{
 					_bw.Write('\\');
 					_bw.Write("rquote".ToCharArray());
+					_bw.Write(' ');
 				}
 				else if (ch > 0x7f)
 				{
