@@ -296,7 +296,7 @@ namespace C1.FenleVel.Export
 				right = b.Right;
 			}
 			RtfTable rt = new RtfTable(1, widths.Count);
-			content.Add(rt);
+			AddTable(content, rt);
 			for (int c = 0; c < widths.Count; c++)
 			{
 				RtfCell rc = rt[0, c];
@@ -500,7 +500,7 @@ namespace C1.FenleVel.Export
 			if (ro.TableCell == null && (back.A != 0 || HasBorder(style, ro)))
 			{
 				RtfTable box = new RtfTable(1, 1);
-				content.Add(box);
+				AddTable(content, box);
 				RtfCell cell = box[0, 0];
 				RectangleD bounds = GetRenderBounds(ro, ro.FirstFragment.PageIndex);
 				cell.Width = bounds.Width > 0 ? (float)bounds.Width : _rtf.ClientRectangle.Width;
@@ -605,7 +605,7 @@ namespace C1.FenleVel.Export
 
 			RtfTable rt = new RtfTable(rows, cols);
 			// Added first, so that all it holds belongs to the document.
-			content.Add(rt);
+			AddTable(content, rt);
 			SetBorders(rt, table.Style, table);
 			float[] widths = GetColumnWidths(table, cols);
 			for (int r = 0; r < rows; r++)
@@ -888,6 +888,17 @@ namespace C1.FenleVel.Export
 				_flowFonts.Add(key, font);
 			}
 			return font;
+		}
+
+		/// <summary>
+		/// Adds a table; right after another table an empty paragraph comes first, or RTF and DOCX
+		/// readers take the two for one table.
+		/// </summary>
+		private void AddTable(IRtfContent content, RtfTable table)
+		{
+			if (content.Count > 0 && content.Current is RtfTable)
+				content.Add(new RtfParagraph(OwnerOf(content)));
+			content.Add(table);
 		}
 
 		/// <summary>
