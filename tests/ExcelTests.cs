@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using C1.C1Excel;
+using C1.FenleVel.Export;
 using C1.FenleVel.Export.Xls;
 using Xunit;
 
@@ -173,11 +174,14 @@ namespace C1.Tests
 				Assert.Equal("#,##0.00", format);
 				Assert.False(XlsRenderTreeWriter.GetTypedValue("1,5", out value, out format));
 				Assert.False(XlsRenderTreeWriter.GetTypedValue("12,5 %", out value, out format));
+				// the page images' cells (XlsMetaBook) get such a text as it is, not as 15
+				Assert.Equal("1,5", XlsExporter.ToText("1,5", typeof(double)));
 
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 				Assert.True(XlsRenderTreeWriter.GetTypedValue("01.03.2024", out value, out format));
 				Assert.Equal(new DateTime(2024, 3, 1), value);
 				Assert.False(XlsRenderTreeWriter.GetTypedValue("3/1/2024", out value, out format));
+				Assert.False(XlsRenderTreeWriter.GetTypedValue("2.25", out value, out format));
 			}
 			finally
 			{

@@ -209,7 +209,8 @@ namespace C1.FenleVel.Export
 		/// <summary>
 		/// Brings a cell text to the invariant form that <see cref="XlsMetaBook"/> matches
 		/// against: numbers with "." as decimal separator, "-" and "%" signs and no group
-		/// separators; dates as M/d/yyyy (with H:m:s when there is a time part). Text that is not
+		/// separators (a text whose separators do not stand between groups of three digits is no
+		/// number); dates as M/d/yyyy (with H:m:s when there is a time part). Text that is not
 		/// of the type is returned trimmed.
 		/// </summary>
 		internal static string ToText(string text, Type type)
@@ -223,6 +224,9 @@ namespace C1.FenleVel.Export
 			NumberFormatInfo nfi = NumberFormatInfo.CurrentInfo;
 			if (type == typeof(double))
 			{
+				string plain = nfi.CurrencySymbol.Length > 0 ? text.Replace(nfi.CurrencySymbol, string.Empty) : text;
+				if (!IsGrouped(plain.Replace(nfi.PercentSymbol, string.Empty).Trim(), nfi))
+					return text;
 				StringBuilder sb = new StringBuilder(text);
 				if (nfi.NumberGroupSeparator.Trim().Length > 0)
 					sb.Replace(nfi.NumberGroupSeparator, string.Empty);
@@ -254,6 +258,28 @@ namespace C1.FenleVel.Export
 				return text;
 			}
 			return text;
+		}
+
+		/// <summary>
+		/// Whether the group separators (or spaces) of a number in the culture's form stand only
+		/// between groups of three digits before the decimal separator: "1,5" or "1.234,50" in an
+		/// English culture is no number.
+		/// </summary>
+		internal static bool IsGrouped(string text, NumberFormatInfo nfi)
+		{
+			string[] separators = { nfi.NumberGroupSeparator, nfi.CurrencyGroupSeparator, " ", "\u00A0" };
+			int point = text.IndexOf(nfi.NumberDecimalSeparator, StringComparison.Ordinal);
+			if (point >= 0 && text.Substring(point + 1).Split(separators, StringSplitOptions.None).Length > 1)
+				return false;
+			string[] groups = (point >= 0 ? text.Substring(0, point) : text).Split(separators, StringSplitOptions.None);
+			if (groups.Length > 1 && groups[0].TrimStart('-', '+').Length > 3)
+				return false;
+			for (int i = 1; i < groups.Length; i++)
+			{
+				if (groups[i].Length != 3)
+					return false;
+			}
+			return true;
 		}
 
 		/// <summary>

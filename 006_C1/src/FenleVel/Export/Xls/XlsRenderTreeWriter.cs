@@ -832,7 +832,8 @@ namespace C1.FenleVel.Export.Xls
 			double d;
 			if (!double.TryParse(number, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
 				return false;
-			if (!IsGrouped((currency ? text.Replace(nfi.CurrencySymbol, string.Empty) : text).Replace(nfi.PercentSymbol, string.Empty).Trim(), nfi))
+			// group separators stand only between groups of three digits: "1,5" in English or "2.25" in German is no number
+			if (!XlsExporter.IsGrouped((currency ? text.Replace(nfi.CurrencySymbol, string.Empty) : text).Replace(nfi.PercentSymbol, string.Empty).Trim(), nfi))
 				return false;
 
 			if (currency)
@@ -852,28 +853,6 @@ namespace C1.FenleVel.Export.Xls
 				}
 			}
 			value = d;
-			return true;
-		}
-
-		/// <summary>
-		/// Whether the group separators (or spaces) of a number in the culture's form stand only
-		/// between groups of three digits before the decimal separator: "1,5" or "1.234,50" in an
-		/// English culture is no number.
-		/// </summary>
-		private static bool IsGrouped(string text, NumberFormatInfo nfi)
-		{
-			string[] separators = { nfi.NumberGroupSeparator, nfi.CurrencyGroupSeparator, " ", "\u00A0" };
-			int point = text.IndexOf(nfi.NumberDecimalSeparator, StringComparison.Ordinal);
-			if (point >= 0 && text.Substring(point + 1).Split(separators, StringSplitOptions.None).Length > 1)
-				return false;
-			string[] groups = (point >= 0 ? text.Substring(0, point) : text).Split(separators, StringSplitOptions.None);
-			if (groups.Length > 1 && groups[0].TrimStart('-', '+').Length > 3)
-				return false;
-			for (int i = 1; i < groups.Length; i++)
-			{
-				if (groups[i].Length != 3)
-					return false;
-			}
 			return true;
 		}
 
