@@ -173,7 +173,7 @@ namespace C1.FenleVel.Export
 			for (int i = _lastBookmarkIdx + 1; i <= lastPageIdx && i < doc.Pages.Count; i++)
 			{
 				if (IsPageInRange(i))
-					_body.AppendFormat("<a id=\"{0}\" name=\"{0}\"></a>", GetNewPageBookmark(doc.Pages[i].PageNo, i)).AppendLine();
+					WriteTarget(GetNewPageBookmark(doc.Pages[i].PageNo, i));
 				_lastBookmarkIdx = i;
 			}
 		}
@@ -424,8 +424,19 @@ namespace C1.FenleVel.Export
 			{
 				if (string.IsNullOrEmpty(anchor.Name) || !_anchors.Add(anchor.Name))
 					continue;
-				_body.AppendFormat("<a id=\"{0}\" name=\"{0}\"></a>", WebUtility.HtmlEncode(anchor.Name));
+				WriteTarget(WebUtility.HtmlEncode(anchor.Name));
 			}
+		}
+
+		/// <summary>
+		/// Writes a link target; inside a link, where an a element cannot stand, as a span with the id.
+		/// </summary>
+		private void WriteTarget(string name)
+		{
+			if (_linkDepth > 0)
+				_body.AppendFormat("<span id=\"{0}\"></span>", name);
+			else
+				_body.AppendFormat("<a id=\"{0}\" name=\"{0}\"></a>", name);
 		}
 
 		private string GetLinkUrl(C1Hyperlink hyperlink)
