@@ -104,20 +104,26 @@ namespace C1.FenleVel.Export.Xls
 			for (int i = _areas.Count - 1; i >= 0; i--)
 				PlaceArea(_areas[i]);
 
-			// links into the document go to the first row of the target page; a link to a page
-			// that has no row is dropped
 			foreach (object[] link in _links)
 			{
-				string url = (string)link[0];
-				if (url.StartsWith("#"))
-				{
-					int row;
-					if (!_pageRows.TryGetValue(url.Substring(1), out row))
-						continue;
-					url = "#" + _sheet.Name + "!A" + (row + 1).ToString(CultureInfo.InvariantCulture);
-				}
-				_sheet[(int)link[1], (int)link[2]].Hyperlink = url;
+				string url = SheetLink((string)link[0]);
+				if (url != null)
+					_sheet[(int)link[1], (int)link[2]].Hyperlink = url;
 			}
+		}
+
+		/// <summary>
+		/// A link into the document goes to the first row of the target page; null for a page that
+		/// has no row.
+		/// </summary>
+		private string SheetLink(string url)
+		{
+			if (url == null || !url.StartsWith("#"))
+				return url;
+			int row;
+			if (!_pageRows.TryGetValue(url.Substring(1), out row))
+				return null;
+			return "#" + _sheet.Name + "!A" + (row + 1).ToString(CultureInfo.InvariantCulture);
 		}
 
 		#region ** layout
@@ -874,8 +880,8 @@ namespace C1.FenleVel.Export.Xls
 			XLPictureShape picture = new XLPictureShape(image, Twips(x), Twips(y), Twips(width), Twips(height));
 			picture._row = row;
 			picture._col = col;
-			string url = LinkUrl(hyperlink);
-			if (!string.IsNullOrEmpty(url) && !url.StartsWith("#"))
+			string url = SheetLink(LinkUrl(hyperlink));
+			if (!string.IsNullOrEmpty(url))
 				picture.Hyperlink = url;
 			_sheet.Shapes.Add(picture);
 			return width;
