@@ -182,6 +182,40 @@ namespace C1.FenleVel.Export
             }
             return true;
         }
+        /// <summary>
+        /// Whether the page with index pageIdx is in the output range.
+        /// </summary>
+        internal bool IsPageInRange(int pageIdx)
+        {
+            return Range.Type == OutputRangeTypeEnum.All || Range.Contains(pageIdx + 1);
+        }
+        /// <summary>
+        /// Whether a fragment of the object lies on a page of the output range.
+        /// </summary>
+        internal bool InRange(RenderObject ro)
+        {
+            foreach (RenderFragment rf in ro.Fragments)
+            {
+                if (IsPageInRange(rf.PageIndex))
+                    return true;
+            }
+            return false;
+        }
+        /// <summary>
+        /// The objects that stand for ro in the generated document: its data-bound copies where it
+        /// has any (they, not the original, are laid out), otherwise ro itself.
+        /// </summary>
+        internal static IEnumerable<RenderObject> WithCopies(RenderObject ro)
+        {
+            if (ro.Copies == null)
+            {
+                yield return ro;
+                yield break;
+            }
+            foreach (RenderObject roCopy in ro.Copies)
+                foreach (RenderObject r in WithCopies(roCopy))
+                    yield return r;
+        }
         internal bool IsWatermarkOverlay(RenderFragment rf)
         {
             rf = rf.TopParent;

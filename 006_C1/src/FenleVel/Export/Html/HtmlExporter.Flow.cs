@@ -68,7 +68,7 @@ namespace C1.FenleVel.Export
 					if (header != null)
 						WritePlaced(header, null, pageIdx);
 					foreach (RenderObject ro in doc.Body.Children)
-						foreach (RenderObject roCopy in Expand(ro))
+						foreach (RenderObject roCopy in WithCopies(ro))
 							WriteTopObject(roCopy, pageIdx);
 					RenderObject footer = GetPageTitle(page, false);
 					if (footer != null)
@@ -90,7 +90,7 @@ namespace C1.FenleVel.Export
 					}
 				}
 				foreach (RenderObject ro in doc.Body.Children)
-					foreach (RenderObject roCopy in Expand(ro))
+					foreach (RenderObject roCopy in WithCopies(ro))
 						WriteTopObject(roCopy, -1);
 				// Pages with no body content still get their bookmark, so links to them resolve.
 				WritePageBookmarks(doc, doc.Pages.Count - 1);
@@ -128,27 +128,6 @@ namespace C1.FenleVel.Export
 		private string FlowCss
 		{
 			get { return _css == null ? string.Empty : _css.ToString(); }
-		}
-
-		private bool IsPageInRange(int pageIdx)
-		{
-			return Range.Type == OutputRangeTypeEnum.All || Range.Contains(pageIdx + 1);
-		}
-
-		/// <summary>
-		/// The objects that stand for ro in the generated document: its data-bound copies where it
-		/// has any (they, not the original, are laid out), otherwise ro itself.
-		/// </summary>
-		private static IEnumerable<RenderObject> Expand(RenderObject ro)
-		{
-			if (ro.Copies == null)
-			{
-				yield return ro;
-				yield break;
-			}
-			foreach (RenderObject roCopy in ro.Copies)
-				foreach (RenderObject r in Expand(roCopy))
-					yield return r;
 		}
 
 		/// <summary>
@@ -244,7 +223,7 @@ namespace C1.FenleVel.Export
 						GetCssClass(blockCss.ToString() + "position: relative; height: " + Px(height) + "px; "));
 					WriteContent(ro, rf, false);
 					foreach (RenderObject child in ro.Children)
-						foreach (RenderObject roCopy in Expand(child))
+						foreach (RenderObject roCopy in WithCopies(child))
 							WritePlaced(roCopy, rf, rf.PageIndex);
 					_body.AppendLine("</div>");
 				}
@@ -271,7 +250,7 @@ namespace C1.FenleVel.Export
 				if (ro.HasChildren)
 				{
 					foreach (RenderObject child in ro.Children)
-						foreach (RenderObject roCopy in Expand(child))
+						foreach (RenderObject roCopy in WithCopies(child))
 							WriteFlow(roCopy, pageIdx);
 				}
 				_body.AppendLine("</div>");
@@ -357,7 +336,7 @@ namespace C1.FenleVel.Export
 				if (!(ro is RenderTable) && ro.HasChildren)
 				{
 					foreach (RenderObject child in ro.Children)
-						foreach (RenderObject roCopy in Expand(child))
+						foreach (RenderObject roCopy in WithCopies(child))
 							WritePlaced(roCopy, rf, pageIdx);
 				}
 				_body.AppendLine("</div>");
@@ -678,7 +657,7 @@ namespace C1.FenleVel.Export
 					if (cell != null && cell.RenderObject != null)
 					{
 						int pageIdx = rowHeights ? ctx.PageIndex : -1;
-						foreach (RenderObject ro in Expand(cell.RenderObject))
+						foreach (RenderObject ro in WithCopies(cell.RenderObject))
 							WriteFlow(ro, pageIdx);
 					}
 					_body.AppendLine("</td>");

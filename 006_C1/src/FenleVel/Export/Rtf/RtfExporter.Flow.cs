@@ -31,8 +31,6 @@ namespace C1.FenleVel.Export
 		private bool _flowCanvases;
 		// Set while the page header or footer is written: page tags become page fields.
 		private bool _inHeaderFooter;
-		// The pages of the output range, by index; null for all pages.
-		private bool[] _flowPages;
 		// The link of the object being written or, where it has none, of the nearest container that has one.
 		private C1Hyperlink _link;
 		// The fonts of the runs by their look, and the drawings made; disposed when the document is saved.
@@ -50,20 +48,6 @@ namespace C1.FenleVel.Export
 			_bookmarkedPage = -1;
 			_link = null;
 			PageIndex = 0;
-			_flowPages = null;
-			if (Range != null && Range.Type != OutputRangeTypeEnum.All)
-			{
-				// As when pages are replayed, the range runs up to the page count while enumerated.
-				int count = _flowDoc.Pages.Count;
-				_flowPages = new bool[count];
-				Range.MaxPageNumber = count;
-				foreach (int pageNo in Range)
-				{
-					if (pageNo >= 1 && pageNo <= count)
-						_flowPages[pageNo - 1] = true;
-				}
-				Range.MaxPageNumber = int.MaxValue;
-			}
 			try
 			{
 				SetFlowPageSettings();
@@ -212,7 +196,7 @@ namespace C1.FenleVel.Export
 		{
 			List<RenderObject> list = new List<RenderObject>();
 			foreach (RenderObject child in children)
-				AddWithCopies(list, child);
+				list.AddRange(WithCopies(child));
 			int i = 0;
 			while (i < list.Count)
 			{
@@ -224,17 +208,6 @@ namespace C1.FenleVel.Export
 				}
 				i = end;
 			}
-		}
-
-		private static void AddWithCopies(List<RenderObject> list, RenderObject ro)
-		{
-			if (ro.Copies != null)
-			{
-				foreach (RenderObject copy in ro.Copies)
-					AddWithCopies(list, copy);
-			}
-			else
-				list.Add(ro);
 		}
 
 		/// <summary>
@@ -312,13 +285,8 @@ namespace C1.FenleVel.Export
 		/// </summary>
 		private void WriteWithCopies(IRtfContent content, RenderObject ro)
 		{
-			if (ro.Copies != null)
-			{
-				foreach (RenderObject copy in ro.Copies)
-					WriteWithCopies(content, copy);
-			}
-			else
-				WriteObject(content, ro);
+			foreach (RenderObject copy in WithCopies(ro))
+				WriteObject(content, copy);
 		}
 
 		/// <summary>
@@ -405,21 +373,6 @@ namespace C1.FenleVel.Export
 			}
 			if (!(ro is RenderTable) && ro.HasChildren)
 				WriteChildren(content, ro.Children);
-		}
-
-		/// <summary>
-		/// Whether a fragment of the object lies on a page of the output range.
-		/// </summary>
-		private bool InRange(RenderObject ro)
-		{
-			if (_flowPages == null)
-				return true;
-			foreach (RenderFragment f in ro.Fragments)
-			{
-				if (f.PageIndex >= 0 && f.PageIndex < _flowPages.Length && _flowPages[f.PageIndex])
-					return true;
-			}
-			return false;
 		}
 
 		/// <summary>

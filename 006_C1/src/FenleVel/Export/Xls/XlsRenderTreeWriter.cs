@@ -136,10 +136,7 @@ namespace C1.FenleVel.Export.Xls
 		{
 			if (!_exporter.InPage(ro) || ro.Visibility != VisibilityEnum.Visible)
 				return false;
-			bool inRange = _exporter.Range.Type == OutputRangeTypeEnum.All;
-			foreach (RenderFragment rf in ro.Fragments)
-				inRange |= _exporter.Range.Contains(rf.PageIndex + 1);
-			return inRange && !_exporter.IsWatermarkOverlay(ro.FirstFragment);
+			return _exporter.InRange(ro) && !_exporter.IsWatermarkOverlay(ro.FirstFragment);
 		}
 
 		/// <summary>
@@ -162,8 +159,11 @@ namespace C1.FenleVel.Export.Xls
 		{
 			foreach (RenderObject child in ro.Children)
 			{
-				if (IsExported(child))
-					return true;
+				foreach (RenderObject copy in ComplexExporter.WithCopies(child))
+				{
+					if (IsExported(copy))
+						return true;
+				}
 			}
 			return false;
 		}
@@ -183,10 +183,14 @@ namespace C1.FenleVel.Export.Xls
 		private void WalkChildren(RenderObjectCollection children)
 		{
 			List<RenderObject> list = new List<RenderObject>();
-			foreach (RenderObject ro in children)
+			foreach (RenderObject child in children)
 			{
-				if (IsExported(ro))
-					list.Add(ro);
+				// an object with data-bound copies is laid out as its copies
+				foreach (RenderObject ro in ComplexExporter.WithCopies(child))
+				{
+					if (IsExported(ro))
+						list.Add(ro);
+				}
 			}
 			// by page, then top, then left, then collection order
 			List<int> order = new List<int>();
@@ -752,8 +756,11 @@ namespace C1.FenleVel.Export.Xls
 			{
 				foreach (RenderObject child in ro.Children)
 				{
-					if (child.Visibility == VisibilityEnum.Visible && !(child is RenderEmpty))
-						AppendText(sb, child);
+					foreach (RenderObject copy in ComplexExporter.WithCopies(child))
+					{
+						if (copy.Visibility == VisibilityEnum.Visible && !(copy is RenderEmpty))
+							AppendText(sb, copy);
+					}
 				}
 			}
 		}
