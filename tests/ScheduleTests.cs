@@ -21,21 +21,26 @@ namespace C1.Tests
 			return pattern;
 		}
 
-		static List<DateTime> Expand(string rrule, DateTime start, DateTime from, DateTime to)
+		static List<DateTime> Expand(string rrule, DateTime start, DateTime from, DateTime to, DayOfWeek weekStart = DayOfWeek.Sunday)
 		{
 			CalendarInfo info = new CalendarInfo();
 			info.FirstDate = from;
+			info.WeekStart = weekStart;
 			return Pattern(rrule, start, info).GetOccurrenceDates(from, to, info);
 		}
 
-		[Fact]
-		public void WeeklyRuleFromICalTextExpandsToTheRightDates()
+		[Theory]
+		// Every second week on Monday and Wednesday, from Monday 1 Jan 2024 until 1 Feb.
+		[InlineData("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;UNTIL=20240201", "2024-01-01", DayOfWeek.Sunday, "2024-01-01 2024-01-03 2024-01-15 2024-01-17 2024-01-29 2024-01-31")]
+		// Every second week on Sunday in weeks that start on Monday: the start's week began six days before it.
+		[InlineData("FREQ=WEEKLY;INTERVAL=2;BYDAY=SU;COUNT=3", "2024-01-07", DayOfWeek.Monday, "2024-01-07 2024-01-21 2024-02-04")]
+		// Every 5 months on the 5th, across the turn of the year.
+		[InlineData("FREQ=MONTHLY;INTERVAL=5;BYMONTHDAY=5;COUNT=4", "2024-11-05", DayOfWeek.Sunday, "2024-11-05 2025-04-05 2025-09-05 2026-02-05")]
+		public void RuleFromICalTextExpandsToTheRightDates(string rrule, string start, DayOfWeek weekStart, string dates)
 		{
-			// Every second week on Monday and Wednesday, from Monday 1 Jan 2024 until 1 Feb.
-			Assert.Equal(new[] { new DateTime(2024, 1, 1), new DateTime(2024, 1, 3), new DateTime(2024, 1, 15),
-				new DateTime(2024, 1, 17), new DateTime(2024, 1, 29), new DateTime(2024, 1, 31) },
-				Expand("FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;UNTIL=20240201", new DateTime(2024, 1, 1, 9, 0, 0),
-					new DateTime(2023, 12, 1), new DateTime(2024, 3, 1)));
+			DateTime first = DateTime.Parse(start).AddHours(9);
+			Assert.Equal(Array.ConvertAll(dates.Split(' '), DateTime.Parse),
+				Expand(rrule, first, first.AddMonths(-1), first.AddYears(2), weekStart));
 		}
 
 		[Fact]

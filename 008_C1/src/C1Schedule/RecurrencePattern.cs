@@ -753,10 +753,7 @@ namespace C1.C1Schedule
                 	}
                 case RecurrenceTypeEnum.Monthly:
                 	{
-                		// Only months are compared, not years. Example: a start in November with
-                		// interval 2 gives -10 for September of the next year, and -10 % 2 == 0 in
-                		// C#.
-                		if ((date.Month - PatternStartDate.Month) % _interval == 0)
+                		if ((date.Year * 12 + date.Month - PatternStartDate.Year * 12 - PatternStartDate.Month) % _interval == 0)
                 		{
                 			int daysInMonth = calendarInfo.CultureInfo.Calendar.GetDaysInMonth(date.Year, date.Month);
                 			// A day past the end of the month falls back to the last day. Example:
@@ -775,7 +772,7 @@ namespace C1.C1Schedule
                 		{
                 			return false;
                 		}
-                		int month = date.Month - PatternStartDate.Month;
+                		int month = date.Year * 12 + date.Month - PatternStartDate.Year * 12 - PatternStartDate.Month;
                 		if (month % _interval == 0)
                 		{
                 			if (_daysOfWeek.Contains(date.DayOfWeek) && IsValidMonthlyNthOccurrence(date))
@@ -879,7 +876,7 @@ namespace C1.C1Schedule
                 	}
                 case RecurrenceTypeEnum.Monthly:
                 	{
-                		if ((date.Month - PatternStartDate.Month) % _interval == 0)
+                		if ((date.Year * 12 + date.Month - PatternStartDate.Year * 12 - PatternStartDate.Month) % _interval == 0)
                 		{
                 			int daysInMonth = calendarInfo.CultureInfo.Calendar.GetDaysInMonth(date.Year, date.Month);
                 			int cDay = _dayOfMonth > daysInMonth ? daysInMonth : _dayOfMonth;
@@ -896,7 +893,7 @@ namespace C1.C1Schedule
                 		{
                 			return false;
                 		}
-                		int month = date.Month - PatternStartDate.Month;
+                		int month = date.Year * 12 + date.Month - PatternStartDate.Year * 12 - PatternStartDate.Month;
                 		if (month % _interval == 0)
                 		{
                 			if (_daysOfWeek.Contains(date.DayOfWeek) && IsValidMonthlyNthOccurrence(date))
@@ -1141,15 +1138,14 @@ namespace C1.C1Schedule
                 case RecurrenceTypeEnum.Workdays:
                     // _weekStart is the first day of the calendar week that holds the pattern
                     // start. Example: start on Wednesday (3) with the week starting on Monday (1)
-                    // gives a date two days earlier. If WeekStart is later than the start's
-                    // weekday, the result falls after the start date.
+                    // gives a date two days earlier; start on Sunday (0) gives six days earlier.
                     _weekStart = _patternStartDate.Date.Subtract(
-                   TimeSpan.FromDays(((int)_patternStartDate.DayOfWeek - (int)calendarInfo.WeekStart)));
+                   TimeSpan.FromDays(((int)_patternStartDate.DayOfWeek - (int)calendarInfo.WeekStart + 7) % 7));
                     break;
                 case RecurrenceTypeEnum.Weekly:
                 	{
                 		_weekStart = _patternStartDate.Date.Subtract(
-                			TimeSpan.FromDays(((int)_patternStartDate.DayOfWeek - (int)calendarInfo.WeekStart)));
+                			TimeSpan.FromDays(((int)_patternStartDate.DayOfWeek - (int)calendarInfo.WeekStart + 7) % 7));
                 		// A count-limited weekly pattern with no weekdays would never match, so
                 		// evaluation ends at the start date and the day-by-day walk has nothing to
                 		// scan.
