@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace C1.FenleVel
 {
@@ -6,6 +7,7 @@ namespace C1.FenleVel
 	/// Resolved offsets (spacing, borders, padding) of the four sides of a rectangle, in double units.
 	/// </summary>
 	[Serializable]
+	[System.ComponentModel.TypeConverter(typeof(OffsetsD.TypeConverter))]
 	public struct OffsetsD
 	{
 		private double _left;
@@ -56,6 +58,26 @@ namespace C1.FenleVel
 		public override string ToString()
 		{
 			return string.Format("{{Left={0},Top={1},Right={2},Bottom={3}}}", _left, _top, _right, _bottom);
+		}
+
+		/// <summary>
+		/// Converts an OffsetsD to and from the text "left,top,right,bottom" (invariant culture), the
+		/// form it is saved in as an attribute.
+		/// </summary>
+		public class TypeConverter : TypeConverterBase
+		{
+			protected override object ObjFromString(string str)
+			{
+				string[] v = str.Split(',');
+				return new OffsetsD(double.Parse(v[0], CultureInfo.InvariantCulture), double.Parse(v[1], CultureInfo.InvariantCulture),
+					double.Parse(v[2], CultureInfo.InvariantCulture), double.Parse(v[3], CultureInfo.InvariantCulture));
+			}
+
+			protected override string StringFromObj(object o)
+			{
+				OffsetsD r = (OffsetsD)o;
+				return string.Format(CultureInfo.InvariantCulture, "{0:R},{1:R},{2:R},{3:R}", r._left, r._top, r._right, r._bottom);
+			}
 		}
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 
 namespace C1.FenleVel
 {
@@ -7,6 +8,7 @@ namespace C1.FenleVel
 	/// Stores the location and size of a rectangle in double coordinates.
 	/// </summary>
 	[Serializable]
+	[System.ComponentModel.TypeConverter(typeof(RectangleD.TypeConverter))]
 	public struct RectangleD
 	{
 		private double _x;
@@ -253,6 +255,26 @@ namespace C1.FenleVel
 		public static implicit operator RectangleD(Rectangle r)
 		{
 			return new RectangleD(r.X, r.Y, r.Width, r.Height);
+		}
+
+		/// <summary>
+		/// Converts a RectangleD to and from the text "x,y,width,height" (invariant culture), the form
+		/// it is saved in as an attribute.
+		/// </summary>
+		public class TypeConverter : TypeConverterBase
+		{
+			protected override object ObjFromString(string str)
+			{
+				string[] v = str.Split(',');
+				return new RectangleD(double.Parse(v[0], CultureInfo.InvariantCulture), double.Parse(v[1], CultureInfo.InvariantCulture),
+					double.Parse(v[2], CultureInfo.InvariantCulture), double.Parse(v[3], CultureInfo.InvariantCulture));
+			}
+
+			protected override string StringFromObj(object o)
+			{
+				RectangleD r = (RectangleD)o;
+				return string.Format(CultureInfo.InvariantCulture, "{0:R},{1:R},{2:R},{3:R}", r._x, r._y, r._width, r._height);
+			}
 		}
 	}
 }
