@@ -10,6 +10,7 @@ namespace C1.FenleVel
 	/// either sets the page number to a value or moves it on by a value.
 	/// </summary>
 	[C1ClassSerialization(true)]
+	[System.ComponentModel.TypeConverter(typeof(PageNumberingChange.TypeConverter))]
 	public class PageNumberingChange : ICloneable
 	{
 		[XmlAttribute("Mode")]
@@ -70,6 +71,26 @@ namespace C1.FenleVel
 		object ICloneable.Clone()
 		{
 			return Clone();
+		}
+
+		/// <summary>
+		/// Converts a PageNumberingChange to and from the text "mode,value" (as "Set,1"), the form it
+		/// is saved in as an attribute.
+		/// </summary>
+		public class TypeConverter : TypeConverterBase
+		{
+			protected override object ObjFromString(string str)
+			{
+				string[] v = str.Split(',');
+				return new PageNumberingChange((PageNumberingChangeModeEnum)Enum.Parse(typeof(PageNumberingChangeModeEnum), v[0]),
+					int.Parse(v[1], System.Globalization.CultureInfo.InvariantCulture));
+			}
+
+			protected override string StringFromObj(object o)
+			{
+				PageNumberingChange c = (PageNumberingChange)o;
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", c._mode, c._value);
+			}
 		}
 	}
 }
