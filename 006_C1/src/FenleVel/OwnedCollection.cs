@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using C1.FenleVel.Serialization;
 
 namespace C1.FenleVel
 {
@@ -14,6 +15,7 @@ namespace C1.FenleVel
 #endif
 	public abstract class OwnedCollection : CollectionBase
 	{
+		[C1ParentReference]
 		private object _owner;
 
 		internal OwnedCollection()
