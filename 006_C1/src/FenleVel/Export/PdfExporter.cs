@@ -353,7 +353,7 @@ namespace C1.FenleVel.Export
 			else if (hlink.LinkTarget is C1LinkTargetDocumentLocation)
 			{
 				C1LinkTargetDocumentLocation subject = (C1LinkTargetDocumentLocation)hlink.LinkTarget;
-				if (subject != null)
+				if (subject != null && subject.Location != null)
 				{
 					int pageIndex = subject.Location.PageIndex;	// 0-based
 					// The PDF target is named by the page's PageNo, not its index, which matches
@@ -363,8 +363,8 @@ namespace C1.FenleVel.Export
 				}
 			}
 
-			// Other targets use the link's own PDF URL. An empty result makes the caller add no
-			// link.
+			// Other targets, and a document location that wrote no location, use the link's own PDF
+			// URL. An empty result makes the caller add no link.
 			return hlink.PdfURL.Trim();
 		}
 
