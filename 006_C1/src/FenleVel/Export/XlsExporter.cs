@@ -149,6 +149,8 @@ namespace C1.FenleVel.Export
 		/// </summary>
 		private void ExportRenderTree(C1PrintDocument doc)
 		{
+			// The fragments give the objects' pages, bounds and pictures.
+			EnsureGeneratedDocument();
 			C1.C1Excel.C1XLBook book = new C1.C1Excel.C1XLBook();
 			if (DocumentInfo != null && !string.IsNullOrEmpty(DocumentInfo.Author))
 				book.Author = DocumentInfo.Author;
