@@ -184,7 +184,8 @@ namespace Microsoft.Windows.Design.Metadata
 		}
 
 		/// <summary>
-		/// Adds one table's attributes to the descriptions of a type and of its properties.
+		/// Adds one table's attributes to the descriptions of a type and of its properties. TypeDescriptor asks the
+		/// provider of a base type for its derived types too; what is registered on a base type applies to them.
 		/// </summary>
 		private sealed class TableProvider : TypeDescriptionProvider
 		{
@@ -217,8 +218,9 @@ namespace Microsoft.Windows.Design.Metadata
 			public override AttributeCollection GetAttributes()
 			{
 				List<Attribute> attrs = new List<Attribute>();
-				foreach (Attribute a in _table.GetCustomAttributes(_type))
-					attrs.Add(a);
+				for (Type t = _type; t != null; t = t.BaseType)
+					foreach (Attribute a in _table.GetCustomAttributes(t))
+						attrs.Add(a);
 				return AttributeCollection.FromExisting(base.GetAttributes(), attrs.ToArray());
 			}
 
@@ -238,8 +240,9 @@ namespace Microsoft.Windows.Design.Metadata
 				for (int i = 0; i < props.Count; i++)
 				{
 					List<Attribute> attrs = new List<Attribute>();
-					foreach (Attribute a in _table.GetCustomAttributes(_type, props[i].Name))
-						attrs.Add(a);
+					for (Type t = _type; t != null; t = t.BaseType)
+						foreach (Attribute a in _table.GetCustomAttributes(t, props[i].Name))
+							attrs.Add(a);
 					result[i] = attrs.Count == 0 ? props[i] : TypeDescriptor.CreateProperty(_type, props[i], attrs.ToArray());
 				}
 				return new PropertyDescriptorCollection(result);
