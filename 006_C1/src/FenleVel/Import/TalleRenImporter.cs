@@ -234,7 +234,7 @@ namespace C1.FenleVel.Import
 				fontStyles |= System.Drawing.FontStyle.Italic;
 			if (GetBool(n, "Underline", false))
 				fontStyles |= System.Drawing.FontStyle.Underline;
-			if (GetBool(n, "Strikeout", false))
+			if (GetBool(n, "Strikethrough", false))
 				fontStyles |= System.Drawing.FontStyle.Strikeout;
 			style.SetPropValue(fontPropIndex, new System.Drawing.Font(fontFamily, fontSize, fontStyles));
 		}
@@ -268,7 +268,7 @@ namespace C1.FenleVel.Import
 			SetConnectionStringAndRecordSource(reportData.DataSet, connectionString, recordSource);
 			reportData.DataSet.RowFilter = GetString(dataSourceNode, "Filter", string.Empty);
 			reportData.DataSet.MaxRecords = GetInt(dataSourceNode, "MaxRecords", -1);
-			reportData.DataSet.Query.Timeout = GetInt(dataSourceNode, "Timeout", -1);
+			reportData.DataSet.Query.Timeout = GetInt(dataSourceNode, "CommandTimeOut", -1);
 
 			// Add throws if a report name is loaded twice, for example when a subreport name
 			// repeats a loaded report.
@@ -558,8 +558,7 @@ namespace C1.FenleVel.Import
 				g.GroupBy = GetString(node, "GroupBy", null);
 				g.Sort = (SortEnum)GetEnum(node, "Sort", SortEnum.NoSort);
 				g.KeepTogether = (KeepTogetherEnum)GetEnum(node, "KeepTogether", KeepTogetherEnum.KeepNothing);
-				// Reads the group tag from the element name "Tah".
-				g.Tag = GetString(node, "Tah", null);
+				g.Tag = GetString(node, "Tag", null);
 
 				if (group != null)
 				{
