@@ -30,6 +30,11 @@ namespace C1.TalleRen
 		double _marginTop;
 		// lines of the current page, each growing to the right as needed
 		ArrayList _lines;
+		// the pages, written when the report ends, once the page counts are known
+		ArrayList _pages;
+		// fields whose text holds a page count (page, field, rectangle, text), placed when the
+		// report ends on the text they end with
+		ArrayList _pending;
 
 		/// <summary>
 		/// Create a TextFilter given a file name.
@@ -73,6 +78,9 @@ namespace C1.TalleRen
 			_marginTop = layout.MarginTop;
 			_sw = _exportStream.GetStreamWriter();
 			_lines = new ArrayList();
+			_pages = new ArrayList();
+			_pages.Add(_lines);
+			_pending = new ArrayList();
 		}
 
 		public override bool IsPaged()
@@ -91,20 +99,23 @@ namespace C1.TalleRen
 				return;
 			if (field.RTF)
 				text = RtfUtil.RtfToPlainText(text);
-			PutText(field, rc, text);
+			if (text.IndexOf(ReportScript.STR_PAGESTAG) >= 0)
+				_pending.Add(new object[] { _lines, field, rc, text });
+			else
+				PutText(field, rc, text);
 		}
 
 		public override void NewPage()
 		{
 			if (_sw == null || !_paged)
 				return;
-			FlushPage();
-			_sw.Write('\f');
+			_lines = new ArrayList();
+			_pages.Add(_lines);
 		}
 
 		public override void StartOverlays()
 		{
-			// page counts are filled in by the replacements when the stream is closed
+			// the page counts are known now: the report ends and its fields that show them are placed
 			EndReport();
 		}
 
@@ -112,9 +123,23 @@ namespace C1.TalleRen
 		{
 			if (_sw == null)
 				return;
-			FlushPage();
-			_sw.Flush();
 			Layout layout = _ownerReport.GetLayout();
+			foreach (object[] p in _pending)
+			{
+				string text = (string)p[3];
+				foreach (string key in layout.OverlayReplacements.Keys)
+					text = text.Replace(key, (string)layout.OverlayReplacements[key]);
+				_lines = (ArrayList)p[0];
+				PutText((Field)p[1], (Rectangle)p[2], text);
+			}
+			for (int i = 0; i < _pages.Count; i++)
+			{
+				if (i > 0)
+					_sw.Write('\f');
+				foreach (StringBuilder line in (ArrayList)_pages[i])
+					_sw.WriteLine(line.ToString().TrimEnd());
+			}
+			_sw.Flush();
 			_exportStream.Close(layout.OverlayReplacements);
 			_sw = null;
 		}
@@ -189,14 +214,6 @@ namespace C1.TalleRen
 				line.Append(' ', col + s.Length - line.Length);
 			for (int i = 0; i < s.Length; i++)
 				line[col + i] = s[i];
-		}
-
-		// write the lines of the page and clear it
-		void FlushPage()
-		{
-			foreach (StringBuilder line in _lines)
-				_sw.WriteLine(line.ToString().TrimEnd());
-			_lines.Clear();
 		}
 
 		#endregion
