@@ -293,7 +293,14 @@ namespace C1.FenleVel
 
     public static Color FromWpfColor(System.Windows.Media.Color color)
     {
-      return Color.FromArgb(color.A, color.R, color.G, color.B);
+      Color c = Color.FromArgb(color.A, color.R, color.G, color.B);
+      // transparent and white come back as the known colours, which comparisons with
+      // Color.Transparent and Color.White (a value and its name) expect
+      if (c.ToArgb() == Color.Transparent.ToArgb())
+        return Color.Transparent;
+      if (c.ToArgb() == Color.White.ToArgb())
+        return Color.White;
+      return c;
     }
 
     public static System.Windows.Media.Color ToWpfColor(Color color)
