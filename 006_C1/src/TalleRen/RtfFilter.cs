@@ -377,9 +377,10 @@ namespace C1.TalleRen
 			// add colors from this report
 			foreach (Section section in report.Sections)
 			{
-				if (!_alColors.Contains(section.BackColor))
+				// Converted, as the fields' colours below, for GetRTFFont's fallback to it.
+				if (!_alColors.Contains(Utils.FromWpfColor(section.BackColor)))
 				{
-					_alColors.Add(section.BackColor);
+					_alColors.Add(Utils.FromWpfColor(section.BackColor));
 				}
 			}
 			foreach (Field fld in report.Fields)
