@@ -1482,21 +1482,27 @@ namespace C1.C1Excel
 				{
 					string s = new String('0', charCount);
 					IntPtr hDC = g.GetHdc();
-					IntPtr hFont = font.ToHfont();
-					IntPtr hOld = SelectObject(hDC, hFont);
-					Size sz = new Size();
-					if (GetTextExtentPoint32(hDC, s, s.Length, ref sz))
+					try
 					{
-						// The width of ten '0' glyphs is converted to twips and divided by 10,
-						// which gives the average digit width. If the measurement fails, the 0.55
-						// em estimate is kept.
-						twipsPerChar = C1XLBook.PixelsToTwips(sz.Width)/s.Length;
+						IntPtr hFont = font.ToHfont();
+						IntPtr hOld = SelectObject(hDC, hFont);
+						Size sz = new Size();
+						if (GetTextExtentPoint32(hDC, s, s.Length, ref sz))
+						{
+							// The width of ten '0' glyphs is converted to twips and divided by 10,
+							// which gives the average digit width. If the measurement fails, the 0.55
+							// em estimate is kept.
+							twipsPerChar = C1XLBook.PixelsToTwips(sz.Width)/s.Length;
+						}
+						// The previous GDI object is restored before the font handle is deleted, and
+						// the HDC is released last, whatever happens.
+						SelectObject(hDC, hOld);
+						DeleteObject(hFont);
 					}
-					// The previous GDI object is restored before the font handle is deleted, and
-					// the HDC is released last.
-					SelectObject(hDC, hOld);
-					DeleteObject(hFont);
-					g.ReleaseHdc(hDC);
+					finally
+					{
+						g.ReleaseHdc(hDC);
+					}
 				}
 			}
 			return twipsPerChar;
