@@ -40,6 +40,8 @@ namespace C1.Tests
 				Assert.Equal("first entry", ReadEntry(zip.Entries["a.txt"]));
 				Assert.Equal("<b>second</b>", ReadEntry(zip.Entries["DOCS/B.XML"]));
 				Assert.Equal(big, ReadEntry(zip.Entries["big.txt"]));
+				Assert.Equal(big.Length, zip.Entries["big.txt"].GetUncompressedSize());
+				Assert.True(zip.Entries["big.txt"].GetCompressedSize() < 1000);
 				Assert.True(zip.Entries.GetEntry(2).CheckCrc());
 				Assert.Null(zip.Entries["missing"]);
 			}

@@ -658,7 +658,7 @@ internal class C1ZipFile : IDisposable
         {
             destStream = new FileStream(destination, FileMode.Create, FileAccess.Write);
             sr = this.OpenEntryStream(entry);
-            bool result = this.CopyEntryData(destStream, sr, (uint)entry.GetCompressedSize(), destination);
+            bool result = this.CopyEntryData(destStream, sr, (uint)entry.GetUncompressedSize(), destination);
             if (result == false)
             {
                 destStream.Close();
@@ -1022,12 +1022,12 @@ internal class C1ZipFile : IDisposable
                 }
                 // The 12-byte encryption header that precedes encrypted data is taken off the byte
                 // count passed on.
-                int totalBytesToDecompress = entry.GetUncompressedSize() - 12;
+                int totalBytesToDecompress = entry.GetCompressedSize() - 12;
                 decWrapper = new C1ZStreamReader(pGate, true, totalBytesToDecompress, (int)entry.CompressionMethod);
             }
             else
             {
-                decWrapper = new C1ZStreamReader(overall, true, entry.GetUncompressedSize(), (int)entry.CompressionMethod);
+                decWrapper = new C1ZStreamReader(overall, true, entry.GetCompressedSize(), (int)entry.CompressionMethod);
             }
         }
         catch (Exception ex)

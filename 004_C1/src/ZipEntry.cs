@@ -115,7 +115,7 @@ internal class C1ZipEntry
 			Crc32 l_crc32 = new Crc32();
 
 			// Our length of stream to read and decrypt 
-			int l_len = this.CompressedSize;
+			int l_len = this.UncompressedSize;
 
 			// Iterate the stream
 			byte[] l_buf = new byte[32768];
@@ -190,8 +190,8 @@ internal class C1ZipEntry
 		if (!HasDataDescriptor() && l_tcrc != 0 && l_tcos > 0 && l_tufz > 0)
 		{
 			Crc32 = l_tcrc;
-			UncompressedSize = l_tcos;
-			CompressedSize = l_tufz;
+			CompressedSize = l_tcos;
+			UncompressedSize = l_tufz;
 		}
 
 		return true;
@@ -216,8 +216,8 @@ internal class C1ZipEntry
 		ModifiedTime = l_r.ReadInt16();
 		ModifiedDate = l_r.ReadInt16();
 		Crc32 = l_r.ReadInt32();
-		UncompressedSize = l_r.ReadInt32();
 		CompressedSize = l_r.ReadInt32();
+		UncompressedSize = l_r.ReadInt32();
 		FileNameLength = l_r.ReadInt16();
 		ExtraFieldLength = l_r.ReadInt16();
 		CommentLength = l_r.ReadInt16();
@@ -281,8 +281,8 @@ internal class C1ZipEntry
 		l_writer.Write(ModifiedTime);
 		l_writer.Write(ModifiedDate);
 		l_writer.Write(Crc32);
-		l_writer.Write(UncompressedSize);
 		l_writer.Write(CompressedSize);
+		l_writer.Write(UncompressedSize);
 		l_writer.Write(FileNameLength);
 		l_writer.Write(ExtraFieldLength);
 		l_writer.Write(CommentLength);
@@ -314,8 +314,8 @@ internal class C1ZipEntry
 		l_writer.Write(ModifiedTime);
 		l_writer.Write(ModifiedDate);
 		l_writer.Write(Crc32);
-		l_writer.Write(UncompressedSize);
 		l_writer.Write(CompressedSize);
+		l_writer.Write(UncompressedSize);
 		l_writer.Write(FileNameLength);
 		l_writer.Write(ExtraFieldLength);
 		l_writer.Write(l_name);

@@ -150,11 +150,9 @@ namespace C1.C1Zip
 			}
 			bool encrypted = _entry.IsEncrypted();
 
-			// The entry keeps the stored (compressed) size in UncompressedSize and the original size
-			// in CompressedSize, in the order the headers hold them; the reading code uses them so.
 			_entry.Crc32 = (int)_crc;
-			_entry.CompressedSize = (int)_length;
-			_entry.UncompressedSize = (int)(_buffer.Length + (encrypted ? ZipCryptoStream.HeaderLength : 0));
+			_entry.UncompressedSize = (int)_length;
+			_entry.CompressedSize = (int)(_buffer.Length + (encrypted ? ZipCryptoStream.HeaderLength : 0));
 
 			Stream writer = null;
 			try
@@ -189,8 +187,8 @@ namespace C1.C1Zip
 					BinaryWriter bw = new BinaryWriter(writer);
 					bw.Write(0x08074b50);
 					bw.Write(_entry.Crc32);
-					bw.Write(_entry.UncompressedSize);
 					bw.Write(_entry.CompressedSize);
+					bw.Write(_entry.UncompressedSize);
 				}
 
 				_archive.EntryList.Add(_entry);
