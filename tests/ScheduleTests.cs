@@ -118,6 +118,8 @@ namespace C1.Tests
 			app.Location = "Room 1";
 			app.Importance = ImportanceEnum.High;
 			app.Private = true;
+			app.ReminderTimeBeforeStart = TimeSpan.FromMinutes(30);
+			app.ReminderSet = true;
 			StringBuilder sb = new StringBuilder();
 			using (XmlWriter writer = XmlWriter.Create(sb))
 				app.ToXml(writer);
@@ -134,6 +136,7 @@ namespace C1.Tests
 			Assert.Equal(app.End, copy.End);
 			Assert.Equal(ImportanceEnum.High, copy.Importance);
 			Assert.True(copy.Private);
+			Assert.Equal(new DateTime(2024, 3, 5, 9, 0, 0), copy.Reminder.NextReminderDate);
 		}
 	}
 }

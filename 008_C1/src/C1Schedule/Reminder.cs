@@ -62,7 +62,6 @@ namespace C1.C1Schedule
 	public class Reminder
 	{
 		private Appointment _appointment;
-		private DateTime _nextReminderDate;
 		private bool _fired;
 		internal ReminderCollection collection;
 
@@ -72,7 +71,6 @@ namespace C1.C1Schedule
 		public Reminder(Appointment appointment)
 		{
 			_appointment = appointment;
-			_nextReminderDate = GetReminderDate();
 		}
 
 		/// <summary>
@@ -88,7 +86,7 @@ namespace C1.C1Schedule
 		/// </summary>
 		public DateTime NextReminderDate
 		{
-			get { return _nextReminderDate; }
+			get { return GetReminderDate(); }
 		}
 
 		/// <summary>
@@ -107,11 +105,10 @@ namespace C1.C1Schedule
 		}
 
 		/// <summary>
-		/// Sets the reminder time again from the appointment start.
+		/// The appointment's start or reminder time changed: the reminder may fire again at its new time.
 		/// </summary>
 		internal void Refresh()
 		{
-			_nextReminderDate = GetReminderDate();
 			_fired = false;
 			if (collection != null)
 				collection.OnReminderChanged(this);
@@ -119,7 +116,7 @@ namespace C1.C1Schedule
 
 		internal bool IsDue(DateTime now)
 		{
-			return !_fired && _nextReminderDate <= now;
+			return !_fired && GetReminderDate() <= now;
 		}
 
 		internal void MarkFired()
