@@ -161,32 +161,42 @@ namespace C1.Tests
 		}
 
 		[Fact]
-		public void FlowingExportTypesOnlyTextsThatReadAsTheCultureWritesThem()
+		public void XlsExportTypesOnlyTextsThatReadAsTheCultureWritesThem()
 		{
 			CultureInfo culture = CultureInfo.CurrentCulture;
 			try
 			{
-				object value;
 				string format;
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-				Assert.True(XlsRenderTreeWriter.GetTypedValue("1,234.50", out value, out format));
-				Assert.Equal(1234.5, value);
+				Assert.Equal(1234.5, Typed("1,234.50", out format));
 				Assert.Equal("#,##0.00", format);
-				Assert.False(XlsRenderTreeWriter.GetTypedValue("1,5", out value, out format));
-				Assert.False(XlsRenderTreeWriter.GetTypedValue("12,5 %", out value, out format));
-				// the page images' cells (XlsMetaBook) get such a text as it is, not as 15
-				Assert.Equal("1,5", XlsExporter.ToText("1,5", typeof(double)));
+				Assert.Equal(0.125, Typed("12.5%", out format));
+				Assert.Equal("0.0%", format);
+				Assert.Equal(1234.5, Typed("$1,234.50", out format));
+				Assert.Equal(XlsExporter.GetCurrencyFormat(NumberFormatInfo.CurrentInfo), format);
+				Assert.Null(Typed("007", out format));
+				// a text whose separators do not stand between groups of three digits is no number (not 15)
+				Assert.Null(Typed("1,5", out format));
+				Assert.Null(Typed("12,5 %", out format));
 
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-				Assert.True(XlsRenderTreeWriter.GetTypedValue("01.03.2024", out value, out format));
-				Assert.Equal(new DateTime(2024, 3, 1), value);
-				Assert.False(XlsRenderTreeWriter.GetTypedValue("3/1/2024", out value, out format));
-				Assert.False(XlsRenderTreeWriter.GetTypedValue("2.25", out value, out format));
+				Assert.Equal(new DateTime(2024, 3, 1), Typed("01.03.2024", out format));
+				Assert.Null(Typed("3/1/2024", out format));
+				Assert.Null(Typed("2.25", out format));
 			}
 			finally
 			{
 				Thread.CurrentThread.CurrentCulture = culture;
 			}
+		}
+
+		// A cell text typed as both XLS exports type it: its value, or null where it stays text.
+		private static object Typed(string text, out string format)
+		{
+			XlsField field = new XlsField(null);
+			field.Value = text;
+			format = XlsMetaBook.TranslateFormat(field, true);
+			return format == null ? null : field.Value;
 		}
 
 		[Fact]

@@ -392,6 +392,18 @@ namespace C1.FenleVel.Export
             return link;
         }
 
+        /// <summary>
+        /// The URL of a link (<see cref="BuildLinkURL"/>); null where there is no link, the link has
+        /// no target or its URL is empty.
+        /// </summary>
+        internal string GetLinkUrl(C1Hyperlink hyperlink)
+        {
+            if (hyperlink == null || hyperlink.LinkTarget == null)
+                return null;
+            string url = BuildLinkURL(hyperlink);
+            return string.IsNullOrEmpty(url) ? null : url;
+        }
+
         internal static bool IsUrlLink(string link)
         {
             if (link != null && link.Length > 0)
@@ -516,6 +528,59 @@ namespace C1.FenleVel.Export
                }
             }
             return new RectangleD(Math.Max(0, left), Math.Max(0, top), Math.Max(0, width), Math.Max(0, height));
+        }
+        /// <summary>
+        /// Adds the rows (rows true) or columns of a table as laid out in the given fragments to
+        /// ordinals, each once in the order met (a row or column repeated on several pages is taken
+        /// once), with their sizes in the unit of the export; a row cut at a page end gets the height
+        /// of its rest on the next page. Returns the first fragment that has a grid, or null.
+        /// </summary>
+        internal RenderTableFragment GetTableVectors(IEnumerable frags, bool rows, List<int> ordinals, Dictionary<int, double> sizes)
+        {
+            RenderTableFragment first = null;
+            HashSet<int> split = new HashSet<int>(); // rows cut at a page end, to be continued
+            foreach (object rf in frags)
+            {
+                RenderTableFragment tf = rf as RenderTableFragment;
+                if (tf == null || tf.RowsOrdinals == null || tf.ColsOrdinals == null)
+                    continue;
+                if (first == null)
+                    first = tf;
+                int[] ords = rows ? tf.RowsOrdinals : tf.ColsOrdinals;
+                for (int i = 0; i < ords.Length; i++)
+                {
+                    double size = GetUnitValue(rows ? tf.RowsSizes[i] : tf.ColsSizes[i]);
+                    bool cut = rows && tf.SplitByBottomRow && i == ords.Length - 1;
+                    if (!sizes.ContainsKey(ords[i]))
+                    {
+                        ordinals.Add(ords[i]);
+                        sizes.Add(ords[i], size);
+                    }
+                    else if (rows && tf.SplitByTopRow && !cut && split.Remove(ords[i]))
+                        sizes[ords[i]] += size; // the rest of a row cut on the page before
+                    if (cut)
+                        split.Add(ords[i]);
+                }
+            }
+            return first;
+        }
+        /// <summary>
+        /// Finds the first and last laid-out vector (index into ordinals) within a cell's span.
+        /// </summary>
+        internal static bool FindRange(List<int> ordinals, int first, int last, out int from, out int to)
+        {
+            from = -1;
+            to = -1;
+            for (int i = 0; i < ordinals.Count; i++)
+            {
+                if (ordinals[i] >= first && ordinals[i] <= last)
+                {
+                    if (from < 0)
+                        from = i;
+                    to = i;
+                }
+            }
+            return from >= 0;
         }
         internal UnitTypeEnum GetUnitType(Unit unit)
         {

@@ -207,11 +207,12 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
-		/// Brings a cell text to the invariant form that <see cref="XlsMetaBook"/> matches
-		/// against: numbers with "." as decimal separator, "-" and "%" signs and no group
-		/// separators (a text whose separators do not stand between groups of three digits is no
-		/// number); dates as M/d/yyyy (with H:m:s when there is a time part). Text that is not
-		/// of the type is returned trimmed.
+		/// Brings a cell text to the invariant form that <see cref="XlsMetaBook"/> reads: numbers
+		/// with "." as decimal separator, "-" and "%" signs and no group separators; dates as
+		/// M/d/yyyy (with H:m:s when there is a time part). A text whose separators do not stand
+		/// between groups of three digits is no number, and one in none of the culture's date
+		/// patterns no date: it comes back empty, so it is not read in the invariant form. Other
+		/// text is returned trimmed.
 		/// </summary>
 		internal static string ToText(string text, Type type)
 		{
@@ -226,7 +227,7 @@ namespace C1.FenleVel.Export
 			{
 				string plain = nfi.CurrencySymbol.Length > 0 ? text.Replace(nfi.CurrencySymbol, string.Empty) : text;
 				if (!IsGrouped(plain.Replace(nfi.PercentSymbol, string.Empty).Trim(), nfi))
-					return text;
+					return string.Empty;
 				StringBuilder sb = new StringBuilder(text);
 				if (nfi.NumberGroupSeparator.Trim().Length > 0)
 					sb.Replace(nfi.NumberGroupSeparator, string.Empty);
@@ -255,7 +256,7 @@ namespace C1.FenleVel.Export
 					string fmt = dt.TimeOfDay == TimeSpan.Zero ? "M/d/yyyy" : "M/d/yyyy H:m:s";
 					return dt.ToString(fmt, CultureInfo.InvariantCulture);
 				}
-				return text;
+				return string.Empty;
 			}
 			return text;
 		}
@@ -265,7 +266,7 @@ namespace C1.FenleVel.Export
 		/// between groups of three digits before the decimal separator: "1,5" or "1.234,50" in an
 		/// English culture is no number.
 		/// </summary>
-		internal static bool IsGrouped(string text, NumberFormatInfo nfi)
+		private static bool IsGrouped(string text, NumberFormatInfo nfi)
 		{
 			string[] separators = { nfi.NumberGroupSeparator, nfi.CurrencyGroupSeparator, " ", "\u00A0" };
 			int point = text.IndexOf(nfi.NumberDecimalSeparator, StringComparison.Ordinal);

@@ -418,14 +418,6 @@ namespace C1.FenleVel.Export
 				_body.AppendFormat("<a id=\"{0}\" name=\"{0}\"></a>", name);
 		}
 
-		private string GetLinkUrl(C1Hyperlink hyperlink)
-		{
-			if (hyperlink == null || hyperlink.LinkTarget == null)
-				return null;
-			string url = BuildLinkURL(hyperlink);
-			return string.IsNullOrEmpty(url) ? null : url;
-		}
-
 		private void OpenLink(string url)
 		{
 			if (url == null)
@@ -556,25 +548,8 @@ namespace C1.FenleVel.Export
 			List<int> cols = new List<int>();
 			Dictionary<int, double> rowSizes = new Dictionary<int, double>();
 			Dictionary<int, double> colSizes = new Dictionary<int, double>();
-			foreach (RenderTableFragment tf in frags)
-			{
-				for (int i = 0; i < tf.RowsOrdinals.Length; i++)
-				{
-					if (!rowSizes.ContainsKey(tf.RowsOrdinals[i]))
-					{
-						rows.Add(tf.RowsOrdinals[i]);
-						rowSizes.Add(tf.RowsOrdinals[i], GetUnitValue(tf.RowsSizes[i]));
-					}
-				}
-				for (int i = 0; i < tf.ColsOrdinals.Length; i++)
-				{
-					if (!colSizes.ContainsKey(tf.ColsOrdinals[i]))
-					{
-						cols.Add(tf.ColsOrdinals[i]);
-						colSizes.Add(tf.ColsOrdinals[i], GetUnitValue(tf.ColsSizes[i]));
-					}
-				}
-			}
+			GetTableVectors(frags, true, rows, rowSizes);
+			GetTableVectors(frags, false, cols, colSizes);
 			if (!rowHeights)
 			{
 				rows.Sort();
@@ -598,12 +573,12 @@ namespace C1.FenleVel.Export
 					cells.Add(cell);
 			foreach (TableCell cell in cells)
 			{
-				int r0 = FirstIndexIn(rows, cell.Row, cell.LastRow);
-				int c0 = FirstIndexIn(cols, cell.Col, cell.LastCol);
-				if (r0 < 0 || c0 < 0 || covered[r0, c0] || origins[r0, c0] != null)
+				int r0, r1, c0, c1;
+				if (!FindRange(rows, cell.Row, cell.LastRow, out r0, out r1) || !FindRange(cols, cell.Col, cell.LastCol, out c0, out c1)
+					|| covered[r0, c0] || origins[r0, c0] != null)
 					continue;
-				int rowSpan = SpanIn(rows, r0, cell.Row, cell.LastRow);
-				int colSpan = SpanIn(cols, c0, cell.Col, cell.LastCol);
+				int rowSpan = r1 - r0 + 1;
+				int colSpan = c1 - c0 + 1;
 				origins[r0, c0] = cell;
 				spans[r0, c0 * 2] = rowSpan;
 				spans[r0, c0 * 2 + 1] = colSpan;
@@ -683,22 +658,6 @@ namespace C1.FenleVel.Export
 				}
 			}
 			return "vertical-align: top; ";
-		}
-
-		private static int FirstIndexIn(List<int> ordinals, int first, int last)
-		{
-			for (int i = 0; i < ordinals.Count; i++)
-				if (ordinals[i] >= first && ordinals[i] <= last)
-					return i;
-			return -1;
-		}
-
-		private static int SpanIn(List<int> ordinals, int start, int first, int last)
-		{
-			int n = 0;
-			while (start + n < ordinals.Count && ordinals[start + n] >= first && ordinals[start + n] <= last)
-				n++;
-			return n;
 		}
 
 		#endregion

@@ -600,21 +600,19 @@ namespace C1.FenleVel.Export
 		}
 
 		/// <summary>
-		/// Column widths in points: as laid out on the table's first page, else as set on the column,
-		/// else an equal share of what is left of the page width.
+		/// Column widths in points: as laid out (on the first page that has the column), else as set
+		/// on the column, else an equal share of what is left of the page width.
 		/// </summary>
 		private float[] GetColumnWidths(RenderTable table, int cols)
 		{
 			float[] widths = new float[cols];
-			RenderTableFragment frt = table.FirstFragment as RenderTableFragment;
-			if (frt != null && frt.ColsOrdinals != null)
+			List<int> ordinals = new List<int>();
+			Dictionary<int, double> sizes = new Dictionary<int, double>();
+			GetTableVectors(table.Fragments, false, ordinals, sizes);
+			foreach (int col in ordinals)
 			{
-				for (int i = 0; i < frt.ColsOrdinals.Length; i++)
-				{
-					int col = frt.ColsOrdinals[i];
-					if (col >= 0 && col < cols)
-						widths[col] = (float)GetUnitValue(frt.ColsSizes[i]);
-				}
+				if (col >= 0 && col < cols)
+					widths[col] = (float)sizes[col];
 			}
 			float used = 0;
 			int unset = 0;
@@ -667,8 +665,7 @@ namespace C1.FenleVel.Export
 			RectangleF rc = new RectangleF(client.Left, client.Top, size.Width, size.Height);
 			if (placed)
 				rc.Offset((float)bounds.Left, (float)bounds.Top);
-			string link = _link != null ? BuildLinkURL(_link) : null;
-			_rtf.Hyperlink = link ?? string.Empty;
+			_rtf.Hyperlink = GetLinkUrl(_link) ?? string.Empty;
 			try
 			{
 				if (_rtf.MetafileToCanvas(image, rc, size, RtfPicture.GetImageSizeInPoints(image)))
@@ -755,10 +752,8 @@ namespace C1.FenleVel.Export
 		/// </summary>
 		private IRtfContent AddLink(RtfParagraph para, C1Hyperlink hyperlink)
 		{
-			if (hyperlink == null)
-				return para;
-			string url = BuildLinkURL(hyperlink);
-			if (string.IsNullOrEmpty(url) || url == "#")
+			string url = GetLinkUrl(hyperlink);
+			if (url == null || url == "#")
 				return para;
 			RtfHyperlink link;
 			if (url.StartsWith("#"))

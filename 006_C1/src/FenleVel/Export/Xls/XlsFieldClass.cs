@@ -101,8 +101,8 @@ namespace C1.FenleVel.Export.Xls
 				else if (_value is double)
 				{
 					// A "$" anywhere in the format shows a double as currency in the current
-					// culture, otherwise as fixed-point; types other than string and double give
-					// an empty string.
+					// culture, otherwise as fixed-point; a date (typed by XlsMetaBook) shows in
+					// the current culture, other types give an empty string.
 					if (Format.IndexOf("$") > -1)
 					{
 						double	x = (double)_value;
@@ -111,6 +111,8 @@ namespace C1.FenleVel.Export.Xls
 					else
 						s = ((double)_value).ToString("f");
 				}
+				else if (_value is DateTime)
+					s = _value.ToString();
 				return s;
 			}
 		}

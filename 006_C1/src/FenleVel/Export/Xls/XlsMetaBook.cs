@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Imaging;
 using System.Globalization;
-using System.Text.RegularExpressions;
 using C1.C1Excel;
 
 namespace C1.FenleVel.Export.Xls
@@ -722,7 +721,7 @@ namespace C1.FenleVel.Export.Xls
 			// numeric, currency, percent and datetime formats
 
 			// apply format to field
-			string format = TranslateFormat(field);
+			string format = TranslateFormat(field, DetectDataType);
 			if (format != null && format.Length > 0)
 				style1.Format = format;
 
@@ -734,124 +733,75 @@ namespace C1.FenleVel.Export.Xls
 
 
 		/// <summary>
-		/// Detect, apply format and return value of float type.
+		/// Detect, apply format and return value of float type: a number in the culture's form (its
+		/// separators, signs, currency symbol or a trailing percent sign), its format showing the
+		/// decimals and group separators of the text. Numbers with a leading zero stay text.
 		/// </summary>
 		/// <param name="field"></param>
 		/// <param name="value"></param>
 		/// <returns></returns>
-		private bool GetNumberValue(XlsField field, out double value)
+		private static bool GetNumberValue(XlsField field, out double value)
 		{
 			value = 0;
 
-			string decimalSign = NumberFormatInfo.InvariantInfo.NumberDecimalSeparator;
-			string text = XlsExporter.ToText(field.Text, typeof(double));
-
-			if (text.Length == 0)
+			NumberFormatInfo nfi = NumberFormatInfo.CurrentInfo;
+			bool currency = nfi.CurrencySymbol.Length > 0 && field.Text.IndexOf(nfi.CurrencySymbol, StringComparison.Ordinal) >= 0;
+			string text = XlsExporter.ToText(currency ? field.Text.Replace(nfi.CurrencySymbol, string.Empty) : field.Text, typeof(double));
+			bool percent = !currency && text.EndsWith("%");
+			if (percent)
+				text = text.Substring(0, text.Length - 1);
+			string digits = text.TrimStart('-');
+			if (digits.Length == 0 || (digits.Length > 1 && digits[0] == '0' && digits[1] != '.')
+				|| !double.TryParse(text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out value))
 				return false;
 
-			try
+			if (currency)
 			{
-				// numbers
-				Match match = RegexNumber.Match(text);
-				if (match.Success && !text.Equals(decimalSign))
-				{
-					bool double_ = (text.IndexOf(decimalSign) > -1);
-					bool percent = (text.TrimEnd(new char[] { }))[text.Length - 1] == '%';
-
-					if (double_ == false)
-					{
-						// integer number
-						if (percent)
-							field.Format = "0%";
-						else
-							field.Format = "0";
-					}
-					else
-					{
-						// decimal number
-						text = text.Replace(decimalSign, NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
-
-						if (percent)
-							field.Format = "0.00%";
-						else
-							field.Format = "0.00";
-					}
-
-					value = System.Convert.ToDouble(text);
-					return true;
-				}
-
-				// currency format
-				string curSymbol = NumberFormatInfo.InvariantInfo.CurrencySymbol;
-				// The current culture's currency symbol is replaced by the invariant one, so
-				// RegexCurrency only has to recognise that symbol or "$".
-				text = text.Replace(NumberFormatInfo.CurrentInfo.CurrencySymbol, curSymbol);
-				match = RegexCurrency.Match(text);
-				if (match.Success && !text.Equals(decimalSign) && !text.Equals(curSymbol + decimalSign))
-				{
-					text = text.Replace(curSymbol, "").Replace("$", "");
-					// decimal number
-					text = text.Replace(decimalSign, NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
-
-					field.Format = "currency";
-					value = System.Convert.ToDouble(text.Trim());
-
-					return true;
-				}
+				field.Format = "currency";
+				return true;
 			}
-			catch (FormatException)
+			int point = text.IndexOf('.');
+			string format = (field.Text.IndexOf(nfi.NumberGroupSeparator, StringComparison.Ordinal) >= 0 && nfi.NumberGroupSeparator.Trim().Length > 0) ? "#,##0" : "0";
+			if (point >= 0 && point < text.Length - 1)
+				format += "." + new string('0', text.Length - point - 1);
+			if (percent)
 			{
-				field.Format = null;
+				format += "%";
+				value /= 100;
 			}
-
-			return false;
+			field.Format = format;
+			return true;
 		}
 
 		/// <summary>
-		/// Detect, apply format and return value of datetime type.
+		/// Detect, apply format and set value of datetime type: a date, or a date and time, in one of
+		/// the culture's patterns.
 		/// </summary>
 		/// <param name="field"></param>
 		/// <returns></returns>
-		private bool GetDateTimeFormat(XlsField field)
+		private static bool GetDateTimeFormat(XlsField field)
 		{
-			string text = XlsExporter.ToText(field.Text, typeof(DateTime));
-
-			try
-			{
-				Match match = RegexDate.Match(text);
-				if (match.Success)
-				{
-					field.Format = "date";
-					return true;
-				}
-
-				// full date time pattern match?
-				match = RegexDateTime.Match(text);
-				if (match.Success)
-				{
-					// Excel: format in m/d/y h:mm
-					field.Format = "M/D/YY H:mm";
-					return true;
-				}
-			}
-			catch (FormatException)
-			{
-				field.Format = null;
-			}
-
-			return false;
+			DateTime date;
+			if (!DateTime.TryParseExact(XlsExporter.ToText(field.Text, typeof(DateTime)), new string[] { "M/d/yyyy", "M/d/yyyy H:m:s" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+				return false;
+			field.Value = date;
+			// Excel: a date, or a date and time in m/d/y h:mm
+			field.Format = date.TimeOfDay == TimeSpan.Zero ? "date" : "M/D/YY H:mm";
+			return true;
 		}
 
 		/// <summary>
-		/// Detect format of field.
+		/// Detect format of field; with detectDataType a text that reads as a number, currency,
+		/// percentage or date gets its typed value.
 		/// </summary>
 		/// <param name="field"></param>
-		private string TranslateFormat(XlsField field)
+		/// <param name="detectDataType"></param>
+		internal static string TranslateFormat(XlsField field, bool detectDataType)
 		{
 			string format = field.Format; // set of format attribute in code
 
 			// try to detect type via detection functions
-			if (format.Length == 0 && DetectDataType && field.Text.Length > 0)
+			if (format.Length == 0 && detectDataType && field.Text.Length > 0)
 			{
 				// detect datetime format
 				if (GetDateTimeFormat(field))
@@ -2430,17 +2380,6 @@ namespace C1.FenleVel.Export.Xls
 		}
 
 		#endregion
-
-		// extended Regex
-		static readonly Regex RegexNumber = new Regex(@"^((?'sign'\+|\-|)(?'num'\d*\.?\d*)(?'unit'%)?)$",
-			RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline); // 1234.567% or -12345
-		static readonly Regex RegexCurrency = new Regex(@"^((?'cur'\$|)(?'sign'\+|\-|)(?'num'\d*\.?\d*)(?'unit'\$|)?)()$",
-			RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline); // $1234.567Ё or -$12345
-		static readonly Regex RegexDate = new Regex(@"^((?'month'\d{1,2})/(?'day'\d{1,2})/(?'year'\d{2,4})?)$",
-			RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline); // 1/12/1997
-		static readonly Regex RegexDateTime = new Regex(@"^((?'month'\d{1,2})/(?'day'\d{1,2})/(?'year'\d{2,4}) (?'hour'\d{1,2}):(?'minute'\d{1,2}):(?'second'\d{1,2})?)$",
-			RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline); // 1/12/1997 12:34:56
-
 
 		internal delegate bool MetafileCallback(XlsMetaBook book, XlsMetafileConverter meta, EmfPlusRecordType recordType, int flags, BinaryReader br);
 

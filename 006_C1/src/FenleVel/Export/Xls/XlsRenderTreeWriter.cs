@@ -287,44 +287,20 @@ namespace C1.FenleVel.Export.Xls
 		/// </summary>
 		private void AddTable(RenderTable table)
 		{
-			SortedDictionary<int, double> rows = new SortedDictionary<int, double>();
-			SortedDictionary<int, double> cols = new SortedDictionary<int, double>();
-			HashSet<int> split = new HashSet<int>();	// rows cut at a page end, to be continued
-			double left = double.NaN;
-			foreach (RenderFragment rf in table.Fragments)
-			{
-				RenderTableFragment tf = rf as RenderTableFragment;
-				if (tf == null || tf.RowsOrdinals == null || tf.ColsOrdinals == null)
-					continue;
-				if (double.IsNaN(left))
-					left = Pt(tf.InnerBoundsOnPage.Left);
-				for (int i = 0; i < tf.RowsOrdinals.Length; i++)
-				{
-					int ord = tf.RowsOrdinals[i];
-					bool cut = tf.SplitByBottomRow && i == tf.RowsOrdinals.Length - 1;
-					if (!rows.ContainsKey(ord))
-						rows.Add(ord, Pt(tf.RowsSizes[i]));
-					else if (tf.SplitByTopRow && !cut && split.Remove(ord))
-						rows[ord] += Pt(tf.RowsSizes[i]);	// the rest of a row cut on the page before
-					if (cut)
-						split.Add(ord);
-				}
-				for (int i = 0; i < tf.ColsOrdinals.Length; i++)
-				{
-					if (!cols.ContainsKey(tf.ColsOrdinals[i]))
-						cols.Add(tf.ColsOrdinals[i], Pt(tf.ColsSizes[i]));
-				}
-			}
-			if (rows.Count == 0 || cols.Count == 0)
+			List<int> rowOrds = new List<int>(), colOrds = new List<int>();
+			Dictionary<int, double> rows = new Dictionary<int, double>(), cols = new Dictionary<int, double>();
+			RenderTableFragment first = _exporter.GetTableVectors(table.Fragments, true, rowOrds, rows);
+			_exporter.GetTableVectors(table.Fragments, false, colOrds, cols);
+			if (rowOrds.Count == 0 || colOrds.Count == 0)
 				return;
+			rowOrds.Sort();
+			colOrds.Sort();
 
-			List<int> rowOrds = new List<int>(rows.Keys);
-			List<int> colOrds = new List<int>(cols.Keys);
 			int firstBand = _bands.Count;
-			foreach (double h in rows.Values)
-				_bands.Add(h);
+			foreach (int r in rowOrds)
+				_bands.Add(rows[r]);
 			double[] colX = new double[colOrds.Count + 1];
-			colX[0] = left;
+			colX[0] = Pt(first.InnerBoundsOnPage.Left);
 			for (int i = 0; i < colOrds.Count; i++)
 				colX[i + 1] = colX[i] + cols[colOrds[i]];
 
@@ -332,7 +308,7 @@ namespace C1.FenleVel.Export.Xls
 			foreach (TableCell cell in table.Cells)
 			{
 				int r1, r2, c1, c2;
-				if (!FindRange(rowOrds, cell.Row, cell.LastRow, out r1, out r2) || !FindRange(colOrds, cell.Col, cell.LastCol, out c1, out c2))
+				if (!ComplexExporter.FindRange(rowOrds, cell.Row, cell.LastRow, out r1, out r2) || !ComplexExporter.FindRange(colOrds, cell.Col, cell.LastCol, out c1, out c2))
 					continue;
 				for (int r = r1; r <= r2; r++)
 					for (int c = c1; c <= c2; c++)
@@ -369,26 +345,6 @@ namespace C1.FenleVel.Export.Xls
 			item.FirstCol = c1 == 0;
 			item.LastCol = c2 == colCount - 1;
 			_items.Add(item);
-		}
-
-		/// <summary>
-		/// Finds the first and last rendered vector (index into the sorted ordinals) within a
-		/// cell's span.
-		/// </summary>
-		private static bool FindRange(List<int> ordinals, int first, int last, out int from, out int to)
-		{
-			from = -1;
-			to = -1;
-			for (int i = 0; i < ordinals.Count; i++)
-			{
-				if (ordinals[i] >= first && ordinals[i] <= last)
-				{
-					if (from < 0)
-						from = i;
-					to = i;
-				}
-			}
-			return from >= 0;
 		}
 
 		/// <summary>
@@ -656,15 +612,7 @@ namespace C1.FenleVel.Export.Xls
 				// no text form: a picture of the object as it is drawn
 				AddFragmentPicture(item.Rf, row, col, width, height, hyperlink);
 			}
-			return LinkUrl(hyperlink);
-		}
-
-		/// <summary>
-		/// The URL of a link; a link without a target has none.
-		/// </summary>
-		private string LinkUrl(C1Hyperlink hyperlink)
-		{
-			return hyperlink != null && hyperlink.LinkTarget != null ? _exporter.BuildLinkURL(hyperlink) : null;
+			return _exporter.GetLinkUrl(hyperlink);
 		}
 
 		/// <summary>
@@ -788,85 +736,18 @@ namespace C1.FenleVel.Export.Xls
 
 		/// <summary>
 		/// Sets a text value; a single-line text that reads as a number, currency, percentage or
-		/// date is stored typed, with its number format.
+		/// date is stored typed, with its number format, as the page images' cells are.
 		/// </summary>
 		private void SetText(int row, int col, XLStyle style, string text, bool detectType)
 		{
-			object value;
-			string format;
-			if (detectType && GetTypedValue(text, out value, out format))
-			{
-				_sheet[row, col].Value = value;
+			XlsField field = new XlsField(null);
+			field.Value = text;
+			string format = XlsMetaBook.TranslateFormat(field, detectType && text.IndexOf('\n') < 0);
+			_sheet[row, col].Value = field.Value;
+			if (format != null)
 				style.Format = format;
-			}
-			else
-			{
-				_sheet[row, col].Value = text;
-				if (text.IndexOf('\n') >= 0)
-					style.WordWrap = true;
-			}
-		}
-
-		/// <summary>
-		/// Reads a text as a typed value: a date in the culture's pattern, or a number (with the
-		/// culture's separators, signs, currency symbol or a trailing percent sign). Numbers with
-		/// a leading zero stay text.
-		/// </summary>
-		internal static bool GetTypedValue(string text, out object value, out string format)
-		{
-			value = null;
-			format = null;
-			text = text.Trim();
-			if (text.Length == 0 || text.IndexOf('\n') >= 0)
-				return false;
-
-			// a text that is in none of the culture's patterns comes back from ToText as it is: it
-			// must not be read in the invariant order ("3/1/2024" is not March 1 in German)
-			DateTime date, exact;
-			if (DateTime.TryParse(text, DateTimeFormatInfo.CurrentInfo, DateTimeStyles.AllowWhiteSpaces, out date)
-				&& DateTime.TryParseExact(XlsExporter.ToText(text, typeof(DateTime)), new string[] { "M/d/yyyy", "M/d/yyyy H:m:s" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out exact)
-				&& exact == date)
-			{
-				DateTimeFormatInfo dtfi = DateTimeFormatInfo.CurrentInfo;
-				value = date;
-				format = XLStyle.FormatDotNetToXL(date.TimeOfDay == TimeSpan.Zero ? dtfi.ShortDatePattern : dtfi.ShortDatePattern + " " + dtfi.LongTimePattern, typeof(DateTime));
-				return true;
-			}
-
-			NumberFormatInfo nfi = NumberFormatInfo.CurrentInfo;
-			bool currency = nfi.CurrencySymbol.Length > 0 && text.IndexOf(nfi.CurrencySymbol, StringComparison.Ordinal) >= 0;
-			string number = XlsExporter.ToText(currency ? text.Replace(nfi.CurrencySymbol, string.Empty) : text, typeof(double));
-			bool percent = !currency && number.EndsWith("%");
-			if (percent)
-				number = number.Substring(0, number.Length - 1);
-			string digits = number.TrimStart('-');
-			if (digits.Length == 0 || (digits.Length > 1 && digits[0] == '0' && digits[1] != '.'))
-				return false;
-			double d;
-			if (!double.TryParse(number, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
-				return false;
-			// group separators stand only between groups of three digits: "1,5" in English or "2.25" in German is no number
-			if (!XlsExporter.IsGrouped((currency ? text.Replace(nfi.CurrencySymbol, string.Empty) : text).Replace(nfi.PercentSymbol, string.Empty).Trim(), nfi))
-				return false;
-
-			if (currency)
-			{
-				format = XlsExporter.GetCurrencyFormat(nfi);
-			}
-			else
-			{
-				int point = number.IndexOf('.');
-				format = (text.IndexOf(nfi.NumberGroupSeparator, StringComparison.Ordinal) >= 0 && nfi.NumberGroupSeparator.Trim().Length > 0) ? "#,##0" : "0";
-				if (point >= 0 && point < number.Length - 1)
-					format += "." + new string('0', number.Length - point - 1);
-				if (percent)
-				{
-					format += "%";
-					d /= 100;
-				}
-			}
-			value = d;
-			return true;
+			else if (text.IndexOf('\n') >= 0)
+				style.WordWrap = true;
 		}
 
 		#endregion
@@ -887,7 +768,7 @@ namespace C1.FenleVel.Export.Xls
 			XLPictureShape picture = new XLPictureShape(image, Twips(x), Twips(y), Twips(width), Twips(height));
 			picture._row = row;
 			picture._col = col;
-			string url = SheetLink(LinkUrl(hyperlink));
+			string url = SheetLink(_exporter.GetLinkUrl(hyperlink));
 			if (!string.IsNullOrEmpty(url))
 				picture.Hyperlink = url;
 			_sheet.Shapes.Add(picture);
