@@ -4847,10 +4847,31 @@ namespace C1.FenleVel
 		private string _runTimeSupportInfo = "none";
 		private int _maxPages = -1;
 
+		private static string NagTitle
+		{
+			get { return ((AssemblyProductAttribute)System.Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyProductAttribute))).Product; }
+		}
+
+		/// <summary>
+		/// The paragraph of the nag that <see cref="AddNagOverlay"/> put on the pages as the page
+		/// layout's overlay, or null where the document carries none. The flowing exports, which
+		/// leave overlays out, write it at the top of the flow.
+		/// </summary>
+		internal RenderParagraph NagParagraph
+		{
+			get
+			{
+				RenderObject ra = this.PageLayout.Overlay;
+				if (!_addNagWatermark || ra == null || (ra.UserData as string) != NagTitle.GetHashCode().ToString())
+					return null;
+				return ra.Children[ra.Children.Count - 1] as RenderParagraph;
+			}
+		}
+
 		private void AddNagOverlay()
 		{
 			if (!_addNagWatermark) return;
-			string title = ((AssemblyProductAttribute)System.Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyProductAttribute))).Product;
+			string title = NagTitle;
 			string h = title.GetHashCode().ToString();
 			RenderArea ra = null;
 			if (this.PageLayout.Overlay != null)

@@ -51,6 +51,10 @@ namespace C1.FenleVel.Export
 			_lastBookmarkIdx = -1;
 			_linkDepth = 0;
 
+			// The nag of an unlicensed document, an overlay on its pages, heads the flow.
+			RenderParagraph nag = doc.NagParagraph;
+			if (nag != null)
+				_body.AppendFormat("<p>{0}</p>", WebUtility.HtmlEncode(nag.Text).Replace("\r\n", "<br>")).AppendLine();
 			if (FixedPositioning)
 			{
 				for (int pageIdx = 0; pageIdx < doc.Pages.Count; pageIdx++)

@@ -52,6 +52,10 @@ namespace C1.FenleVel.Export
 			{
 				SetFlowPageSettings();
 				WriteHeadersFooters();
+				// The nag of an unlicensed document, an overlay on its pages, heads the flow.
+				RenderParagraph nag = _flowDoc.NagParagraph;
+				if (nag != null)
+					WriteParagraph(_rtf, nag);
 				WriteChildren(_rtf, _flowDoc.Body.Children);
 				// Pages that no object starts on still get the bookmark links may point to.
 				MarkPages(_rtf, _flowDoc.Pages.Count - 1);

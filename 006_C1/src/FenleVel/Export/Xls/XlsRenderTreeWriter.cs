@@ -85,6 +85,13 @@ namespace C1.FenleVel.Export.Xls
 		/// </summary>
 		internal void Write()
 		{
+			// The nag of an unlicensed document, an overlay on its pages, heads the sheet.
+			RenderParagraph nag = _doc.NagParagraph;
+			if (nag != null)
+			{
+				_bands.Add(0);
+				_sheet[0, 0].Value = nag.Text.Replace("\r\n", " ");
+			}
 			WalkChildren(_doc.Body.Children);
 			if (_items.Count == 0)
 				return;
