@@ -259,14 +259,14 @@ namespace C1.C1Excel.Tokens
 		DB = 247,
 		PAUSE = 248,
 		/// <summary>
-		/// Value 249 is skipped.
+		/// Values 249 and 250 are skipped.
 		/// </summary>
-		RESUME = 250,
-		REQUENCY = 251,
-		ADDTOOLBAR = 252,
-		DELETETOOLBAR = 253,
+		RESUME = 251,
+		REQUENCY = 252,
+		ADDTOOLBAR = 253,
+		DELETETOOLBAR = 254,
 		/// <summary>
-		/// Values 254 and 255 are skipped.
+		/// Value 255 is skipped.
 		/// </summary>
 		RESETTOOLBAR = 256,
 		EVALUATE = 257,
