@@ -68,9 +68,9 @@ namespace C1.WPF.C1DataGrid {
         [Browsable(false)]
         public virtual bool AllowRemove {
             get {
-                // Returns the underlying IBindingList's AllowEdit value when there is one.
+                // Returns the underlying IBindingList's AllowRemove value when there is one.
                 // Otherwise it requires the list to be neither read-only nor fixed-size.
-                return bindingListInternal != null ? bindingListInternal.AllowEdit : !ListInternal.IsReadOnly && !ListInternal.IsFixedSize;
+                return bindingListInternal != null ? bindingListInternal.AllowRemove : !ListInternal.IsReadOnly && !ListInternal.IsFixedSize;
             }
         }
         [Browsable(false)]
@@ -678,9 +678,8 @@ namespace C1.WPF.C1DataGrid {
                 if (infoOfDataProperty == null) {
                     return typeof(object);
                 }
-                // A null member value falls back to the descriptor's own runtime type, not the
-                // member's declared type.
-                result = infoOfDataProperty.GetValue(value) ?? infoOfDataProperty.GetType();
+                // A null member value falls back to the member's declared type.
+                result = infoOfDataProperty.GetValue(value) ?? infoOfDataProperty.PropertyType;
             }
             Type type = result as Type;
             // A Type passed in is used as is and result is cleared, so no enumeration is attempted
