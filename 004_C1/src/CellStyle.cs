@@ -122,7 +122,7 @@ internal class CellStyle : ICloneable
         this.formatCode = this.book.FormatCodes[this.formatIndex] as string;
         // A code counts as a date only when it has no '0' or '#' outside quotes and at least one
         // of d, m, y or s outside quotes. For example "dd/mm/yyyy" is a date and "0.00" is not.
-        this.isDateFormat = (IndexOfOutsideQuotes(this.formatCode, CellStyle.numberChars) < 0) && (IndexOfOutsideQuotes(this.formatCode, CellStyle.dateTimeChars) > -1);
+        this.isDateFormat = (IndexOfOutsideQuotes(this.FormatCode, CellStyle.numberChars) < 0) && (IndexOfOutsideQuotes(this.FormatCode, CellStyle.dateTimeChars) > -1);
         if (this.IsHidden || (this.attributeFlags == 0))
         {
             // When the record is hidden or has no attribute bits set, the attribute byte is
@@ -217,9 +217,8 @@ internal class CellStyle : ICloneable
             }
             if (color == Color.Transparent)
             {
-                // When no font colour is set, the background colour is used if there is one,
-                // otherwise WindowText.
-                color = (this.BackgroundColor != Color.Transparent) ? this.BackgroundColor : SystemColors.WindowText;
+                // When no font colour is set, WindowText is used.
+                color = SystemColors.WindowText;
             }
             // Reuse an existing font record only when both the font and the palette colour index
             // match; otherwise a new record is appended and its position becomes fontIndex.
@@ -401,7 +400,7 @@ internal class CellStyle : ICloneable
             // isDateFormat is recomputed on every set so it never goes stale after the code
             // changes.
             this.formatCode = value;
-            this.isDateFormat = (IndexOfOutsideQuotes(this.formatCode, CellStyle.numberChars) < 0) && (IndexOfOutsideQuotes(this.formatCode, CellStyle.dateTimeChars) > -1);
+            this.isDateFormat = (IndexOfOutsideQuotes(this.FormatCode, CellStyle.numberChars) < 0) && (IndexOfOutsideQuotes(this.FormatCode, CellStyle.dateTimeChars) > -1);
         }
     }
 
@@ -585,7 +584,7 @@ internal class CellStyle : ICloneable
             // Transparent.
             if (!CellStyle.IsTransparent(value))
             {
-                this.borderData |= CellStyle.IndexFromColor(value) << 16;
+                this.borderData |= (CellStyle.IndexFromColor(value) & 0x7f) << 16;
             }
         }
     }
@@ -601,7 +600,7 @@ internal class CellStyle : ICloneable
             this.borderData &= unchecked((int)0xc07fffff);
             if (!CellStyle.IsTransparent(value))
             {
-                this.borderData |= CellStyle.IndexFromColor(value) << 0x17;
+                this.borderData |= (CellStyle.IndexFromColor(value) & 0x7f) << 0x17;
             }
         }
     }
@@ -621,7 +620,7 @@ internal class CellStyle : ICloneable
             this.colorData &= unchecked((int)0xffffff80);
             if (!CellStyle.IsTransparent(value))
             {
-                this.colorData |= (ushort)CellStyle.IndexFromColor(value);
+                this.colorData |= (ushort)CellStyle.IndexFromColor(value) & 0x7f;
             }
         }
     }
@@ -637,7 +636,7 @@ internal class CellStyle : ICloneable
             this.colorData &= unchecked((int)0xffffc07f);
             if (!CellStyle.IsTransparent(value))
             {
-                this.colorData |= CellStyle.IndexFromColor(value) << 7;
+                this.colorData |= (CellStyle.IndexFromColor(value) & 0x7f) << 7;
             }
         }
     }
@@ -681,7 +680,7 @@ internal class CellStyle : ICloneable
             this.colorData &= unchecked((int)0xffe03fff);
             if (!CellStyle.IsTransparent(value))
             {
-                this.colorData |= CellStyle.IndexFromColor(value) << 14;
+                this.colorData |= (CellStyle.IndexFromColor(value) & 0x7f) << 14;
             }
         }
     }
