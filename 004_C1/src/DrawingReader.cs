@@ -122,10 +122,8 @@ internal class DrawingReader
 					int size = reader.d();
 					Image image = null;
 					byte[] imageData = reader.c(size);
-					using (MemoryStream imageStream = new MemoryStream(imageData))
-					{
-						image = Image.FromStream(imageStream);
-					}
+					MemoryStream imageStream = new MemoryStream(imageData);
+					image = Image.FromStream(imageStream);
 					if (image != null)
 					{
 						this.Pictures().ExternalLinks.Add(image);
