@@ -680,8 +680,8 @@ internal class DrawingRecordWriter
         properties.Add((object) (ushort) 896, (object) num5);
         num3 += num5;
       }
-      // Description is left out of the property table for header/footer, but it is still appended
-      // below when it is non-empty.
+      // Description is left out of the property table for header/footer, and its text is not
+      // appended below either.
       if (!headerFooter && this.currentShape.GetDescription() != string.Empty)
       {
         int num6 = 2 * (1 + this.currentShape.GetDescription().Length);
@@ -812,7 +812,7 @@ internal class DrawingRecordWriter
           propertyWriter.Write(Encoding.Unicode.GetBytes(this.currentShape.GetName()));
           propertyWriter.Write((ushort) 0);
         }
-        if (this.currentShape.GetDescription() != string.Empty)
+        if (!headerFooter && this.currentShape.GetDescription() != string.Empty)
         {
           propertyWriter.Write(Encoding.Unicode.GetBytes(this.currentShape.GetDescription()));
           propertyWriter.Write((ushort) 0);
