@@ -189,7 +189,7 @@ internal abstract class FunctionToken : ExcelToken
 		case 38:
 			return new FunctionInfo(itemType, "NOT", ArgumentKind.Value, 1, ArgumentKind.Value);
 		case 39:
-			return new FunctionInfo(itemType, "MOD", ArgumentKind.Value, 1, ArgumentKind.Value);
+			return new FunctionInfo(itemType, "MOD", ArgumentKind.Value, 2, ArgumentKind.Value);
 		case 40:
 			return new FunctionInfo(itemType, "DCOUNT", ArgumentKind.Value, 3, ArgumentKind.Reference);
 		case 41:
