@@ -307,7 +307,7 @@ internal class PictureShape : Shape
 			case 260:
 				// Picture indexes are 1-based; a value past the image list leaves the picture
 				// unchanged.
-				if (value <= this.GetWorkbook().Images.Count)
+				if (value > 0 && value <= this.GetWorkbook().Images.Count)
 				{
 					Picture = (System.Drawing.Image)this.GetWorkbook().Images[value - 1];
 				}
@@ -417,7 +417,7 @@ internal class PictureShape : Shape
 		{
 			scale = 0.5f;
 		}
-		if (scale > 1f)
+		else if (scale > 1f)
 		{
 			scale = 0.5f + scale / 131072f;
 		}
