@@ -222,6 +222,10 @@ internal class RecordCollection : ArrayList
 
 	public override object Clone()
 	{
-		return this.MemberwiseClone();
+		RecordCollection copy = new RecordCollection();
+		copy.AddRange(this);
+		copy.usedRecords = (ArrayList)this.usedRecords.Clone();
+		copy.CurrentIndex = this.CurrentIndex;
+		return copy;
 	}
 }
