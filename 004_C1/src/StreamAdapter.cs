@@ -54,6 +54,6 @@ internal class StreamAdapter : ILockBytes
     void ILockBytes.Stat(out System.Runtime.InteropServices.ComTypes.STATSTG stg, int flag)
     {
         stg = new System.Runtime.InteropServices.ComTypes.STATSTG();
-        stg.cbSize = Marshal.SizeOf(stg);
+        stg.cbSize = m_Stream.Length;
     }
 }
