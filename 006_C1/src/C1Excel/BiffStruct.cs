@@ -690,7 +690,14 @@ namespace C1.C1Excel
             {
                 // "&G" is added at most once per section, so repeated calls to Correction do not
                 // keep appending it.
-                if (!list.Contains("&G"))
+                bool found = false;
+                foreach (object o in list)
+                {
+                    string s = o as string;
+                    if (s != null && s.StartsWith("&G"))
+                        found = true;
+                }
+                if (!found)
                 {
                     list.Add("&G");
                 }
@@ -724,9 +731,18 @@ namespace C1.C1Excel
 
             for(int i = 0; i < parts.Length; ++i)
 			{
-				// An empty piece comes from a leading '&' or from "&&", and it is skipped.
+				// An empty piece comes from a leading '&' and is skipped, or from "&&", which is
+				// kept as a literal together with the text that follows it.
 				if ( parts[i].Length == 0 )
+				{
+					if (i > 0 && i + 1 < parts.Length)
+					{
+						if (list == null)
+							list = center;
+						list.Add("&&" + parts[++i]);
+					}
 					continue;
+				}
 
                 // Split removed the '&', so it is put back on every piece except the first. Format
                 // codes such as "&G" then stay whole inside their section.
