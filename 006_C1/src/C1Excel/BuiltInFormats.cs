@@ -91,9 +91,9 @@ namespace C1.C1Excel
 
 		#region Japanese Era treatment
 
-		private static string[] _htEraGgg = new string[] { "明治", "大正", "昭和", "平成" }; 
-		private static string[] _htEraGg = new string[] { "明", "大", "昭", "平" };
-		private static string[] _htEraG = new string[] { @"'M'", @"'T'", @"'S'", @"'H'" };
+		private static string[] _htEraGgg = new string[] { "明治", "大正", "昭和", "平成", "令和" }; 
+		private static string[] _htEraGg = new string[] { "明", "大", "昭", "平", "令" };
+		private static string[] _htEraG = new string[] { @"'M'", @"'T'", @"'S'", @"'H'", @"'R'" };
 
 		private static DateTime _minJpDate = new DateTime(1868, 9, 8);
 		private static Calendar _jpCalendar;
