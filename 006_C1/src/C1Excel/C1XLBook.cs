@@ -304,8 +304,18 @@ namespace C1.C1Excel
 		}
 		private bool CheckLimits(int maxRows, int maxCols, int maxStyles)
 		{
-			// check number of styles in workbook
-			if (this._styles.Count > maxStyles)
+			// check number of styles in workbook (styles are collected the same way as when saving)
+			int styleCount;
+			try
+			{
+				StartSave();
+				styleCount = this._styles.Count;
+			}
+			finally
+			{
+				FinishSave();
+			}
+			if (styleCount > maxStyles)
 			{
                 throw new ArgumentException(C1Localizer.GetString("Cannot save this book using this format, it has too many styles."));
 			}
