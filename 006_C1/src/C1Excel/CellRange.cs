@@ -93,7 +93,7 @@ namespace C1.C1Excel
 
         /// <summary>
         /// Takes an R1C1 reference such as "R[2]C3" and a base cell (row 10, col 0), and gives
-        /// "$D13": bracketed parts are added to the base, and plain numbers get a '$' in front.
+        /// "$C13": bracketed parts are added to the base, and plain numbers get a '$' in front.
         /// </summary>
         public static string ToA1Format(string cellRef, int row, int col)
         {
@@ -105,13 +105,14 @@ namespace C1.C1Excel
             StringBuilder s = new StringBuilder();
 
             int colInt;
-            if (BracketValue(cellRef.Substring(i), out colInt))
+            if (BracketValue(cellRef.Substring(i + 1), out colInt))
             {
                 colInt += col; // relative address, resolv the relativity
             }
             else
             {
                 s.Append('$'); // absolute address
+                colInt--; // absolute values are 1-based
             }
             s.Append(ColumnToString(colInt));
 
@@ -123,6 +124,7 @@ namespace C1.C1Excel
             else
             {
                 s.Append('$'); // absolute address
+                rowInt--; // absolute values are 1-based
             }
             // The row is turned back into a 1-based number here. The column passed to
             // ColumnToString is used as a 0-based value.
@@ -139,9 +141,9 @@ namespace C1.C1Excel
             if (_rowRef == ReferenceType.Relative)
             {
                 sb.Append('[');
-                // The offset is worked out as base minus own position, and a zero offset is
+                // The offset is worked out as own position minus base, and a zero offset is
                 // written as "[]".
-                int offset = row - _row;
+                int offset = _row - row;
                 if (offset != 0) sb.Append(offset);
                 sb.Append(']');
             }
@@ -154,7 +156,7 @@ namespace C1.C1Excel
             if (_colRef == ReferenceType.Relative)
             {
                 sb.Append('[');
-                int offset = col - _col;
+                int offset = _col - col;
                 if (offset != 0) sb.Append(offset);
                 sb.Append(']');
             }
