@@ -265,16 +265,31 @@ namespace C1.C1Excel
 		{
 			if (offset == 0)
 			{
-				Read(buf, count);
-				return count;
+				return ReadCounted(buf, count);
 			}
 
 			// offset != 0 => copy in temporary buffer and then copy in buf. May be not very optimized to do it in managed... 
 			byte[] tmpBuf = new byte[count];
-			Read(tmpBuf, count);
-			for (int i = 0; i < count; ++i)
+			int read = ReadCounted(tmpBuf, count);
+			for (int i = 0; i < read; ++i)
 				buf[i + offset] = tmpBuf[i];
-			return count;
+			return read;
+		}
+
+		private int ReadCounted(byte[] buf, int count)
+		{
+			System.IntPtr pcbRead = Marshal.AllocCoTaskMem(sizeof(int));
+			try
+			{
+				_stream.Read(buf, count, pcbRead);
+				int read = Marshal.ReadInt32(pcbRead);
+				_position += read;
+				return read;
+			}
+			finally
+			{
+				Marshal.FreeCoTaskMem(pcbRead);
+			}
 		}
 
 		public override void Write(byte[] buf, int offset, int count)
@@ -409,8 +424,8 @@ namespace C1.C1Excel
 		void ILockBytes.Stat(out System.Runtime.InteropServices.ComTypes.STATSTG statstg, int grfStatFlag)
 		{
 			statstg = new System.Runtime.InteropServices.ComTypes.STATSTG();
-			// Only the structure size is filled in; every other field stays at its default value.
-			statstg.cbSize = Marshal.SizeOf(statstg);
+			// Only the stream length is filled in; every other field stays at its default value.
+			statstg.cbSize = _stream.Length;
 		}
 	}
 }
