@@ -194,12 +194,15 @@ namespace C1.C1Excel
 					int length = 0;
 					SortedList positions = new SortedList();
 
+					foreach (XLShape existing in sheet.Shapes)
+						_maxShapeId = Math.Max(existing.Id, _maxShapeId);
+
 					for (int i = 0; i < sheet.Shapes.Count; i++)
 					{
 						_shape = sheet.Shapes[i];
 						// Only shapes with no id (-1) get a new one, continuing above the largest
 						// existing id. Books supply that value through CreateDrawingGroup; a
-						// sheet-owned creator starts from 0.
+						// sheet-owned creator takes it from the sheet's shapes.
 						if (_shape.Id == -1)
 						{
 							_maxShapeId++;
@@ -821,7 +824,7 @@ namespace C1.C1Excel
 					bw2.Write((ushort)0);
 				}
 
-				if (_shape.Description != string.Empty)
+				if (!extended && _shape.Description != string.Empty)
 				{
 					bw2.Write(System.Text.Encoding.Unicode.GetBytes(_shape.Description));
 					bw2.Write((ushort)0);
@@ -832,8 +835,8 @@ namespace C1.C1Excel
 
 				int length = (int)ms.Length;
 				// Each fixed property entry takes 6 bytes, so the property count is (length -
-				// complex bytes)/6. Description bytes are written even in extended mode, where
-				// propcount leaves them out, which changes this count.
+				// complex bytes)/6. Description bytes are not written in extended mode, matching
+				// propcount, which leaves them out there.
 				bw.Write((ushort)((length - propcount) / 6 << 4 | 0x3));
 				bw.Write((ushort)DrawingRecord.Opt);
 				bw.Write(length);
