@@ -131,10 +131,11 @@ namespace C1.C1Excel
 								{
 									img = Image.FromStream(stream);
 								}
-								finally
+								catch
 								{
 									if(stream != null)
 										((IDisposable)stream).Dispose();
+									throw;
 								}
 							}
 							if(img != null)
@@ -516,8 +517,11 @@ namespace C1.C1Excel
 						long oldPos = br.Position;
 						int x = br.ReadInt32(); // left
 						int y = br.ReadInt32(); // top
-						_shape.StartPoint = new Point(0, 0);
-						_shape.EndPoint = new Point(C1XLBook.PixelsToTwips(x), C1XLBook.PixelsToTwips(y));
+						if (_shape != null)
+						{
+							_shape.StartPoint = new Point(0, 0);
+							_shape.EndPoint = new Point(C1XLBook.PixelsToTwips(x), C1XLBook.PixelsToTwips(y));
+						}
 						long deltaPos = br.Position - oldPos;
 						leftSize -= (int)deltaPos;
 						len -= (int) deltaPos;
