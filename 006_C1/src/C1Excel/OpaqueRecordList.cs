@@ -244,7 +244,11 @@ namespace C1.C1Excel
 
 		public override Object Clone() 
 		{ 
-			return this.MemberwiseClone(); 
+			OpaqueRecordList list = new OpaqueRecordList();
+			list.AddRange(this);
+			list._used = new ArrayList(_used);
+			list._currentIndex = _currentIndex;
+			return list; 
 		}
 	}
 }
