@@ -234,21 +234,21 @@ namespace C1.C1Excel
             if (RowFrom != RowTo || ColumnFrom != ColumnTo)
             {
                 int row    = RowCount > 0 ? RowFrom : -1;
-                // Both branches read Book.MaxColumns, so printing throws if Book is null. A range
+                // Without a book no column limit is known, so the columns print as given. A range
                 // that covers every column prints its column part as -1, which lets CellReference
                 // write a whole-row form.
-                int column = ColumnCount > 0 && ColumnCount != Book.MaxColumns ? ColumnFrom : -1;
+                int column = ColumnCount > 0 && (Book == null || ColumnCount != Book.MaxColumns) ? ColumnFrom : -1;
                 cell = new CellReference(row, column, RowFromRef, ColumnFromRef);
                 sb.Append(cell.ToString()).Append(':');
 
-                column = ColumnCount != Book.MaxColumns ? ColumnTo : -1;
+                column = Book == null || ColumnCount != Book.MaxColumns ? ColumnTo : -1;
                 cell = new CellReference(RowTo, column, RowToRef, ColumnToRef);
                 sb.Append(cell.ToString());
             }
             else
             {   // single cell
                 int row    = RowCount > 0 ? RowFrom : -1;
-                int column = ColumnCount > 0 && ColumnCount != Book.MaxColumns ? ColumnFrom : -1;
+                int column = ColumnCount > 0 && (Book == null || ColumnCount != Book.MaxColumns) ? ColumnFrom : -1;
                 cell = new CellReference(row, column, RowFromRef, ColumnFromRef);
                 sb.Append(cell.ToString());
             }
@@ -644,9 +644,9 @@ namespace C1.C1Excel
         {
             if (Book != null && cr.Book != null)
             {
-                // The sheet span only grows when the two books are different objects. Ranges from
-                // the same book keep this range's sheets.
-                if ((object)Book != (object)cr.Book)
+                // The sheet span only grows when both ranges belong to the same book. Ranges from
+                // different books keep this range's sheets.
+                if ((object)Book == (object)cr.Book)
                 {
                     _sheetFrom = Math.Min(_sheetFrom, cr.SheetFrom);
                     _sheetTo = Math.Max(_sheetTo, cr.SheetTo);
