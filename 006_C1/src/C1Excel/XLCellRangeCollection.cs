@@ -133,9 +133,14 @@ namespace C1.C1Excel
                         {
                             return null;
                         }
-                        // An existing merge that lies inside the new range is united with it. The
-                        // new range is still inserted afterward.
-                        crMerged.Union(cr);
+                        // An existing merge that lies inside the new range is removed. The
+                        // new range is inserted afterward in its place.
+                        _list.RemoveAt(i);
+                        if (i < index)
+                        {
+                            index--;
+                        }
+                        i--;
                     }
                 }
             }
