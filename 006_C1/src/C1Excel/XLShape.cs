@@ -886,7 +886,7 @@ namespace C1.C1Excel
 			float contrast = value/65536f;
 			if (contrast == 1f)
 				contrast = 0.5f;	// default
-			if (contrast > 1f)
+			else if (contrast > 1f)
 				contrast = 0.5f + contrast/(65536f*2);
 			else if (contrast < 1f)
 				contrast /= 2;
