@@ -940,6 +940,7 @@ namespace C1.C1Excel
             NumberFormatInfo nfi = CultureInfo.CurrentCulture.NumberFormat;
             DateTimeFormatInfo dti = CultureInfo.CurrentCulture.DateTimeFormat;
             int digits = nfi.NumberDecimalDigits;
+            bool hasPrecision = false;
 
             // currency uses its own number of decimal digits
             if (fmt.StartsWith("c") || fmt.StartsWith("C"))
@@ -953,6 +954,7 @@ namespace C1.C1Excel
             {
                 fmt = fmt.Substring(0, 1);
                 cleanUp = false;
+                hasPrecision = true;
             }
 
             // format the decimal places
@@ -997,7 +999,7 @@ namespace C1.C1Excel
                     case "D":
                         // D is an integer with at least as many digits as the precision: "D5"
                         // gives "00000", "D" gives at least "0".
-                        return new string('0', Math.Max(1, digits));
+                        return new string('0', hasPrecision ? Math.Max(1, digits) : 1);
 
                     case "f":
                     case "F":
