@@ -132,7 +132,7 @@ namespace C1.C1Pdf
                 {
                     if (entries[i].A < 255) // leave this unlimited - PDF converter can handle alpha in GIF
                     {
-                        hasLevels = false;
+                        hasLevels = true;
                         break;
                     }
                 }
@@ -243,9 +243,10 @@ namespace C1.C1Pdf
             Size size = image.Size;
             if (size.Width > 0 && size.Height > 0 && maxpix > 0)
             {
-                // Each side is multiplied by f. For example, a 4000 x 2000 image at Default gives
-                // f = 4,000,000 / 8,000,000 = 0.5 and a 2000 x 1000 result.
-                f = (double)maxpix / (size.Width * size.Height);
+                // Each side is multiplied by f, the square root of the area ratio. For example, a
+                // 4000 x 2000 image at Default gives f = sqrt(4,000,000 / 8,000,000) ~ 0.707 and a
+                // 2828 x 1414 result.
+                f = Math.Sqrt((double)maxpix / ((double)size.Width * size.Height));
                 if (f < 1)
                 {
                     size.Width = (int)(size.Width * f);
@@ -429,13 +430,15 @@ namespace C1.C1Pdf
                 // giving (62 - 52) / 4 = 2; 256 entries give 1078, which yields 256.
                 int clrCount = (bfOffBits - 52) / 4;
                 _colors = new Color[clrCount];
+                // The BMP palette has no alpha, so it is taken from the bitmap's own palette.
+                Color[] entries = bmp.Palette.Entries;
                 for (int i = 0; i < clrCount; i++)
                 {
                     byte blue = reader.ReadByte();
                     byte green = reader.ReadByte();
                     byte red = reader.ReadByte();
                     reader.ReadByte();
-                    _colors[i] = Color.FromArgb(red, green, blue);
+                    _colors[i] = Color.FromArgb(i < entries.Length ? entries[i].A : 255, red, green, blue);
                 }
 
                 _bmp = bmp;
