@@ -1807,9 +1807,9 @@ namespace C1.C1Rtf
 		public RtfParagraph GetParagraph(string text, StringFormat sf, float expand)
 		{
 			// StringFormat flags are carried over to the paragraph. Clipping is on unless NoClip
-			// is set. WordWrap takes the NoWrap flag as it is.
+			// is set. WordWrap is on unless NoWrap is set.
 			bool clipped = (sf.FormatFlags & StringFormatFlags.NoClip) == 0;
-			bool wrapped = (sf.FormatFlags & StringFormatFlags.NoWrap) != 0;
+			bool wrapped = (sf.FormatFlags & StringFormatFlags.NoWrap) == 0;
 			bool vertical = (sf.FormatFlags & StringFormatFlags.DirectionVertical) != 0;
 
 			RtfParagraph para = new RtfParagraph(_section);
@@ -1846,8 +1846,8 @@ namespace C1.C1Rtf
 			}
 
 			// The string takes the current font and brush, so callers must call SetFont and
-			// SetBrush first, as DrawString does. If the current brush is not a SolidBrush, _brush
-			// is null here.
+			// SetBrush first, as DrawString does. A brush that is not a SolidBrush leaves the
+			// previous brush in place.
 			RtfString str = new RtfString(text, _font);
 			str.ForeColor = _brush.Color;
 			str.Expand = expand;
@@ -2443,13 +2443,14 @@ namespace C1.C1Rtf
 			_pen = pen;
 		}
 		/// <summary>
-		/// A brush that is not solid sets _brush to null rather than keeping the previous brush.
+		/// A brush that is not solid keeps the previous brush.
 		/// Text drawn afterwards relies on _brush.
 		/// </summary>
 		internal void SetBrush(Brush brush)
 		{
-			_brush = brush as SolidBrush;
-			if (_brush == null) return;
+			SolidBrush sb = brush as SolidBrush;
+			if (sb == null) return;
+			_brush = sb;
 			GetColorIndex(_brush.Color);
 		}
 		#endregion
