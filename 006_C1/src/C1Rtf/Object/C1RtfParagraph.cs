@@ -291,6 +291,8 @@ namespace C1.C1Rtf.Object
                     else
                         _tabIndents.Add(value[i]);
                 }
+                if (_tabIndents.Count > value.Length)
+                    _tabIndents.RemoveRange(value.Length, _tabIndents.Count - value.Length);
                 // Tab stops are kept in ascending order, which is the order WriteFormat emits them
                 // as \tx values.
                 _tabIndents.Sort();
@@ -624,6 +626,7 @@ namespace C1.C1Rtf.Object
                                     // object gathers several marks.
                                     var param = text ?? new RtfString(_content);
                                     Add(param);
+                                    text = null;
                                     if (CellOwner == null)
                                         return;
                                     continue;
@@ -1093,18 +1096,18 @@ namespace C1.C1Rtf.Object
             if (!number && value.StartsWith("2;"))
             {
                 string[] values = value.Split(';');
-                int[] result = new int[values.Length - 1];
+                int[] result = new int[values.Length - 2];
                 for (int i = 0; i < result.Length; i++)
-                    result[i] = System.Convert.ToInt32(values[i + 1], 10);
+                    result[i] = System.Convert.ToInt32(values[i + 2], 10);
                 return result;
             }
             if (!number && value.StartsWith("8;"))
             {
                 string[] values = value.Split(';');
-                int[,] result = new int[values.Length - 1, 2];
+                int[,] result = new int[values.Length - 2, 2];
                 for (int i = 0; i < result.GetLength(0); i++)
                 {
-                    string[] points = values[i + 1].Split(',');
+                    string[] points = values[i + 2].Trim('(', ')').Split(',');
                     result[i, 0] = System.Convert.ToInt32(points[0], 10);
                     result[i, 1] = System.Convert.ToInt32(points[1], 10);
                 }
@@ -1120,7 +1123,10 @@ namespace C1.C1Rtf.Object
             // An all-digit value whose name ends in "Color" becomes a Color made from that
             // integer. Other all-digit values become Int32.
             if (number && name.EndsWith("Color"))
-                return System.Drawing.Color.FromArgb(System.Convert.ToInt32(value, 10));
+            {
+                int bgr = System.Convert.ToInt32(value, 10);
+                return System.Drawing.Color.FromArgb(bgr & 0xFF, (bgr >> 8) & 0xFF, (bgr >> 16) & 0xFF);
+            }
             if (number)
                 return System.Convert.ToInt32(value, 10);
             // Anything not matched above is returned as the raw string.
