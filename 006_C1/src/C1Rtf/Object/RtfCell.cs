@@ -406,11 +406,11 @@ namespace C1.C1Rtf.Object
 			{
 				foreach (RtfObject obj in cell.Content)
 				{
-					// _store is read directly here, so it must already exist when content merging
-					// is on. A line break separates content taken from different cells.
-					if (_store.Count > 0)
+					// Content creates the store when needed. A line break separates content taken
+					// from different cells.
+					if (Content.Count > 0)
 					{
-						_store.Add(new RtfLineBreak());
+						Content.Add(new RtfLineBreak());
 					}
 					Content.Add(obj);
 				}
