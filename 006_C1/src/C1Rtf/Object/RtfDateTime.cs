@@ -105,7 +105,7 @@ namespace C1.C1Rtf.Object
         {
             if (reader.Read())
             {
-                C1RtfDocument.XmlTest(reader.NodeType == XmlNodeType.Attribute);
+                C1RtfDocument.XmlTest(reader.NodeType == XmlNodeType.Text);
                 string str = reader.ReadString();
                 DateTimeFormatInfo dtfi = new DateTimeFormatInfo();
                 string format = dtfi.UniversalSortableDateTimePattern;
