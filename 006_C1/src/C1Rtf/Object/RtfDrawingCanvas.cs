@@ -281,33 +281,33 @@ namespace C1.C1Rtf.Object
 							case ShapeType.Rectangle:
 								if (shape.IsFilled)
 								{
-									// FillOpacity is divided by 256 to get an alpha byte. A value
-									// of 65536 or more wraps around when cast to byte.
-									byte alpha = (byte)(shape.FillOpacity / 256);
+									// FillOpacity is divided by 256 to get an alpha byte, capped
+									// at 255.
+									byte alpha = (byte)Math.Min(255 , shape.FillOpacity / 256);
 									Color color = shape.FillColor;
 									color = Color.FromArgb(alpha , color.R , color.G , color.B);
 									using (SolidBrush brush = new SolidBrush(color))
-										graph.FillRectangle(brush , shape.Left , shape.Top , shape.Right , shape.Bottom);
+										graph.FillRectangle(brush , shape.Left , shape.Top , shape.Right - shape.Left , shape.Bottom - shape.Top);
 								}
 								if (shape.IsLine)
 								{
 									using (Pen pen = new Pen(shape.LineColor , (float)shape.LineWidth))
-										graph.DrawRectangle(pen , shape.Left , shape.Top , shape.Right , shape.Bottom);
+										graph.DrawRectangle(pen , shape.Left , shape.Top , shape.Right - shape.Left , shape.Bottom - shape.Top);
 								}
 								break;
 							case ShapeType.Ellipse:
 								if (shape.IsFilled)
 								{
-									byte alpha = (byte)(shape.FillOpacity / 256);
+									byte alpha = (byte)Math.Min(255 , shape.FillOpacity / 256);
 									Color color = shape.FillColor;
 									color = Color.FromArgb(alpha , color.R , color.G , color.B);
 									using (SolidBrush brush = new SolidBrush(color))
-										graph.FillEllipse(brush , shape.Left , shape.Top , shape.Right , shape.Bottom);
+										graph.FillEllipse(brush , shape.Left , shape.Top , shape.Right - shape.Left , shape.Bottom - shape.Top);
 								}
 								if (shape.IsLine)
 								{
 									using (Pen pen = new Pen(shape.LineColor , (float)shape.LineWidth))
-										graph.DrawEllipse(pen , shape.Left , shape.Top , shape.Right , shape.Bottom);
+										graph.DrawEllipse(pen , shape.Left , shape.Top , shape.Right - shape.Left , shape.Bottom - shape.Top);
 								}
 								break;
 							case ShapeType.RoundRectangle:
@@ -327,7 +327,7 @@ namespace C1.C1Rtf.Object
 								path.AddClosedCurve(pts);
 								if (shape.IsFilled)
 								{
-									byte alpha = (byte)(shape.FillOpacity / 256);
+									byte alpha = (byte)Math.Min(255 , shape.FillOpacity / 256);
 									Color color = shape.FillColor;
 									color = Color.FromArgb(alpha , color.R , color.G , color.B);
 									using (SolidBrush brush = new SolidBrush(color))
