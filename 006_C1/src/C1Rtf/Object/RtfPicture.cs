@@ -393,11 +393,12 @@ namespace C1.C1Rtf.Object
 						byte[] imageData = new byte[data.Length / 2];
 						for (int i = 0; i < imageData.Length; i++)
 							imageData[i] = Convert.ToByte(data.ToString(i * 2, 2), 16);
-						using (MemoryStream stream = new MemoryStream(imageData))
-							if (imgfmt == ImageFormat.Emf)
-								this._image = new Metafile(stream);
-							else
-								this._image = new Bitmap(stream);
+						// The stream stays open for the life of the image, as GDI+ reads from it later.
+						MemoryStream stream = new MemoryStream(imageData);
+						if (imgfmt == ImageFormat.Emf)
+							this._image = new Metafile(stream);
+						else
+							this._image = new Bitmap(stream);
 						// Goal sizes are stored directly, without CorrectGoalSize, so the file's
 						// aspect ratio is kept as written.
 						this._height = picGoalHeight;
