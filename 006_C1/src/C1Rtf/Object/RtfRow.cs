@@ -474,7 +474,7 @@ namespace C1.C1Rtf.Object
             #region Specifies the height of a special row, table row, or table cell. The height can be either positive or negative
             if (_height != 0)
             {
-                writer.WriteNumber(@"trrh", _height > 0 ? _height : -1);
+                writer.WriteNumber(@"trrh", _height);
             }
             #endregion
             #region Preferred width as a percentage as a value of 100 times the actual percentage (fiftieths of a percent)
@@ -739,7 +739,7 @@ namespace C1.C1Rtf.Object
                 width -= parentRow.RightBorderWidth;
                 width -= parentRow.RightCellPadding;
             }
-            width *= _widthPercent / 100;
+            width *= _widthPercent / 100f;
             return width;
         }
         internal override void Reset()
