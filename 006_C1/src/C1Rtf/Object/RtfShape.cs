@@ -1420,13 +1420,14 @@ namespace C1.C1Rtf.Object
 			writer.WriteStartSpecificGroup();
 			writer.WriteNumber("shplid", _id);
 			this.Parameters.Write(writer);
-			// Only text boxes write a shptxt group, and doing so needs _resultContent to be set.
+			// Only text boxes write a shptxt group; it stays empty when _resultContent is not set.
 			if (ShapeType == ShapeType.TextBox)
 			{
 				writer.WriteStartGroup();
 				writer.WriteName("shptxt");
 				writer.WriteSpace();
-				((RtfObject)_resultContent).Write(writer);
+				if (_resultContent != null)
+					((RtfObject)_resultContent).Write(writer);
 				writer.WriteEndGroup();
 			}
 			writer.WriteEndGroup();
