@@ -726,7 +726,7 @@ namespace C1.C1Rtf.Object
 				switch ( underline )
 				{
 					case RtfUnderlineEnum.Single:
-						writer.WriteStartElement( "w", "sibgle", url );
+						writer.WriteStartElement( "w", "single", url );
 						writer.WriteEndElement();
 						break;
 					case RtfUnderlineEnum.ByWord:
@@ -763,7 +763,7 @@ namespace C1.C1Rtf.Object
 				{
 					string color;
 					if ( foreColor.IsNamedColor )
-						color = foreColor.Name.ToLower();
+						color = foreColor.ToArgb().ToString( "X8" ).Substring( 2, 6 );
 					else
 					{
 						int value = foreColor.ToArgb();
