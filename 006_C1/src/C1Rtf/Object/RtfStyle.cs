@@ -475,8 +475,8 @@ namespace C1.C1Rtf.Object
   }
 
   /// <summary>
-  /// Holds its own paragraph and run, which hide the base class fields. Both Read and
-  /// WriteAttributes see the base class fields, not these.
+  /// Holds its own paragraph and run, which hide the base class fields. Read and Write use
+  /// these; the inherited WriteAttributes sees the base class fields.
   /// </summary>
   internal class RtfTableStyle : RtfParagraphStyle
   {
@@ -605,7 +605,10 @@ namespace C1.C1Rtf.Object
       _row.WriteBorder(writer, "tsbrdrh");
       _row.WriteBorder(writer, "tsbrdrv");
       writer.WriteSpace();
-      WriteAttributes(writer);
+      _paragraph.WriteFormat(writer);
+      writer.WriteSpace();
+      _str.WriteFont(writer);
+      _str.WriteLanguage(writer);
       writer.WriteSpace();
       writer.WriteNumber("snext", StyleNext);
       writer.WriteSpace();
