@@ -120,8 +120,8 @@ namespace C1.C1Rtf.Object
 		{
 			get
 			{
-				// Returns only the date part, so the time of day is not in Value.
-				return _dt.Date;
+				// Returns the full value, including the time of day.
+				return _dt;
 			}
 		}
 	}
