@@ -361,8 +361,10 @@ namespace C1.C1Rtf
                 {
                     IntPtr hdc = gr.GetHdc();
                     SetStretchBltMode(hdc, _stretchBltMode);
+                    // The source y of a bottom-up DIB counts from its bottom row, so the visible rows
+                    // start cutBottom rows up.
                     StretchDIBits(hdc, 0, 0, dibWidth - cutRight - cutLeft, dibHeight - cutBottom - cutTop,
-                                        cutLeft, cutTop + cutBottom + cutTop, dibWidth - cutRight - cutLeft, dibHeight - cutBottom - cutTop,
+                                        cutLeft, cutBottom, dibWidth - cutRight - cutLeft, dibHeight - cutBottom - cutTop,
                                         new IntPtr(data.ToInt64() + offBitsSrc - 8), new IntPtr(data.ToInt64() + offBmiSrc - 8),
                                         (UInt32)DIB.DIB_RGB_COLORS, dwRop);
                     gr.ReleaseHdc(hdc);
