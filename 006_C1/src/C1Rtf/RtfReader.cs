@@ -243,8 +243,10 @@ namespace C1.C1Rtf
 				char ch = this.ReadChar();
 				if (ch == ' ' && builder.Length == 0)
 					continue;
+				long position = _br.BaseStream.Position;
 				if (ch == '\\' && this.ReadEscape(builder))
 					continue;
+				_br.BaseStream.Position = position;
 				if (ch == '\\' || ch == '{' || ch == '}')
 					break;
 				if (ch == ';')
@@ -301,15 +303,15 @@ namespace C1.C1Rtf
 			else if (this.ReadTest("tab"))
 				text.Append('\t');
 			else if (this.ReadTest("emdash"))
-				text.Append('\u0097');
+				text.Append('\u2014');
 			else if (this.ReadTest("endash"))
-				text.Append('\u0096');
+				text.Append('\u2013');
 			else if (this.ReadTest("bullet"))
-				text.Append('\u0095');
+				text.Append('\u2022');
 			else if (this.ReadTest("lquote"))
-				text.Append('\u0091');
+				text.Append('\u2018');
 			else if (this.ReadTest("rquote"))
-				text.Append('\u0092');
+				text.Append('\u2019');
 			else if (ch == '\'')
 			{
 				// \'hh takes two hex digits as one byte in the culture's ANSI code page; for
@@ -334,22 +336,43 @@ namespace C1.C1Rtf
 					else
 						return false;
 				}
-				// A space after the number means a "?" fallback follows, and it is consumed here.
-				if (ch == ' ')
-				{
-                    C1RtfDocument.RtfTest(this.ReadChar() == '?');
-				}
-				else
+				// A space after the number is its delimiter; the fallback that follows is skipped.
+				if (ch != ' ')
 				{
 					// Any other terminator is stepped back over so it is read again.
 					_br.BaseStream.Position--;
 				}
+				this.SkipFallback();
 				int num = Convert.ToInt16(builder.ToString(), 10);
 				text.Append((char)num);
 			}
 			else
 				return false;
 			return true;
+		}
+
+		/// <summary>
+		/// Skips the single fallback character of a Unicode escape, either one character or a
+		/// hex escape. A brace or another control word is left in place.
+		/// </summary>
+		private void SkipFallback()
+		{
+			if (_br.BaseStream.Position >= _br.BaseStream.Length)
+				return;
+			long position = _br.BaseStream.Position;
+			char ch = this.ReadChar();
+			if (ch == '\\')
+			{
+				if (_br.BaseStream.Position < _br.BaseStream.Length && this.ReadChar() == '\'')
+				{
+					this.ReadChar();
+					this.ReadChar();
+					return;
+				}
+				_br.BaseStream.Position = position;
+			}
+			else if (ch == '{' || ch == '}')
+				_br.BaseStream.Position = position;
 		}
 
 		/// <summary>
@@ -546,28 +569,31 @@ namespace C1.C1Rtf
 							break;
 
 						case "emdash":
-							builder2.Append('\u0097');
+							builder2.Append('\u2014');
 							break;
 
 						case "endash":
-							builder2.Append('\u0096');
+							builder2.Append('\u2013');
 							break;
 
 						case "bullet":
-							builder2.Append('\u0095');
+							builder2.Append('\u2022');
 							break;
 
 						case "lquote":
-							builder2.Append('\u0091');
+							builder2.Append('\u2018');
 							break;
 
 						case "rquote":
-							builder2.Append('\u0092');
+							builder2.Append('\u2019');
 							break;
 					}
 					if (builder2.Length > 0)
 					{
 						unknown = RtfElementType.TextAttribute;
+						// The space that delimits the symbol word is not part of the text.
+						if (_br.BaseStream.Position < _br.BaseStream.Length && this.ReadChar() != ' ')
+							_br.BaseStream.Position--;
 					}
 				}
 				else
