@@ -715,10 +715,10 @@ namespace C1.FenleVel
 					return val;
 			}
 			val = Table.ColGroups.GetPropValueNoDefTable(_col, propKey, context);
-			// A value found on a column group ends the search with null rather than that value, so
-			// row styles and row groups are not consulted for that property.
+			// A value found on a column group ends the search with that value, so row styles and
+			// row groups are not consulted for that property.
 			if (val != null)
-				return null;
+				return val;
 			TableRow row = Table.Rows.FindRow(_row);
 			if (row != null)
 			{
@@ -727,9 +727,9 @@ namespace C1.FenleVel
 					return val;
 			}
 			val = Table.RowGroups.GetPropValueNoDefTable(_row, propKey, context);
-			// A value on a row group also ends the search with null.
+			// A value on a row group also ends the search with that value.
 			if (val != null)
-				return null;
+				return val;
 			return null;
 		}
 		object IStyleOwner.GetNonAmbientPropValue(int propKey, C1.FenleVel.Scripting.IScriptContext context)
