@@ -449,7 +449,7 @@ namespace C1.FenleVel
 			if (!_used) //for mixed font
 			{
 				byte[] buffer;
-				BuildGlyphs(CodeRange.GetRanges(text, null, false), embed, out buffer);
+				BuildGlyphs(CodeRange.GetRanges(text, new ArrayList(), false), embed, out buffer);
 				if (buffer != null)
 				{
 					return buffer;
