@@ -48,13 +48,13 @@ namespace C1.FenleVel
             {
                 // read bytes
                 byte[] bytes = null;
-                // A record with no data pointer, or with zero length, is skipped.
+                // A record with no data pointer, or with fewer than eight bytes, is skipped.
                 if (data != IntPtr.Zero)
                 {
                     bytes = new byte[dataSize];
                     Marshal.Copy(data, bytes, 0, dataSize);
                 }
-                if (bytes != null && bytes.Length > 0)
+                if (bytes != null && bytes.Length >= 8)
                 {
                     System.IO.BinaryReader sr = new System.IO.BinaryReader(new System.IO.MemoryStream(bytes));
                     // The first uint is read only to move past it. The tag written by Encode is
