@@ -246,6 +246,7 @@ namespace C1.FenleVel
 		internal void PrepareForReresolving(C1PageSettings pageSettings)
 		{
 			_resolvedPage = null;
+			_resolvedInfo = null;
 			if (pageSettings != null)
 				_pageSettings.AssignFrom(pageSettings);
 			if (HasFragments)
