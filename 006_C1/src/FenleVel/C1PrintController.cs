@@ -48,11 +48,15 @@ namespace C1.FenleVel
 				_refOffset = Point.Empty;
 		}
 
+		[DllImport("user32.dll")]
+		private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void OnEndPrint(PrintDocument document,PrintEventArgs e)
 		{
-			// The DC is deleted in every case, including when it came from GetDC on the screen.
-			Win32.DeleteDC(_refDC);
+			// A screen DC from GetDC is released; a printer information context is deleted.
+			if (ReleaseDC(IntPtr.Zero, _refDC) == 0)
+				Win32.DeleteDC(_refDC);
 			_refDC = IntPtr.Zero;
 			base.OnEndPrint (document, e);
 		}
