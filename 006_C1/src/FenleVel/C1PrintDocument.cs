@@ -608,7 +608,7 @@ namespace C1.FenleVel
 			PrinterSettings printerSettings = new PrinterSettings();
 			try
 			{
-				if (printerSettings.IsDefaultPrinter && printerSettings.IsValid)
+				if (s_UsePrinterForDefaultPageSettings && printerSettings.IsDefaultPrinter && printerSettings.IsValid)
 				{
 					PaperSize paperSize = printerSettings.DefaultPageSettings.PaperSize;
 					if (paperSize.Kind == PaperKind.Custom || C1PageSettings.PaperByKind(paperSize.Kind) == null)
@@ -4525,9 +4525,9 @@ namespace C1.FenleVel
 				if (value == s_MeasurementPrinterName)
 					return;
 				s_MeasurementPrinterName = value;
-				// A new name takes effect at once only when no device is active. Otherwise it
-				// applies on the next device initialization.
-				if (s_MeasurementDevice == MeasurementDeviceEnum.None)
+				// A new name takes effect at once when no device is active or a printer is the
+				// device. Otherwise it applies on the next device initialization.
+				if (s_MeasurementDevice == MeasurementDeviceEnum.None || s_MeasurementDevice == MeasurementDeviceEnum.Printer)
 					InitMeasurementDevice();
 			}
 		}
