@@ -451,6 +451,7 @@ namespace C1.FenleVel
 				g.PageUnit = GraphicsUnit.Pixel;
 				g.DrawImage(img, new RectangleF(0,0,rc.Width,rc.Height), rc, GraphicsUnit.Pixel);
 			}
+			img.Dispose();
 
 			// The caller owns and disposes the returned bitmap.
 			return nimg;
