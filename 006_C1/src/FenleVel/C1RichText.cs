@@ -181,7 +181,8 @@ namespace C1.FenleVel
             // A white background is set so that rendered output does not pick up a system colour.
             Win32.SendMessage(_rtfHwnd, (int)Win32.WM.SETBkgndCol, IntPtr.Zero, new IntPtr(ColorTranslator.ToWin32(Color.White)));
 
-            Win32.SendMessage(_rtfHwnd, (int)Win32.WM.SETTEXTMODE, (IntPtr)(int)Win32.TM.PLAINTEXT, (IntPtr)(int)Win32.TM.PLAINTEXT);
+            // TM_RICHTEXT (2) keeps the window in rich text mode.
+            Win32.SendMessage(_rtfHwnd, (int)Win32.WM.SETTEXTMODE, (IntPtr)2, IntPtr.Zero);
             // URL detection starts off. CopyFrom and DetectUrls can turn it back on.
             Win32.SendMessage(_rtfHwnd, (int)Win32.EM.AUTOURLDETECT, (IntPtr)(0), IntPtr.Zero);
             // Raises the text limit so that long documents are not cut off when streamed in.
@@ -495,7 +496,7 @@ namespace C1.FenleVel
 				case RichTextBoxStreamType.RichNoOleObjs: flags = Win32.SF.RTFNOOBJS; break;
 				case RichTextBoxStreamType.RichText: flags = Win32.SF.RTF; break;
                 // This raw flag value is passed as it stands for Unicode plain text.
-                case RichTextBoxStreamType.UnicodePlainText: flags = 5; break;
+                case RichTextBoxStreamType.UnicodePlainText: flags = 0x11; break; // SF_TEXT | SF_UNICODE
 				default: flags = Win32.SF.TEXT; break;
 			}
 
