@@ -17,7 +17,7 @@ namespace C1.FenleVel
 
 		public void ClearDataIndependentValues()
 		{
-			for (int i = 0; i < this.Count; i++)
+			for (int i = this.Count - 1; i >= 0; i--)
 			{
 				if (!IsDataDependent(this.Keys[i]))
 					DeletePropValue(Keys[i]);
