@@ -91,10 +91,12 @@ namespace C1.FenleVel.DataBinding
 						bool ok = false;
 						MemoryStream outStream = new MemoryStream();
 						XmlTextWriter xtw = null;
+						bool skipped = false;
 						try
 						{
-							while (xtr.Read())
+							while (skipped ? !xtr.EOF : xtr.Read())
 							{
+								skipped = false;
 								// The writer is created lazily, after the first Read, because the
 								// reader's Encoding is only known once the reader has started.
 								if (xtw == null)
@@ -143,7 +145,7 @@ namespace C1.FenleVel.DataBinding
 											// Skip moves past the element and its whole subtree,
 											// so the XHTML content never reaches the output.
 											xtr.Skip();
-											xtw.WriteEndElement();
+											skipped = true;
 										}
 										else
 										{
