@@ -63,10 +63,14 @@ namespace C1.FenleVel.DataBinding
 				return null;
 
 			DbCommand res = _dataSource.Connection.CreateCommand();
-			// Any other command type, StoredProcedure included, keeps the command's default type
+			// Any other command type keeps the command's default type
 			// and gets no CommandText.
 			switch (_commandType)
 			{
+				case CommandTypeEnum.StoredProcedure:
+          res.CommandType = System.Data.CommandType.StoredProcedure;
+					res.CommandText = CommandText;
+					break;
 				case CommandTypeEnum.Text:
           res.CommandType = System.Data.CommandType.Text;
 					res.CommandText = CommandText;
@@ -297,10 +301,7 @@ namespace C1.FenleVel.DataBinding
       }
       set
       {
-        // The check looks at the current value, not the new one, so a negative value is accepted.
-        if (_timeout < 0)
-          throw new ArgumentException();
-
+        // A negative value keeps the provider's default timeout (see CreateCommand).
         _timeout = value;
       }
     }
