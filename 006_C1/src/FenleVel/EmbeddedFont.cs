@@ -65,6 +65,7 @@ namespace C1.FenleVel
             null);
 
         private IntPtr _gdipFontCollection = IntPtr.Zero;
+        private bool _installed;
 
         internal EmbeddedFont()
         {
@@ -425,6 +426,7 @@ namespace C1.FenleVel
                         result.FontHandle = hFont;
                         result.FontFileName = fontFileName;
                         result.RefCount = 1;
+                        embeddedFont._installed = true;
                         InnerList.Add(result);
                     }
                     else
@@ -442,6 +444,7 @@ namespace C1.FenleVel
                             if (i >= result.FontData.Length)
                             {
                                 ++result.RefCount;
+                                embeddedFont._installed = true;
                                 return result;
                             }
                         }
@@ -462,6 +465,11 @@ namespace C1.FenleVel
                     {
                         return;
                     }
+                    if (!embeddedFont._installed)
+                    {
+                        return;
+                    }
+                    embeddedFont._installed = false;
                     // The entry is released only when the last user uninstalls it.
                     --gdiPrivateFont.RefCount;
                     if (gdiPrivateFont.RefCount == 0)
@@ -507,8 +515,8 @@ namespace C1.FenleVel
         }
         /// <summary>
         /// Decrements the shared GDI install and frees this instance's own GDI+ private collection.
-        /// This can run more than once, for example explicitly and then as a finalizer, and
-        /// UninstallFont is called each time.
+        /// This can run more than once, for example explicitly and then as a finalizer; only an
+        /// instance that holds the install gives up its share, and only once.
         /// </summary>
         public void Dispose()
         {
@@ -700,7 +708,7 @@ namespace C1.FenleVel
         }
         public void AddGlyphs(UnicodeRangeEnum unicodeRange)
         {
-            UnicodeRange range = UnicodeRange.GetRangeByCode((ushort)unicodeRange);
+            UnicodeRange range = UnicodeRange.GetRangeByNumber((byte)unicodeRange);
             AddGlyphRange(range.First, range.Last);
             PackCodeRanges();
         }
