@@ -8,6 +8,8 @@ namespace C1.FenleVel.Export
 	public class ComplexExporterOptionsForm : ExportOptionsFormBase
 	{
 		private System.ComponentModel.IContainer components;
+		// Fixed positioning choice kept for when pagination is turned off again.
+		private bool m_fixedPositioning;
 		protected System.Windows.Forms.CheckBox m_chkPaginated;
 		protected System.Windows.Forms.CheckBox m_chkFixedPositioning;
 		protected System.Windows.Forms.CheckBox m_chkOpenXmlDocument;
@@ -27,14 +29,17 @@ namespace C1.FenleVel.Export
 		{
 			if (Paginated)
 			{
+				if (m_chkFixedPositioning.Enabled)
+					m_fixedPositioning = m_chkFixedPositioning.Checked;
 				m_chkFixedPositioning.Enabled = false;
 				m_chkFixedPositioning.Checked = true;
 				m_btnOutputRange.Enabled = true;
 			}
 			else
 			{
+				if (!m_chkFixedPositioning.Enabled)
+					m_chkFixedPositioning.Checked = m_fixedPositioning;
 				m_chkFixedPositioning.Enabled = true;
-				m_chkFixedPositioning.Checked = false;
 				m_btnOutputRange.Enabled = false;
 			}
 
