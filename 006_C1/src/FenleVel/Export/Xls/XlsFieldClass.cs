@@ -550,7 +550,7 @@ namespace C1.FenleVel.Export.Xls
 				if (other.Value == null)	return false;
 				if (_value.GetType() != other.Value.GetType())	return false;
 			}
-			if (_format == null && other.Format != null)	return false;
+			if (_format == null && other.Format.Length > 0)	return false;
 			if (_format != null)
 			{
 				if (other.Format == null)	return false;
