@@ -97,14 +97,14 @@ namespace C1.FenleVel.Export.Xls
 			return HasSegment(pt1.X, pt1.Y, pt2.X, pt2.Y, tolerance);
 		}
 		/// <summary>
-		/// Matches when the slopes, taken as dx/dy, differ by at most tolerance/10 and both given
-		/// points lie in this line's bounding box grown by tolerance. For a horizontal line dy is
-		/// zero, giving an infinite or NaN slope.
+		/// Matches when the slopes, taken as dx/dy, differ by at most tolerance/10 (or both lines
+		/// are horizontal) and both given points lie in this line's bounding box grown by tolerance.
+		/// For a horizontal line dy is zero, giving an infinite or NaN slope.
 		/// </summary>
 		public bool HasSegment(float x1, float y1, float x2, float y2, float tolerance)
 		{
 			float	a = (_begin.X - _end.X) / (_begin.Y - _end.Y);
-			if (Math.Abs(a - (x2 - x1) / (y2 - y1)) <= tolerance / 10)
+			if ((IsHorizontal && y1 == y2) || Math.Abs(a - (x2 - x1) / (y2 - y1)) <= tolerance / 10)
 			{
 				float	xMax = Math.Max(_begin.X, _end.X)                   + tolerance;
 				float	xMin = Math.Min(_begin.X, _end.X)                   - tolerance;
