@@ -634,7 +634,7 @@ namespace C1.FenleVel.Export.Xps
 					bfds.Add(new BorderFragDesc(8, 11, bl.Color, borders.Left));
 				// When the left color matches the top color, the last run is merged into the first
 				// so the stroke continues around that corner.
-				if (!bl.IsEmpty() && bl.Color == bt.Color)
+				if (bfds.Count > 1 && !bl.IsEmpty() && bl.Color == bt.Color)
 				{
 					bfds[0].From = bfds[bfds.Count - 1].From;
 					bfds.RemoveAt(bfds.Count - 1);
