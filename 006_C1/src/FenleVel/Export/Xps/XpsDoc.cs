@@ -321,6 +321,8 @@ namespace C1.FenleVel.Export.Xps
 			xmlOut.WriteEndElement();
 			xmlOut.Flush();
 			_xpsStructure.Commit();
+			_xpsStructure = null;
+			_outlineEntries = null;
 		}
 	}
 }
