@@ -810,7 +810,7 @@ namespace C1.FenleVel.Export.Xps
 			// TL still be TL after rotation
 			// Because of rotation canvas it's TL point
 			// should be consider as rotating at some angle.
-			double a = Math.Atan(rc.Top / rc.Left);
+			double a = Math.Atan2(rc.Top, rc.Left);
 			double c = Math.Sqrt(rc.Top*rc.Top + rc.Left*rc.Left);
 
 			double rcLeft = c*Math.Cos(a - angle);
