@@ -284,20 +284,19 @@ namespace C1.FenleVel.Export.Xps
 
             private static int s_makeDataKey(byte[] data)
             {
-                // An empty buffer yields key 0, the same as data whose bytes cancel out, such as
-                // {5, 5}.
+                // An empty buffer yields key 0, the same as data made only of zero bytes, such as
+                // {0, 0}.
                 if (data.Length == 0)
                 {
                     return 0;
                 }
 
-                // The key is the XOR of all bytes, so it is only a byte value in the range 0 to
-                // 255. Different images can share a key and are then treated as the same picture;
-                // for example bytes {1, 2} and {3} both give 3.
+                // The key combines every byte and its position into a 32-bit value, so different
+                // images rarely share a key; images that do share one are treated as the same picture.
                 int hashCode = data[0];
                 for(int i=1;i<data.Length;++i)
                 {
-                    hashCode = hashCode ^ data[i];
+                    hashCode = unchecked(hashCode * 31 + data[i]);
                 }
 
                 return hashCode;
