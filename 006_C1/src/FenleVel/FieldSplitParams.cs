@@ -29,9 +29,9 @@ namespace C1.FenleVel
 			// Base fields are copied first, so text fields are set last and the base copy does not
 			// overwrite them.
 			base.AssignFrom(source);
-			// Only a TextSplitParams source carries the text fields; any other source leaves them
+			// Only an ITextSplitParams source carries the text fields; any other source leaves them
 			// at their current values.
-			TextSplitParams tsp = source as TextSplitParams;
+			ITextSplitParams tsp = source as ITextSplitParams;
 			if (tsp != null)
 			{
 				AllCharsFitted = tsp.AllCharsFitted;
