@@ -415,6 +415,7 @@ namespace C1.FenleVel
 							}
 							else
 							{
+								_anchorInfo = new C1AnchorInfo(anchor, _pageIndex, (PointD)ScalePoint(linkMetafileRect.Location));
 								_state = EnumMetafileStateEnum.VSAnchorStarted;
 							}
 							break;
@@ -526,7 +527,7 @@ namespace C1.FenleVel
 					Rectangle r = Rectangle.Empty;
 					// Non-text drawing records contribute bounds only when GetEmfRecordRect can
 					// extract a rectangle from them.
-					if (HyperlinksHelper.GetEmfRecordRect(recordType, data, ref r))
+					if (_hyperlinkInfo != null && HyperlinksHelper.GetEmfRecordRect(recordType, data, ref r))
 					{
 						_hyperlinkInfo.Areas.Add(new C1HyperlinkInfo.Area(_pageIndex, ScaleRect(r)));
 						if (_state == EnumMetafileStateEnum.VSLinkStarted)
