@@ -104,10 +104,10 @@ namespace C1.FenleVel.Import
 			if (node == null)
 				return defaultValue;
 			double result;
-			if (double.TryParse(node.InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+			if (double.TryParse(node.InnerText, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
 				return result;
 			// The second attempt changes ',' to '.' so that "1,5" reads as 1.5. The invariant
-			// parse runs first, because AllowThousands would accept "1,5" as 15.
+			// parse runs first without AllowThousands, which would accept "1,5" as 15.
 			if (double.TryParse(node.InnerText.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out result))
 				return result;
 			return defaultValue;
@@ -119,7 +119,7 @@ namespace C1.FenleVel.Import
 			if (node == null)
 				return defaultValue;
 			float result;
-			if (float.TryParse(node.InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+			if (float.TryParse(node.InnerText, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
 				return result;
 			if (float.TryParse(node.InnerText.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out result))
 				return result;
@@ -270,9 +270,9 @@ namespace C1.FenleVel.Import
 			reportData.DataSet.MaxRecords = GetInt(dataSourceNode, "MaxRecords", -1);
 			reportData.DataSet.Query.Timeout = GetInt(dataSourceNode, "CommandTimeOut", -1);
 
-			// Add throws if a report name is loaded twice, for example when a subreport name
-			// repeats a loaded report.
-			_reportsData.Add(reportName, reportData);
+			// A report name loaded again, for example a subreport used by two fields, replaces
+			// the earlier entry.
+			_reportsData[reportName] = reportData;
 		}
 		#endregion
 
@@ -1042,7 +1042,9 @@ namespace C1.FenleVel.Import
 			}
 			else
 			{
-				detailSection.DataBinding.DataSource = _reportsData[report.ReportName].DataSet;
+				ReportData reportData;
+				if (_reportsData.TryGetValue(report.ReportName, out reportData))
+					detailSection.DataBinding.DataSource = reportData.DataSet;
 				doc.Body.Children.Add(detailSection);
 				detailSection.Width = width;
 			}
@@ -1284,10 +1286,10 @@ namespace C1.FenleVel.Import
 						index++;
 					else
 					{
-						// After a replacement the index advances by find.Length, not
-						// replace.Length, measured from the start of the inserted text.
+						// After a replacement the index advances by replace.Length, measured
+						// from the start of the inserted text.
 						s1 = s1.Substring(0, index) + replace + s1.Substring(index + find.Length);
-						index += find.Length;
+						index += replace.Length;
 					}
 			}
 			return s0 + s1;
