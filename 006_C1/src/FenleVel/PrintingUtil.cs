@@ -82,6 +82,8 @@ namespace C1.FenleVel
                 pageZoom = Math.Min(pageZoom, 1.0);
             pageSize = DrawingUtil.ZoomSize(pageSize, pageZoom);
             pageContent = DrawingUtil.ZoomRect(pageContent, pageZoom);
+            pageContent.Offset((paperSize.Width - pageSize.Width) / 2,
+                (paperSize.Height - pageSize.Height) / 2);
 
             // Compute zoom ratio, so page fits printable area (see PageScaling property).
             //
