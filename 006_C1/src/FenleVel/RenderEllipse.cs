@@ -288,7 +288,7 @@ namespace C1.FenleVel
                             g.FillPath(brush, shadowFillPath);
                     }
                 }
-                else
+                else if (shapeParams.Pen != null)
                     shapeParams.Pen.DrawEllipse(g, (float)shapeParams.PenWidth, shapeParams.ShadowParams.Color, c_TransparentColor,
                         shadowPenPx.X, shadowPenPx.Y, shadowPenPx.Width, shadowPenPx.Height);
             }
