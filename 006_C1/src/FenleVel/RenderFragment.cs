@@ -2065,7 +2065,7 @@ namespace C1.FenleVel
             // Inline stacking wraps to a new line when the child would cross the right offset: x
             // goes back to 0 and y moves down by the tallest item on the line.
             if (RenderObject.Stacking == StackingRulesEnum.InlineLeftToRight && ri.HasDim(RefDim.Width)
-                && FC.G(ri.CurPoint.X + rfc.RenderObject.ResolvedInfo.Width, ri.Width - ri.RightOffset))
+                && FC.G(ri.CurPoint.X + rfc.RenderObject.ResolvedInfo.Width, ri.Width - ri.LeftOffset - ri.RightOffset))
             {
                 ri.CurPoint.X = 0;
                 ri.CurPoint.Y += ri.MaxHeight;
@@ -3161,7 +3161,7 @@ namespace C1.FenleVel
                 // the parent while the parent clips.
                 bool clip = !(bordersRect.Contains(backgroundRect) && (pcbr.Contains(backgroundRect) || !ClipParent));
                 if (clip)
-                    cb = Rectangle.Intersect(bordersRect, parentContentBoundsPx);
+                    cb = parentContentBoundsPx.IsEmpty ? bordersRect : Rectangle.Intersect(bordersRect, parentContentBoundsPx);
                 Region savedClip = null;
                 IntPtr borderClipRegion;
 				GraphicsPath borderPath;
@@ -3298,15 +3298,15 @@ namespace C1.FenleVel
                 C1HyperlinkInfo hli = new C1HyperlinkInfo(RenderObject.Hyperlink);
                 foreach (RenderFragment f in RenderObject.Fragments)
                 {
-                    C1HyperlinkInfo.Area area = new C1HyperlinkInfo.Area(f.PageArea.Page.Index, Bounds);
-                    if (Parent != null)
+                    C1HyperlinkInfo.Area area = new C1HyperlinkInfo.Area(f.PageArea.Page.Index, f.Bounds);
+                    if (f.Parent != null)
                     {
-                        RenderFragment tmp = Parent;
+                        RenderFragment tmp = f.Parent;
                         do
                         {
-                            // The area starts as this fragment's bounds and is moved by each
-                            // ancestor's inner origin into page coordinates. It is built from this
-                            // fragment's bounds for every fragment of the object.
+                            // The area starts as the fragment's bounds and is moved by each
+                            // ancestor's inner origin into page coordinates. It is built from each
+                            // fragment's own bounds and parent chain.
                             area.Region.Translate((float)(tmp.Bounds.Left + tmp.InnerLeft), (float)(tmp.Bounds.Top + tmp.InnerTop));
                             tmp = tmp.Parent;
                         } while (tmp != null);
