@@ -1521,10 +1521,11 @@ namespace C1.FenleVel
 			if (sender == _children)
 			{
 				RenderObject roChild = (RenderObject)newValue;
+				// The document is pushed to the new child before the callbacks run; no callback is
+				// sent for the replaced child.
+				roChild.SetDocument(_document);
 				OnChildAdd(roChild);
-				// Calls the parent-remove callback on the new child, not parent-add, and sends no
-				// callback for the replaced child.
-				roChild.OnParentRemove(this);
+				roChild.OnParentAdd(this);
 			}
 		}
 		#endregion
