@@ -169,6 +169,7 @@ namespace C1.FenleVel
 		{
 			if (newName == null || newName.Length == 0)
 			{
+				this.RemoveOldRenderObjectName(ro, newName);
 				return;
 			}
 			if (this._namesTable == null)
@@ -181,7 +182,18 @@ namespace C1.FenleVel
 			{
 				throw new Exception(String.Format(Strings.NamedCollection.Errors.NameAlreadyExists, newName));
 			}
+			this.RemoveOldRenderObjectName(ro, newName);
 			this._namesTable.Add(newName, ro);
+		}
+
+		private void RemoveOldRenderObjectName(RenderObject ro, string newName)
+		{
+			string oldName = ro.Name;
+			if (this._namesTable != null && oldName != null && oldName.Length > 0 && oldName != newName
+				&& (object)this._namesTable[oldName] == (object)ro)
+			{
+				this._namesTable.Remove(oldName);
+			}
 		}
 		#endregion ENDOF Implementation of IRenderObjectContainer
 
