@@ -436,7 +436,7 @@ namespace C1.FenleVel
                             g.FillPath(brush, shadowFillPath);
                     }
                 }
-                else
+                else if (shapeParams.Pen != null)
                     shapeParams.Pen.DrawPie(g, (float)shapeParams.PenWidth, shapeParams.ShadowParams.Color, c_TransparentColor,
                         shadowPenPx, Pie.StartAngle, Pie.SweepAngle);
             }
