@@ -37,10 +37,12 @@ namespace C1.FenleVel
     [EditorBrowsable(EditorBrowsableState.Never)]
     protected override void DrawShape(System.Drawing.Graphics g, Point[] points, ShapeParams shapeParams)
     {
-      // Every point is a Line point, so the path is one figure of straight segments starting at
-      // the first point.
+      // The first point is a Start point and every other point is a Line point, so the path is one
+      // figure of straight segments starting at the first point.
       byte[] pointsTypes = new byte[points.Length];
-      for (int i = 0; i < pointsTypes.Length; i++)
+      if (pointsTypes.Length > 0)
+        pointsTypes[0] = (byte)PathPointType.Start;
+      for (int i = 1; i < pointsTypes.Length; i++)
         pointsTypes[i] = (byte)PathPointType.Line;
 
       using (GraphicsPath gp = new GraphicsPath(points, pointsTypes))
