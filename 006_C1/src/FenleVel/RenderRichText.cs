@@ -250,9 +250,9 @@ namespace C1.FenleVel
                     i--;
 
                 // Input not already a complete RTF group gets wrapped, e.g. "abc" becomes
-                // "{\rtf1abc}"; whitespace-only or empty input is wrapped too, because i ends at
+                // "{\rtf1 abc}"; whitespace-only or empty input is wrapped too, because i ends at
                 // -1.
-                if (!value.StartsWith(@"{\rtf") || (i < 0) || (value[i] != '}')) value = @"{\rtf1" + value + "}";
+                if (!value.StartsWith(@"{\rtf") || (i < 0) || (value[i] != '}')) value = @"{\rtf1 " + value + "}";
 
                 // The control reparses the text so the stored RTF is its normalized output and the
                 // text length is measured from it.
