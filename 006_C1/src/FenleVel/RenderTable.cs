@@ -1102,7 +1102,7 @@ namespace C1.FenleVel
 							resultCell.AssignFrom(cell, false, false, false, true);
 							if (cell.HasStyle && cell.Style.HasExprs)
 								Style.ResolveStyleProperties(cell, cell.Style, resultCell.Style);
-							if (cell.HasStyle && cell.CellStyle.HasExprs)
+							if (cell.HasCellStyle && cell.CellStyle.HasExprs)
 								Style.ResolveStyleProperties(cell, cell.CellStyle, resultCell.CellStyle);
 
 							if (cell.RenderObject != null)
@@ -1189,7 +1189,7 @@ namespace C1.FenleVel
 							{
 								for (int j = 0; j < resultGroup.Ranges.Length; j++)
 								{
-									if (resultGroup.Ranges[j].Width == resultRange.Width)
+									if (resultGroup.Ranges[j].Width == resultRange.Width && resultGroup.Ranges[j].X == resultRange.X)
 									{
 										if (resultGroup.Ranges[j].Y == resultRange.Bottom)
 										{
@@ -1205,7 +1205,7 @@ namespace C1.FenleVel
 											break;
 										}
 									}
-									if (resultGroup.Ranges[j].Height == resultRange.Height)
+									if (resultGroup.Ranges[j].Height == resultRange.Height && resultGroup.Ranges[j].Y == resultRange.Y)
 									{
 										if (resultGroup.Ranges[j].X == resultRange.Right)
 										{
@@ -1236,9 +1236,9 @@ namespace C1.FenleVel
 								resultGroup.RangesInt = new Rectangle[1];
 							}
 
-							// a compacted range finishes the current group
+							// a compacted range needs no new slot
 							if (rangeCompacted)
-								break;
+								continue;
 
 							resultGroup.Ranges[resultGroup.Ranges.Length - 1] = resultRange;
 						}
@@ -1312,7 +1312,7 @@ namespace C1.FenleVel
 				// Result gets the table's settings and styles but no elements. Rows, columns,
 				// cells and groups are then written by the resolver.
 				Result = new RenderTable(Original.Document);
-				Result.AssignFrom(Original, false, false, false, true, false, false);
+				Result.AssignFrom(Original, false, false, false, true, false, false, false);
 
 				WriteRowVectors(Rows, parentOutline);
 
