@@ -351,6 +351,8 @@ namespace C1.FenleVel
 			foreach (RenderFragment rf in footer.Objects)
 			{
 				Children.Remove(rf);
+				if (!removedChildFragments.Contains(rf))
+					removedChildFragments.Add(rf);
 			}
 			sizeFragment -= footer.Size;
 			if (footer.IsAtEdge) sizes[sizes.Length - 1] += gridLineWidth / 2;
