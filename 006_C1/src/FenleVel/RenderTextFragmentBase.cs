@@ -293,10 +293,10 @@ namespace C1.FenleVel
 					if (region != null)
 					{
 						C1HyperlinkInfo.Area area = new C1HyperlinkInfo.Area(fr.PageArea.Page.Index, region);
-						RenderFragment curFr = this;
+						RenderFragment curFr = fr;
 						// The region is translated through every ancestor's bounds and inner
-						// offsets, ending in page coordinates. This uses this fragment's ancestry
-						// even for other fragments.
+						// offsets, ending in page coordinates. This uses the ancestry of the
+						// fragment the region belongs to.
 						do
 						{
 							area.Region.Translate((float)(curFr.Bounds.Left + curFr.InnerLeft), (float)(curFr.Bounds.Top + curFr.InnerTop));
@@ -322,8 +322,8 @@ namespace C1.FenleVel
 			// same fragment reuse it.
 			if (c1Text == null)
 				c1Text = this.PrepareForGetCharMethods();
-			int start = Math.Max(hyperlinkFirstCharIndex, _firstCharIndex);
-			int end = Math.Min(hyperlinkFirstCharIndex + hyperlinkLength, LastCharIndex);
+			int start = Math.Max(hyperlinkFirstCharIndex, _firstCharIndex) - _firstCharIndex;
+			int end = Math.Min(hyperlinkFirstCharIndex + hyperlinkLength, LastCharIndex) - _firstCharIndex;
 			// Only a hit inside this fragment's part of the link builds the full info over all
 			// fragments.
 			using (Region region = c1Text.GetCharsRegion(start, end - start))
@@ -335,8 +335,8 @@ namespace C1.FenleVel
 					{
 						if (hyperlinkFirstCharIndex < fr.LastCharIndex && fr.FirstCharIndex < hyperlinkFirstCharIndex + hyperlinkLength)
 						{
-							start = Math.Max(hyperlinkFirstCharIndex, fr.FirstCharIndex);
-							end = Math.Min(hyperlinkFirstCharIndex + hyperlinkLength, fr.LastCharIndex);
+							start = Math.Max(hyperlinkFirstCharIndex, fr.FirstCharIndex) - fr.FirstCharIndex;
+							end = Math.Min(hyperlinkFirstCharIndex + hyperlinkLength, fr.LastCharIndex) - fr.FirstCharIndex;
 							Region frRegion = fr.GetCharRangeRegion(start, end - start);
 							if (frRegion != null)
 							{
