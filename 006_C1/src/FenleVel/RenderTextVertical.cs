@@ -18,12 +18,12 @@ namespace C1.FenleVel
 	public class RenderVerticalText : RenderText 
 	{
 		/// <summary>
-		/// Vertical text sizes itself to its content by default and is never split across pages in
-		/// either direction; RenderVerticalParagraph reuses these same defaults.
+		/// Vertical text sizes itself to its content by default, may be split horizontally across pages
+		/// and is never split vertically; RenderVerticalParagraph reuses these same defaults.
 		/// </summary>
 		internal static readonly LengthBase c_DefHeight = LengthBase.Auto;
 		internal static readonly LengthBase c_DefWidth = LengthBase.Auto;
-		internal const SplitBehaviorEnum c_DefSplitHorzBehavior = SplitBehaviorEnum.Never;
+		internal const SplitBehaviorEnum c_DefSplitHorzBehavior = SplitBehaviorEnum.SplitIfNeeded;
 		internal const SplitBehaviorEnum c_DefSplitVertBehavior = SplitBehaviorEnum.Never;
 
 
