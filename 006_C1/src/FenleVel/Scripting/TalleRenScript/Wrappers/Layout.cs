@@ -205,7 +205,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 					case HdrFtrEnum.AllPages:
                     case HdrFtrEnum.NotWithReportFtr:
                         _report.Document.PageLayouts.PrintHeaderOnFirstPage = true;
-                        _report.Document.PageLayouts.PrintHeaderOnLastPage = true;
+                        _report.Document.PageLayouts.PrintHeaderOnLastPage = (value == HdrFtrEnum.AllPages);
 						if (ph != null) ph.Visibility = VisibilityEnum.Visible;
 						break;
                     case HdrFtrEnum.NotWithReportHdr:
@@ -236,7 +236,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
                 {
                     case HdrFtrEnum.AllPages:
                     case HdrFtrEnum.NotWithReportHdr:
-                        _report.Document.PageLayouts.PrintFooterOnFirstPage = true;
+                        _report.Document.PageLayouts.PrintFooterOnFirstPage = (value == HdrFtrEnum.AllPages);
                         _report.Document.PageLayouts.PrintFooterOnLastPage = true;
                         break;
                     case HdrFtrEnum.NotWithReportFtr:
