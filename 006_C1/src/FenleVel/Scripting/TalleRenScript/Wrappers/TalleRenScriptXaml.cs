@@ -29,8 +29,8 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers {
 			_renderField = renderField;
 			_section = section;
 			_subReport = subReport;
-			// The font holder is created without an additional style, so font changes are not
-			// mirrored to the page-header copy.
+			// The font holder is created without an additional style; the page-header copy's
+			// style is attached when Font is read.
 			_fontHolder = new FontHolder(_renderField.Style, null);
 		}
 		private void GetPictureProps(Style style, out C1.TalleRen.PictureAlignEnum pa, out C1.TalleRen.PictureScaleEnum ps) {
@@ -318,7 +318,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers {
 		}
 		public System.Windows.Media.Color BackColor { get { return this._renderField.Style.GetBackColor(null); } set { _renderField.Style.BackColor = value; RenderField rf2 = AdditionalField; if (rf2 != null) rf2.Style.BackColor = value; if (_renderFragment != null) _renderFragment.RenderObject.Style.BackColor = value; } }
 		public FontHolder Font {
-			get { return _fontHolder; }
+			get { RenderField rf2 = AdditionalField; return rf2 == null ? _fontHolder : new FontHolder(_renderField.Style, rf2.Style); }
 		}
 		public System.Windows.Media.Color ForeColor { get { return this._renderField.Style.GetTextColor(null); } set { _renderField.Style.TextColor = value; RenderField rf2 = AdditionalField; if (rf2 != null) rf2.Style.TextColor = value; if (_renderFragment != null) _renderFragment.RenderObject.Style.TextColor = value; } }
 		public string Format { get { return _renderField.Format; } set { _renderField.Format = value; RenderField rf2 = AdditionalField; if (rf2 != null) rf2.Format = value; } }
@@ -587,12 +587,11 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers {
 				((System.Collections.ICollection)Fields).CopyTo(array, index);
 		}
 		/// <summary>
-		/// The explicit ICollection.Count always returns the report-wide total, even for a section
-		/// collection. It can differ from the public Count and from what CopyTo and enumeration
-		/// produce.
+		/// The explicit ICollection.Count returns the same value as the public Count, matching
+		/// what CopyTo and enumeration produce.
 		/// </summary>
 		int System.Collections.ICollection.Count {
-			get { return Fields.Count; }
+			get { return this.Count; }
 		}
 		bool System.Collections.ICollection.IsSynchronized {
 			get { return ((System.Collections.ICollection)Fields).IsSynchronized; }
