@@ -25,6 +25,7 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
         GroupCollection _groups;
         Layout _layout;
         DataSource _dataSource;
+        IntPtr _printerIC;
 
         /// <summary>
         /// Shared setup for both wrappers; exactly one of _document or _renderReport is set by the
@@ -291,12 +292,11 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
 
         public int Page
         {
-            // Page reads and writes _document directly, so it is only usable on a wrapper built
-            // from a document.
-            get { return _document.CurrentPage.PageNo; }
+            // Page reads and writes the document resolved through the Document property.
+            get { return Document.CurrentPage.PageNo; }
             set
             {
-                C1Page currPage = _document.CurrentPage;
+                C1Page currPage = Document.CurrentPage;
                 if (currPage != null)
                     Document.ChangePageNumbering(currPage.Index, new PageNumberingChange(PageNumberingChangeModeEnum.Set, value));
             }
@@ -368,16 +368,32 @@ namespace C1.FenleVel.Scripting.TalleRenScript.Wrappers
                         if (printerIC != IntPtr.Zero)
                         {
                             Document.CreationGraphics = System.Drawing.Graphics.FromHdc(printerIC);
-                            // The information context is deleted right after the Graphics object
-                            // is created from it.
-                            Win32.DeleteDC(printerIC);
+                            // The information context is kept alive while the Graphics object
+                            // created from it is in use; the previous one is deleted.
+                            ReleasePrinterIC();
+                            _printerIC = printerIC;
                         }
                     }
                     else
+                    {
                         Document.CreationGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
+                        ReleasePrinterIC();
+                    }
                 }
                 else
+                {
                     Document.CreationGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
+                    ReleasePrinterIC();
+                }
+            }
+        }
+
+        private void ReleasePrinterIC()
+        {
+            if (_printerIC != IntPtr.Zero)
+            {
+                Win32.DeleteDC(_printerIC);
+                _printerIC = IntPtr.Zero;
             }
         }
 
