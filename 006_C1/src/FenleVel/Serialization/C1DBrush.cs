@@ -529,7 +529,9 @@ namespace C1.FenleVel.Serialization
          
             if (_brushType == typeof(PathGradientBrush))
             {
-                PathGradientBrush brush = new PathGradientBrush(new PointF[]{});
+                PathGradientBrush brush = new PathGradientBrush(new PointF[] {
+                    new PointF(_rectangle.Left, _rectangle.Top), new PointF(_rectangle.Right, _rectangle.Top),
+                    new PointF(_rectangle.Right, _rectangle.Bottom), new PointF(_rectangle.Left, _rectangle.Bottom) });
 
                 brush.Blend = this.BuildBlend();
                 brush.CenterColor = _centerColor;
