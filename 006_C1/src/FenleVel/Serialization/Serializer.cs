@@ -1186,6 +1186,7 @@ namespace C1.FenleVel.Serialization
                         using (XmlTextReader childReader = new XmlTextReader(stream))
                         {
                             childReader.XmlResolver = null;
+                            childReader.WhitespaceHandling = WhitespaceHandling.None;
                             childReader.MoveToContent();
                             serializer.DeserializeObject(childPart, childReader, parentObject, childTypeInfoItem, ref result, out referenceId, true);
                         }
@@ -1273,6 +1274,7 @@ namespace C1.FenleVel.Serialization
         //----------------------------------------
         // temporary data after call Serialize or Deserialize
         C1DocumentFormatEnum _format;
+        Type _rootType;
         //----------------------------------------
 
         //----------------------------------------
@@ -1932,6 +1934,14 @@ namespace C1.FenleVel.Serialization
                 }
             }
 
+            if (_rootType != null)
+            {
+                if (!_rootType.IsAssignableFrom(resultType))
+                    throw new Exception(string.Format(Strings.Serializer.Errors.InvalidTypeAttribute,
+                        GetXmlPosition(reader), resultType.FullName));
+                _rootType = null;
+            }
+
             resultTypeInfo = _cache.GetTypeInfo(resultType);
             resultTypeResolved = true;
         }
@@ -2195,6 +2205,7 @@ namespace C1.FenleVel.Serialization
 
             _progressCur = 0;
             _formatVersion = null;
+            _rootType = type;
 
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(OnAssemblyResolve);
             try
@@ -2208,6 +2219,7 @@ namespace C1.FenleVel.Serialization
                 AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(OnAssemblyResolve);
                 _deserializeReferences = null;
                 _referencesLinks = null;
+                _rootType = null;
             }
 
             return obj;
