@@ -171,7 +171,7 @@ namespace C1.FenleVel
 			new PropDesc("PaddingRight", false, null, typeof(LengthAbs)),
 			new PropDesc("PaddingBottom", false, null, typeof(LengthAbs)),
 			new PropDesc("ImageAlign_AlignHorz", true, ImageAlignHorzEnum.Left, typeof(ImageAlignHorzEnum)),
-			new PropDesc("ImageAlign_AlignVert", true, ImageAlignVertEnum.Top,typeof(ImageAlignHorzEnum) ),
+			new PropDesc("ImageAlign_AlignVert", true, ImageAlignVertEnum.Top,typeof(ImageAlignVertEnum) ),
 			new PropDesc("ImageAlign_StretchHorz", true, true, typeof(bool)),
 			new PropDesc("ImageAlign_StretchVert", true, true, typeof(bool)),
 			new PropDesc("ImageAlign_KeepAspectRatio", true, true, typeof(bool)),
@@ -179,7 +179,7 @@ namespace C1.FenleVel
 			new PropDesc("ImageAlign_TileVert", true, false, typeof(bool)),
 
 			new PropDesc("BackgroundImageAlign_AlignHorz", false, ImageAlignHorzEnum.Left, typeof(ImageAlignHorzEnum)),
-			new PropDesc("BackgroundImageAlign_AlignVert", false, ImageAlignVertEnum.Top,typeof(ImageAlignHorzEnum) ),
+			new PropDesc("BackgroundImageAlign_AlignVert", false, ImageAlignVertEnum.Top,typeof(ImageAlignVertEnum) ),
 			new PropDesc("BackgroundImageAlign_StretchHorz", false, true, typeof(bool)),
 			new PropDesc("BackgroundImageAlign_StretchVert", false, true, typeof(bool)),
 			new PropDesc("BackgroundImageAlign_KeepAspectRatio", false, true, typeof(bool)),
@@ -1502,7 +1502,8 @@ namespace C1.FenleVel
 				if (link == null)
 				{
 					link = new DictionaryImageLink(this);
-					SetPropValue(c_propBackgroundImage, link);
+					SetProp(c_propBackgroundImage, link);
+					SetPropFlags(c_propBackgroundImage, false, false);
 				}
 
 				link.Metafile = value;
@@ -3705,7 +3706,7 @@ namespace C1.FenleVel
 				}
 			}
 			
-			return ParseWithTypeConverter(context, obj, typeof(bool));
+			return ParseWithTypeConverter(context, obj, type);
 		}
 
 		/// <summary>
