@@ -275,7 +275,7 @@ namespace C1.FenleVel
 			{
 				return s_DefDateTimeInputParams;
 			}
-			if (s_DefNumericInputParams.ContainsKey(t))
+			if (t != null && s_DefNumericInputParams.ContainsKey(t))
 			{
 				return s_DefNumericInputParams[t];
 			}
