@@ -234,14 +234,18 @@ namespace C1.FenleVel
 		public override void TagValueToControl(Control control, Tag tag)
 		{
 			// A tag without a DateTime value starts at the current time.
+			// The value is clamped to the picker's range.
+			DateTimePicker picker = (DateTimePicker)control;
+			DateTime value;
 			if (tag.Value is DateTime)
 			{
-				((DateTimePicker)control).Value = (DateTime)tag.Value;
+				value = (DateTime)tag.Value;
 			}
 			else
 			{
-				((DateTimePicker)control).Value = DateTime.Now;
+				value = DateTime.Now;
 			}
+			picker.Value = value < picker.MinDate ? picker.MinDate : (value > picker.MaxDate ? picker.MaxDate : value);
 		}
 	}
 
