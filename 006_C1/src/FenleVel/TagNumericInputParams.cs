@@ -219,7 +219,7 @@ namespace C1.FenleVel
         public override void ControlValueToTag(Control control, Tag tag)
         {
             decimal num;
-            Type type = null;
+            Type type = tag.Type;
             // A tag with a declared type keeps that type; only a tag without one takes its type
             // from the current value.
             if (tag.Type == null)
