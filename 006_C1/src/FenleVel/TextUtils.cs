@@ -168,7 +168,7 @@ namespace C1.FenleVel
 
         // Top/bottom DrawInner is added only when the text is not split by content vertically.
         if (!IsSplitVertByContent(rf))
-          height += rf.DrawInner.Top - rf.DrawInner.Bottom;
+          height += rf.DrawInner.Top + rf.DrawInner.Bottom;
       }
 
       return height;
@@ -193,7 +193,7 @@ namespace C1.FenleVel
         width = tb.FittedWidth;
 
         if (!IsSplitHorzByContent(rf))
-          width += rf.DrawInner.Left - rf.DrawInner.Right;
+          width += rf.DrawInner.Left + rf.DrawInner.Right;
       }
 
       return width;
@@ -222,10 +222,10 @@ namespace C1.FenleVel
         height = tb.FittedHeight;
 
         if (!IsSplitVertByContent(rf))
-          height += rf.DrawInner.Top - rf.DrawInner.Bottom;
+          height += rf.DrawInner.Top + rf.DrawInner.Bottom;
 
         if (!IsSplitHorzByContent(rf))
-          width += rf.DrawInner.Left - rf.DrawInner.Right;
+          width += rf.DrawInner.Left + rf.DrawInner.Right;
       }
     }
 
