@@ -209,7 +209,7 @@ namespace C1.FenleVel
             int prev = -1;
             int first = 0;
             int last = s_table.Length - 1;
-            while (true)
+            while (first <= last)
             {
                 // The midpoint is computed as first plus half the span, so it stays inside the
                 // current first..last window.
@@ -373,7 +373,7 @@ namespace C1.FenleVel
                 case "vi-VN":
                     // Every culture in this group gets Basic Latin and Latin-1 Supplement.
                     ranges.Add(s_numberBy[(byte)1]); // Latin-1 Supplement
-                    // For the "lithuanian", "estonian" and "latvian", use "Latin Extended-A".
+                    // For the "lithuanian", "estonian", "latvian", "czech", "polish", "hungarian" and "turkish", use "Latin Extended-A".
                     switch (ci.TwoLetterISOLanguageName)
                     {
                         // The inner switch tests the language part only, so both "lv" and "lv-LV"
@@ -381,6 +381,10 @@ namespace C1.FenleVel
                         case "et":
                         case "lv":
                         case "lt":
+                        case "cs":
+                        case "pl":
+                        case "hu":
+                        case "tr":
                             ranges.Add(s_numberBy[(byte)2]);
                             goto default;
                         default:
@@ -495,12 +499,13 @@ namespace C1.FenleVel
                 // For the japaneese languages, use large list of ranges.
                 case "ja":
                 case "ja-JP":
-                    // Unlike the Chinese and Korean lists, this one has no CJK Unified Ideographs
+                    // Like the Chinese and Korean lists, this one has the CJK Unified Ideographs
                     // block.
                     ranges.Add(s_numberBy[(byte)90]); // Hiragana
                     ranges.Add(s_numberBy[(byte)91]); // Katakana
                     ranges.Add(s_numberBy[(byte)92]); // Bopomofo
                     ranges.Add(s_numberBy[(byte)97]); // Katakana Phonetic Extensions
+                    ranges.Add(s_numberBy[(byte)102]); // CJK Unified Ideographs
                     ranges.Add(s_numberBy[(byte)89]); // CJK Symbols and Punctuation
                     ranges.Add(s_numberBy[(byte)94]); // CJK Miscellaneous
                     ranges.Add(s_numberBy[(byte)96]); // CJK Strokes
@@ -510,8 +515,10 @@ namespace C1.FenleVel
                 // For the korean languages, use large list of ranges.
                 case "ko":
                 case "ko-KR":
-                    // Unlike the Chinese list, this one also has Extension A. Hangul Syllables and
-                    // Hangul Jamo are not added.
+                    // Unlike the Chinese list, this one also has Extension A, Hangul Syllables and
+                    // Hangul Jamo.
+                    ranges.Add(s_numberBy[(byte)110]); // Hangul Syllables
+                    ranges.Add(s_numberBy[(byte)32]); // Hangul Jamo
                     ranges.Add(s_numberBy[(byte)85]); // CJK Radicals Supplement
                     ranges.Add(s_numberBy[(byte)88]); // Ideographic Description
                     ranges.Add(s_numberBy[(byte)89]); // CJK Symbols and Punctuation
