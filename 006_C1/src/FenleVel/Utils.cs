@@ -277,7 +277,7 @@ namespace C1.FenleVel
     public override string ToString()
     {
       // The doubled braces produce literal braces, e.g. "{X=1in, Y=2in}".
-      return string.Format("{{X={0}, Y={1}}", _x.ToString(), _y.ToString());
+      return string.Format("{{X={0}, Y={1}}}", _x.ToString(), _y.ToString());
     }
 
     /// <summary>
