@@ -14,10 +14,10 @@ namespace C1.TalleRen.Design
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 	public class PictureHolderEditor : UITypeEditor
 	{
-		private IWindowsFormsEditorService  _edSvc;
+		private static IWindowsFormsEditorService  _edSvc;
 		/// <summary>
-		/// Shared by all instances, while _edSvc is per instance; the handlers are wired to
-		/// whichever instance first built the list box, so they close that instance's service.
+		/// Shared by all instances, as is _edSvc; the handlers are wired once, by whichever
+		/// instance first built the list box, and close the service of the current drop-down.
 		/// </summary>
 		private static ListBox _listBox;
 
