@@ -162,12 +162,15 @@ namespace C1.TalleRen.Design
 			// load results (this fires the OnReportChanged notification)
 			try
 			{
-                // Load errors are ignored; the temp file is still deleted and the result is still
-                // OK.
+                // On a load error the user is told, the temp file is kept and the result is
+                // Cancel.
                 LoadReport(report, fileName);
 			}
-			catch
+			catch (Exception ex)
 			{
+				MessageBox.Show("The report could not be loaded from \"" + fileName + "\".\n" + ex.Message,
+					"Report Designer", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return DialogResult.Cancel;
 			}
 
 			// delete temp file
