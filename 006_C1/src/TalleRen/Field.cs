@@ -2698,9 +2698,9 @@ namespace C1.TalleRen
 				if (bounds.Bottom <= effectiveBottom)
 				{
 					fittedHeight = 0;
-					// This measures with _rtf, not the local rtf flag. After plain-text conversion
-					// the two can differ.
-					MeasureText(layout, _rtf, str, startIndex, bounds.Width, 0, true,
+					// This measures with the local rtf flag, which follows any plain-text
+					// conversion.
+					MeasureText(layout, rtf, str, startIndex, bounds.Width, 0, true,
 						left, top, right, bottom,
 						out fittedHeight,
 						out fittedCharCount,
