@@ -297,8 +297,8 @@ namespace C1.TalleRen
 			// and take part in the layout.
 			if (sect != null) sect.Render(false, this); // false: don't print page header if not at home
 			if (_ownerReport.Cancel) return;
-			// sect is dereferenced even when GetHeaderSection returned null.
-			rg._repeat = sect.Repeat;
+			// sect is null when the group has no header section; then nothing repeats.
+			rg._repeat = sect != null && sect.Repeat;
 
 			// calculate the group footer
 			sect = GetFooterSection(false);
