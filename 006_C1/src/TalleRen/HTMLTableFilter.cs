@@ -442,7 +442,7 @@ namespace C1.TalleRen
 
 		private string GetSpacerStyleName(int widthTwips)
 		{
-			string stl = string.Format("width:{0:0.##}pt;", (double)widthTwips/20);
+			string stl = string.Format(CultureInfo.InvariantCulture, "width:{0:0.##}pt;", (double)widthTwips/20);
 			if (!_css.Contains(stl))
 			{
 				_css[stl] = string.Format("s{0}_{1}", _css.Count, StylePrefix);
