@@ -150,7 +150,7 @@ namespace C1.TalleRen {
 
 			_fileTitle = null;
 			_subPath = null;
-			_stylePrefix = null;
+			_stylePrefix = idPrefix;
 			if (fileName != null && fileName.Length > 0) {
 				string dir = Path.GetDirectoryName(fileName);
 				// A bare file name has no directory, so image and style files go under the
