@@ -205,7 +205,7 @@ namespace C1.TalleRen
                 e.Cancel = true;
 
             _currPage = 0;
-            _lastPage = _pages.Count - 1;
+            _lastPage = (_pages != null ? _pages.Count : 0) - 1;
 
             PrintRange pr = this.PrinterSettings.PrintRange;
             switch (pr)
