@@ -148,9 +148,10 @@ namespace C1.TalleRen
 					msg = string.Format("{0}\r\n\r\n{1}\r\nConnectionString:\r\n  {2}\r\nRecordSource:\r\n  {3}",
 						x.Message, msg, conn, rs);
 					_exception = new DataAccessException(msg, x);
+					return null;
 				}
-				// When maxRecords > 0, the table added above exists even if Fill threw, so an
-				// empty table comes back instead of null.
+				// A failed fill returns null above, so the table added for a paged fill is not
+				// returned empty.
 				if (dataSet.Tables.Count > 0)
 					return dataSet.Tables[0];
 			}
@@ -400,7 +401,7 @@ namespace C1.TalleRen
 		public bool EOF()
 		{
 			// On an empty source, BOF and EOF are both true at position 0.
-			return _cursor >= GetRecordCount();
+			return _cursor < 0 || _cursor >= GetRecordCount();
 		}
 		public void MoveFirst()
 		{
