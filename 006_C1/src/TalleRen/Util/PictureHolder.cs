@@ -263,7 +263,7 @@ namespace C1.TalleRen.Util
         internal static void SetDefaultPath(string fileName)
         {
             _path = System.IO.Path.GetDirectoryName(fileName);
-            if (_path != null)
+            if (!string.IsNullOrEmpty(_path))
             {
                 _path += "/";
                 _path = _path.Replace("\\", "/");
