@@ -147,9 +147,9 @@ namespace C1.TalleRen.Util.ScriptEngine
 				case TKID.CHR:
 					return Strings.Chr(ParmInt(0));
 				case TKID.CINT:
-					return Conversion.Int(Parm(0));
+					return Math.Round(ParmDbl(0));
 				case TKID.CLNG:
-					return Conversion.Int(Parm(0));
+					return Math.Round(ParmDbl(0));
 				case TKID.COS:
 					return Math.Cos(ParmDbl(0));
 				case TKID.CSNG:
