@@ -84,7 +84,7 @@ namespace C1.TalleRen.Util.ScriptEngine
                     (step<0 && start< stop))
                     break;
                 _body.Execute();
-                _for._lValue.SetObjectValue(start+step);
+                _for._lValue.SetObjectValue(Expression.CDbl(_for._lValue.GetObjectValue())+step);
             }
             base.Execute();
         }
