@@ -46,7 +46,7 @@ namespace C1.TalleRen.Util.ScriptEngine
 			this.ResolveObject(out pi, out obj);
 			// A chain ending in a method call or indexer can yield a plain value; it is returned
 			// as is, before any "Value" lookup is attempted on it.
-			if (obj != null) {
+			if (obj != null && pi == null) {
                 if (obj is string || obj.GetType().IsValueType)
 					return obj;
 			}
