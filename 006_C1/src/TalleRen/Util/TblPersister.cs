@@ -465,13 +465,19 @@ namespace   C1.TalleRen.Util
                         using (Graphics g = Graphics.FromHwnd(System.IntPtr.Zero))
                         {
                             IntPtr hdc = g.GetHdc();
-                            Metafile metafile = new Metafile(ms, hdc, System.Drawing.Imaging.EmfType.EmfOnly);
-                            using (Graphics gr = Graphics.FromImage(metafile))
+                            try
                             {
-                                Rectangle rect = new Rectangle(0, 0, (int)img.Width, (int)img.Height);
-                                gr.DrawImage(mf, rect);
+                                using (Metafile metafile = new Metafile(ms, hdc, System.Drawing.Imaging.EmfType.EmfOnly))
+                                using (Graphics gr = Graphics.FromImage(metafile))
+                                {
+                                    Rectangle rect = new Rectangle(0, 0, (int)img.Width, (int)img.Height);
+                                    gr.DrawImage(mf, rect);
+                                }
                             }
-                            g.ReleaseHdc(hdc);
+                            finally
+                            {
+                                g.ReleaseHdc(hdc);
+                            }
                         }
                     }
                     else
