@@ -105,13 +105,13 @@ namespace C1.TalleRen.Util
 		{
 			if (!IsNumeric(s))
 				throw new InvalidCastException("Not a number");
-			// A trailing percent is scaled down, so "50%" gives 0.5. Parsing uses the invariant
-			// culture, although the IsNumeric check used the current one.
+			// A trailing percent is scaled down, so "50%" gives 0.5. Parsing uses the current
+			// culture, the same one the IsNumeric check used.
 			int p = s.IndexOf('%');
 			if (p<0)
-				return double.Parse(s, NumberStyles.Any, CultureInfo.InvariantCulture);
+				return double.Parse(s, NumberStyles.Any, CultureInfo.CurrentCulture);
 			s = s.Substring(0, p);
-			return double.Parse(s, NumberStyles.Any, CultureInfo.InvariantCulture)/100.0;
+			return double.Parse(s, NumberStyles.Any, CultureInfo.CurrentCulture)/100.0;
 		}
 
 		/// <summary>
