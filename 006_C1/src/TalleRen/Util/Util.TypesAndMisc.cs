@@ -269,8 +269,8 @@ namespace C1.TalleRen.Util
 			if (fb1 != fb2)
 			{
 				// if not, bracket them to make them matchable
-				if (!fb1) s1 = Bracket(s1);
-				if (!fb2) s2 = Bracket(s2);
+				if (!fb1 && s1 != null) s1 = Bracket(s1);
+				if (!fb2 && s2 != null) s2 = Bracket(s2);
 			}
 
 			// return comparison
