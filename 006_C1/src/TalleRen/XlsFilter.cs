@@ -113,8 +113,8 @@ namespace C1.TalleRen
             if (_sheetName != null && _sheetName.Length > 0 &&
                 _fileName != null && File.Exists(_fileName))
             {
-                // Any failure while loading the existing file or adding the sheet is swallowed.
-                // The export then continues with _sheet as it stood, so a file is still produced.
+                // Any failure while loading the existing file or adding the sheet is passed on to
+                // the caller. The book is cleared first, so EndReport does not overwrite the file.
                 try
                 {
                     _book.Load(_fileName);
@@ -122,7 +122,7 @@ namespace C1.TalleRen
                     if (_book.Sheets.Contains(_sheetName))
                         _book.Sheets.Remove(_sheetName);
                     _sheet = _book.Sheets.Add();
-                } catch { }
+                } catch { _book = null; _sheet = null; throw; }
 
             }
             if (_sheetName != null && _sheetName.Length > 0)
