@@ -395,6 +395,7 @@ namespace C1.Util
 							br.ReadInt32(); // MemSize
 							RectangleF rc = ReadRectangle(br); // rcBound
 
+							_clipRegion = null;
 							// The region rectangles are approximated by a single outline.
 							// Rectangles above the middle line contribute their top corners and
 							// those below contribute their bottom corners. The right edges are
@@ -1245,11 +1246,12 @@ namespace C1.Util
 					SetTextColor(hdc, ColorTranslator.ToWin32(_textBrush.Color));
 					SetBkColor(hdc, ColorTranslator.ToWin32(_bkBrush.Color));
 					// The text settings are pushed into the real DC before SaveDC so that
-					// RestoreDC can later read them back. The clip rectangle is kept on a separate
-					// managed stack, because it is tracked outside GDI.
+					// RestoreDC can later read them back. The clip rectangle and the selected
+					// objects are kept on a separate managed stack, because they are tracked outside GDI.
 					SaveDC(hdc);
 					if (_clipStack == null)
 						_clipStack = new Stack();
+					_clipStack.Push(new object[] { _pen, _brush, _font, _currPoint });
 					_clipStack.Push(_clipRect);
 					break;
 				case EmfPlusRecordType.EmfRestoreDC:
@@ -1260,7 +1262,14 @@ namespace C1.Util
 					_textBrush = new SolidBrush(ColorTranslator.FromWin32(GetTextColor(hdc)));
 					_bkBrush = new SolidBrush(ColorTranslator.FromWin32(GetBkColor(hdc)));
 					if (_clipStack != null && _clipStack.Count > 0)
+					{
 						_clipRect = (RectangleF)_clipStack.Pop();
+						object[] state = (object[])_clipStack.Pop();
+						_pen = (Pen)state[0];
+						_brush = (Brush)state[1];
+						_font = (MetaFont)state[2];
+						_currPoint = (PointF)state[3];
+					}
 					else
 						_clipRect = RectangleF.Empty;
 
