@@ -193,9 +193,10 @@ namespace C1.Win.C1BarCode {
 		[ Browsable(false) ]
 		public Exception EncodingException {
 			get {
-				// The call to Update repaints the control, and painting reads Image, so the
-				// encoder reflects the current properties before its error is read.
+				// Reading Image rebuilds the encoder when it is dirty, even if the control is
+				// hidden or has no handle, so the error reflects the current properties.
 				Update();
+				Image img = this.Image;
 				// Null when no encoder exists yet; otherwise the error from the last size
 				// measurement, or null if encoding worked.
 				return _encoder != null ? _encoder.EncodingException : null;
