@@ -692,6 +692,8 @@ namespace C1.C1Schedule
 					{
 						_parentColl.Reminders.Remove(_reminder); _reminder = null;
 					}
+					else
+						_reminder = null;
 				}
 				OnPropertyChanged("ReminderSet");
 				base.OnPropertyChanged("Reminder");
