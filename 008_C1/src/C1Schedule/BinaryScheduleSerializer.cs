@@ -125,7 +125,42 @@ namespace C1.C1Schedule
 					System.Type.GetType(String.Format("{0}, {1}", typeName, 
 					assemblyName));
 
+				if (typeToDeserialize == null || !IsAllowedType(typeToDeserialize))
+				{
+					throw new SerializationException(String.Format(
+						"Type '{0}' is not allowed in schedule data.", typeName));
+				}
+
 				return typeToDeserialize;
+			}
+
+			private static bool IsAllowedType(Type type)
+			{
+				if (type.IsArray)
+					return IsAllowedType(type.GetElementType());
+				if (typeof(Delegate).IsAssignableFrom(type) ||
+					type.FullName == "System.DelegateSerializationHolder")
+					return false;
+				if (type.IsGenericType)
+				{
+					foreach (Type arg in type.GetGenericArguments())
+					{
+						if (!IsAllowedType(arg))
+							return false;
+					}
+				}
+				if (type.Assembly == System.Reflection.Assembly.GetExecutingAssembly())
+					return true;
+				switch (type.Namespace)
+				{
+					case "System":
+					case "System.Collections":
+					case "System.Collections.Generic":
+					case "System.Drawing":
+					case "System.Globalization":
+						return true;
+				}
+				return false;
 			}
 		}
 
