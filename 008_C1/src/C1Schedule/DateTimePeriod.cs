@@ -15,7 +15,7 @@ namespace C1.C1Schedule
 		
 		/// <summary>
 		/// Parses "start/end" or "start/duration". When the second part is not a date-time, it is
-		/// read as a duration added to the start. Input without '/' throws on split[1].
+		/// read as a duration added to the start. Input without '/' returns null.
 		/// </summary>
 		internal static DateTimePeriod Parse( string value, string tzn )
 		{
@@ -23,6 +23,10 @@ namespace C1.C1Schedule
 			string[] split = value.Split( new char[] { '/' } );
 
 			if( !IcalDateFormat.TryConvert( split[ 0 ], tzn, out ti._start ) )
+			{
+				return null;
+			}
+			if( split.Length < 2 )
 			{
 				return null;
 			}
