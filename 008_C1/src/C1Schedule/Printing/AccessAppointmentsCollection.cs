@@ -296,8 +296,9 @@ namespace C1.C1Schedule.Printing
 				end = temp;
 			}
 
-			// start keeps its time while stepping, which can drop the last day. For example, start
-			// 3 Mar 15:00 and end 5 Mar 09:00 fill only 3 and 4 Mar.
+			// start steps from its midnight, so every day up to end's date is filled. For example, start
+			// 3 Mar 15:00 and end 5 Mar 09:00 fill 3, 4 and 5 Mar.
+			start = start.Date;
 			while (start <= end)
 			{
 				this.Add(new DateAppointments(start.Date));
