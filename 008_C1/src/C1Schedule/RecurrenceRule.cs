@@ -541,7 +541,7 @@ namespace C1.C1Schedule
 			}
 			// A COUNT cannot be shared across several patterns, so that case fails before anything
 			// is added.
-			if( patterns.Count > 1 && rpc._count > 0 )
+			if( uts.Count > 1 && rpc._count > 0 )
 			{
 				return false;
 			}
@@ -583,9 +583,10 @@ namespace C1.C1Schedule
 			{
 				if( ( negOne && result == -1 ) || ( result >= min && result <= max ) )
 				{
+					// -1 is the last: the fifth instance or position, or the last day of a month.
 					if( result == -1 )
 					{
-						result = 5;
+						result = Math.Max( max, 5 );
 					}
 					return true;
 				}
