@@ -527,7 +527,7 @@ namespace C1.C1Schedule
 					// Example: start the 1st, interval 3, dates the 1st, 4th and 7th give 0, 3 and
 					// 6 and match.
 					TimeSpan daysOccurred = date - this.PatternStartDate.Date;
-					if ((daysOccurred.TotalDays % this.interval) == 0)
+					if (daysOccurred.TotalDays >= 0 && (daysOccurred.TotalDays % this.interval) == 0)
 					{
 						isOccurrence = true;
 					}
@@ -535,10 +535,9 @@ namespace C1.C1Schedule
 				}
 				case RecurrenceTypeEnum.Monthly:
 				{
-					// Only the month number is used, not the year. With start month 3 and interval
-					// 2, month 5 gives (5-3+1) % 2 = 1 and fails, while month 4 gives 2 % 2 = 0
-					// and matches.
-					if (((date.Month - this.PatternStartDate.Month) + 1) % interval == 0)
+					// Months are counted from the pattern start across years. With start month 3
+					// and interval 2, months 3 and 5 match, while month 4 fails.
+					if ((((date.Year - this.PatternStartDate.Year) * 12) + (date.Month - this.PatternStartDate.Month)) % interval == 0)
 					{
 						// Find month and day of month.
 						int daysInMonth = CalendarInfo.Culture.Calendar.GetDaysInMonth( date.Year, date.Month );
@@ -565,7 +564,7 @@ namespace C1.C1Schedule
 					int startMonth = this.PatternStartDate.Month;
 					int dateMonth = date.Month;
 					DayOfWeek dateDayOfWeek = date.DayOfWeek;
-					if (((dateMonth - startMonth) + 1) % interval == 0 && weekDaysList.Contains(dateDayOfWeek))
+					if ((((date.Year - this.PatternStartDate.Year) * 12) + (dateMonth - startMonth)) % interval == 0 && weekDaysList.Contains(dateDayOfWeek))
 					{
 						isOccurrence = this.IsNthMatched(date);
 					}
@@ -573,10 +572,10 @@ namespace C1.C1Schedule
 				}
 				case RecurrenceTypeEnum.Weekly:
 				{
-					// The start date keeps its time of day here, so TotalDays can hold a fraction.
+					// Only the date part of the start is used, so TotalDays is a whole number.
 					// Example: interval 2 gives a 14-day cycle, and only days 0 to 6 of each cycle
 					// are in an active week.
-					if ((((date - recurrenceStartDate).TotalDays) % (7 * interval) < 7) && (weekDaysList.Contains(date.DayOfWeek)))
+					if ((((date - recurrenceStartDate.Date).TotalDays) % (7 * interval) < 7) && (weekDaysList.Contains(date.DayOfWeek)))
 					{
 						isOccurrence = true;
 					}
@@ -607,7 +606,7 @@ namespace C1.C1Schedule
 					}
 					// Yearly with Nth checks the interval against years counted from the pattern
 					// start, the same way Monthly counts months.
-					if (((date.Year - this.PatternStartDate.Year) + 1) % interval == 0 && date.Month == monthOfYear && weekDaysList.Contains(date.DayOfWeek))
+					if ((date.Year - this.PatternStartDate.Year) % interval == 0 && date.Month == monthOfYear && weekDaysList.Contains(date.DayOfWeek))
 					{
 						isOccurrence = this.IsNthMatched(date);
 					}
