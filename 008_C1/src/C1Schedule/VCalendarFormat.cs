@@ -67,8 +67,8 @@ namespace C1.C1Schedule
 				if (appointment.IsRecurring)
 				{
 					this.hasRecurrences = true;
+					break;
 				}
-				break;
 			}
 		}
 
@@ -135,7 +135,6 @@ namespace C1.C1Schedule
 
 		private void ReadCalendar(StreamReader reader)
 		{
-			this.hasInvalidData = false;
 			this.isOwnFormat = false;
 			// The BEGIN:VCALENDAR line is not copied by ExtractTimeZones, so this first line is
 			// the one after it. The own-format check works only when PRODID comes right after
@@ -746,6 +745,7 @@ namespace C1.C1Schedule
 			}
 			// Removes one extra date for each EXDATE entry. For example, RDATE 4 Mar, 4 Mar with
 			// EXDATE 4 Mar leaves one 4 Mar.
+			recurrenceDates = recurrenceDates.ConvertAll(d => d.Date);
 			RemoveFirstMatches(recurrenceDates, exceptionDates);
 			List<DateTime> matchedDates = new List<DateTime>();
 			foreach (DateTime recurrenceDate in recurrenceDates)
@@ -766,7 +766,7 @@ namespace C1.C1Schedule
 				Appointment extra = appointment.CloneDetached();
 				// Extra dates are treated as days here. The master's time of day is added back, so
 				// 4 Mar with a 09:30 master gives 4 Mar 09:30.
-				extra.SetStartIfChanged(recurrenceDate.Add(appointment.Start.TimeOfDay));
+				extra.SetStartIfChanged(recurrenceDate.Date.Add(appointment.Start.TimeOfDay));
 				extra.SetDurationIfChanged(appointment.Duration);
 				extra.RecurrenceState = RecurrenceStateEnum.NotRecurring;
 				if (appointment.Reminder != null)
