@@ -377,7 +377,7 @@ namespace C1.WPF.C1Schedule
 			// Resources are looked up in order: the assigned theme, then application and system
 			// resources, then the default theme. A key found in an earlier source hides the same
 			// key in later ones.
-			return value ?? FindResource(key) ?? defaultTheme[key];
+			return value ?? FindResource(key) ?? (defaultTheme != null ? defaultTheme[key] : null);
 		}
 
 
