@@ -141,6 +141,15 @@ namespace C1.WPF
 					popupWindow.PlacementTarget.ClearValue(_property);
 				}
 			}
+			else
+			{
+				AdornerLayer layer = AdornerLayer.GetAdornerLayer(popupWindow.PlacementTarget);
+				if (layer != null && _popup != null)
+				{
+					Remove();
+					layer.Remove(this);
+				}
+			}
 
 			// Redraws the target after the adorner is gone so no trace of the popup is left.
 			popupWindow.PlacementTarget.InvalidateVisual();
