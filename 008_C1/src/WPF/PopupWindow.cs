@@ -666,7 +666,6 @@ namespace C1.WPF
 			if (args.Command == ApplicationCommands.Close)
 			{
 				popupWindow.IsOpen = false;
-				popupWindow.OnClosed(new RoutedEventArgs(ClosedEvent, popupWindow));
 			}
 		}
 
