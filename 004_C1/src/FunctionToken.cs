@@ -598,13 +598,8 @@ internal abstract class FunctionToken : ExcelToken
 			return new FunctionInfo(itemType, "DB", ArgumentKind.Value, -2, ArgumentKind.Value);
 		case 248:
 			return new FunctionInfo(itemType, "PAUSE", ArgumentKind.Value, -2, ArgumentKind.Value);
-		case 250:
-			return new FunctionInfo(itemType, "RESUME", ArgumentKind.Value, -2, ArgumentKind.Value);
 		case 251:
-			// The name here is "REQUENCY" while code 252 is "FREQUENCY". Because ParseItemType
-			// compares against enum names rather than these strings, lookup by name does not
-			// depend on the text here.
-			return new FunctionInfo(itemType, "REQUENCY", ArgumentKind.Value, -2, ArgumentKind.Value);
+			return new FunctionInfo(itemType, "RESUME", ArgumentKind.Value, -2, ArgumentKind.Value);
 		case 252:
 			return new FunctionInfo(itemType, "FREQUENCY", ArgumentKind.Value, 2, ArgumentKind.Reference);
 		case 253:
