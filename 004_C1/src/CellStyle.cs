@@ -748,6 +748,7 @@ internal class CellStyle : ICloneable
         NumberFormatInfo numberFormat = CultureInfo.CurrentCulture.NumberFormat;
         DateTimeFormatInfo dateFormat = CultureInfo.CurrentCulture.DateTimeFormat;
         int digits = numberFormat.NumberDecimalDigits;
+        bool hasPrecision = false;
 
         if (format.StartsWith("c") || format.StartsWith("C"))
         {
@@ -759,6 +760,7 @@ internal class CellStyle : ICloneable
         {
             format = format.Substring(0, 1);
             dateCapable = false;
+            hasPrecision = true;
         }
         string decimals = string.Empty;
         if (digits > 0)
@@ -801,9 +803,9 @@ internal class CellStyle : ICloneable
                         case "D":
                             // "D" and "d" for numbers mean minimum digits, so "D4" gives "0000"
                             // and at least one digit is kept.
-                            return new string('0', Math.Max(1, digits));
+                            return new string('0', hasPrecision ? Math.Max(1, digits) : 1);
                         case "d":
-                            return new string('0', Math.Max(1, digits));
+                            return new string('0', hasPrecision ? Math.Max(1, digits) : 1);
                         case "f":
                             return string.Format("0{0}", decimals);
                         case "F":
