@@ -441,7 +441,7 @@ namespace C1.C1Excel
 				if (f == null)
 					f = book.DefaultFont;
 				if (c == Color.Transparent)
-					c = BackColor != Color.Transparent ? BackColor : SystemColors.WindowText;
+					c = SystemColors.WindowText;
 				int i = IndexFromColor(c);
 				for (_ifnt = 0; _ifnt < book._fonts.Count; _ifnt++)
 				{
