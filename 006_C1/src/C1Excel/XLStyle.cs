@@ -788,7 +788,7 @@ namespace C1.C1Excel
                 // A transparent colour leaves index 0, which ColorFromIndex reads back as
                 // transparent.
                 if (!IsTransparent(value))
-				    _icvLeft |= IndexFromColor(value) << 16;
+				    _icvLeft |= (IndexFromColor(value) & 0x7f) << 16;
 			}
         }
 		/// <summary>
@@ -802,7 +802,7 @@ namespace C1.C1Excel
 				// Bit 23..29, mask 0x3F800000, right border color
 				_icvLeft &= ~0x3f800000;
                 if (!IsTransparent(value))
-				    _icvLeft |= IndexFromColor(value) << 23;
+				    _icvLeft |= (IndexFromColor(value) & 0x7f) << 23;
 			}
         }
 		/// <summary>
@@ -816,7 +816,7 @@ namespace C1.C1Excel
 				// Bit 0..6,   mask 0x0000007F, top border color index
 				_icvTop &= ~0x7f;
                 if (!IsTransparent(value))
-				    _icvTop |= (ushort)IndexFromColor(value);
+				    _icvTop |= (ushort)IndexFromColor(value) & 0x7f;
 			}
         }
 		/// <summary>
@@ -830,7 +830,7 @@ namespace C1.C1Excel
 				// Bit 7..13,  mask 0x00003F80, bottom border color index
 				_icvTop &= ~0x3f80;
                 if (!IsTransparent(value))
-				    _icvTop |= IndexFromColor(value) << 7;
+				    _icvTop |= (IndexFromColor(value) & 0x7f) << 7;
 			}
         }
 
@@ -873,7 +873,7 @@ namespace C1.C1Excel
 				// Bit 14..20, mask 0x001FC000, diagonal border color index
 				_icvTop &= ~0x1fc000;
                 if (!IsTransparent(value))
-				    _icvTop |= IndexFromColor(value) << 14;
+				    _icvTop |= (IndexFromColor(value) & 0x7f) << 14;
             }
         }
 
