@@ -44,6 +44,8 @@ namespace C1.Tests
 			XLStyle date = new XLStyle(book);
 			date.Format = "yyyy-mm-dd";
 			sheet[3, 0].SetValue(new DateTime(2024, 2, 29), date);
+			// a merge over a smaller one takes its place
+			sheet.MergedCells.Add(0, 0, 1, 2);
 			sheet.MergedCells.Add(0, 0, 1, 3);
 			sheet.Rows[1].Height = 600;
 			sheet.Rows.Frozen = 1;
