@@ -143,8 +143,10 @@ namespace C1.Tests
 			sheet[0, 0].Value = "x";
 			sheet[0, 0].Hyperlink = "http://example.com/";
 			sheet.MergedCells.Add(1, 0, 1, 2);
+			sheet.PrintSettings.Header = "&LTom && Jerry";
 			ms = new MemoryStream();
 			sheet.Save(ms);
+			Assert.Equal("&LTom && Jerry", sheet.PrintSettings.Header);
 			byte[] data = ms.ToArray();
 			int merged = -1, hlink = -1;
 			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
