@@ -162,6 +162,12 @@ namespace C1.Tests
 			C1XLBook book = new C1XLBook();
 			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
 			Assert.Null(Record.Exception(() => book.OpaqueCreate()));
+
+			// a picture added after a save gets an id of its own
+			book.Sheets[0].Save(new MemoryStream());
+			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
+			book.Sheets[0].Save(new MemoryStream());
+			Assert.NotEqual(book.Sheets[0].Shapes[0].Id, book.Sheets[0].Shapes[1].Id);
 		}
 
 		[Fact]
