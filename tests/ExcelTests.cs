@@ -188,6 +188,8 @@ namespace C1.Tests
 				// a text whose separators do not stand between groups of three digits is no number (not 15)
 				Assert.Null(Typed("1,5", out format));
 				Assert.Null(Typed("12,5 %", out format));
+				// "D" without a precision writes integers with no leading zeros
+				Assert.Equal("0", XLStyle.FormatDotNetToXL("D", typeof(int)));
 
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 				Assert.Equal(new DateTime(2024, 3, 1), Typed("01.03.2024", out format));
