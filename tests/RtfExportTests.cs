@@ -1,3 +1,5 @@
+using System.Drawing;
+using C1.C1Rtf.Object;
 using C1.FenleVel;
 using C1.FenleVel.Export;
 using Xunit;
@@ -19,6 +21,18 @@ namespace C1.Tests
 			Assert.Equal(-1, ComplexExporter.GetUnitValue(new Unit(50, DimensionEnum.Width), UnitTypeEnum.Inch, UnitTypeEnum.Point, -1));
 			// Document units as the target are pixels at 96 dpi.
 			Assert.Equal(96, ComplexExporter.GetUnitValue(UnitTypeEnum.Inch, UnitTypeEnum.Document, 1), 6);
+		}
+
+		// Shape properties ({\sp{\sn name}{\sv value}}) are parsed back from what ToString writes:
+		// colours as blue-green-red numbers, arrays after an element size and a count.
+		[Fact]
+		public void ShapePropertiesParseBackAsWritten()
+		{
+			Assert.Equal(Color.FromArgb(255, 0, 0), RtfParamCollection.Parse("fillColor", "255"));
+			Color c = Color.FromArgb(0x33, 0x66, 0x99);
+			Assert.Equal(c, RtfParamCollection.Parse("lineColor", RtfParamCollection.ToString(c)));
+			Assert.Equal(new[] { 3, 4 }, (int[])RtfParamCollection.Parse("pSegmentInfo", RtfParamCollection.ToString(new[] { 3, 4 })));
+			Assert.Equal(new[,] { { 1, 2 }, { 3, 4 } }, (int[,])RtfParamCollection.Parse("pVerticies", "8;2;(1,2);(3,4)"));
 		}
 	}
 }
