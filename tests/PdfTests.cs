@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -189,6 +190,44 @@ namespace C1.Tests
 			finally
 			{
 				File.Delete(path);
+			}
+		}
+
+		// the dictionary of the document's only image
+		static string ImageDict(Image image, ImageQualityEnum quality)
+		{
+			C1PdfDocument doc = new C1PdfDocument();
+			doc.ImageQuality = quality;
+			doc.DrawImage(image, new RectangleF(72, 72, 200, 200));
+			string path = TempPdf();
+			try
+			{
+				doc.Save(path);
+				return Regex.Match(Latin1(path), @"/Subtype /Image[^>]*").Value;
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void TransparentImagesKeepTheirMaskAndPixelBudget()
+		{
+			// a palette entry with alpha 0 is keyed out, not written as JPEG
+			using (Bitmap gif = new Bitmap(10, 10, PixelFormat.Format8bppIndexed))
+			{
+				ColorPalette palette = gif.Palette;
+				palette.Entries[0] = Color.FromArgb(0, 255, 255, 255);
+				gif.Palette = palette;
+				string dict = ImageDict(gif, ImageQualityEnum.Default);
+				Assert.Contains("/FlateDecode", dict);
+				Assert.Contains("/Mask [254 254 254 254 254 254]", dict);
+			}
+			// 1,000,000 pixels over Low's 490,000: each side is scaled by sqrt(0.49)
+			using (Bitmap big = new Bitmap(1000, 1000, PixelFormat.Format32bppArgb))
+			{
+				Assert.Matches(@"/Width 700\s+/Height 700", ImageDict(big, ImageQualityEnum.Low));
 			}
 		}
 	}
