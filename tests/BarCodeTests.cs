@@ -78,6 +78,8 @@ namespace C1.Tests
 			{
 				bc.CodeType = type;
 				bc.Text = text;
+				// the control has no window, so nothing painted the image before this read
+				Assert.IsType<System.ArgumentException>(bc.EncodingException);
 				Assert.Null(bc.Image);
 				Assert.IsType<System.ArgumentException>(bc.EncodingException);
 			}
