@@ -1,3 +1,4 @@
+using System.Data;
 using System.Xml;
 using C1.TalleRen;
 using Xunit;
@@ -28,6 +29,17 @@ namespace C1.Tests
 		internal void ParameterClauseTakesDefaultValuesWhenQuiet(string text, string expected)
 		{
 			Assert.Equal(expected, new ParamQuery(text).PromptParameters(null, true));
+		}
+
+		[Fact]
+		internal void EmptyRecordsetIsAtEndAfterMoveLast()
+		{
+			DataTable t = new DataTable();
+			t.Columns.Add("Name", typeof(string));
+			RecordsetWrapper rs = new RecordsetWrapper(t, 0);
+			rs.MoveLast();
+			Assert.True(rs.EOF());
+			Assert.Null(rs.GetFieldValue(0));
 		}
 	}
 }
