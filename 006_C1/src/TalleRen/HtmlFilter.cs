@@ -855,7 +855,8 @@ namespace C1.TalleRen {
 			}
 
 			// break page into many files
-			string path = Path.GetDirectoryName(fileName) + Path.DirectorySeparatorChar;
+			string path = Path.GetDirectoryName(fileName);
+			if (path.Length > 0) path += Path.DirectorySeparatorChar;
 			// Produces files named like "Report[1].htm", "Report[2].htm" beside the source file;
 			// GetNavigationBar builds links with this same pattern, so both must change together.
 			for (int page = 1; line != null; page++) {
