@@ -402,7 +402,7 @@ namespace C1.FenleVel
                             g.FillPath(brush, shadowFillPath);
                     }
                 }
-                else if (Arc.Closed)
+                else if (Arc.Closed && shapeParams.Pen != null)
                 {
                     // An unfilled closed arc casts the shadow of its outline, including the chord.
                     using (GraphicsPath shadowFillPath = new GraphicsPath())
@@ -420,7 +420,7 @@ namespace C1.FenleVel
                             true, true);
                     }
                 }
-                else
+                else if (shapeParams.Pen != null)
                 {
                     // An open, unfilled arc casts the shadow of the curve only.
                     shapeParams.Pen.DrawArc(g, (float)shapeParams.PenWidth, shapeParams.ShadowParams.Color, c_TransparentColor,
