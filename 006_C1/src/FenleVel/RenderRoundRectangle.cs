@@ -370,7 +370,7 @@ namespace C1.FenleVel
 							g.FillPath(shadowBrush, shadowPath);
 					}
 				}
-				else
+				else if (shapeParams.Pen != null)
 				{
 					// No half-pen padding here, because the shadow outline is stroked with the
 					// same pen width and is centered on the path just as the border is.
