@@ -1366,10 +1366,10 @@ namespace C1.FenleVel
             }
 
             // Text that is not a complete "{\rtf ... }" group is wrapped, for example "abc"
-            // becomes "{\rtf1abc}". Empty or all-blank text also gets wrapped.
+            // becomes "{\rtf1 abc}". Empty or all-blank text also gets wrapped.
             if (!rtf.StartsWith(@"{\rtf") || i < 0 || rtf[i] != '}')
             {
-                rtf = @"{\rtf1" + rtf + '}';
+                rtf = @"{\rtf1 " + rtf + '}';
             }
 
             C1RichText result = CreateC1RichText();
