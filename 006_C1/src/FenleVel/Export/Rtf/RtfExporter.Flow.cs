@@ -430,7 +430,7 @@ namespace C1.FenleVel.Export
 			while (i >= 0 && rtf[i] <= ' ')
 				i--;
 			if (!rtf.StartsWith(@"{\rtf") || i < 0 || rtf[i] != '}')
-				rtf = @"{\rtf1" + rtf + "}";
+				rtf = @"{\rtf1 " + rtf + "}";
 			C1RtfDocument part = new C1RtfDocument();
 			try
 			{
