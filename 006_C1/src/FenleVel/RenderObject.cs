@@ -980,6 +980,8 @@ namespace C1.FenleVel
 				// is stored as an empty string.
 				if (value == null || value.Length == 0 || _owner == null)
 				{
+					if (_owner != null)
+						_owner.CheckRenderObjectName(this, value);
 					if (value == null)
 						_name = string.Empty;
 					else
