@@ -15,6 +15,7 @@ namespace C1.Tests
 			Assert.Equal("2.5mm", u.ToString());
 			Assert.True(new Unit("parent.width").IsParentWidth);
 			Assert.True(new Unit("auto").IsAuto);
+			Assert.Equal("{X=1in, Y=2cm}", new UnitPoint(new Unit("1in"), new Unit("2cm")).ToString());
 		}
 
 		[Fact]
