@@ -40,6 +40,21 @@ namespace C1.Tests
 			Assert.Throws<ArgumentException>(() => b.Name = "a");
 			Assert.Throws<ArgumentException>(() => new TagListInputParamsItemCollection(null).Add(a));
 			Assert.Throws<ArgumentException>(() => new TagListInputParamsItemCollection(null).Remove(b));
+
+			// a renamed render object gives its old name up
+			RenderArea area = new RenderArea();
+			RenderText x = new RenderText();
+			x.Name = "x";
+			area.Children.Add(x);
+			x.Name = "y";
+			Assert.Equal(-1, area.Children.IndexOfName("x"));
+			RenderText x2 = new RenderText();
+			x2.Name = "x";
+			area.Children.Add(x2);
+			Assert.Equal(1, area.Children.IndexOfName("x"));
+			Assert.Throws<Exception>(() => x.Name = "x");
+			x2.Name = "";
+			Assert.Equal(-1, area.Children.IndexOfName("x"));
 		}
 
 		[Fact]
