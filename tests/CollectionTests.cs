@@ -58,6 +58,21 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void TagInputParamsFollowTheTagType()
+		{
+			// a tag with only a name has no editor
+			Assert.Null(new Tag("a").GetInputParams());
+
+			// the numeric editor stores the value as the tag's declared type
+			Tag tag = new Tag("n", 5, typeof(int));
+			TagInputParams p = tag.GetInputParams();
+			System.Windows.Forms.NumericUpDown control = (System.Windows.Forms.NumericUpDown)p.CreateControl(tag, 100);
+			control.Value = 7;
+			p.ControlValueToTag(control, tag);
+			Assert.Equal(7, tag.Value);
+		}
+
+		[Fact]
 		public void BitVectorKeepsBitsAboveSixtyFourApartFromTheLowBits()
 		{
 			BitVector128 bits = new BitVector128();
