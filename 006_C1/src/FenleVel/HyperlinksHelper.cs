@@ -438,6 +438,7 @@ namespace C1.FenleVel
 							{
 								// A link without a rectangle stays open only until the next
 								// drawing record gives its area.
+								_hyperlinkInfo = new C1HyperlinkInfo(link);
 								_state = EnumMetafileStateEnum.VSLinkStarted;
 							}
 							break;
