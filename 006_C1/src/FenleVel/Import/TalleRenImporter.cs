@@ -878,7 +878,9 @@ namespace C1.FenleVel.Import
 				ra.HeaderVert = rs;
 
 			// DataBinding
-			ra.DataBinding.DataSource = _reportsData[report.ReportName].DataSet;
+			ReportData reportData;
+			if (_reportsData.TryGetValue(report.ReportName, out reportData))
+				ra.DataBinding.DataSource = reportData.DataSet;
 			if (group.GroupBy != null && group.GroupBy.Length > 0)
 			{
 				ra.DataBinding.Grouping.Expressions.Add(group.GroupBy);
@@ -935,11 +937,15 @@ namespace C1.FenleVel.Import
 			{
 				rr.Children.Add(LoadGroup(doc, report, 0, detail, null, LengthRef.Predefined.ParentWidth));
 				// The detail section is bound to the same data set as the groups that wrap it.
-				detail.DataBinding.DataSource = _reportsData[report.ReportName].DataSet;
+				ReportData reportData;
+				if (_reportsData.TryGetValue(report.ReportName, out reportData))
+					detail.DataBinding.DataSource = reportData.DataSet;
 			}
 			else
 			{
-				detail.DataBinding.DataSource = _reportsData[report.ReportName].DataSet;
+				ReportData reportData;
+				if (_reportsData.TryGetValue(report.ReportName, out reportData))
+					detail.DataBinding.DataSource = reportData.DataSet;
 				rr.Children.Add(detail);
 			}
 
