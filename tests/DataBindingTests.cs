@@ -33,6 +33,14 @@ namespace C1.Tests
 				// The XHTML element and its content are dropped before the data set reads the file.
 				Assert.Null(ds.Tables["Note"]);
 				Assert.False(ds.EnforceConstraints);
+
+				// A sibling that follows the XHTML element is kept, and its parent is not closed early.
+				File.WriteAllText(file,
+					"<Products><Product><Name>Tea</Name><Note xmlns=\"http://www.w3.org/1999/xhtml\"><b>x</b></Note>" +
+					"<Price>1.5</Price></Product></Products>");
+				t = DatabindingUtils.ReadXmlDataSet(file).Tables["Product"];
+				Assert.Equal("1.5", t.Rows[0]["Price"]);
+				Assert.Null(t.DataSet.Tables["Note"]);
 			}
 			finally
 			{
