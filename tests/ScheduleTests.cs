@@ -36,6 +36,8 @@ namespace C1.Tests
 		[InlineData("FREQ=WEEKLY;INTERVAL=2;BYDAY=SU;COUNT=3", "2024-01-07", DayOfWeek.Monday, "2024-01-07 2024-01-21 2024-02-04")]
 		// Every 5 months on the 5th, across the turn of the year.
 		[InlineData("FREQ=MONTHLY;INTERVAL=5;BYMONTHDAY=5;COUNT=4", "2024-11-05", DayOfWeek.Sunday, "2024-11-05 2025-04-05 2025-09-05 2026-02-05")]
+		// On the last day of every month.
+		[InlineData("FREQ=MONTHLY;BYMONTHDAY=-1;COUNT=3", "2024-01-31", DayOfWeek.Sunday, "2024-01-31 2024-02-29 2024-03-31")]
 		public void RuleFromICalTextExpandsToTheRightDates(string rrule, string start, DayOfWeek weekStart, string dates)
 		{
 			DateTime first = DateTime.Parse(start).AddHours(9);
@@ -110,7 +112,7 @@ namespace C1.Tests
 		public void InvalidPeriodsAreSkippedAndReported()
 		{
 			List<DateTimePeriod> periods = new List<DateTimePeriod>();
-			Assert.False(DateTimePeriod.TryParseList("20240101T090000/PT1H,20240102/PT,2024-01-03/PT1H", periods, ""));
+			Assert.False(DateTimePeriod.TryParseList("20240101T090000/PT1H,20240102/PT,2024-01-03/PT1H,20240104T090000", periods, ""));
 			Assert.Single(periods);
 			Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), periods[0].End);
 		}
@@ -142,6 +144,8 @@ namespace C1.Tests
 			Assert.Equal(ImportanceEnum.High, copy.Importance);
 			Assert.True(copy.Private);
 			Assert.Equal(new DateTime(2024, 3, 5, 9, 0, 0), copy.Reminder.NextReminderDate);
+			copy.ReminderSet = false;
+			Assert.False(copy.ReminderSet);
 		}
 	}
 }
