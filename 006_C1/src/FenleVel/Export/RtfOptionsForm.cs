@@ -9,6 +9,8 @@ namespace C1.FenleVel.Export
 		private System.ComponentModel.IContainer components;
 
 		protected System.Windows.Forms.CheckBox m_chkUseDrawingCanvas;
+		// Drawing canvas choice kept for when pagination is turned off again.
+		private bool m_useDrawingCanvas;
 
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -21,20 +23,23 @@ namespace C1.FenleVel.Export
 
 		/// <summary>
 		/// Adds the drawing canvas rule: paginated output forces canvases on and locks the
-		/// checkbox; unpaginated output unlocks it and clears it.
+		/// checkbox; unpaginated output unlocks it and restores the choice made before.
 		/// </summary>
 		protected override void ProcessPaginated()
 		{
 			base.ProcessPaginated();
 			if (Paginated)
 			{
+				if (m_chkUseDrawingCanvas.Enabled)
+					m_useDrawingCanvas = m_chkUseDrawingCanvas.Checked;
 				m_chkUseDrawingCanvas.Enabled = false;
 				m_chkUseDrawingCanvas.Checked = true;
 			}
 			else
 			{
+				if (!m_chkUseDrawingCanvas.Enabled)
+					m_chkUseDrawingCanvas.Checked = m_useDrawingCanvas;
 				m_chkUseDrawingCanvas.Enabled = true;
-				m_chkUseDrawingCanvas.Checked = false;
 			}
 		}
 
