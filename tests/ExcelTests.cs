@@ -44,6 +44,8 @@ namespace C1.Tests
 			XLStyle date = new XLStyle(book);
 			date.Format = "yyyy-mm-dd";
 			sheet[3, 0].SetValue(new DateTime(2024, 2, 29), date);
+			// a merge over a smaller one takes its place
+			sheet.MergedCells.Add(0, 0, 1, 2);
 			sheet.MergedCells.Add(0, 0, 1, 3);
 			sheet.Rows[1].Height = 600;
 			sheet.Rows.Frozen = 1;
@@ -141,8 +143,10 @@ namespace C1.Tests
 			sheet[0, 0].Value = "x";
 			sheet[0, 0].Hyperlink = "http://example.com/";
 			sheet.MergedCells.Add(1, 0, 1, 2);
+			sheet.PrintSettings.Header = "&LTom && Jerry";
 			ms = new MemoryStream();
 			sheet.Save(ms);
+			Assert.Equal("&LTom && Jerry", sheet.PrintSettings.Header);
 			byte[] data = ms.ToArray();
 			int merged = -1, hlink = -1;
 			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
@@ -158,6 +162,12 @@ namespace C1.Tests
 			C1XLBook book = new C1XLBook();
 			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
 			Assert.Null(Record.Exception(() => book.OpaqueCreate()));
+
+			// a picture added after a save gets an id of its own
+			book.Sheets[0].Save(new MemoryStream());
+			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
+			book.Sheets[0].Save(new MemoryStream());
+			Assert.NotEqual(book.Sheets[0].Shapes[0].Id, book.Sheets[0].Shapes[1].Id);
 		}
 
 		[Fact]
@@ -178,6 +188,8 @@ namespace C1.Tests
 				// a text whose separators do not stand between groups of three digits is no number (not 15)
 				Assert.Null(Typed("1,5", out format));
 				Assert.Null(Typed("12,5 %", out format));
+				// "D" without a precision writes integers with no leading zeros
+				Assert.Equal("0", XLStyle.FormatDotNetToXL("D", typeof(int)));
 
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 				Assert.Equal(new DateTime(2024, 3, 1), Typed("01.03.2024", out format));

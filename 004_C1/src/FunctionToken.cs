@@ -189,7 +189,7 @@ internal abstract class FunctionToken : ExcelToken
 		case 38:
 			return new FunctionInfo(itemType, "NOT", ArgumentKind.Value, 1, ArgumentKind.Value);
 		case 39:
-			return new FunctionInfo(itemType, "MOD", ArgumentKind.Value, 1, ArgumentKind.Value);
+			return new FunctionInfo(itemType, "MOD", ArgumentKind.Value, 2, ArgumentKind.Value);
 		case 40:
 			return new FunctionInfo(itemType, "DCOUNT", ArgumentKind.Value, 3, ArgumentKind.Reference);
 		case 41:
@@ -598,13 +598,8 @@ internal abstract class FunctionToken : ExcelToken
 			return new FunctionInfo(itemType, "DB", ArgumentKind.Value, -2, ArgumentKind.Value);
 		case 248:
 			return new FunctionInfo(itemType, "PAUSE", ArgumentKind.Value, -2, ArgumentKind.Value);
-		case 250:
-			return new FunctionInfo(itemType, "RESUME", ArgumentKind.Value, -2, ArgumentKind.Value);
 		case 251:
-			// The name here is "REQUENCY" while code 252 is "FREQUENCY". Because ParseItemType
-			// compares against enum names rather than these strings, lookup by name does not
-			// depend on the text here.
-			return new FunctionInfo(itemType, "REQUENCY", ArgumentKind.Value, -2, ArgumentKind.Value);
+			return new FunctionInfo(itemType, "RESUME", ArgumentKind.Value, -2, ArgumentKind.Value);
 		case 252:
 			return new FunctionInfo(itemType, "FREQUENCY", ArgumentKind.Value, 2, ArgumentKind.Reference);
 		case 253:

@@ -980,6 +980,8 @@ namespace C1.FenleVel
 				// is stored as an empty string.
 				if (value == null || value.Length == 0 || _owner == null)
 				{
+					if (_owner != null)
+						_owner.CheckRenderObjectName(this, value);
 					if (value == null)
 						_name = string.Empty;
 					else
@@ -1521,10 +1523,11 @@ namespace C1.FenleVel
 			if (sender == _children)
 			{
 				RenderObject roChild = (RenderObject)newValue;
+				// The document is pushed to the new child before the callbacks run; no callback is
+				// sent for the replaced child.
+				roChild.SetDocument(_document);
 				OnChildAdd(roChild);
-				// Calls the parent-remove callback on the new child, not parent-add, and sends no
-				// callback for the replaced child.
-				roChild.OnParentRemove(this);
+				roChild.OnParentAdd(this);
 			}
 		}
 		#endregion
