@@ -38,16 +38,16 @@ namespace C1.C1Schedule
 
 			foreach (Appointment appointment in base.Appointments)
 			{
-				VCalendarHelper.b(writer, appointment);
+				VCalendarHelper.WriteEvent(writer, appointment);
 			}
-			VCalendarHelper.a(writer);
-			VCalendarHelper.b(memoryStream, stream);
+			VCalendarHelper.WriteCalendarEnd(writer);
+			VCalendarHelper.WriteFolded(memoryStream, stream);
 		}
 
 		protected override void ReadContent(Stream stream)
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			VCalendarHelper.a(stream, memoryStream);
+			VCalendarHelper.ReadUnfolded(stream, memoryStream);
 			StreamReader reader = new StreamReader(memoryStream);
 			// Time zone blocks are consumed and registered first, and every other line is copied,
 			// so events are read only after all zones are known.
@@ -262,7 +262,7 @@ namespace C1.C1Schedule
 					case "DTSTART":
 						if (array.Length == 2)
 						{
-							if (!VCalendarHelper.a(array[1].ToUpper().Trim(), "", out start))
+							if (!VCalendarHelper.TryParseDate(array[1].ToUpper().Trim(), "", out start))
 							{
 								return false;
 							}
@@ -272,7 +272,7 @@ namespace C1.C1Schedule
 						{
 							isDateOnly = true;
 						}
-						if (!VCalendarHelper.a(array[2].ToUpper().Trim(), array[1], out start))
+						if (!VCalendarHelper.TryParseDate(array[2].ToUpper().Trim(), array[1], out start))
 						{
 							return false;
 						}
@@ -280,13 +280,13 @@ namespace C1.C1Schedule
 					case "DTEND":
 						if (array.Length == 2)
 						{
-							if (!VCalendarHelper.a(array[1].ToUpper().Trim(), "", out end))
+							if (!VCalendarHelper.TryParseDate(array[1].ToUpper().Trim(), "", out end))
 							{
 								return false;
 							}
 							continue;
 						}
-						if (!VCalendarHelper.a(array[2].ToUpper().Trim(), array[1], out end))
+						if (!VCalendarHelper.TryParseDate(array[2].ToUpper().Trim(), array[1], out end))
 						{
 							return false;
 						}
@@ -436,12 +436,12 @@ namespace C1.C1Schedule
 									return false;
 								}
 							}
-							else if (!VCalendarHelper.a(array[2], recurrenceDates, array[1]))
+							else if (!VCalendarHelper.TryParseDateList(array[2], recurrenceDates, array[1]))
 							{
 								return false;
 							}
 						}
-						else if (!VCalendarHelper.a(array[1], recurrenceDates, ""))
+						else if (!VCalendarHelper.TryParseDateList(array[1], recurrenceDates, ""))
 						{
 							return false;
 						}
@@ -456,12 +456,12 @@ namespace C1.C1Schedule
 									return false;
 								}
 							}
-							else if (!VCalendarHelper.a(array[2], exceptionDates, array[1]))
+							else if (!VCalendarHelper.TryParseDateList(array[2], exceptionDates, array[1]))
 							{
 								return false;
 							}
 						}
-						else if (!VCalendarHelper.a(array[1], exceptionDates, ""))
+						else if (!VCalendarHelper.TryParseDateList(array[1], exceptionDates, ""))
 						{
 							return false;
 						}
@@ -482,7 +482,7 @@ namespace C1.C1Schedule
 						}
 						continue;
 					case "BEGIN":
-						if (array[1].ToUpper() == "VALARM" && !VCalendarHelper.a(reader, appointment))
+						if (array[1].ToUpper() == "VALARM" && !VCalendarHelper.ReadAlarm(reader, appointment))
 						{
 							return false;
 						}

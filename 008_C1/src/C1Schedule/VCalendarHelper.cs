@@ -21,7 +21,7 @@ namespace C1.C1Schedule
 		/// all-day events, the texts, categories, resources, busy status, contacts, the recurrence
 		/// rule and a VALARM for the reminder.
 		/// </summary>
-		internal static void b(StreamWriter writer, Appointment app)
+		internal static void WriteEvent(StreamWriter writer, Appointment app)
 		{
 			writer.WriteLine("BEGIN:VEVENT");
 			writer.WriteLine("UID:" + app.Id.ToString());
@@ -134,7 +134,7 @@ namespace C1.C1Schedule
 		/// <summary>
 		/// Writes the end of the calendar and flushes the writer.
 		/// </summary>
-		internal static void a(StreamWriter writer)
+		internal static void WriteCalendarEnd(StreamWriter writer)
 		{
 			writer.WriteLine("END:VCALENDAR");
 			writer.Flush();
@@ -144,7 +144,7 @@ namespace C1.C1Schedule
 		/// Copies the written calendar to the output stream as UTF-8 lines ended by CRLF, folding
 		/// lines longer than 75 octets (RFC 5545 3.1). The output stream stays open.
 		/// </summary>
-		internal static void b(MemoryStream source, Stream output)
+		internal static void WriteFolded(MemoryStream source, Stream output)
 		{
 			source.Position = 0;
 			Encoding utf8 = new UTF8Encoding(false);
@@ -178,7 +178,7 @@ namespace C1.C1Schedule
 		/// Copies the calendar from the input stream into <paramref name="target"/> with folded
 		/// lines joined again (RFC 5545 3.1), and rewinds the copy. The input stays open.
 		/// </summary>
-		internal static void a(Stream input, MemoryStream target)
+		internal static void ReadUnfolded(Stream input, MemoryStream target)
 		{
 			StreamReader reader = new StreamReader(input, Encoding.UTF8, true, 4096, true);
 			StreamWriter writer = new StreamWriter(target, new UTF8Encoding(false), 4096, true);
@@ -204,7 +204,7 @@ namespace C1.C1Schedule
 		/// <summary>
 		/// Parses a DATE or DATE-TIME value with its parameters (TZID, VALUE), see <see cref="IcalDateFormat.TryConvert(string, string, out DateTime)"/>.
 		/// </summary>
-		internal static bool a(string value, string parameters, out DateTime result)
+		internal static bool TryParseDate(string value, string parameters, out DateTime result)
 		{
 			return IcalDateFormat.TryConvert(value, parameters, out result);
 		}
@@ -213,7 +213,7 @@ namespace C1.C1Schedule
 		/// Parses a comma-separated list of dates (RDATE, EXDATE) into <paramref name="dates"/>;
 		/// false if any item does not parse.
 		/// </summary>
-		internal static bool a(string value, List<DateTime> dates, string parameters)
+		internal static bool TryParseDateList(string value, List<DateTime> dates, string parameters)
 		{
 			bool ok = true;
 			foreach (string item in value.Split(','))
@@ -232,7 +232,7 @@ namespace C1.C1Schedule
 		/// appointment that much before its start. A trigger at an absolute time leaves the
 		/// default reminder time. False if the block does not end or the trigger does not parse.
 		/// </summary>
-		internal static bool a(StreamReader reader, Appointment app)
+		internal static bool ReadAlarm(StreamReader reader, Appointment app)
 		{
 			TimeSpan before = app.ReminderTimeBeforeStart;
 			for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
