@@ -80,7 +80,7 @@ namespace C1.Tests
 		static void ReadZone(string vtimezone)
 		{
 			using (StreamReader reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(vtimezone.Replace("|", "\r\n")))))
-				Assert.True(IcalTimeZone.a(reader, null));
+				Assert.True(IcalTimeZone.ReadZone(reader, null));
 		}
 
 		static DateTime Local(int y, int mo, int d, int h, int mi)

@@ -80,7 +80,7 @@ namespace C1.C1Schedule
 			writer.WriteLine("METHOD:PUBLISH");
 			if (this.hasRecurrences)
 			{
-				IcalTimeZone.a(writer);
+				IcalTimeZone.WriteLocalZone(writer);
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace C1.C1Schedule
 					{
 						if (array[0].ToUpper() == "BEGIN" && array[1].ToUpper() == "VTIMEZONE")
 						{
-							if (!IcalTimeZone.a(reader, this.Storage))
+							if (!IcalTimeZone.ReadZone(reader, this.Storage))
 							{
 								this.hasInvalidData = true;
 							}

@@ -416,7 +416,7 @@ namespace C1.C1Schedule
 		/// Writes the local time zone as a VTIMEZONE block: its standard time and, if it has
 		/// daylight saving time this year, the yearly changes between the two.
 		/// </summary>
-		internal static void a(StreamWriter writer)
+		internal static void WriteLocalZone(StreamWriter writer)
 		{
 			TimeZoneInfo local = TimeZoneInfo.Local;
 			DateTime today = DateTime.Today;
@@ -523,7 +523,7 @@ namespace C1.C1Schedule
 		/// DAYLIGHT parts give the zone's offsets and its yearly changes. False if the block is
 		/// not valid.
 		/// </summary>
-		internal static bool a(StreamReader reader, C1ScheduleStorage storage)
+		internal static bool ReadZone(StreamReader reader, C1ScheduleStorage storage)
 		{
 			string tzid = null;
 			Observance standard = null, daylight = null, part = null;
