@@ -23,9 +23,9 @@ namespace C1.WPF.C1Schedule
 		/// </summary>
 		private static readonly FrameworkElement _resProvider = new FrameworkElement();
 
-		internal static object FindResource(object A_0)
+		internal static object FindResource(object key)
 		{
-			return _resProvider.TryFindResource(A_0);
+			return _resProvider.TryFindResource(key);
 		}
 
 		ResourceDictionary _theme;
@@ -58,11 +58,11 @@ namespace C1.WPF.C1Schedule
 			}
 		}
 
-		internal object FindComponentResource(Type A_0, string A_1)
+		internal object FindComponentResource(Type typeInTargetAssembly, string resourceId)
 		{
 			// ComponentResourceKey compares by type and id, so a new key instance matches the one
 			// declared in the resources.
-			var key = new ComponentResourceKey(A_0, A_1);
+			var key = new ComponentResourceKey(typeInTargetAssembly, resourceId);
 			return TryFindThemeResource(key);
 		}
 
