@@ -278,7 +278,6 @@ namespace C1.WPF.C1Schedule
 		{
 			// Static field initializers run before this body, so ClassicSystemColors already holds
 			// its lookup result here.
-			defaultTheme = null;
 			defaultTheme = ClassicSystemColors;
 		}
 
