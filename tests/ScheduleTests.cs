@@ -13,7 +13,7 @@ namespace C1.Tests
 		// An appointment made recurring by an RRULE the way the iCal import does it.
 		static RecurrencePattern Pattern(string rrule, DateTime start, CalendarInfo info)
 		{
-			List<RecurrenceState2> rules = new List<RecurrenceState2>();
+			List<RecurrenceRulePattern> rules = new List<RecurrenceRulePattern>();
 			Assert.True(RecurrenceRule.ParseRule(rrule, rules));
 			Appointment app = new Appointment(start, TimeSpan.FromHours(1), "Series");
 			RecurrencePattern pattern = app.GetRecurrencePattern();
@@ -73,8 +73,8 @@ namespace C1.Tests
 		[Fact]
 		public void RuleWithUnsupportedPartIsRejected()
 		{
-			Assert.False(RecurrenceRule.ParseRule("FREQ=YEARLY;BYWEEKNO=20", new List<RecurrenceState2>()));
-			Assert.False(RecurrenceRule.ParseRule("FREQ=SECONDLY", new List<RecurrenceState2>()));
+			Assert.False(RecurrenceRule.ParseRule("FREQ=YEARLY;BYWEEKNO=20", new List<RecurrenceRulePattern>()));
+			Assert.False(RecurrenceRule.ParseRule("FREQ=SECONDLY", new List<RecurrenceRulePattern>()));
 		}
 
 		static void ReadZone(string vtimezone)

@@ -125,7 +125,7 @@ namespace C1.C1Schedule
 		/// later duplicate overwrites an earlier one. Unknown names are ignored. A bad value for a
 		/// known name returns false, and then patterns is left unchanged.
 		/// </summary>
-		internal static bool ParseRule( string input, List<RecurrenceState2> patterns )
+		internal static bool ParseRule( string input, List<RecurrenceRulePattern> patterns )
 		{
 			RecurrenceRule rpc = new RecurrenceRule();
 			string[] fields = input.Split( new char[] { ';' } );
@@ -380,15 +380,15 @@ namespace C1.C1Schedule
 		/// Builds one pattern, or several when the rule lists multiple month days, ordinal days or
 		/// months. Extra patterns are copies of the first that differ in one field.
 		/// </summary>
-		private static bool Convert( RecurrenceRule rpc, List<RecurrenceState2> patterns )
+		private static bool Convert( RecurrenceRule rpc, List<RecurrenceRulePattern> patterns )
 		{
 			if( !ValidateSimple( rpc ) )
 			{
 				return false;
 			}
 
-			List<RecurrenceState2> uts = new List<RecurrenceState2>();
-			RecurrenceState2 ut = new RecurrenceState2();
+			List<RecurrenceRulePattern> uts = new List<RecurrenceRulePattern>();
+			RecurrenceRulePattern ut = new RecurrenceRulePattern();
 
 			uts.Add( ut );
 
@@ -435,7 +435,7 @@ namespace C1.C1Schedule
 						rpc._byDay.RemoveAt( 0 );
 						while( rpc._byDay.Count > 0 )
 						{
-							RecurrenceState2 rpt = new RecurrenceState2( ut );
+							RecurrenceRulePattern rpt = new RecurrenceRulePattern( ut );
 							rpt.WeekDaysMask = ToWeekDays( rpc._byDay[ 0 ].Day );
 							rpt.WeekOfMonth = (WeekOfMonthEnum)rpc._byDay[ 0 ].Ordinal;
 							if( rpt.WeekOfMonth != WeekOfMonthEnum.First )
@@ -452,7 +452,7 @@ namespace C1.C1Schedule
 						rpc._byMonthDay.RemoveAt( 0 );
 						while( rpc._byMonthDay.Count > 0 )
 						{
-							RecurrenceState2 rpt = new RecurrenceState2( ut );
+							RecurrenceRulePattern rpt = new RecurrenceRulePattern( ut );
 							rpt.DayOfMonth = rpc._byMonthDay[ 0 ];
 							uts.Add( rpt );
 							rpc._byMonthDay.RemoveAt( 0 );
@@ -477,7 +477,7 @@ namespace C1.C1Schedule
 						rpc._byDay.RemoveAt( 0 );
 						while( rpc._byDay.Count > 0 )
 						{
-							RecurrenceState2 rpt = new RecurrenceState2( ut );
+							RecurrenceRulePattern rpt = new RecurrenceRulePattern( ut );
 							rpt.WeekDaysMask = ToWeekDays( rpc._byDay[ 0 ].Day );
 							rpt.WeekOfMonth = (WeekOfMonthEnum)rpc._byDay[ 0 ].Ordinal;
 							if( rpt.WeekOfMonth != WeekOfMonthEnum.First )
@@ -496,7 +496,7 @@ namespace C1.C1Schedule
 						rpc._byMonthDay.RemoveAt( 0 );
 						while( rpc._byMonthDay.Count > 0 )
 						{
-							RecurrenceState2 rpt = new RecurrenceState2( ut );
+							RecurrenceRulePattern rpt = new RecurrenceRulePattern( ut );
 							rpt.DayOfMonth = rpc._byMonthDay[ 0 ];
 							uts.Add( rpt );
 							rpc._byMonthDay.RemoveAt( 0 );
@@ -508,7 +508,7 @@ namespace C1.C1Schedule
 						rpc._byMonth.RemoveAt( 0 );
 						while( rpc._byMonth.Count > 0 )
 						{
-							RecurrenceState2 rpt = new RecurrenceState2( ut );
+							RecurrenceRulePattern rpt = new RecurrenceRulePattern( ut );
 							rpt.MonthOfYear = rpc._byMonth[ 0 ];
 							uts.Add( rpt );
 							rpc._byMonth.RemoveAt( 0 );
@@ -520,7 +520,7 @@ namespace C1.C1Schedule
 			// are added only after this.
 			if( rpc._startTimes.Count > 0 )
 			{
-				foreach( RecurrenceState2 ute in patterns )
+				foreach( RecurrenceRulePattern ute in patterns )
 				{
 					ute.StartTime = rpc._startTimes[ 0 ];
 				}
@@ -533,7 +533,7 @@ namespace C1.C1Schedule
 				{
 					for( int j = 0; j < cnt; j++ )
 					{
-						RecurrenceState2 ute = new RecurrenceState2( patterns[ j ] );
+						RecurrenceRulePattern ute = new RecurrenceRulePattern( patterns[ j ] );
 						ute.StartTime = rpc._startTimes[ i ];
 						patterns.Add( ute );
 					}

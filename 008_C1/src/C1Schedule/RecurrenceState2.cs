@@ -6,7 +6,7 @@ using C1.WPF.Localization;
 namespace C1.C1Schedule
 {
 	// Internal class implementing functionality to work with specific recurrence patterns.
-	internal class RecurrenceState2
+	internal class RecurrenceRulePattern
 	{
 		#region Internal fields
 
@@ -65,7 +65,7 @@ namespace C1.C1Schedule
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
-		internal RecurrenceState2()
+		internal RecurrenceRulePattern()
 		{
 			// Defaults.
 			this.recurrenceType = RecurrenceTypeEnum.Weekly;
@@ -89,7 +89,7 @@ namespace C1.C1Schedule
 		/// Copy constructor.
 		/// </summary>
 		/// <param name="other">An object to copy from.</param>
-		internal RecurrenceState2(RecurrenceState2 other)
+		internal RecurrenceRulePattern(RecurrenceRulePattern other)
 		{
 			// The caches are not copied. The copy starts dirty and builds its own lists when first
 			// used.

@@ -192,8 +192,8 @@ namespace C1.C1Schedule
 		{
 			Appointment appointment = new Appointment();
 			appointment.ParentCollection = Storage.AppointmentStorage.Appointments;
-			List<RecurrenceState2> rules = new List<RecurrenceState2>();
-			List<RecurrenceState2> exceptionRules = new List<RecurrenceState2>();
+			List<RecurrenceRulePattern> rules = new List<RecurrenceRulePattern>();
+			List<RecurrenceRulePattern> exceptionRules = new List<RecurrenceRulePattern>();
 			List<DateTime> recurrenceDates = new List<DateTime>();
 			List<DateTime> exceptionDates = new List<DateTime>();
 			List<DateTimePeriod> recurrencePeriods = new List<DateTimePeriod>();
@@ -559,7 +559,7 @@ namespace C1.C1Schedule
 			return false;
 		}
 
-		internal List<Appointment> ExpandRecurrences(Appointment appointment, List<RecurrenceState2> rules, List<RecurrenceState2> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
+		internal List<Appointment> ExpandRecurrences(Appointment appointment, List<RecurrenceRulePattern> rules, List<RecurrenceRulePattern> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
 		{
 			List<Appointment> result = new List<Appointment>();
 			List<RecurrencePattern> patterns = new List<RecurrencePattern>();
@@ -698,7 +698,7 @@ namespace C1.C1Schedule
 		/// Handles an event with extra dates but no RRULE. Each surviving date becomes a
 		/// standalone, non-recurring copy at the master's time of day.
 		/// </summary>
-		internal List<Appointment> ExpandRecurrencesWithoutRules(Appointment appointment, List<RecurrenceState2> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
+		internal List<Appointment> ExpandRecurrencesWithoutRules(Appointment appointment, List<RecurrenceRulePattern> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
 		{
 			List<Appointment> result = new List<Appointment>();
 			List<Appointment> exceptionAppointments = new List<Appointment>();
