@@ -53,7 +53,7 @@ namespace C1.C1Schedule
 		private bool isDirty;
 
 		// Occurences cache (calculated once).
-		private List<DateTime> occurencesCache;
+		private List<DateTime> occurrencesCache;
 
 		// Caching week-days of week.
 		private List<DayOfWeek> weekDaysList;
@@ -82,7 +82,7 @@ namespace C1.C1Schedule
 
 			// Create internal caching lists.
 			this.weekDaysList = new List<DayOfWeek>();
-			this.occurencesCache = new List<DateTime>();
+			this.occurrencesCache = new List<DateTime>();
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace C1.C1Schedule
 
 			// List(s) should be recreated.
 			this.weekDaysList = new List<DayOfWeek>();
-			this.occurencesCache = new List<DateTime>();
+			this.occurrencesCache = new List<DateTime>();
 
 			// Must be updated.
 			isDirty = true;
@@ -505,13 +505,13 @@ namespace C1.C1Schedule
 			// checked, not when the value changes.
 			if (this.isDirty)
 			{
-				this.occurencesCache.Clear();
+				this.occurrencesCache.Clear();
 				this.isDirty = false;
 			}
 			
 			// Dates land in the cache only when a finite occurrence count was still left; a hit
 			// here returns true even after the remaining count has dropped to zero.
-			if (this.occurencesCache.Contains(date.Date))
+			if (this.occurrencesCache.Contains(date.Date))
 			{
 				// Occurence is in cache already.
 				return true;
@@ -621,7 +621,7 @@ namespace C1.C1Schedule
 			// not count twice.
 			if ((isOccurrence) && (this.Occurrences > 0) && (!this.NoEndDate))
 			{
-				this.occurencesCache.Add(date.Date);
+				this.occurrencesCache.Add(date.Date);
 				this.occurrences -= 1;
 			}
 
