@@ -178,8 +178,7 @@ namespace C1.C1Schedule
 			{
 				// The end is always derived from the start and the duration, so a later change to
 				// StartTime moves EndTime with it.
-				DateTime result = this.StartTime + this.duration;
-				return result;
+				return this.StartTime + this.duration;
 			}
 			set
 			{
@@ -796,8 +795,7 @@ namespace C1.C1Schedule
 			// it is different from the appointment's time portion.
 			if (this.startTime != DateTime.MinValue)
 			{
-				DateTime startTimeTimePart = recurrencePattern.StartTime;
-				if (startTimeTimePart.TimeOfDay != this.startTime.TimeOfDay)
+				if (recurrencePattern.StartTime.TimeOfDay != this.startTime.TimeOfDay)
 				{
 					recurrencePattern.StartTime = recurrencePattern.ParentAppointment.Start =
 						recurrencePattern.ParentAppointment.Start.Date.Add(startTime.TimeOfDay);
