@@ -152,7 +152,7 @@ namespace C1.C1Schedule
             return IdList[index];
 		}
 
-		internal bool Remove2(UpdateJournal.JournalEntry item)
+		internal bool RemoveEntry(UpdateJournal.JournalEntry item)
 		{
             return IdList.Remove(item);
 		}
