@@ -2442,11 +2442,11 @@ namespace C1.C1Schedule
 		{
 			if(_pattern!=null)
 				if (bHookup)
-					((INotifyPropertyChanged)_pattern).PropertyChanged += new PropertyChangedEventHandler(ApptrenceOnPropertyChanged);
+					((INotifyPropertyChanged)_pattern).PropertyChanged += new PropertyChangedEventHandler(PatternOnPropertyChanged);
 				else
-					((INotifyPropertyChanged)_pattern).PropertyChanged -= new PropertyChangedEventHandler(ApptrenceOnPropertyChanged);
+					((INotifyPropertyChanged)_pattern).PropertyChanged -= new PropertyChangedEventHandler(PatternOnPropertyChanged);
 		}
-		private void ApptrenceOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+		private void PatternOnPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			// Any pattern change is reported with an empty property name, which means all
 			// properties may have changed.
