@@ -323,7 +323,7 @@ namespace C1.C1Schedule
 			}
 			set
 			{
-				if((object)_action==(object)value) return;
+				if(_action==value) return;
 				_action = value;
 				if(_action!=null) _action.ParentAppointment = this;
 				OnPropertyChanged("Action");
@@ -874,7 +874,7 @@ namespace C1.C1Schedule
 			}
 			set
 			{
-				if ((object)_label != (object)value)
+				if (_label != value)
 				{
 					_labelId = Guid.Empty;
 					_labelIndex = -1;
@@ -973,7 +973,7 @@ namespace C1.C1Schedule
 			}
 			set
 			{
-				if ((object)_busyStatus != (object)value)
+				if (_busyStatus != value)
 				{
 					_busyStatusId = Guid.Empty;
 					_busyStatusIndex = -1;
@@ -1114,7 +1114,7 @@ namespace C1.C1Schedule
 				{
 					foreach (Action act in _parentColl.Actions)
 					{
-						if ((object)act.ParentAppointment == (object)this)
+						if (act.ParentAppointment == this)
 						{
 							_parentColl.Actions.Remove(act); break;
 						}
@@ -1144,7 +1144,7 @@ namespace C1.C1Schedule
 						//get appointment at _start
 						bool outOfRange = (p.Occurrences <= 0 && !p.NoEndDate && _start.Date > p.PatternEndDate);
 						Appointment existing = p.GetOccurrenceAppointment(_start.Date, _parentColl.CalendarInfo);
-						if (outOfRange || (existing != null && (object)existing != (object)this && existing.RecurrenceState != RecurrenceStateEnum.Removed))
+						if (outOfRange || (existing != null && existing != this && existing.RecurrenceState != RecurrenceStateEnum.Removed))
 						{
 							// The move is rejected and the start is restored. Edit mode is ended
 							// here and false is returned, so EndEdit skips the exception
@@ -1897,7 +1897,7 @@ namespace C1.C1Schedule
 			// pattern is cleared.
 			if (!recurrenceChangedState)
 				ClearRecurrencePattern();
-			if ((object)_action != (object)action)
+			if (_action != action)
 			{
 				_action = action; bChanged = true;
 			}
@@ -2335,7 +2335,7 @@ namespace C1.C1Schedule
 							//get appointment at _start
 							bool outOfRange = (p.Occurrences <= 0 && !p.NoEndDate && _start.Date > p.PatternEndDate);
 							Appointment existing = p.GetOccurrenceAppointment(_start.Date, _parentColl.CalendarInfo);
-							if (outOfRange || (existing != null && (object)existing != (object)this && existing.RecurrenceState != RecurrenceStateEnum.Removed))
+							if (outOfRange || (existing != null && existing != this && existing.RecurrenceState != RecurrenceStateEnum.Removed))
 							{
 								// On rejection the start is put back and notifications are still
 								// raised, so bound controls read the restored value again.
@@ -2404,7 +2404,7 @@ namespace C1.C1Schedule
 						// list: the old entry is removed before the current action is added.
 						foreach (Action act in _parentColl.Actions)
 						{
-							if ((object)act.ParentAppointment == (object)this)
+							if (act.ParentAppointment == this)
 							{
 								_parentColl.Actions.Remove(act); break;
 							}
@@ -2450,7 +2450,7 @@ namespace C1.C1Schedule
 		{
 			// Any pattern change is reported with an empty property name, which means all
 			// properties may have changed.
-			if (IsRecurring && sender == (object)_pattern)
+			if (IsRecurring && sender == _pattern)
 				OnPropertyChanged("");
 		}
 

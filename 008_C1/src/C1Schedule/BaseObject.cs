@@ -350,7 +350,7 @@ namespace C1.C1Schedule
 			get { return _brush; }
 			set
 			{
-				if ((object)_brush != (object)value)
+				if (_brush != value)
 				{
 					_brush = value ?? new C1Brush();
 					OnPropertyChanged("Brush");

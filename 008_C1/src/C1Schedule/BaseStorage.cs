@@ -779,7 +779,7 @@ namespace C1.C1Schedule
 			for (int i = 0; i < _list.Count; i++)
 			{
 				CollectionItemRow row = _adapter.GetRow(i);
-				if (row != null && (object)row.GetItem() == (object)obj)
+				if (row != null && row.GetItem() == obj)
 					return i;
 			}
 			return -1;

@@ -216,9 +216,9 @@ namespace C1.C1Schedule
 			for (int i = 0; i < Count; i++)
 			{
 				Reminder r = this[i];
-				if ((object)r == (object)item || (object)r.Appointment == (object)app)
+				if (r == item || r.Appointment == app)
 					return i;
-				if (app.ParentRecurrence != null && (object)r.Appointment.ParentRecurrence == (object)app.ParentRecurrence
+				if (app.ParentRecurrence != null && r.Appointment.ParentRecurrence == app.ParentRecurrence
 					&& r.Appointment.Start == app.Start)
 					return i;
 			}
@@ -307,7 +307,7 @@ namespace C1.C1Schedule
 			Appointment master = e.Reminder.Appointment;
 			for (int i = Count - 1; i >= 0; i--)
 			{
-				if ((object)this[i].Appointment.ParentRecurrence == (object)master)
+				if (this[i].Appointment.ParentRecurrence == master)
 					RemoveAt(i);
 			}
 			if (ReminderRemoved != null)
@@ -323,7 +323,7 @@ namespace C1.C1Schedule
 			Appointment master = e.Reminder.Appointment;
 			foreach (Reminder r in this)
 			{
-				if ((object)r.Appointment.ParentRecurrence == (object)master)
+				if (r.Appointment.ParentRecurrence == master)
 					r.Refresh();
 			}
 			Reschedule();
