@@ -1295,7 +1295,7 @@ namespace C1.C1Schedule
                         // so the check runs again next time.
                         if (_daysOfWeek.Count == 0)
                         {
-                            return GetIncorectPatternDescription(culture);
+                            return GetIncorrectPatternDescription(culture);
                         }
                         if (Interval == 1)
                         {
@@ -1330,7 +1330,7 @@ namespace C1.C1Schedule
                     case RecurrenceTypeEnum.YearlyNth:
                         if (_daysOfWeek.Count == 0)
                         {
-                            return GetIncorectPatternDescription(culture);
+                            return GetIncorrectPatternDescription(culture);
                         }
                         _description = string.Format(C1Localizer.GetString("MiscStrings", "YearlyNth", 
                             "Occurs the {0} {1} of {2}", culture), CalendarInfo.GetLocalizedString(_instance, culture),
@@ -1359,7 +1359,7 @@ namespace C1.C1Schedule
             }
             return _description;
 		}
-        string GetIncorectPatternDescription(System.Globalization.CultureInfo culture)
+        string GetIncorrectPatternDescription(System.Globalization.CultureInfo culture)
         {
            return C1Localizer.GetString("MiscStrings", "IncorrectPattern", "incorrect recurrence pattern", culture);
         }
