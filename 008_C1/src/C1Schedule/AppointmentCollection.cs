@@ -369,12 +369,12 @@ namespace C1.C1Schedule
 		/// <returns>List of appointments that follow the search criteria.</returns>
 		public AppointmentList GetOccurrences(DateTime start, DateTime end)
 		{
-			AppointmentList appoinments = new AppointmentList(this);
+			AppointmentList appointments = new AppointmentList(this);
 			for (int i = 0; i < this.Count; i++)
 			{
-				GetOccurrences(ref appoinments, Items[i], start, end);
+				GetOccurrences(ref appointments, Items[i], start, end);
 			}
-			return appoinments;
+			return appointments;
 		}
 		/// <summary>
 		/// Gets list of appointments starting at <paramref name="start"/> and ending before <paramref name="end"/> .
@@ -385,9 +385,9 @@ namespace C1.C1Schedule
 		/// <returns>List of appointments that follow the search criteria and obtained from <paramref name="appointment"/> pattern.</returns>
 		public AppointmentList GetOccurrences(Appointment appointment, DateTime start, DateTime end)
 		{
-			AppointmentList appoinments = new AppointmentList(this);
-			GetOccurrences(ref appoinments, appointment, start, end);
-			return appoinments;
+			AppointmentList appointments = new AppointmentList(this);
+			GetOccurrences(ref appointments, appointment, start, end);
+			return appointments;
 		}
 		/// <summary>
 		/// Appends every occurrence overlapping [startDate, endDate). That means Start &lt; endDate
