@@ -1721,7 +1721,7 @@ namespace C1.C1Schedule
 						{
 							bool overrideDefault = false;
 							bool playSound = true;
-							string sounfFile = "";
+							string soundFile = "";
 							TimeSpan tbs = TimeSpan.FromMinutes(15);
 
 							subtree.Read();
@@ -1737,7 +1737,7 @@ namespace C1.C1Schedule
 										playSound = bool.Parse(ScheduleXmlHelper.ReadContent(subtree));
 										break;
 									case "SoundFile":
-										sounfFile = ScheduleXmlHelper.ReadContent(subtree);
+										soundFile = ScheduleXmlHelper.ReadContent(subtree);
 										break;
 									case "TimeBeforeStart":
 										tbs = TimeSpan.FromTicks(long.Parse(ScheduleXmlHelper.ReadContent(subtree), CultureInfo.InvariantCulture));
@@ -1784,9 +1784,9 @@ namespace C1.C1Schedule
 							{
 								_reminderPlaySound = playSound; bChanged = true;
 							}
-							if (!sounfFile.Equals(_reminderSoundFile))
+							if (!soundFile.Equals(_reminderSoundFile))
 							{
-								_reminderSoundFile = sounfFile; bChanged = true;
+								_reminderSoundFile = soundFile; bChanged = true;
 							}
 							if (tbs != _reminderTimeBeforeStart)
 							{
