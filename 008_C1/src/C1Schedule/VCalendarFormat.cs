@@ -38,16 +38,16 @@ namespace C1.C1Schedule
 
 			foreach (Appointment appointment in base.Appointments)
 			{
-				VCalendarHelper.b(writer, appointment);
+				VCalendarHelper.WriteEvent(writer, appointment);
 			}
-			VCalendarHelper.a(writer);
-			VCalendarHelper.b(memoryStream, stream);
+			VCalendarHelper.WriteCalendarEnd(writer);
+			VCalendarHelper.WriteFolded(memoryStream, stream);
 		}
 
 		protected override void ReadContent(Stream stream)
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			VCalendarHelper.a(stream, memoryStream);
+			VCalendarHelper.ReadUnfolded(stream, memoryStream);
 			StreamReader reader = new StreamReader(memoryStream);
 			// Time zone blocks are consumed and registered first, and every other line is copied,
 			// so events are read only after all zones are known.
@@ -80,7 +80,7 @@ namespace C1.C1Schedule
 			writer.WriteLine("METHOD:PUBLISH");
 			if (this.hasRecurrences)
 			{
-				IcalTimeZone.a(writer);
+				IcalTimeZone.WriteLocalZone(writer);
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace C1.C1Schedule
 					{
 						if (array[0].ToUpper() == "BEGIN" && array[1].ToUpper() == "VTIMEZONE")
 						{
-							if (!IcalTimeZone.a(reader, this.Storage))
+							if (!IcalTimeZone.ReadZone(reader, this.Storage))
 							{
 								this.hasInvalidData = true;
 							}
@@ -192,8 +192,8 @@ namespace C1.C1Schedule
 		{
 			Appointment appointment = new Appointment();
 			appointment.ParentCollection = Storage.AppointmentStorage.Appointments;
-			List<RecurrenceState2> rules = new List<RecurrenceState2>();
-			List<RecurrenceState2> exceptionRules = new List<RecurrenceState2>();
+			List<RecurrenceRulePattern> rules = new List<RecurrenceRulePattern>();
+			List<RecurrenceRulePattern> exceptionRules = new List<RecurrenceRulePattern>();
 			List<DateTime> recurrenceDates = new List<DateTime>();
 			List<DateTime> exceptionDates = new List<DateTime>();
 			List<DateTimePeriod> recurrencePeriods = new List<DateTimePeriod>();
@@ -262,7 +262,7 @@ namespace C1.C1Schedule
 					case "DTSTART":
 						if (array.Length == 2)
 						{
-							if (!VCalendarHelper.a(array[1].ToUpper().Trim(), "", out start))
+							if (!VCalendarHelper.TryParseDate(array[1].ToUpper().Trim(), "", out start))
 							{
 								return false;
 							}
@@ -272,7 +272,7 @@ namespace C1.C1Schedule
 						{
 							isDateOnly = true;
 						}
-						if (!VCalendarHelper.a(array[2].ToUpper().Trim(), array[1], out start))
+						if (!VCalendarHelper.TryParseDate(array[2].ToUpper().Trim(), array[1], out start))
 						{
 							return false;
 						}
@@ -280,13 +280,13 @@ namespace C1.C1Schedule
 					case "DTEND":
 						if (array.Length == 2)
 						{
-							if (!VCalendarHelper.a(array[1].ToUpper().Trim(), "", out end))
+							if (!VCalendarHelper.TryParseDate(array[1].ToUpper().Trim(), "", out end))
 							{
 								return false;
 							}
 							continue;
 						}
-						if (!VCalendarHelper.a(array[2].ToUpper().Trim(), array[1], out end))
+						if (!VCalendarHelper.TryParseDate(array[2].ToUpper().Trim(), array[1], out end))
 						{
 							return false;
 						}
@@ -436,12 +436,12 @@ namespace C1.C1Schedule
 									return false;
 								}
 							}
-							else if (!VCalendarHelper.a(array[2], recurrenceDates, array[1]))
+							else if (!VCalendarHelper.TryParseDateList(array[2], recurrenceDates, array[1]))
 							{
 								return false;
 							}
 						}
-						else if (!VCalendarHelper.a(array[1], recurrenceDates, ""))
+						else if (!VCalendarHelper.TryParseDateList(array[1], recurrenceDates, ""))
 						{
 							return false;
 						}
@@ -456,12 +456,12 @@ namespace C1.C1Schedule
 									return false;
 								}
 							}
-							else if (!VCalendarHelper.a(array[2], exceptionDates, array[1]))
+							else if (!VCalendarHelper.TryParseDateList(array[2], exceptionDates, array[1]))
 							{
 								return false;
 							}
 						}
-						else if (!VCalendarHelper.a(array[1], exceptionDates, ""))
+						else if (!VCalendarHelper.TryParseDateList(array[1], exceptionDates, ""))
 						{
 							return false;
 						}
@@ -482,7 +482,7 @@ namespace C1.C1Schedule
 						}
 						continue;
 					case "BEGIN":
-						if (array[1].ToUpper() == "VALARM" && !VCalendarHelper.a(reader, appointment))
+						if (array[1].ToUpper() == "VALARM" && !VCalendarHelper.ReadAlarm(reader, appointment))
 						{
 							return false;
 						}
@@ -559,7 +559,7 @@ namespace C1.C1Schedule
 			return false;
 		}
 
-		internal List<Appointment> ExpandRecurrences(Appointment appointment, List<RecurrenceState2> rules, List<RecurrenceState2> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
+		internal List<Appointment> ExpandRecurrences(Appointment appointment, List<RecurrenceRulePattern> rules, List<RecurrenceRulePattern> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
 		{
 			List<Appointment> result = new List<Appointment>();
 			List<RecurrencePattern> patterns = new List<RecurrencePattern>();
@@ -698,7 +698,7 @@ namespace C1.C1Schedule
 		/// Handles an event with extra dates but no RRULE. Each surviving date becomes a
 		/// standalone, non-recurring copy at the master's time of day.
 		/// </summary>
-		internal List<Appointment> ExpandRecurrencesWithoutRules(Appointment appointment, List<RecurrenceState2> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
+		internal List<Appointment> ExpandRecurrencesWithoutRules(Appointment appointment, List<RecurrenceRulePattern> exceptionRules, List<DateTime> recurrenceDates, List<DateTime> exceptionDates, List<DateTimePeriod> recurrencePeriods, List<DateTimePeriod> exceptionPeriods)
 		{
 			List<Appointment> result = new List<Appointment>();
 			List<Appointment> exceptionAppointments = new List<Appointment>();

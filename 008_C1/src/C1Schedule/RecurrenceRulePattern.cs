@@ -6,7 +6,7 @@ using C1.WPF.Localization;
 namespace C1.C1Schedule
 {
 	// Internal class implementing functionality to work with specific recurrence patterns.
-	internal class RecurrenceState2
+	internal class RecurrenceRulePattern
 	{
 		#region Internal fields
 
@@ -53,7 +53,7 @@ namespace C1.C1Schedule
 		private bool isDirty;
 
 		// Occurences cache (calculated once).
-		private List<DateTime> occurencesCache;
+		private List<DateTime> occurrencesCache;
 
 		// Caching week-days of week.
 		private List<DayOfWeek> weekDaysList;
@@ -65,7 +65,7 @@ namespace C1.C1Schedule
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
-		internal RecurrenceState2()
+		internal RecurrenceRulePattern()
 		{
 			// Defaults.
 			this.recurrenceType = RecurrenceTypeEnum.Weekly;
@@ -82,14 +82,14 @@ namespace C1.C1Schedule
 
 			// Create internal caching lists.
 			this.weekDaysList = new List<DayOfWeek>();
-			this.occurencesCache = new List<DateTime>();
+			this.occurrencesCache = new List<DateTime>();
 		}
 
 		/// <summary>
 		/// Copy constructor.
 		/// </summary>
 		/// <param name="other">An object to copy from.</param>
-		internal RecurrenceState2(RecurrenceState2 other)
+		internal RecurrenceRulePattern(RecurrenceRulePattern other)
 		{
 			// The caches are not copied. The copy starts dirty and builds its own lists when first
 			// used.
@@ -109,7 +109,7 @@ namespace C1.C1Schedule
 
 			// List(s) should be recreated.
 			this.weekDaysList = new List<DayOfWeek>();
-			this.occurencesCache = new List<DateTime>();
+			this.occurrencesCache = new List<DateTime>();
 
 			// Must be updated.
 			isDirty = true;
@@ -178,8 +178,7 @@ namespace C1.C1Schedule
 			{
 				// The end is always derived from the start and the duration, so a later change to
 				// StartTime moves EndTime with it.
-				DateTime result = this.StartTime + this.duration;
-				return result;
+				return this.StartTime + this.duration;
 			}
 			set
 			{
@@ -505,13 +504,13 @@ namespace C1.C1Schedule
 			// checked, not when the value changes.
 			if (this.isDirty)
 			{
-				this.occurencesCache.Clear();
+				this.occurrencesCache.Clear();
 				this.isDirty = false;
 			}
 			
 			// Dates land in the cache only when a finite occurrence count was still left; a hit
 			// here returns true even after the remaining count has dropped to zero.
-			if (this.occurencesCache.Contains(date.Date))
+			if (this.occurrencesCache.Contains(date.Date))
 			{
 				// Occurence is in cache already.
 				return true;
@@ -621,7 +620,7 @@ namespace C1.C1Schedule
 			// not count twice.
 			if ((isOccurrence) && (this.Occurrences > 0) && (!this.NoEndDate))
 			{
-				this.occurencesCache.Add(date.Date);
+				this.occurrencesCache.Add(date.Date);
 				this.occurrences -= 1;
 			}
 
@@ -796,8 +795,7 @@ namespace C1.C1Schedule
 			// it is different from the appointment's time portion.
 			if (this.startTime != DateTime.MinValue)
 			{
-				DateTime startTimeTimePart = recurrencePattern.StartTime;
-				if (startTimeTimePart.TimeOfDay != this.startTime.TimeOfDay)
+				if (recurrencePattern.StartTime.TimeOfDay != this.startTime.TimeOfDay)
 				{
 					recurrencePattern.StartTime = recurrencePattern.ParentAppointment.Start =
 						recurrencePattern.ParentAppointment.Start.Date.Add(startTime.TimeOfDay);
