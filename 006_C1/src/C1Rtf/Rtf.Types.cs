@@ -60,7 +60,7 @@ namespace C1.C1Rtf
 	}
 
 	/// <summary>
-	/// Byte-sized; the misspelt member names are used as they stand elsewhere.
+	/// Byte-sized.
 	/// </summary>
 	internal enum RtfElementType : byte
 	{
@@ -69,8 +69,8 @@ namespace C1.C1Rtf
 		Semicolon,
 		OrdinaryGroup,
 		SpecificGroup,
-		NameAttribure,
-		NumberAttribure,
+		NameAttribute,
+		NumberAttribute,
 		TextAttribute,
 	}
 

@@ -141,7 +141,7 @@ namespace C1.C1Rtf
         }
         public override RtfElementType Type
         {
-            get { return RtfElementType.NameAttribure; }
+            get { return RtfElementType.NameAttribute; }
         }
         public override string ToString()
         {
@@ -164,7 +164,7 @@ namespace C1.C1Rtf
         }
         public override RtfElementType Type
         {
-            get { return RtfElementType.NumberAttribure; }
+            get { return RtfElementType.NumberAttribute; }
         }
         public override string ToString()
         {

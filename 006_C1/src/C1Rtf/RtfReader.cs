@@ -57,7 +57,7 @@ namespace C1.C1Rtf
 						if (Value != "")
 							return true;
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
                         switch (Name)
                         {
                             case "b":
@@ -76,7 +76,7 @@ namespace C1.C1Rtf
 								return true;
                         }
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
                         switch (Name)
                         {
                             case "b":
@@ -530,9 +530,9 @@ namespace C1.C1Rtf
                 // to the number: "\li-360" gives name "li" and number -360.
                 if (char.IsDigit(ch2) && builder.Length > 0 && unknown != RtfElementType.TextAttribute)
 				{
-					if (unknown == RtfElementType.NameAttribure)
+					if (unknown == RtfElementType.NameAttribute)
 					{
-						unknown = RtfElementType.NumberAttribure;
+						unknown = RtfElementType.NumberAttribute;
 					}
 					if (builder[builder.Length - 1] == '-')
 					{
@@ -551,14 +551,14 @@ namespace C1.C1Rtf
 				{
 					if (stroke)
 					{
-						unknown = RtfElementType.NameAttribure;
+						unknown = RtfElementType.NameAttribute;
 					}
 					else
 					{
 						unknown = RtfElementType.TextAttribute;
 					}
 				}
-				if (unknown == RtfElementType.NameAttribure)
+				if (unknown == RtfElementType.NameAttribute)
 				{
 					builder.Append(ch2);
 					// Symbol control words turn into text at once.
@@ -638,11 +638,11 @@ namespace C1.C1Rtf
 					element = new RtfSpecificGroupElement(index);
 					break;
 
-				case RtfElementType.NameAttribure:
+				case RtfElementType.NameAttribute:
 					element = new RtfNameElement(builder.ToString());
 					break;
 
-				case RtfElementType.NumberAttribure:
+				case RtfElementType.NumberAttribute:
 					element = new RtfNumberElement(builder.ToString(), Convert.ToInt32(builder3.ToString(), 10));
 					break;
 

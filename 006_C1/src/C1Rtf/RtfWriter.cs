@@ -169,11 +169,11 @@ namespace C1.C1Rtf
 					builder.Append("{\\*");
 					break;
 
-				case RtfElementType.NameAttribure:
+				case RtfElementType.NameAttribute:
 					builder.Append('\\').Append(((RtfNameElement)element).Name);
 					break;
 
-				case RtfElementType.NumberAttribure:
+				case RtfElementType.NumberAttribute:
 					builder.Append('\\').Append(((RtfNameElement)element).Name);
 					builder.Append(((RtfNumberElement)element).Number.ToString());
 					break;

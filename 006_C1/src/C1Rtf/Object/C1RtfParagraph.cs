@@ -595,7 +595,7 @@ namespace C1.C1Rtf.Object
                         case RtfElementType.TextAttribute:
                             continue;
                         #endregion
-                        case RtfElementType.NameAttribure:
+                        case RtfElementType.NameAttribute:
                             switch (reader.Name)
                             {
                                 case "intbl":
@@ -644,7 +644,7 @@ namespace C1.C1Rtf.Object
                             }
                             Add(other);
                             continue;
-                        case RtfElementType.NumberAttribure:
+                        case RtfElementType.NumberAttribute:
                             if (ReadAttribure(reader))
                                 continue;
                             RtfInnerDocument.RtfFormat(reader);
@@ -935,7 +935,7 @@ namespace C1.C1Rtf.Object
                         // The name flag covers only the first text token after \sn.
                         param = false;
                         continue;
-                    case RtfElementType.NameAttribure:
+                    case RtfElementType.NameAttribute:
                         switch (reader.Name)
                         {
                             case "sp":
@@ -949,7 +949,7 @@ namespace C1.C1Rtf.Object
                         }
                         RtfInnerDocument.RtfFormat(reader);
                         continue;
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NumberAttribute:
                         RtfNumberElement element = (RtfNumberElement)reader.Element;
                         string nameProperty = reader.Name;
                         RtfInnerDocument.RtfFormat(reader);

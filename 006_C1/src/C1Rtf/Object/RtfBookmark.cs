@@ -68,13 +68,13 @@ namespace C1.C1Rtf.Object
                         _name = reader.Value;
                         break;
 
-                    case RtfElementType.NameAttribure:
+                    case RtfElementType.NameAttribute:
                         // Control words inside the bookmark group are handed to the shared
                         // formatter rather than dropped, so formatting state stays in step.
                         RtfInnerDocument.RtfFormat(reader);
                         break;
 
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NumberAttribute:
                         RtfNumberElement numberElement = (RtfNumberElement)reader.Element;
                         string name = reader.Name;
                         RtfInnerDocument.RtfFormat(reader);

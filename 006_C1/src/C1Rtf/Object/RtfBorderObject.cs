@@ -166,23 +166,23 @@ namespace C1.C1Rtf.Object
 				RtfBorderStyleEnum newStyle;
                 if (reader.Name == "brdrw")
 				{
-					C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NumberAttribure);
+					C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NumberAttribute);
 					// brdrw is in twips and is stored in points: brdrw30 gives 30 / 20 = 1.5.
 					width = ((RtfNumberElement)reader.Element).Number / (float)20;
 				}
 				else if (reader.Name == "brdrcf")
 				{
-					C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NumberAttribure);
+					C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NumberAttribute);
 					// RTF colour table indexes count from 1, and 0 means the automatic colour. So
 					// index n maps to entry n - 1 of the document list, and brdrcf0 asks for entry
 					// -1.
 					clr = Document.GetColorByIndex(((RtfNumberElement)reader.Element).Number - 1);
 				}
-                else if (reader.ElementType == RtfElementType.NameAttribure &&
+                else if (reader.ElementType == RtfElementType.NameAttribute &&
                     (newStyle = C1RtfDocument.GetBorderStyle(reader.Name)) != RtfBorderStyleEnum.Undefined)
                 {
                     // The enclosing condition already checked this, so the test cannot fail here.
-                    C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NameAttribure);
+                    C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NameAttribute);
                     style = newStyle;
                 }
                 else

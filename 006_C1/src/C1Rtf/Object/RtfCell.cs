@@ -475,7 +475,7 @@ namespace C1.C1Rtf.Object
 					}
 					break;
 
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 					{
 						switch (reader.Name)
 						{
@@ -551,7 +551,7 @@ namespace C1.C1Rtf.Object
 					}
 					break;
 
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 					{
 						reader.Repeat();
 						access = true;
@@ -809,7 +809,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 					{
 						switch (reader.Name)
 						{
@@ -845,7 +845,7 @@ namespace C1.C1Rtf.Object
 					}
 					break;
 
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 					{
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 

@@ -22,7 +22,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 					{
 						// Every entry must start with "red". It is pushed back so RtfColor.Read
 						// reads all three components.

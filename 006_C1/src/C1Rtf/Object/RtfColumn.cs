@@ -85,12 +85,12 @@ namespace C1.C1Rtf.Object
             {
                 switch (reader.ElementType)
                 {
-                    case RtfElementType.NameAttribure:
+                    case RtfElementType.NameAttribute:
                         if (reader.Name == "endnhere")
                             break;
                         reader.Repeat();
                         return;
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NumberAttribute:
                         RtfNumberElement ne = (RtfNumberElement)reader.Element;
                         if (reader.Name == "cols")
                         {

@@ -142,7 +142,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 					{
 						switch (reader.Name)
 						{

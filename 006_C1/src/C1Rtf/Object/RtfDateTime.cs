@@ -46,7 +46,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{

@@ -847,7 +847,7 @@ namespace C1.C1Rtf.Object
 						{
 						}
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "noproof":
@@ -863,7 +863,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement num = (RtfNumberElement)reader.Element;
 						string name = reader.Name;
 						RtfInnerDocument.RtfFormat(reader);

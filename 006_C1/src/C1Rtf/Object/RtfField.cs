@@ -78,7 +78,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "fldinst":
@@ -102,7 +102,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{

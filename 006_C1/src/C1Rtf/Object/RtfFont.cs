@@ -116,7 +116,7 @@ namespace C1.C1Rtf.Object
 			{
                 switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						RtfNameElement name = (RtfNameElement)reader.Element;
 						// Control words at the entry's own level are skipped; panose, falt and
 						// fname are read only inside nested groups.
@@ -150,7 +150,7 @@ namespace C1.C1Rtf.Object
                         if (_fontName != "") continue;
                         _fontName = text.Text;
                         continue;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{

@@ -43,8 +43,8 @@ namespace C1.C1Rtf.Object
 
                 switch (reader.ElementType)
                 {
-                    case RtfElementType.NameAttribure:
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NameAttribute:
+                    case RtfElementType.NumberAttribute:
                         if (ReadAttribure(reader)) break;
                         RtfInnerDocument.RtfFormat(reader);
                         break;

@@ -126,7 +126,7 @@ namespace C1.C1Rtf.Object
                 RtfElementType type = reader.ElementType;
                 switch (type)
                 {
-                    case RtfElementType.NameAttribure:
+                    case RtfElementType.NameAttribute:
                         RtfNameElement nameElement = (RtfNameElement)reader.Element;
                         switch (nameElement.Name)
                         {
@@ -145,7 +145,7 @@ namespace C1.C1Rtf.Object
                             default: attr = nameElement.Name; break;
                         }
                         break;
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NumberAttribute:
                         RtfNumberElement element = (RtfNumberElement)reader.Element;
                         string name = reader.Name;
                         switch (name)

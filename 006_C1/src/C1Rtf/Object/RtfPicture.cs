@@ -307,7 +307,7 @@ namespace C1.C1Rtf.Object
 							data.Append(reader.Value);
 						knowsTheNecessity = false;
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "pict":
@@ -338,7 +338,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement num = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{

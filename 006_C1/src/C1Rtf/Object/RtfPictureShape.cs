@@ -60,7 +60,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "pict":
@@ -95,7 +95,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement num = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{

@@ -369,7 +369,7 @@ namespace C1.C1Rtf.Object
                 switch (reader.ElementType)
                 {
                     #region Name attribure
-                    case RtfElementType.NameAttribure:
+                    case RtfElementType.NameAttribute:
                         switch (reader.Name)
                         {
                             ///Paragraph is inside of table definition
@@ -420,7 +420,7 @@ namespace C1.C1Rtf.Object
                         break;
                     #endregion
                     #region Number attribure
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NumberAttribute:
                         RtfNumberElement ne = (RtfNumberElement)reader.Element;
                         switch (reader.Name)
                         {

@@ -302,7 +302,7 @@ namespace C1.C1Rtf.Object
 			// own handling or trace it; words in the first groups are read and ignored on purpose.
 			switch (reader.ElementType)
 			{
-				case RtfElementType.NameAttribure:
+				case RtfElementType.NameAttribute:
 					RtfNameElement na = (RtfNameElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -355,7 +355,7 @@ namespace C1.C1Rtf.Object
 							return false;
 					}
 					break;
-				case RtfElementType.NumberAttribure:
+				case RtfElementType.NumberAttribute:
 					RtfNumberElement nu = (RtfNumberElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -445,7 +445,7 @@ namespace C1.C1Rtf.Object
 					case RtfElementType.NewLine:
 					case RtfElementType.TextAttribute:
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						RtfNameElement na = (RtfNameElement)reader.Element;
 						switch (reader.Name)
 						{
@@ -512,7 +512,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement nu = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{
@@ -892,7 +892,7 @@ namespace C1.C1Rtf.Object
 				return true;
 			switch (reader.ElementType)
 			{
-				case RtfElementType.NameAttribure:
+				case RtfElementType.NameAttribute:
 					RtfNameElement na = (RtfNameElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -957,7 +957,7 @@ namespace C1.C1Rtf.Object
 							return false;
 					}
 					break;
-				case RtfElementType.NumberAttribure:
+				case RtfElementType.NumberAttribute:
 					RtfNumberElement nu = (RtfNumberElement)reader.Element;
 					switch (reader.Name)
 					{

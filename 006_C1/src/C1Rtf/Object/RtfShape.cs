@@ -1358,7 +1358,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "shpinst":
@@ -1377,7 +1377,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement numberElement =
 							(RtfNumberElement)reader.Element;
 						switch (reader.Name)
@@ -1777,7 +1777,7 @@ namespace C1.C1Rtf.Object
 							{
 								switch (rw.ElementType)
 								{
-									case RtfElementType.NameAttribure:
+									case RtfElementType.NameAttribute:
 										switch (rw.Name)
 										{
 											case "hl":
@@ -1790,7 +1790,7 @@ namespace C1.C1Rtf.Object
 												break;
 										}
 										break;
-									case RtfElementType.NumberAttribure:
+									case RtfElementType.NumberAttribute:
 										RtfNumberElement numberElement =
 											(RtfNumberElement)rw.Element;
 										string name = rw.Name;

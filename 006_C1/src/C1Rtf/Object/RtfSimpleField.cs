@@ -83,7 +83,7 @@ namespace C1.C1Rtf.Object
 							ValueText = reader.Value.Trim();
 						}
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "noproof":
@@ -96,7 +96,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{

@@ -411,7 +411,7 @@ namespace C1.C1Rtf.Object
 								return;
 							}
 							break;
-						case RtfElementType.NameAttribure:
+						case RtfElementType.NameAttribute:
 							switch ( reader.Name )
 							{
 								case "chbrdr":
@@ -438,7 +438,7 @@ namespace C1.C1Rtf.Object
 									break;
 							}
 							break;
-						case RtfElementType.NumberAttribure:
+						case RtfElementType.NumberAttribute:
 							RtfNumberElement numElement = (RtfNumberElement)reader.Element;
 							switch ( reader.Name )
 							{

@@ -270,12 +270,12 @@ namespace C1.C1Rtf.Object
         RtfElementType type = reader.ElementType;
         switch (type)
         {
-          case RtfElementType.NameAttribure:
+          case RtfElementType.NameAttribute:
             if (_paragraph.ReadAttribure(reader)) continue;
             if (_str.ReadAttribure(reader)) continue;
             RtfInnerDocument.RtfFormat(reader);
             break;
-          case RtfElementType.NumberAttribure:
+          case RtfElementType.NumberAttribute:
             RtfNumberElement number = (RtfNumberElement) reader.Element;
             CultureInfo culture;
             switch (reader.Name)
@@ -403,7 +403,7 @@ namespace C1.C1Rtf.Object
         RtfElementType type = reader.ElementType;
         switch (type)
         {
-          case RtfElementType.NameAttribure:
+          case RtfElementType.NameAttribute:
             switch (reader.Name)
             {
               case "additive": break;
@@ -411,7 +411,7 @@ namespace C1.C1Rtf.Object
               default: break;
             }
             break;
-          case RtfElementType.NumberAttribure:
+          case RtfElementType.NumberAttribute:
             RtfNumberElement number = (RtfNumberElement) reader.Element;
             // Only the style's own prefix control word sets the id. Every other number is ignored.
             if (Id == -1 && number.Name == Prefix) Id = number.Number;
@@ -510,7 +510,7 @@ namespace C1.C1Rtf.Object
         RtfElementType type = reader.ElementType;
         switch (type)
         {
-          case RtfElementType.NameAttribure:
+          case RtfElementType.NameAttribute:
             switch (reader.Name)
             {
               case "tsvertalt": break;
@@ -536,7 +536,7 @@ namespace C1.C1Rtf.Object
                 break;
             }
             break;
-          case RtfElementType.NumberAttribure:
+          case RtfElementType.NumberAttribute:
             RtfNumberElement number = (RtfNumberElement) reader.Element;
             CultureInfo culture;
             switch (reader.Name)

@@ -291,7 +291,7 @@ namespace C1.C1Rtf.Object
           nonesttablesDepth = Int32.MaxValue;
           RtfCell cell = new RtfCell(row.Cells);
           cell.ReadContent(reader);
-          if (reader.ElementType == RtfElementType.NameAttribure)
+          if (reader.ElementType == RtfElementType.NameAttribute)
             switch (reader.Name)
             {
               case "row": // means end of contents for the next row
