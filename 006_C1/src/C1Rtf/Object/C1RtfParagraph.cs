@@ -70,7 +70,7 @@ namespace C1.C1Rtf.Object
             get { return _paragraph; }
         }
 
-        internal virtual bool ReadAttribure(RtfReader reader)
+        internal virtual bool ReadAttribute(RtfReader reader)
         {
             return false;
         }
@@ -473,7 +473,7 @@ namespace C1.C1Rtf.Object
 
         #region implements
 
-        internal bool ReadAttribure(RtfReader reader)
+        internal bool ReadAttribute(RtfReader reader)
         {
             if (ReadFilling(reader, ""))
                 return true;
@@ -631,7 +631,7 @@ namespace C1.C1Rtf.Object
                                         return;
                                     continue;
                             }
-                            if (ReadAttribure(reader))
+                            if (ReadAttribute(reader))
                                 continue;
                             // Unknown control words are offered to the general content reader.
                             // When it yields nothing, the token goes to RtfFormat instead of being
@@ -645,7 +645,7 @@ namespace C1.C1Rtf.Object
                             Add(other);
                             continue;
                         case RtfElementType.NumberAttribute:
-                            if (ReadAttribure(reader))
+                            if (ReadAttribute(reader))
                                 continue;
                             RtfInnerDocument.RtfFormat(reader);
                             continue;

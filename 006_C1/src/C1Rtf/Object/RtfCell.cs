@@ -624,7 +624,7 @@ namespace C1.C1Rtf.Object
 		/// Handles one cell-definition keyword and returns false when the keyword is not a cell
 		/// keyword. RTF measures in twips, so dividing by 20 gives points: 1440 twips is 72 points.
 		/// </summary>
-		internal bool ReadAttribure(RtfReader reader)
+		internal bool ReadAttribute(RtfReader reader)
 		{
 			if (ReadFilling(reader, "cl"))
 			{
@@ -835,7 +835,7 @@ namespace C1.C1Rtf.Object
 
 							default:
 							{
-								if (!ReadAttribure(reader))
+								if (!ReadAttribute(reader))
 								{
 									RtfInnerDocument.RtfFormat(reader);
 								}
@@ -861,7 +861,7 @@ namespace C1.C1Rtf.Object
 							}		
 						}
 
-						if (!ReadAttribure(reader))
+						if (!ReadAttribute(reader))
 						{
 							RtfInnerDocument.RtfFormat(reader);
 						}

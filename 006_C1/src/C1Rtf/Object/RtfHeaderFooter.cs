@@ -21,7 +21,7 @@ namespace C1.C1Rtf.Object
         #region IEnumerable Members
         public System.Collections.IEnumerator GetEnumerator() { return _content.GetEnumerator(); }
         #endregion
-        internal virtual bool ReadAttribure(RtfReader reader) { return false; }
+        internal virtual bool ReadAttribute(RtfReader reader) { return false; }
         /// <summary>
         /// Consumes elements until the group that opened this header or footer closes, which is
         /// detected by the reader depth falling below the depth seen on entry.
@@ -45,7 +45,7 @@ namespace C1.C1Rtf.Object
                 {
                     case RtfElementType.NameAttribute:
                     case RtfElementType.NumberAttribute:
-                        if (ReadAttribure(reader)) break;
+                        if (ReadAttribute(reader)) break;
                         RtfInnerDocument.RtfFormat(reader);
                         break;
 

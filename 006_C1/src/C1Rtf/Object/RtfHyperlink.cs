@@ -63,7 +63,7 @@ namespace C1.C1Rtf.Object
         #region IEnumerable Members
         public System.Collections.IEnumerator GetEnumerator() { return _content.GetEnumerator(); }
         #endregion
-        internal virtual bool ReadAttribure(RtfReader reader) { return false; }
+        internal virtual bool ReadAttribute(RtfReader reader) { return false; }
         /// <summary>
         /// Same depth-based loop as header and footer reading: stops when the enclosing group
         /// closes below the entry depth.
@@ -85,7 +85,7 @@ namespace C1.C1Rtf.Object
                 {
                     case RtfElementType.NameAttribute:
                     case RtfElementType.NumberAttribute:
-                        if (ReadAttribure(reader)) break;
+                        if (ReadAttribute(reader)) break;
                         RtfInnerDocument.RtfFormat(reader);
                         break;
 

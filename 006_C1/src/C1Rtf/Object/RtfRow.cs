@@ -197,7 +197,7 @@ namespace C1.C1Rtf.Object
         /// </summary>
         /// <param name="reader">RTF-stream reader</param>
         /// <returns>TRUE - is supported, otherwise - FALSE</returns>
-        internal bool ReadAttribure(RtfReader reader)
+        internal bool ReadAttribute(RtfReader reader)
         {
             #region INumberElement
             RtfNumberElement ne = reader.Element as RtfNumberElement;
@@ -411,7 +411,7 @@ namespace C1.C1Rtf.Object
                                     _cells.Read(reader);
                                     reader.Repeat();
                                 }
-                                else if (!(p != null && p.ReadAttribure(reader) || row.ReadAttribure(reader)))
+                                else if (!(p != null && p.ReadAttribute(reader) || row.ReadAttribute(reader)))
                                 {
                                     RtfInnerDocument.RtfFormat(reader);
                                 }
@@ -443,7 +443,7 @@ namespace C1.C1Rtf.Object
                                     _cells.Read(reader);
                                     reader.Repeat();
                                 }
-                                else if (!(p != null && p.ReadAttribure(reader) || row.ReadAttribure(reader)))
+                                else if (!(p != null && p.ReadAttribute(reader) || row.ReadAttribute(reader)))
                                     RtfInnerDocument.RtfFormat(reader);
                                 break;
                         }

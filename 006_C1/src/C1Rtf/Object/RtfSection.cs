@@ -296,7 +296,7 @@ namespace C1.C1Rtf.Object
 		/// </summary>
 		/// <param name="reader"></param>
 		/// <returns>true if succeed.</returns>
-		internal virtual bool ReadAttribure(RtfReader reader)
+		internal virtual bool ReadAttribute(RtfReader reader)
 		{
 			// Returns false for any control word it does not recognise so the caller can try its
 			// own handling or trace it; words in the first groups are read and ignored on purpose.
@@ -504,7 +504,7 @@ namespace C1.C1Rtf.Object
 								RtfContent.GroupIgnore(reader);
 								break;
 							default:
-								if (ReadAttribure(reader))
+								if (ReadAttribute(reader))
 									break;
 								// Unrecognised words are only traced, not stored, so reading
 								// carries on past formatting this class does not handle.
@@ -523,7 +523,7 @@ namespace C1.C1Rtf.Object
 								_columns.Read(reader);
 								break;
 							default:
-								if (ReadAttribure(reader))
+								if (ReadAttribute(reader))
 									break;
 								RtfInnerDocument.RtfFormat(reader);
 								break;
@@ -884,11 +884,11 @@ namespace C1.C1Rtf.Object
 		/// </summary>
 		/// <param name="reader"></param>
 		/// <returns>true if success.</returns>
-		internal override bool ReadAttribure(RtfReader reader)
+		internal override bool ReadAttribute(RtfReader reader)
 		{
 			// Section-level words are tried first; only words the section rejects are checked as
 			// document-level words here.
-			if (base.ReadAttribure(reader))
+			if (base.ReadAttribute(reader))
 				return true;
 			switch (reader.ElementType)
 			{

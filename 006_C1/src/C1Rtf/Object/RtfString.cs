@@ -187,7 +187,7 @@ namespace C1.C1Rtf.Object
 		/// Returns true when the control word is a character attribute consumed here; false hands
 		/// it back to the caller for generic handling.
 		/// </summary>
-		internal bool ReadAttribure( RtfReader reader )
+		internal bool ReadAttribute( RtfReader reader )
 		{
 			if ( reader.Element is RtfNumberElement )
 			{
@@ -433,7 +433,7 @@ namespace C1.C1Rtf.Object
 									reader.Repeat();
 									return;
 								default:
-									if ( ReadAttribure( reader ) == false )
+									if ( ReadAttribute( reader ) == false )
 										RtfInnerDocument.RtfFormat( reader );
 									break;
 							}
@@ -450,7 +450,7 @@ namespace C1.C1Rtf.Object
 									_borderColor = Document.GetColorByIndex( numElement.Number - 1 );
 									break;
 								default:
-									if ( ReadAttribure( reader ) == false )
+									if ( ReadAttribute( reader ) == false )
 										RtfInnerDocument.RtfFormat( reader );
 									break;
 							}

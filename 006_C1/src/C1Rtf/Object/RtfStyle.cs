@@ -271,8 +271,8 @@ namespace C1.C1Rtf.Object
         switch (type)
         {
           case RtfElementType.NameAttribute:
-            if (_paragraph.ReadAttribure(reader)) continue;
-            if (_str.ReadAttribure(reader)) continue;
+            if (_paragraph.ReadAttribute(reader)) continue;
+            if (_str.ReadAttribute(reader)) continue;
             RtfInnerDocument.RtfFormat(reader);
             break;
           case RtfElementType.NumberAttribute:
@@ -294,8 +294,8 @@ namespace C1.C1Rtf.Object
                 StyleNext = number.Number;
                 break;
               default:
-                if (_paragraph.ReadAttribure(reader)) continue;
-                if (_str.ReadAttribure(reader)) continue;
+                if (_paragraph.ReadAttribute(reader)) continue;
+                if (_str.ReadAttribute(reader)) continue;
                 RtfInnerDocument.RtfFormat(reader);
                 break;
             }
@@ -529,9 +529,9 @@ namespace C1.C1Rtf.Object
                 _row.ReadBorder(reader, reader.Name);
                 break;
               default:
-                if (first && _row.ReadAttribure(reader)) continue;
-                if (_paragraph.ReadAttribure(reader)) continue;
-                if (_str.ReadAttribure(reader)) continue;
+                if (first && _row.ReadAttribute(reader)) continue;
+                if (_paragraph.ReadAttribute(reader)) continue;
+                if (_str.ReadAttribute(reader)) continue;
                 RtfInnerDocument.RtfFormat(reader);
                 break;
             }
@@ -554,9 +554,9 @@ namespace C1.C1Rtf.Object
                 StyleNext = number.Number;
                 break;
               default:
-                if (first && _row.ReadAttribure(reader)) continue;
-                if (_paragraph.ReadAttribure(reader)) continue;
-                if (_str.ReadAttribure(reader)) continue;
+                if (first && _row.ReadAttribute(reader)) continue;
+                if (_paragraph.ReadAttribute(reader)) continue;
+                if (_str.ReadAttribute(reader)) continue;
                 RtfInnerDocument.RtfFormat(reader);
                 break;
             }
