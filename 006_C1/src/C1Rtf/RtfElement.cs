@@ -46,21 +46,21 @@ namespace C1.C1Rtf
     class RtfGroupElement : RtfElement
     {
         long _position;
-        bool _clossed;
+        bool _closed;
         public RtfGroupElement(long position)
         {
             _position = position;
-            _clossed = false;
+            _closed = false;
         }
 
         internal long Position
         {
             get { return _position; }
         }
-        internal bool Clossed
+        internal bool Closed
         {
-            get { return _clossed; }
-            set { _clossed = value; }
+            get { return _closed; }
+            set { _closed = value; }
         }
         public override RtfElementType Type
         {
@@ -68,7 +68,7 @@ namespace C1.C1Rtf
         }
         public override string ToString()
         {
-            return !_clossed ? "{" : "}";
+            return !_closed ? "{" : "}";
         }
     }
 
@@ -84,7 +84,7 @@ namespace C1.C1Rtf
         }
         public override string ToString()
         {
-            return !Clossed ? @"{\*\" : "}";
+            return !Closed ? @"{\*\" : "}";
         }
     }
 

@@ -127,7 +127,7 @@ namespace C1.C1Rtf
 				if (ElementType == RtfElementType.OrdinaryGroup || ElementType == RtfElementType.SpecificGroup)
 				{
 					RtfGroupElement element = (RtfGroupElement)Element;
-					if (element.Clossed)
+					if (element.Closed)
 						return true;
 				}
 				return false;
@@ -475,12 +475,12 @@ namespace C1.C1Rtf
 
 					if (element is RtfGroupElement)
 					{
-						if (((RtfGroupElement)element).Clossed)
+						if (((RtfGroupElement)element).Closed)
 						{
 							_stack.Pop();
 							element = (RtfElement)_stack.Peek();
 						}
-						((RtfGroupElement)element).Clossed = true;
+						((RtfGroupElement)element).Closed = true;
 						return element;
 					}
 					C1RtfDocument.RtfTest(false);
@@ -609,7 +609,7 @@ namespace C1.C1Rtf
 			if (_stack.Count > 0)
 			{
 				element = (RtfElement)_stack.Peek();
-				if (element is RtfGroupElement && ((RtfGroupElement)element).Clossed)
+				if (element is RtfGroupElement && ((RtfGroupElement)element).Closed)
 				{
 					_stack.Pop();
 					LoadAttributes();

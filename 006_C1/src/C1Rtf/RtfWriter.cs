@@ -55,7 +55,7 @@ namespace C1.C1Rtf
 			object[] elements = _stack.ToArray();
 			foreach (RtfElement element in elements)
 			{
-				if (element is RtfGroupElement && !((RtfGroupElement)element).Clossed)
+				if (element is RtfGroupElement && !((RtfGroupElement)element).Closed)
 				{
 					WriteElement(element);
 					break;
@@ -128,7 +128,7 @@ namespace C1.C1Rtf
 				prev = (RtfElement)_stack.Peek();
 				// A leaf or a closed group on top is popped, so only open groups remain beneath
 				// the new element.
-				if (!(prev is RtfGroupElement) || ((RtfGroupElement)prev).Clossed)
+				if (!(prev is RtfGroupElement) || ((RtfGroupElement)prev).Closed)
 				{
 					_stack.Pop();
 				}
@@ -136,7 +136,7 @@ namespace C1.C1Rtf
 				// opening a new group.
 				if (_stack.Count > 0 && element is RtfGroupElement && element.Equals(_stack.Peek()))
 				{
-					((RtfGroupElement)element).Clossed = true;
+					((RtfGroupElement)element).Closed = true;
 					_bw.Write('}');
 					return;
 				}

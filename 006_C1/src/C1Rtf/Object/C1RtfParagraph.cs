@@ -655,7 +655,7 @@ namespace C1.C1Rtf.Object
                             // Returning is allowed only on a closed group above the start depth.
                             // Any other group must sit at or below the start depth, which RtfTest
                             // checks.
-                            if (parentDepth > reader.Depth && group.Clossed)
+                            if (parentDepth > reader.Depth && group.Closed)
                                 return;
                             C1RtfDocument.RtfTest(parentDepth <= reader.Depth);
                             continue;
@@ -956,7 +956,7 @@ namespace C1.C1Rtf.Object
                         continue;
                     case RtfElementType.OrdinaryGroup:
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
-                        if (parentDepth > reader.Depth && group.Clossed)
+                        if (parentDepth > reader.Depth && group.Closed)
                             return;
                         continue;
                 }

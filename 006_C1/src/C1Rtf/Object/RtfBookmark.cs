@@ -85,7 +85,7 @@ namespace C1.C1Rtf.Object
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
                         // Only a closed group shallower than the start depth ends the bookmark;
                         // nested groups are passed over.
-                        if (depth > reader.Depth && group.Clossed)
+                        if (depth > reader.Depth && group.Closed)
                             return;
                         break;
 

@@ -40,7 +40,7 @@ namespace C1.C1Rtf.Object
 					{
 						RtfGroupElement g = (RtfGroupElement)reader.Element;						
 						// The closing brace ends the table. Any other group inside it is invalid.
-						if (g.Clossed) return;
+						if (g.Closed) return;
 						C1RtfDocument.RtfTest(false);
 					}
 					break;

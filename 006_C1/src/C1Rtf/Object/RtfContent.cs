@@ -252,7 +252,7 @@ namespace C1.C1Rtf.Object
 				{
 					RtfGroupElement group = (RtfGroupElement)reader.Element;
 
-					if (level > reader.Depth && group.Clossed)
+					if (level > reader.Depth && group.Closed)
 					{
 						break;
 					}

@@ -75,7 +75,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement gr = (RtfGroupElement)reader.Element;
 						// The first ordinary group ends the stamp; it must be a closing brace and
 						// all three date parts must have been read with positive values.
-						C1RtfDocument.RtfTest(gr.Clossed && year > 0 && month > 0 && day > 0);
+						C1RtfDocument.RtfTest(gr.Closed && year > 0 && month > 0 && day > 0);
 						// Values out of range for DateTime, such as month 13, make this
 						// constructor throw.
 						_dt = new DateTime(year, month, day, hour, minute, second);

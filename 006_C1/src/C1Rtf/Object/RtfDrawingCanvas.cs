@@ -872,7 +872,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement elem = (RtfGroupElement)reader.Element;
 						// Reading ends when a closed group brings the reader above the depth at
 						// which this field started.
-						if (depth > reader.Depth && elem.Clossed)
+						if (depth > reader.Depth && elem.Closed)
 							return;
 						break;
 					case RtfElementType.SpecificGroup:

@@ -127,7 +127,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement gr = (RtfGroupElement)reader.Element;
 						// Returns only on a closing brace that leaves the depth at which the field
 						// started.
-						if (depth > reader.Depth && gr.Clossed) return field;
+						if (depth > reader.Depth && gr.Closed) return field;
 						break;
 					case RtfElementType.TextAttribute:
 						string str = reader.Value.Trim();

@@ -169,7 +169,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
 						// On the entry's closing brace a 12-point regular font is built from the
 						// name and charset, then measured.
-						if (depth - 1 == reader.Depth && group.Clossed)
+						if (depth - 1 == reader.Depth && group.Closed)
 						{
 							_font = new Font(_fontName, 12.0f, FontStyle.Regular, GraphicsUnit.Point, _charSet);
 							SetFontMetrics();

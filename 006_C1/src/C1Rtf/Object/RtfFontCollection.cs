@@ -29,7 +29,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
 						// A closing brace ends the table; each opening brace starts one font
 						// entry.
-						if (group.Clossed) return;
+						if (group.Closed) return;
 						RtfFont font = new RtfFont();
 						font.Read(reader);
 						Add(font);

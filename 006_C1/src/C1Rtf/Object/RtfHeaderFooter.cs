@@ -54,7 +54,7 @@ namespace C1.C1Rtf.Object
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
                         // Only a closed group below the starting depth ends the read; nested
                         // groups inside the content fall through to the depth test.
-                        if (baseDepth > reader.Depth && group.Clossed) return;
+                        if (baseDepth > reader.Depth && group.Closed) return;
                         C1RtfDocument.RtfTest(baseDepth <= reader.Depth);
                         break;
 

@@ -92,7 +92,7 @@ namespace C1.C1Rtf.Object
                     case RtfElementType.SpecificGroup:
                     case RtfElementType.OrdinaryGroup:
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
-                        if (baseDepth > reader.Depth && group.Clossed) return;
+                        if (baseDepth > reader.Depth && group.Closed) return;
                         C1RtfDocument.RtfTest(baseDepth <= reader.Depth);
                         break;
 

@@ -178,7 +178,7 @@ namespace C1.C1Rtf.Object
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
                         // Only closing below the entry depth ends the info group; nested groups
                         // are skipped.
-                        if (baseDepth > reader.Depth && group.Clossed) return;
+                        if (baseDepth > reader.Depth && group.Closed) return;
                         C1RtfDocument.RtfTest(baseDepth <= reader.Depth);
                         break;
                     case RtfElementType.SpecificGroup:

@@ -386,7 +386,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
 						// Only the closing of the pict group itself ends reading; nested groups
 						// are ignored here.
-						if ((depth <= reader.Depth) || (!group.Clossed))
+						if ((depth <= reader.Depth) || (!group.Closed))
 							break;
 						// The text holds two hex digits per byte; an odd trailing digit is dropped
 						// by the integer division.

@@ -111,7 +111,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
 						// Only a closing group below the entry depth ends the shape; nested groups
 						// such as picprop close at greater depth and are passed over.
-						if (((depth > reader.Depth) && group.Clossed))
+						if (((depth > reader.Depth) && group.Closed))
 							return;
 						break;
 					case RtfElementType.NewLine:

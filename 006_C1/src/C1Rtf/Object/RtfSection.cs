@@ -534,7 +534,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement gr = (RtfGroupElement)reader.Element;
 						// The section ends only on a closed group that leaves its starting depth;
 						// any other group must still be at or below it, which RtfTest checks.
-						if ((depth > reader.Depth) && gr.Clossed)
+						if ((depth > reader.Depth) && gr.Closed)
 							return;
 						C1RtfDocument.RtfTest(depth <= reader.Depth);
 						break;
@@ -1202,7 +1202,7 @@ namespace C1.C1Rtf.Object
 					(reader.ElementType == RtfElementType.SpecificGroup))
 				{
 					RtfGroupElement gr = (RtfGroupElement)reader.Element;
-					if ((depth > reader.Depth) && (gr.Clossed))
+					if ((depth > reader.Depth) && (gr.Closed))
 						return;
 				}
 			}

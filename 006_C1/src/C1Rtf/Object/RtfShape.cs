@@ -1395,7 +1395,7 @@ namespace C1.C1Rtf.Object
 							(RtfGroupElement)reader.Element;
 						// Reading stops when the reader has climbed above the starting depth and a
 						// group closes. Otherwise it continues through nested groups.
-						if (oldLevel > reader.Depth && groupElement.Clossed)
+						if (oldLevel > reader.Depth && groupElement.Closed)
 							return;
 						else
 							break;

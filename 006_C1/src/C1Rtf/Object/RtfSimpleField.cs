@@ -123,7 +123,7 @@ namespace C1.C1Rtf.Object
 						break;
 					case RtfElementType.OrdinaryGroup:
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
-						if (depth > reader.Depth && group.Clossed) return;
+						if (depth > reader.Depth && group.Closed) return;
 						break;
 					case RtfElementType.SpecificGroup:
 						break;

@@ -462,11 +462,11 @@ namespace C1.C1Rtf.Object
 						case RtfElementType.OrdinaryGroup:
 						case RtfElementType.SpecificGroup:
 							RtfGroupElement groupElement = (RtfGroupElement)reader.Element;
-							if ( depth > reader.Depth && groupElement.Clossed )
+							if ( depth > reader.Depth && groupElement.Closed )
 								return;
 							// Entering a new group saves the current font at the enclosing depth
 							// so it can be restored on exit.
-							if (groupElement.Clossed == false)
+							if (groupElement.Closed == false)
 								SetReadFont( reader, _font, reader.Depth-1 );
 							C1RtfDocument.RtfTest( depth <= reader.Depth );
 							break;

@@ -53,7 +53,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.OrdinaryGroup:
           case RtfElementType.SpecificGroup:
             RtfGroupElement group = (RtfGroupElement) reader.Element;
-            if (depth >= reader.Depth && group.Clossed) return;
+            if (depth >= reader.Depth && group.Closed) return;
             // Reads one element ahead to see the style's leading control word, then Repeat pushes
             // it back so the style's own Read sees it again.
             if (!reader.Read()) break;
@@ -304,7 +304,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.SpecificGroup:
             RtfGroupElement elem = (RtfGroupElement) reader.Element;
             // A nested group that is not the closing one is not expected here.
-            if (elem.Clossed) return;
+            if (elem.Closed) return;
             C1RtfDocument.RtfTest(false);
             break;
           // Keeps only the last text run before the semicolon as the name. An empty name leaves
@@ -419,7 +419,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.OrdinaryGroup:
           case RtfElementType.SpecificGroup:
             RtfGroupElement group = (RtfGroupElement) reader.Element;
-            if (group.Clossed) return;
+            if (group.Closed) return;
             C1RtfDocument.RtfTest(false);
             break;
           case RtfElementType.TextAttribute:
@@ -564,7 +564,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.OrdinaryGroup:
           case RtfElementType.SpecificGroup:
             RtfGroupElement group = (RtfGroupElement) reader.Element;
-            if (group.Clossed) return;
+            if (group.Closed) return;
             RtfInnerDocument.RtfFormat(reader);
             break;
           case RtfElementType.TextAttribute:
