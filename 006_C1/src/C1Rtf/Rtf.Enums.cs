@@ -99,7 +99,7 @@ namespace C1.C1Rtf
 	/// </summary>
 	internal enum RtfTextFlowEnum
 	{
-		LeftToRigth = 0,
+		LeftToRight = 0,
 		TopToBottom = 1,
 		BottomToTop = 2,
 	}

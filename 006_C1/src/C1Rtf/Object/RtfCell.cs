@@ -778,7 +778,7 @@ namespace C1.C1Rtf.Object
 					}
 					case "cltxlrtb":
 					{
-						TextFlow = RtfTextFlowEnum.LeftToRigth;
+						TextFlow = RtfTextFlowEnum.LeftToRight;
 						return true;
 					}
 					case "cltxbtlr":
@@ -966,7 +966,7 @@ namespace C1.C1Rtf.Object
 
 			switch (TextFlow)
 			{
-				case RtfTextFlowEnum.LeftToRigth:
+				case RtfTextFlowEnum.LeftToRight:
 				{
 					writer.WriteName("cltxlrtb");
 				}
@@ -1110,7 +1110,7 @@ namespace C1.C1Rtf.Object
 		{
 			base.Reset();
 			
-			_textFlow = RtfTextFlowEnum.LeftToRigth;
+			_textFlow = RtfTextFlowEnum.LeftToRight;
 			_readMerge = RtfMergeCellEnum.None;
 			_rows = _cols = 1;
 			// 112 points is the default width until the RTF or a caller sets one.

@@ -1458,7 +1458,7 @@ namespace C1.C1Rtf.Object
 			_line = true;
 			_preferRelativeResize = true;
 			_textId = 65535;
-			_textFlow = RtfTextFlowEnum.LeftToRigth;
+			_textFlow = RtfTextFlowEnum.LeftToRight;
 			_textLeft = 4500.0f;
 			_textTop = 2340.0f;
 			_textRight = 4500.0f;
@@ -1510,7 +1510,7 @@ namespace C1.C1Rtf.Object
 				{
 					if (TextId > 65535)
 						pc["lTxid"] = TextId;
-					if (TextFlow != RtfTextFlowEnum.LeftToRigth)
+					if (TextFlow != RtfTextFlowEnum.LeftToRight)
 						pc["txflTextFlow"] = (int)TextFlow;
 					if (IsLockText)
 						pc["fLockText"] = IsLockText;
