@@ -82,7 +82,7 @@ namespace C1.C1Rtf.Object
 
 		#region interface
 
-		public Font GetAproximateFont(float fontSize, FontStyle style)
+		public Font GetApproximateFont(float fontSize, FontStyle style)
 		{
 			// Replaces the stored font with a new one of the requested size and style and measures
 			// it again.
