@@ -404,12 +404,12 @@ namespace C1.C1Rtf
 								_runUnderline = GetUnderline(reader.GetAttribute("w:val"));
 								break;
 							case "w:sz":
-								_runSize = ToInterger(reader.GetAttribute("w:val")) / 2f;
+								_runSize = ToInteger(reader.GetAttribute("w:val")) / 2f;
 								break;
 							case "w:color":
 								string color = reader.GetAttribute("w:val");
 								if (color != null && color != "auto")
-									_runColor = Color.FromArgb(255, Color.FromArgb(ToInterger(color, 16)));
+									_runColor = Color.FromArgb(255, Color.FromArgb(ToInteger(color, 16)));
 								break;
 							case "w:t":
 								if (!reader.IsEmptyElement)
@@ -796,11 +796,11 @@ namespace C1.C1Rtf
 			}
 			return time;
 		}
-		unsafe private static int ToInterger( string value)
+		unsafe private static int ToInteger( string value)
 		{
-			return ToInterger( value, 10);
+			return ToInteger( value, 10);
 		}
-		unsafe private static int ToInterger( string value, int fromBase)
+		unsafe private static int ToInteger( string value, int fromBase)
 		{
 			int oldvalue = 0;
 			try
