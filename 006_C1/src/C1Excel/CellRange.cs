@@ -22,7 +22,7 @@ namespace C1.C1Excel
 
             // parts[0] holds the column letters and parts[1] holds the row digits, and either one
             // may be empty. For example, "$B$7" gives "$B" and "$7".
-            string[] parts = Seperate(cellRef);
+            string[] parts = Separate(cellRef);
 
             // get column reference and index
             string col = parts[0];
@@ -189,7 +189,7 @@ namespace C1.C1Excel
 
         // ** static helpers
 
-        private static string[] Seperate(string cellRef)
+        private static string[] Separate(string cellRef)
         {
             string[] r = new string[2];
 
@@ -289,7 +289,7 @@ namespace C1.C1Excel
         public AreaReference(string areaRef)
         {
             // AreaRef can contains i.e. "B2" or ":B2" or "B2:B7"
-            string[] parts = Seperate(areaRef);
+            string[] parts = Separate(areaRef);
 
             // One part becomes a single cell, and "B2:B7" becomes two cells. A leading ':' gives
             // an empty first cell with row and column -1.
@@ -361,7 +361,7 @@ namespace C1.C1Excel
 
         // ** static helpers
 
-        private static string[] Seperate(string areaRef)
+        private static string[] Separate(string areaRef)
         {
             return areaRef.Split(':');
         }
