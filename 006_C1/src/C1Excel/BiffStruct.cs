@@ -684,9 +684,9 @@ namespace C1.C1Excel
             Footer = Combine(left, center, right);
         }
 
-        private static void Correction(XLPictureShape picrure, ArrayList list)
+        private static void Correction(XLPictureShape picture, ArrayList list)
         {
-            if (picrure != null && picrure.Image != null)
+            if (picture != null && picture.Image != null)
             {
                 // "&G" is added at most once per section, so repeated calls to Correction do not
                 // keep appending it.
