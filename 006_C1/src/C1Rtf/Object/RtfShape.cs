@@ -1610,8 +1610,8 @@ namespace C1.C1Rtf.Object
 						using (RtfWriter rw = new RtfWriter(Document, stream))
 						{
 							string hyperlink = Hyperlink;
-							bool isAbsulute = RtfHyperlink.IsAbsoluteLink(hyperlink);
-							if (isAbsulute && hyperlink[hyperlink.Length - 1] != '/')
+							bool isAbsolute = RtfHyperlink.IsAbsoluteLink(hyperlink);
+							if (isAbsolute && hyperlink[hyperlink.Length - 1] != '/')
 								hyperlink += "/";
 							rw.WriteStartSpecificGroup();
 							// hl
@@ -1625,7 +1625,7 @@ namespace C1.C1Rtf.Object
 							rw.WriteStartGroup();
 							// Absolute links go under hlsrc and relative ones under hlloc; the
 							// reader below accepts either name.
-							rw.WriteName(isAbsulute ? "hlsrc" : "hlloc");
+							rw.WriteName(isAbsolute ? "hlsrc" : "hlloc");
 							rw.WriteText(hyperlink);
 							rw.WriteEndGroup();
 							rw.WriteEndGroup();
