@@ -463,7 +463,7 @@ namespace C1.C1Rtf.Object
 			shape.Bottom = bottom;
 			shape.GeoBottom = bottom - top;
 			shape.GeoRight = right - left;
-			// Marks the shape as using a free-form path, so that Verticies and SegmentInfo apply
+			// Marks the shape as using a free-form path, so that Vertices and SegmentInfo apply
 			// to it.
 			shape.ShapePath = 4;
 
@@ -541,7 +541,7 @@ namespace C1.C1Rtf.Object
 				p[i , 0] = (int)Math.Round((pts[i].X - shape.Left) * 20f);
 				p[i , 1] = (int)Math.Round((pts[i].Y - shape.Top) * 20f);
 			}
-			shape.Verticies = p;
+			shape.Vertices = p;
 			shape.SegmentInfo = segments;
 			return shape;
 		}

@@ -1268,7 +1268,7 @@ namespace C1.C1Rtf.Object
 			set { _adjustValue = value; }
 		}
 
-		internal int[,] Verticies
+		internal int[,] Vertices
 		{
 			get { return _verticies; }
 			set { _verticies = value; }
@@ -1552,8 +1552,8 @@ namespace C1.C1Rtf.Object
 					pc["fillBlip"] = fillPicture;
 				}
 
-				if (Verticies != null)
-					pc["pVerticies"] = Verticies;
+				if (Vertices != null)
+					pc["pVerticies"] = Vertices;
 				if (SegmentInfo != null)
 					pc["pSegmentInfo"] = SegmentInfo;
 
@@ -1720,7 +1720,7 @@ namespace C1.C1Rtf.Object
 				if (value.Contains("adjustValue"))
 					AdjustValue = (float)value["adjustValue"] / 20.0f;
 				if (value.Contains("pVerticies"))
-					Verticies = (int[,])value["pVerticies"];
+					Vertices = (int[,])value["pVerticies"];
 				if (value.Contains("pSegmentInfo"))
 					SegmentInfo = (int[])value["pSegmentInfo"];
 
