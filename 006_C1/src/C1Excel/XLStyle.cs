@@ -406,7 +406,7 @@ namespace C1.C1Excel
 					ifmtLastNumFmt = Math.Max(ifmtLastNumFmt, ifmt);
 					// Indices below 176 are reused only under the American culture; 176 and above
 					// are custom formats and are always compared.
-					if (ifmt >= 176 || doCheckInvariantAmerican)
+					if (ifmt >= C1XLBook.FIRSTUSERFORMAT || doCheckInvariantAmerican)
 					{
 						string sfmt = (string)book._formats[ifmt];
 						if (sfmt.Equals(fmt))
@@ -422,7 +422,7 @@ namespace C1.C1Excel
                 {
 					// New custom formats get one more than the highest index seen but never less
 					// than 176; with indices up to 180 in use, the new format gets 181.
-					ifmtReal = Math.Max(176, ifmtLastNumFmt + 1);
+					ifmtReal = Math.Max(C1XLBook.FIRSTUSERFORMAT, ifmtLastNumFmt + 1);
 					_ifmt = (short)ifmtReal;
                     book._formats[_ifmt] = fmt;
                 }
