@@ -159,7 +159,7 @@ namespace C1.C1Excel
 			using (MemoryStream ms = new MemoryStream(count))
 			{
 				// 8224 caps the copy buffer at one full record's payload.
-				byte[] buf = new byte[Math.Min(count, 8224)];
+				byte[] buf = new byte[Math.Min(count, C1XLBook.MAXBIFFLEN)];
 				while (true)
 				{
 					int n = Math.Min(count, _size - (int)Position);

@@ -200,7 +200,7 @@ namespace C1.C1Excel
 		internal void Add(BiffCode code, byte[] buffer, OpaqueRecord linkRecord)
 		{
 			int index = GetNextIndex(linkRecord);
-			if (buffer.Length <= 8224)
+			if (buffer.Length <= C1XLBook.MAXBIFFLEN)
 			{
 				OpaqueRecord record = new OpaqueRecord(code, buffer);
 				Insert(index, record);
@@ -214,7 +214,7 @@ namespace C1.C1Excel
 					{
 						using(BinaryWriter writer = new BinaryWriter(stream))
 						{
-							int size = Math.Min(8224, length);
+							int size = Math.Min(C1XLBook.MAXBIFFLEN, length);
 							// if continued record
 							if (length != buffer.Length && BiffCode.MSODRAWINGEX == code)
 							{
