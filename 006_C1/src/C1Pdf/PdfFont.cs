@@ -336,7 +336,7 @@ namespace C1.C1Pdf
                     doc.AddDictEntry("Type", "/Font");
                     doc.AddDictEntry("Subtype", "/CIDFontType2");
                     doc.AddDictEntry("BaseFont", _szBase);
-                    doc.AddDictEntry("WinCharSet", 128);
+                    doc.AddDictEntry("WinCharSet", SHIFTJIS_CHARSET);
                     doc.AddDictEntry("FontDescriptor", string.Format("{0} 0 R", fontDescriptor));
                     doc.Write("/CIDSystemInfo ");
                     doc.BeginDict();
