@@ -164,7 +164,7 @@ namespace C1.C1Pdf
             using (Graphics g = Graphics.FromHwnd(System.IntPtr.Zero))
             {
                 // Create the font in fUnits resolution.
-                float fUnitsPerInch = (float)72.0 * (float)1000.0;
+                float fUnitsPerInch = 72f * 1000f;
                 // Sizing the em this way makes GDI report metrics in thousandths of an em, the
                 // unit PDF widths use. At 96 dpi, 72000 / 96 = 750 pt, which is 1000 pixels per
                 // em.

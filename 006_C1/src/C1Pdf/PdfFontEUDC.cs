@@ -20,7 +20,7 @@ namespace C1.C1Pdf
             using (Graphics g = Graphics.FromHwnd(System.IntPtr.Zero))
             {
                 // Create the font in fUnits resolution.
-                float fUnitsPerInch = (float)72.0 * (float)1000.0;
+                float fUnitsPerInch = 72f * 1000f;
                 // Same sizing as in PdfFont: 72000 / DpiX points per em, so metrics come out in
                 // thousandths of an em.
                 float fUnitsPerEm = fUnitsPerInch / g.DpiX;
