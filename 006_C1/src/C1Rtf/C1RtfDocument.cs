@@ -2130,7 +2130,7 @@ namespace C1.C1Rtf
 		{
 			// Incoming page and margin values are scaled by 0.7 before they are stored. For
 			// example, a width of 850 becomes 595.
-			float coef = (float)0.7;
+			float coef = 0.7f;
 			SizeF ps = new SizeF(pageSize.Width * coef, pageSize.Height * coef);
 			float l = margins.Left * coef;
 			float t = margins.Top * coef; ;

@@ -168,7 +168,7 @@ namespace C1.C1Rtf.Object
 				{
 					C1RtfDocument.RtfTest(reader.ElementType == RtfElementType.NumberAttribute);
 					// brdrw is in twips and is stored in points: brdrw30 gives 30 / 20 = 1.5.
-					width = ((RtfNumberElement)reader.Element).Number / (float)20;
+					width = ((RtfNumberElement)reader.Element).Number / 20f;
 				}
 				else if (reader.Name == "brdrcf")
 				{
