@@ -70,7 +70,7 @@ namespace C1.C1Rtf.Object
             get { return _paragraph; }
         }
 
-        internal virtual bool ReadAttribure(RtfReader reader)
+        internal virtual bool ReadAttribute(RtfReader reader)
         {
             return false;
         }
@@ -473,7 +473,7 @@ namespace C1.C1Rtf.Object
 
         #region implements
 
-        internal bool ReadAttribure(RtfReader reader)
+        internal bool ReadAttribute(RtfReader reader)
         {
             if (ReadFilling(reader, ""))
                 return true;
@@ -595,7 +595,7 @@ namespace C1.C1Rtf.Object
                         case RtfElementType.TextAttribute:
                             continue;
                         #endregion
-                        case RtfElementType.NameAttribure:
+                        case RtfElementType.NameAttribute:
                             switch (reader.Name)
                             {
                                 case "intbl":
@@ -631,7 +631,7 @@ namespace C1.C1Rtf.Object
                                         return;
                                     continue;
                             }
-                            if (ReadAttribure(reader))
+                            if (ReadAttribute(reader))
                                 continue;
                             // Unknown control words are offered to the general content reader.
                             // When it yields nothing, the token goes to RtfFormat instead of being
@@ -644,8 +644,8 @@ namespace C1.C1Rtf.Object
                             }
                             Add(other);
                             continue;
-                        case RtfElementType.NumberAttribure:
-                            if (ReadAttribure(reader))
+                        case RtfElementType.NumberAttribute:
+                            if (ReadAttribute(reader))
                                 continue;
                             RtfInnerDocument.RtfFormat(reader);
                             continue;
@@ -655,7 +655,7 @@ namespace C1.C1Rtf.Object
                             // Returning is allowed only on a closed group above the start depth.
                             // Any other group must sit at or below the start depth, which RtfTest
                             // checks.
-                            if (parentDepth > reader.Depth && group.Clossed)
+                            if (parentDepth > reader.Depth && group.Closed)
                                 return;
                             C1RtfDocument.RtfTest(parentDepth <= reader.Depth);
                             continue;
@@ -935,7 +935,7 @@ namespace C1.C1Rtf.Object
                         // The name flag covers only the first text token after \sn.
                         param = false;
                         continue;
-                    case RtfElementType.NameAttribure:
+                    case RtfElementType.NameAttribute:
                         switch (reader.Name)
                         {
                             case "sp":
@@ -949,14 +949,14 @@ namespace C1.C1Rtf.Object
                         }
                         RtfInnerDocument.RtfFormat(reader);
                         continue;
-                    case RtfElementType.NumberAttribure:
+                    case RtfElementType.NumberAttribute:
                         RtfNumberElement element = (RtfNumberElement)reader.Element;
                         string nameProperty = reader.Name;
                         RtfInnerDocument.RtfFormat(reader);
                         continue;
                     case RtfElementType.OrdinaryGroup:
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
-                        if (parentDepth > reader.Depth && group.Clossed)
+                        if (parentDepth > reader.Depth && group.Closed)
                             return;
                         continue;
                 }

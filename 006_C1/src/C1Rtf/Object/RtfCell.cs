@@ -475,7 +475,7 @@ namespace C1.C1Rtf.Object
 					}
 					break;
 
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 					{
 						switch (reader.Name)
 						{
@@ -551,7 +551,7 @@ namespace C1.C1Rtf.Object
 					}
 					break;
 
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 					{
 						reader.Repeat();
 						access = true;
@@ -624,7 +624,7 @@ namespace C1.C1Rtf.Object
 		/// Handles one cell-definition keyword and returns false when the keyword is not a cell
 		/// keyword. RTF measures in twips, so dividing by 20 gives points: 1440 twips is 72 points.
 		/// </summary>
-		internal bool ReadAttribure(RtfReader reader)
+		internal bool ReadAttribute(RtfReader reader)
 		{
 			if (ReadFilling(reader, "cl"))
 			{
@@ -778,7 +778,7 @@ namespace C1.C1Rtf.Object
 					}
 					case "cltxlrtb":
 					{
-						TextFlow = RtfTextFlowEnum.LeftToRigth;
+						TextFlow = RtfTextFlowEnum.LeftToRight;
 						return true;
 					}
 					case "cltxbtlr":
@@ -809,7 +809,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 					{
 						switch (reader.Name)
 						{
@@ -835,7 +835,7 @@ namespace C1.C1Rtf.Object
 
 							default:
 							{
-								if (!ReadAttribure(reader))
+								if (!ReadAttribute(reader))
 								{
 									RtfInnerDocument.RtfFormat(reader);
 								}
@@ -845,7 +845,7 @@ namespace C1.C1Rtf.Object
 					}
 					break;
 
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 					{
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 
@@ -861,7 +861,7 @@ namespace C1.C1Rtf.Object
 							}		
 						}
 
-						if (!ReadAttribure(reader))
+						if (!ReadAttribute(reader))
 						{
 							RtfInnerDocument.RtfFormat(reader);
 						}
@@ -966,7 +966,7 @@ namespace C1.C1Rtf.Object
 
 			switch (TextFlow)
 			{
-				case RtfTextFlowEnum.LeftToRigth:
+				case RtfTextFlowEnum.LeftToRight:
 				{
 					writer.WriteName("cltxlrtb");
 				}
@@ -1110,7 +1110,7 @@ namespace C1.C1Rtf.Object
 		{
 			base.Reset();
 			
-			_textFlow = RtfTextFlowEnum.LeftToRigth;
+			_textFlow = RtfTextFlowEnum.LeftToRight;
 			_readMerge = RtfMergeCellEnum.None;
 			_rows = _cols = 1;
 			// 112 points is the default width until the RTF or a caller sets one.

@@ -22,7 +22,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 					{
 						// Every entry must start with "red". It is pushed back so RtfColor.Read
 						// reads all three components.
@@ -40,7 +40,7 @@ namespace C1.C1Rtf.Object
 					{
 						RtfGroupElement g = (RtfGroupElement)reader.Element;						
 						// The closing brace ends the table. Any other group inside it is invalid.
-						if (g.Clossed) return;
+						if (g.Closed) return;
 						C1RtfDocument.RtfTest(false);
 					}
 					break;

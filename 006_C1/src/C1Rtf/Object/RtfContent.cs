@@ -142,7 +142,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 					{
 						switch (reader.Name)
 						{
@@ -252,7 +252,7 @@ namespace C1.C1Rtf.Object
 				{
 					RtfGroupElement group = (RtfGroupElement)reader.Element;
 
-					if (level > reader.Depth && group.Clossed)
+					if (level > reader.Depth && group.Closed)
 					{
 						break;
 					}

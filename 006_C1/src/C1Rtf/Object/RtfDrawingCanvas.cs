@@ -463,7 +463,7 @@ namespace C1.C1Rtf.Object
 			shape.Bottom = bottom;
 			shape.GeoBottom = bottom - top;
 			shape.GeoRight = right - left;
-			// Marks the shape as using a free-form path, so that Verticies and SegmentInfo apply
+			// Marks the shape as using a free-form path, so that Vertices and SegmentInfo apply
 			// to it.
 			shape.ShapePath = 4;
 
@@ -541,7 +541,7 @@ namespace C1.C1Rtf.Object
 				p[i , 0] = (int)Math.Round((pts[i].X - shape.Left) * 20f);
 				p[i , 1] = (int)Math.Round((pts[i].Y - shape.Top) * 20f);
 			}
-			shape.Verticies = p;
+			shape.Vertices = p;
 			shape.SegmentInfo = segments;
 			return shape;
 		}
@@ -847,7 +847,7 @@ namespace C1.C1Rtf.Object
 						{
 						}
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "noproof":
@@ -863,7 +863,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement num = (RtfNumberElement)reader.Element;
 						string name = reader.Name;
 						RtfInnerDocument.RtfFormat(reader);
@@ -872,7 +872,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement elem = (RtfGroupElement)reader.Element;
 						// Reading ends when a closed group brings the reader above the depth at
 						// which this field started.
-						if (depth > reader.Depth && elem.Clossed)
+						if (depth > reader.Depth && elem.Closed)
 							return;
 						break;
 					case RtfElementType.SpecificGroup:

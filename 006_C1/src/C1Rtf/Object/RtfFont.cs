@@ -82,7 +82,7 @@ namespace C1.C1Rtf.Object
 
 		#region interface
 
-		public Font GetAproximateFont(float fontSize, FontStyle style)
+		public Font GetApproximateFont(float fontSize, FontStyle style)
 		{
 			// Replaces the stored font with a new one of the requested size and style and measures
 			// it again.
@@ -116,7 +116,7 @@ namespace C1.C1Rtf.Object
 			{
                 switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						RtfNameElement name = (RtfNameElement)reader.Element;
 						// Control words at the entry's own level are skipped; panose, falt and
 						// fname are read only inside nested groups.
@@ -150,7 +150,7 @@ namespace C1.C1Rtf.Object
                         if (_fontName != "") continue;
                         _fontName = text.Text;
                         continue;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement number = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{
@@ -169,7 +169,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
 						// On the entry's closing brace a 12-point regular font is built from the
 						// name and charset, then measured.
-						if (depth - 1 == reader.Depth && group.Clossed)
+						if (depth - 1 == reader.Depth && group.Closed)
 						{
 							_font = new Font(_fontName, 12.0f, FontStyle.Regular, GraphicsUnit.Point, _charSet);
 							SetFontMetrics();

@@ -21,7 +21,7 @@ namespace C1.C1Rtf.Object
         #region IEnumerable Members
         public System.Collections.IEnumerator GetEnumerator() { return _content.GetEnumerator(); }
         #endregion
-        internal virtual bool ReadAttribure(RtfReader reader) { return false; }
+        internal virtual bool ReadAttribute(RtfReader reader) { return false; }
         /// <summary>
         /// Consumes elements until the group that opened this header or footer closes, which is
         /// detected by the reader depth falling below the depth seen on entry.
@@ -43,9 +43,9 @@ namespace C1.C1Rtf.Object
 
                 switch (reader.ElementType)
                 {
-                    case RtfElementType.NameAttribure:
-                    case RtfElementType.NumberAttribure:
-                        if (ReadAttribure(reader)) break;
+                    case RtfElementType.NameAttribute:
+                    case RtfElementType.NumberAttribute:
+                        if (ReadAttribute(reader)) break;
                         RtfInnerDocument.RtfFormat(reader);
                         break;
 
@@ -54,7 +54,7 @@ namespace C1.C1Rtf.Object
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
                         // Only a closed group below the starting depth ends the read; nested
                         // groups inside the content fall through to the depth test.
-                        if (baseDepth > reader.Depth && group.Clossed) return;
+                        if (baseDepth > reader.Depth && group.Closed) return;
                         C1RtfDocument.RtfTest(baseDepth <= reader.Depth);
                         break;
 

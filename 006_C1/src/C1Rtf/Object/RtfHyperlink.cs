@@ -63,7 +63,7 @@ namespace C1.C1Rtf.Object
         #region IEnumerable Members
         public System.Collections.IEnumerator GetEnumerator() { return _content.GetEnumerator(); }
         #endregion
-        internal virtual bool ReadAttribure(RtfReader reader) { return false; }
+        internal virtual bool ReadAttribute(RtfReader reader) { return false; }
         /// <summary>
         /// Same depth-based loop as header and footer reading: stops when the enclosing group
         /// closes below the entry depth.
@@ -83,16 +83,16 @@ namespace C1.C1Rtf.Object
 
                 switch (reader.ElementType)
                 {
-                    case RtfElementType.NameAttribure:
-                    case RtfElementType.NumberAttribure:
-                        if (ReadAttribure(reader)) break;
+                    case RtfElementType.NameAttribute:
+                    case RtfElementType.NumberAttribute:
+                        if (ReadAttribute(reader)) break;
                         RtfInnerDocument.RtfFormat(reader);
                         break;
 
                     case RtfElementType.SpecificGroup:
                     case RtfElementType.OrdinaryGroup:
                         RtfGroupElement group = (RtfGroupElement)reader.Element;
-                        if (baseDepth > reader.Depth && group.Clossed) return;
+                        if (baseDepth > reader.Depth && group.Closed) return;
                         C1RtfDocument.RtfTest(baseDepth <= reader.Depth);
                         break;
 

@@ -60,7 +60,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "pict":
@@ -95,7 +95,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement num = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{
@@ -111,7 +111,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
 						// Only a closing group below the entry depth ends the shape; nested groups
 						// such as picprop close at greater depth and are passed over.
-						if (((depth > reader.Depth) && group.Clossed))
+						if (((depth > reader.Depth) && group.Closed))
 							return;
 						break;
 					case RtfElementType.NewLine:

@@ -296,13 +296,13 @@ namespace C1.C1Rtf.Object
 		/// </summary>
 		/// <param name="reader"></param>
 		/// <returns>true if succeed.</returns>
-		internal virtual bool ReadAttribure(RtfReader reader)
+		internal virtual bool ReadAttribute(RtfReader reader)
 		{
 			// Returns false for any control word it does not recognise so the caller can try its
 			// own handling or trace it; words in the first groups are read and ignored on purpose.
 			switch (reader.ElementType)
 			{
-				case RtfElementType.NameAttribure:
+				case RtfElementType.NameAttribute:
 					RtfNameElement na = (RtfNameElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -355,7 +355,7 @@ namespace C1.C1Rtf.Object
 							return false;
 					}
 					break;
-				case RtfElementType.NumberAttribure:
+				case RtfElementType.NumberAttribute:
 					RtfNumberElement nu = (RtfNumberElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -445,7 +445,7 @@ namespace C1.C1Rtf.Object
 					case RtfElementType.NewLine:
 					case RtfElementType.TextAttribute:
 						break;
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						RtfNameElement na = (RtfNameElement)reader.Element;
 						switch (reader.Name)
 						{
@@ -504,7 +504,7 @@ namespace C1.C1Rtf.Object
 								RtfContent.GroupIgnore(reader);
 								break;
 							default:
-								if (ReadAttribure(reader))
+								if (ReadAttribute(reader))
 									break;
 								// Unrecognised words are only traced, not stored, so reading
 								// carries on past formatting this class does not handle.
@@ -512,7 +512,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement nu = (RtfNumberElement)reader.Element;
 						switch (reader.Name)
 						{
@@ -523,7 +523,7 @@ namespace C1.C1Rtf.Object
 								_columns.Read(reader);
 								break;
 							default:
-								if (ReadAttribure(reader))
+								if (ReadAttribute(reader))
 									break;
 								RtfInnerDocument.RtfFormat(reader);
 								break;
@@ -534,7 +534,7 @@ namespace C1.C1Rtf.Object
 						RtfGroupElement gr = (RtfGroupElement)reader.Element;
 						// The section ends only on a closed group that leaves its starting depth;
 						// any other group must still be at or below it, which RtfTest checks.
-						if ((depth > reader.Depth) && gr.Clossed)
+						if ((depth > reader.Depth) && gr.Closed)
 							return;
 						C1RtfDocument.RtfTest(depth <= reader.Depth);
 						break;
@@ -884,15 +884,15 @@ namespace C1.C1Rtf.Object
 		/// </summary>
 		/// <param name="reader"></param>
 		/// <returns>true if success.</returns>
-		internal override bool ReadAttribure(RtfReader reader)
+		internal override bool ReadAttribute(RtfReader reader)
 		{
 			// Section-level words are tried first; only words the section rejects are checked as
 			// document-level words here.
-			if (base.ReadAttribure(reader))
+			if (base.ReadAttribute(reader))
 				return true;
 			switch (reader.ElementType)
 			{
-				case RtfElementType.NameAttribure:
+				case RtfElementType.NameAttribute:
 					RtfNameElement na = (RtfNameElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -957,7 +957,7 @@ namespace C1.C1Rtf.Object
 							return false;
 					}
 					break;
-				case RtfElementType.NumberAttribure:
+				case RtfElementType.NumberAttribute:
 					RtfNumberElement nu = (RtfNumberElement)reader.Element;
 					switch (reader.Name)
 					{
@@ -1074,16 +1074,16 @@ namespace C1.C1Rtf.Object
 			writer.WriteWhitespace(nl);
 			const string wordMLnamespace = "http://schemas.microsoft.com/office/word/2003/wordml";
 			writer.WriteStartElement("w", "wordDocument", wordMLnamespace);
-			const string xmlnaspace = "http://www.w3.org/2000/xmlns/";
+			const string xmlnsNamespace = "http://www.w3.org/2000/xmlns/";
 			const string wordMLauxHintnamespace = "http://schemas.microsoft.com/office/word/2003/auxHint";
-			writer.WriteAttributeString("xmlns", "w", xmlnaspace, "http://schemas.microsoft.com/office/word/2003/wordml");
-			writer.WriteAttributeString("xmlns", "v", xmlnaspace, "urn:schemas-microsoft-com:vml");
-			writer.WriteAttributeString("xmlns", "w10", xmlnaspace, "urn:schemas-microsoft-com:office:word");
-			writer.WriteAttributeString("xmlns", "s1", xmlnaspace, "http://schemas.microsoft.com/schemaLibrary/2003/core");
-			writer.WriteAttributeString("xmlns", "aml", xmlnaspace, "http://schemas.microsoft.com/aml/2001/core");
-			writer.WriteAttributeString("xmlns", "wx", xmlnaspace, wordMLauxHintnamespace);
-			writer.WriteAttributeString("xmlns", "o", xmlnaspace, "urn:schemas-microsoft-com:office:office");
-			writer.WriteAttributeString("xmlns", "dt", xmlnaspace, "uuid:C2F41010-65B3-11d1-A29F-00AA00C14882");
+			writer.WriteAttributeString("xmlns", "w", xmlnsNamespace, "http://schemas.microsoft.com/office/word/2003/wordml");
+			writer.WriteAttributeString("xmlns", "v", xmlnsNamespace, "urn:schemas-microsoft-com:vml");
+			writer.WriteAttributeString("xmlns", "w10", xmlnsNamespace, "urn:schemas-microsoft-com:office:word");
+			writer.WriteAttributeString("xmlns", "s1", xmlnsNamespace, "http://schemas.microsoft.com/schemaLibrary/2003/core");
+			writer.WriteAttributeString("xmlns", "aml", xmlnsNamespace, "http://schemas.microsoft.com/aml/2001/core");
+			writer.WriteAttributeString("xmlns", "wx", xmlnsNamespace, wordMLauxHintnamespace);
+			writer.WriteAttributeString("xmlns", "o", xmlnsNamespace, "urn:schemas-microsoft-com:office:office");
+			writer.WriteAttributeString("xmlns", "dt", xmlnsNamespace, "uuid:C2F41010-65B3-11d1-A29F-00AA00C14882");
 			writer.WriteAttributeString("w", "macrosPresent", wordMLnamespace, "no");
 			writer.WriteAttributeString("w", "embeddedObjPresent", wordMLnamespace, "no");
 			writer.WriteAttributeString("w", "ocxPresent", wordMLnamespace, "no");
@@ -1202,7 +1202,7 @@ namespace C1.C1Rtf.Object
 					(reader.ElementType == RtfElementType.SpecificGroup))
 				{
 					RtfGroupElement gr = (RtfGroupElement)reader.Element;
-					if ((depth > reader.Depth) && (gr.Clossed))
+					if ((depth > reader.Depth) && (gr.Closed))
 						return;
 				}
 			}

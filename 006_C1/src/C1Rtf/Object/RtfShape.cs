@@ -1268,7 +1268,7 @@ namespace C1.C1Rtf.Object
 			set { _adjustValue = value; }
 		}
 
-		internal int[,] Verticies
+		internal int[,] Vertices
 		{
 			get { return _verticies; }
 			set { _verticies = value; }
@@ -1358,7 +1358,7 @@ namespace C1.C1Rtf.Object
 			{
 				switch (reader.ElementType)
 				{
-					case RtfElementType.NameAttribure:
+					case RtfElementType.NameAttribute:
 						switch (reader.Name)
 						{
 							case "shpinst":
@@ -1377,7 +1377,7 @@ namespace C1.C1Rtf.Object
 								break;
 						}
 						break;
-					case RtfElementType.NumberAttribure:
+					case RtfElementType.NumberAttribute:
 						RtfNumberElement numberElement =
 							(RtfNumberElement)reader.Element;
 						switch (reader.Name)
@@ -1395,7 +1395,7 @@ namespace C1.C1Rtf.Object
 							(RtfGroupElement)reader.Element;
 						// Reading stops when the reader has climbed above the starting depth and a
 						// group closes. Otherwise it continues through nested groups.
-						if (oldLevel > reader.Depth && groupElement.Clossed)
+						if (oldLevel > reader.Depth && groupElement.Closed)
 							return;
 						else
 							break;
@@ -1458,7 +1458,7 @@ namespace C1.C1Rtf.Object
 			_line = true;
 			_preferRelativeResize = true;
 			_textId = 65535;
-			_textFlow = RtfTextFlowEnum.LeftToRigth;
+			_textFlow = RtfTextFlowEnum.LeftToRight;
 			_textLeft = 4500.0f;
 			_textTop = 2340.0f;
 			_textRight = 4500.0f;
@@ -1510,7 +1510,7 @@ namespace C1.C1Rtf.Object
 				{
 					if (TextId > 65535)
 						pc["lTxid"] = TextId;
-					if (TextFlow != RtfTextFlowEnum.LeftToRigth)
+					if (TextFlow != RtfTextFlowEnum.LeftToRight)
 						pc["txflTextFlow"] = (int)TextFlow;
 					if (IsLockText)
 						pc["fLockText"] = IsLockText;
@@ -1552,8 +1552,8 @@ namespace C1.C1Rtf.Object
 					pc["fillBlip"] = fillPicture;
 				}
 
-				if (Verticies != null)
-					pc["pVerticies"] = Verticies;
+				if (Vertices != null)
+					pc["pVerticies"] = Vertices;
 				if (SegmentInfo != null)
 					pc["pSegmentInfo"] = SegmentInfo;
 
@@ -1610,8 +1610,8 @@ namespace C1.C1Rtf.Object
 						using (RtfWriter rw = new RtfWriter(Document, stream))
 						{
 							string hyperlink = Hyperlink;
-							bool isAbsulute = RtfHyperlink.IsAbsoluteLink(hyperlink);
-							if (isAbsulute && hyperlink[hyperlink.Length - 1] != '/')
+							bool isAbsolute = RtfHyperlink.IsAbsoluteLink(hyperlink);
+							if (isAbsolute && hyperlink[hyperlink.Length - 1] != '/')
 								hyperlink += "/";
 							rw.WriteStartSpecificGroup();
 							// hl
@@ -1625,7 +1625,7 @@ namespace C1.C1Rtf.Object
 							rw.WriteStartGroup();
 							// Absolute links go under hlsrc and relative ones under hlloc; the
 							// reader below accepts either name.
-							rw.WriteName(isAbsulute ? "hlsrc" : "hlloc");
+							rw.WriteName(isAbsolute ? "hlsrc" : "hlloc");
 							rw.WriteText(hyperlink);
 							rw.WriteEndGroup();
 							rw.WriteEndGroup();
@@ -1720,7 +1720,7 @@ namespace C1.C1Rtf.Object
 				if (value.Contains("adjustValue"))
 					AdjustValue = (float)value["adjustValue"] / 20.0f;
 				if (value.Contains("pVerticies"))
-					Verticies = (int[,])value["pVerticies"];
+					Vertices = (int[,])value["pVerticies"];
 				if (value.Contains("pSegmentInfo"))
 					SegmentInfo = (int[])value["pSegmentInfo"];
 
@@ -1777,7 +1777,7 @@ namespace C1.C1Rtf.Object
 							{
 								switch (rw.ElementType)
 								{
-									case RtfElementType.NameAttribure:
+									case RtfElementType.NameAttribute:
 										switch (rw.Name)
 										{
 											case "hl":
@@ -1790,7 +1790,7 @@ namespace C1.C1Rtf.Object
 												break;
 										}
 										break;
-									case RtfElementType.NumberAttribure:
+									case RtfElementType.NumberAttribute:
 										RtfNumberElement numberElement =
 											(RtfNumberElement)rw.Element;
 										string name = rw.Name;

@@ -187,7 +187,7 @@ namespace C1.C1Rtf.Object
 		/// Returns true when the control word is a character attribute consumed here; false hands
 		/// it back to the caller for generic handling.
 		/// </summary>
-		internal bool ReadAttribure( RtfReader reader )
+		internal bool ReadAttribute( RtfReader reader )
 		{
 			if ( reader.Element is RtfNumberElement )
 			{
@@ -411,7 +411,7 @@ namespace C1.C1Rtf.Object
 								return;
 							}
 							break;
-						case RtfElementType.NameAttribure:
+						case RtfElementType.NameAttribute:
 							switch ( reader.Name )
 							{
 								case "chbrdr":
@@ -433,12 +433,12 @@ namespace C1.C1Rtf.Object
 									reader.Repeat();
 									return;
 								default:
-									if ( ReadAttribure( reader ) == false )
+									if ( ReadAttribute( reader ) == false )
 										RtfInnerDocument.RtfFormat( reader );
 									break;
 							}
 							break;
-						case RtfElementType.NumberAttribure:
+						case RtfElementType.NumberAttribute:
 							RtfNumberElement numElement = (RtfNumberElement)reader.Element;
 							switch ( reader.Name )
 							{
@@ -450,7 +450,7 @@ namespace C1.C1Rtf.Object
 									_borderColor = Document.GetColorByIndex( numElement.Number - 1 );
 									break;
 								default:
-									if ( ReadAttribure( reader ) == false )
+									if ( ReadAttribute( reader ) == false )
 										RtfInnerDocument.RtfFormat( reader );
 									break;
 							}
@@ -462,11 +462,11 @@ namespace C1.C1Rtf.Object
 						case RtfElementType.OrdinaryGroup:
 						case RtfElementType.SpecificGroup:
 							RtfGroupElement groupElement = (RtfGroupElement)reader.Element;
-							if ( depth > reader.Depth && groupElement.Clossed )
+							if ( depth > reader.Depth && groupElement.Closed )
 								return;
 							// Entering a new group saves the current font at the enclosing depth
 							// so it can be restored on exit.
-							if (groupElement.Clossed == false)
+							if (groupElement.Closed == false)
 								SetReadFont( reader, _font, reader.Depth-1 );
 							C1RtfDocument.RtfTest( depth <= reader.Depth );
 							break;

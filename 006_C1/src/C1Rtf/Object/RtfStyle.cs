@@ -53,7 +53,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.OrdinaryGroup:
           case RtfElementType.SpecificGroup:
             RtfGroupElement group = (RtfGroupElement) reader.Element;
-            if (depth >= reader.Depth && group.Clossed) return;
+            if (depth >= reader.Depth && group.Closed) return;
             // Reads one element ahead to see the style's leading control word, then Repeat pushes
             // it back so the style's own Read sees it again.
             if (!reader.Read()) break;
@@ -270,12 +270,12 @@ namespace C1.C1Rtf.Object
         RtfElementType type = reader.ElementType;
         switch (type)
         {
-          case RtfElementType.NameAttribure:
-            if (_paragraph.ReadAttribure(reader)) continue;
-            if (_str.ReadAttribure(reader)) continue;
+          case RtfElementType.NameAttribute:
+            if (_paragraph.ReadAttribute(reader)) continue;
+            if (_str.ReadAttribute(reader)) continue;
             RtfInnerDocument.RtfFormat(reader);
             break;
-          case RtfElementType.NumberAttribure:
+          case RtfElementType.NumberAttribute:
             RtfNumberElement number = (RtfNumberElement) reader.Element;
             CultureInfo culture;
             switch (reader.Name)
@@ -294,8 +294,8 @@ namespace C1.C1Rtf.Object
                 StyleNext = number.Number;
                 break;
               default:
-                if (_paragraph.ReadAttribure(reader)) continue;
-                if (_str.ReadAttribure(reader)) continue;
+                if (_paragraph.ReadAttribute(reader)) continue;
+                if (_str.ReadAttribute(reader)) continue;
                 RtfInnerDocument.RtfFormat(reader);
                 break;
             }
@@ -304,7 +304,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.SpecificGroup:
             RtfGroupElement elem = (RtfGroupElement) reader.Element;
             // A nested group that is not the closing one is not expected here.
-            if (elem.Clossed) return;
+            if (elem.Closed) return;
             C1RtfDocument.RtfTest(false);
             break;
           // Keeps only the last text run before the semicolon as the name. An empty name leaves
@@ -403,7 +403,7 @@ namespace C1.C1Rtf.Object
         RtfElementType type = reader.ElementType;
         switch (type)
         {
-          case RtfElementType.NameAttribure:
+          case RtfElementType.NameAttribute:
             switch (reader.Name)
             {
               case "additive": break;
@@ -411,7 +411,7 @@ namespace C1.C1Rtf.Object
               default: break;
             }
             break;
-          case RtfElementType.NumberAttribure:
+          case RtfElementType.NumberAttribute:
             RtfNumberElement number = (RtfNumberElement) reader.Element;
             // Only the style's own prefix control word sets the id. Every other number is ignored.
             if (Id == -1 && number.Name == Prefix) Id = number.Number;
@@ -419,7 +419,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.OrdinaryGroup:
           case RtfElementType.SpecificGroup:
             RtfGroupElement group = (RtfGroupElement) reader.Element;
-            if (group.Clossed) return;
+            if (group.Closed) return;
             C1RtfDocument.RtfTest(false);
             break;
           case RtfElementType.TextAttribute:
@@ -510,7 +510,7 @@ namespace C1.C1Rtf.Object
         RtfElementType type = reader.ElementType;
         switch (type)
         {
-          case RtfElementType.NameAttribure:
+          case RtfElementType.NameAttribute:
             switch (reader.Name)
             {
               case "tsvertalt": break;
@@ -529,14 +529,14 @@ namespace C1.C1Rtf.Object
                 _row.ReadBorder(reader, reader.Name);
                 break;
               default:
-                if (first && _row.ReadAttribure(reader)) continue;
-                if (_paragraph.ReadAttribure(reader)) continue;
-                if (_str.ReadAttribure(reader)) continue;
+                if (first && _row.ReadAttribute(reader)) continue;
+                if (_paragraph.ReadAttribute(reader)) continue;
+                if (_str.ReadAttribute(reader)) continue;
                 RtfInnerDocument.RtfFormat(reader);
                 break;
             }
             break;
-          case RtfElementType.NumberAttribure:
+          case RtfElementType.NumberAttribute:
             RtfNumberElement number = (RtfNumberElement) reader.Element;
             CultureInfo culture;
             switch (reader.Name)
@@ -554,9 +554,9 @@ namespace C1.C1Rtf.Object
                 StyleNext = number.Number;
                 break;
               default:
-                if (first && _row.ReadAttribure(reader)) continue;
-                if (_paragraph.ReadAttribure(reader)) continue;
-                if (_str.ReadAttribure(reader)) continue;
+                if (first && _row.ReadAttribute(reader)) continue;
+                if (_paragraph.ReadAttribute(reader)) continue;
+                if (_str.ReadAttribute(reader)) continue;
                 RtfInnerDocument.RtfFormat(reader);
                 break;
             }
@@ -564,7 +564,7 @@ namespace C1.C1Rtf.Object
           case RtfElementType.OrdinaryGroup:
           case RtfElementType.SpecificGroup:
             RtfGroupElement group = (RtfGroupElement) reader.Element;
-            if (group.Clossed) return;
+            if (group.Closed) return;
             RtfInnerDocument.RtfFormat(reader);
             break;
           case RtfElementType.TextAttribute:
