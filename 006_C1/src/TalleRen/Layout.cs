@@ -859,10 +859,10 @@ namespace C1.TalleRen
 				// Count - 1.
 				_pageIndex = _doc.Pages.Count - 1;
 				_ownerReport.FireStartPage();
-				var dplus = _ownerReport.GetExportFilter();
-				if (dplus != null)
+				var exportFilter = _ownerReport.GetExportFilter();
+				if (exportFilter != null)
 				{
-					dplus.StartReport(_ownerReport);
+					exportFilter.StartReport(_ownerReport);
 				}
 			}
 			// Passing false clears every unbound field's last value, including running sums,
@@ -914,8 +914,8 @@ namespace C1.TalleRen
 		internal void EndDoc()
 		{
 			// check if we have a paged export type
-			ExportFilter dplus = _ownerReport.GetExportFilter();
-			bool paged = dplus == null || dplus.IsPaged();
+			ExportFilter exportFilter = _ownerReport.GetExportFilter();
+			bool paged = exportFilter == null || exportFilter.IsPaged();
 			_layoutDirty = false;
 			if (!IsSubreport())
 			{
@@ -992,7 +992,7 @@ namespace C1.TalleRen
 				_doc.EndDoc();
 			}
 			// inform the export filter that the report is finished
-			if (dplus != null) dplus.EndReport();
+			if (exportFilter != null) exportFilter.EndReport();
 		}
 
         /// <summary>
@@ -1008,10 +1008,10 @@ namespace C1.TalleRen
             }
 
             CloseOverlayReplacementTable();
-            ExportFilter dplus = _ownerReport.GetExportFilter();
-            if (dplus != null)
+            ExportFilter exportFilter = _ownerReport.GetExportFilter();
+            if (exportFilter != null)
             {
-                dplus.StartOverlays();
+                exportFilter.StartOverlays();
             }
 
             // save current page and pageindex, we want to restore that later
@@ -1331,10 +1331,10 @@ namespace C1.TalleRen
 
         internal double GetSpaceLeft()
         {
-            ExportFilter dplus = _ownerReport.GetExportFilter();
+            ExportFilter exportFilter = _ownerReport.GetExportFilter();
             // Non-paginated output reports a large fixed amount of space, so no section ever
             // triggers a page break.
-            if (dplus != null && !dplus.IsPaged()) return 100000;
+            if (exportFilter != null && !exportFilter.IsPaged()) return 100000;
 
             // compute space left
             double y = _pageHeight - _marginBottom - _currY;
@@ -1370,11 +1370,11 @@ namespace C1.TalleRen
             if (_isRenderingPageHdrFtr) return;
 			
             // check whether the output is not paginated
-            ExportFilter dplus = _ownerReport.GetExportFilter();
+            ExportFilter exportFilter = _ownerReport.GetExportFilter();
             bool paged = false;
             // The variable named paged is true only when the export filter reports non-paged
             // output; everywhere below, "paged" therefore means the output is not paginated.
-            if (dplus!= null && !dplus.IsPaged()) paged = true;
+            if (exportFilter!= null && !exportFilter.IsPaged()) paged = true;
 			
             // see if we have to hold the break (we only print headers on real breaks)
             if ((flags & 0x200) != 0)
@@ -1547,7 +1547,7 @@ namespace C1.TalleRen
                     }
                 }
                 _ownerReport.FireStartPage();
-                if (dplus != null) dplus.NewPage();
+                if (exportFilter != null) exportFilter.NewPage();
                 // Margins are pushed to the document again before the page is added, so margin
                 // changes made in the page handlers apply to the new page.
                 SetDocMargins();
