@@ -621,7 +621,7 @@ namespace C1.FenleVel
 			}
 			else
 			{
-				List<RenderFragment> refalced = new List<RenderFragment>();
+				List<RenderFragment> autoSizeRequesters = new List<RenderFragment>();
 				// Reset in finally, so a failing child never leaves the area stuck in
 				// child-processing state.
 				areaInfo.IsChildrenProcessing = true;
@@ -646,7 +646,7 @@ namespace C1.FenleVel
 					// Resolving width.
 					double rwa = 0;
 					double rha = 0;
-					bool bbb = false;
+					bool anySized = false;
 					foreach (RenderFragment child in rf.Children)
 					{
 						FragmentResolvedInfo ichInfo = child.RenderObject.ResolvedInfo;
@@ -665,18 +665,18 @@ namespace C1.FenleVel
 							info.CurPoint.X = oldCurX;
 							info.CurPoint.Y = oldCurY;
 							info.MaxHeight = oldMaxH;
-							refalced.Add(child);
-							foreach (RenderFragment r in refalced)
+							autoSizeRequesters.Add(child);
+							foreach (RenderFragment r in autoSizeRequesters)
 								r.RenderObject.ResetLayoutDimensions();
 							continue;
 						}
 						rw = Math.Max(rw, ichInfo.RelRight);
 						rh = Math.Max(rh, ichInfo.RelBottom);
-						bbb = true;
+						anySized = true;
 					}
 					// If every child asked for the auto size, the largest fallback sizes are used,
 					// or a cyclic-reference warning is logged when either of them is zero.
-					if (!bbb)
+					if (!anySized)
 					{
 						if (rf.FC.EQ(rha, 0) || rf.FC.EQ(rwa, 0))
 						{
@@ -702,7 +702,7 @@ namespace C1.FenleVel
 
 				// Once the size is known, every child is laid out again, so those that depended on
 				// the auto size see the final value.
-				if (refalced.Count > 0)
+				if (autoSizeRequesters.Count > 0)
 				{
 					foreach (RenderFragment r in rf.Children)
 						r.RenderObject.ResetLayoutDimensions();
