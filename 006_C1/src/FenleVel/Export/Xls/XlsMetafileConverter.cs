@@ -173,22 +173,22 @@ namespace C1.FenleVel.Export.Xls
 			field.WordWrap = needWrap;
 
 			//align
-			XlsFieldAlignEnum alexcel=XlsFieldAlignEnum.General;
+			XlsFieldAlignEnum excelAlign=XlsFieldAlignEnum.General;
 			// Bits 0x0018 select bottom alignment and bits 0x0006 centre; 0x0002 alone means
 			// right; otherwise alignment stays General.
 			if ((_textAlign & 0x0018) != 0)
 			{
 				if ((_textAlign & 0x0006) == 0x0006)
-					alexcel = XlsFieldAlignEnum.CenterBottom;
+					excelAlign = XlsFieldAlignEnum.CenterBottom;
 				else if ((_textAlign & 0x0002) == 0x0002)
-					alexcel = XlsFieldAlignEnum.RightBottom;
+					excelAlign = XlsFieldAlignEnum.RightBottom;
 			}
 			else
 			{
 				if ((_textAlign & 0x0006) == 0x0006)
-					alexcel = XlsFieldAlignEnum.CenterMiddle;
+					excelAlign = XlsFieldAlignEnum.CenterMiddle;
 				else if ((_textAlign & 0x0002) == 0x0002)
-					alexcel = XlsFieldAlignEnum.RightMiddle;
+					excelAlign = XlsFieldAlignEnum.RightMiddle;
 			}
 
 			//justification
@@ -196,7 +196,7 @@ namespace C1.FenleVel.Export.Xls
 			// Justification is detected from glyph advances: the widest space advance is compared
 			// with the advance total of the non-space characters.
 			int words = text.Trim().Split(' ').Length;
-			if (words > 1 && lpdx != null && alexcel == XlsFieldAlignEnum.General && lpdx.Length == text.Length)
+			if (words > 1 && lpdx != null && excelAlign == XlsFieldAlignEnum.General && lpdx.Length == text.Length)
 			{
 				for (int i = 0; i < text.Length; i++)
 				{
@@ -207,9 +207,9 @@ namespace C1.FenleVel.Export.Xls
 			// For example, with a widest space advance of 10, 10 characters and 2 words (10*8)/120
 			// is about 0.67, above 0.5, so the text is justified. When the advances are not used,
 			// w stays 0 and the division by zero yields NaN, so the test fails.
-			if (((float)ws*(text.Length-words))/w > 0.5) alexcel = XlsFieldAlignEnum.JustTop;
+			if (((float)ws*(text.Length-words))/w > 0.5) excelAlign = XlsFieldAlignEnum.JustTop;
 
-			field.Align = alexcel;
+			field.Align = excelAlign;
 
 			//field.Angle     
 			if (this._font.FontAngle != 0)
