@@ -264,10 +264,10 @@ namespace C1.TalleRen.Design
 						PropertyDescriptorCollection propertyDescriptors = typedList.GetItemProperties(null);
 						foreach (PropertyDescriptor obj in propertyDescriptors)
 						{
-							CurrencyManager adaptec = bc[typedList, obj.Name] as CurrencyManager;
-							if (adaptec != null)
+							CurrencyManager currencyManager = bc[typedList, obj.Name] as CurrencyManager;
+							if (currencyManager != null)
 							{
-								ITypedList adap = adaptec.List as ITypedList;
+								ITypedList adap = currencyManager.List as ITypedList;
 								if (adap != null)
 								{
 									DataTable schemaTable = compSchema.Tables.Add(adap.GetListName(null));
