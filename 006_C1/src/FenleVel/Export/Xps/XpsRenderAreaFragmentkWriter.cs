@@ -3,9 +3,9 @@ using C1.FenleVel.Scripting;
 
 namespace C1.FenleVel.Export.Xps
 {
-	internal class XpsRenderAreaFragmentkWriter : XpsRenderFragmentWriter
+	internal class XpsRenderAreaFragmentWriter : XpsRenderFragmentWriter
 	{
-		public XpsRenderAreaFragmentkWriter(RenderFragment rf, XpsC1MarkupWriter xc1mw)
+		public XpsRenderAreaFragmentWriter(RenderFragment rf, XpsC1MarkupWriter xc1mw)
 			: base(rf, xc1mw)
 		{ }
 		/// <summary>
@@ -18,11 +18,11 @@ namespace C1.FenleVel.Export.Xps
 	}
 	/// <summary>
 	/// Skips the background if the script language is TalleRen and the back color is white.
-	/// Otherwise, behavior is the same as for XpsRenderAreaFragmentkWriter.
+	/// Otherwise, behavior is the same as for XpsRenderAreaFragmentWriter.
 	/// </summary>
-	internal class XpsRenderSectionFragmentkWriter : XpsRenderAreaFragmentkWriter
+	internal class XpsRenderSectionFragmentWriter : XpsRenderAreaFragmentWriter
 	{
-		public XpsRenderSectionFragmentkWriter(RenderFragment rf, XpsC1MarkupWriter xc1mw)
+		public XpsRenderSectionFragmentWriter(RenderFragment rf, XpsC1MarkupWriter xc1mw)
 			: base(rf, xc1mw)
 		{ }
 		public override void WriteBackground(RectangleD draw, RoundRectangleD clip)

@@ -45,9 +45,9 @@ namespace C1.FenleVel.Export.Xps
 			if (rf is RenderFieldFragment)
 				return new XpsRenderFieldFragmentWriter(rf, xc1mw);
 			if (rf is RenderSectionFragment)
-				return new XpsRenderSectionFragmentkWriter(rf, xc1mw);
+				return new XpsRenderSectionFragmentWriter(rf, xc1mw);
 			if (rf is RenderAreaFragment)
-				return new XpsRenderAreaFragmentkWriter(rf, xc1mw);
+				return new XpsRenderAreaFragmentWriter(rf, xc1mw);
 			if (rf is RenderEmptyFragment)
 				return new XpsRenderEmptyFragmentWriter(rf, xc1mw);
 			
