@@ -18,7 +18,7 @@ namespace C1.FenleVel
 		/// Differs from the link target delimiter '\x2', so a nested link target tag stays one
 		/// field when the hyperlink tag is split.
 		/// </summary>
-		internal const char c_Delimeter = '\x1';
+		internal const char c_Delimiter = '\x1';
 
 		/// <summary>
 		/// Specifies hyperlinks status text.
@@ -207,7 +207,7 @@ namespace C1.FenleVel
 				sb.Append(text);
 			// Every field, including the last, ends with the delimiter, so four fields split into
 			// five items.
-			sb.Append(c_Delimeter);
+			sb.Append(c_Delimiter);
 		}
 
 		// Converts the hyperlink information to the metafile tag.
@@ -230,7 +230,7 @@ namespace C1.FenleVel
 		internal static C1Hyperlink FromMetafileTag(string tag)
 		{
 			//Format: StatusText, UserData, State, LinkTarget
-			string[] items = tag.Split(c_Delimeter);
+			string[] items = tag.Split(c_Delimiter);
 			// A tag with fewer than four items yields null; a tag written by ToMetafileTag splits
 			// into five, the last one empty.
 			if (items.Length < 4)

@@ -12,10 +12,10 @@ namespace C1.FenleVel
 	public abstract class C1LinkTarget
 	{
 		/// <summary>
-		/// Must differ from C1Hyperlink.c_Delimeter, because this tag is nested as one field of the
+		/// Must differ from C1Hyperlink.c_Delimiter, because this tag is nested as one field of the
 		/// hyperlink tag.
 		/// </summary>
-		internal const Char c_Delimeter = '\x2';
+		internal const Char c_Delimiter = '\x2';
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="C1LinkTarget"/> class.
@@ -29,7 +29,7 @@ namespace C1.FenleVel
 		{
 			if (text != null)
 				sb.Append(text);
-			sb.Append(c_Delimeter);
+			sb.Append(c_Delimiter);
 		}
 
 		// Writes the properties of this object into metafile tag.
@@ -60,7 +60,7 @@ namespace C1.FenleVel
 		internal static C1LinkTarget FromMetafileTag(string tag)
 		{
 			// Format: ObjectFullName, ... (Depends on the type of the instance)
-			string[] items = tag.Split(c_Delimeter);
+			string[] items = tag.Split(c_Delimiter);
 
 			// FullName carries no assembly name, so Type.GetType resolves it only in the calling
 			// assembly or mscorlib; passing false makes an unknown name yield null instead of
