@@ -50,7 +50,7 @@ namespace C1.FenleVel
 		internal const int c_flgReflowable = 0x00000004;
 		internal const int c_flgDisableUserReflow = 0x00000010;
 		internal const int c_flgClipPage = 0x00000020;
-		internal const int c_flgDoEvetns = 0x00000040;
+		internal const int c_flgDoEvents = 0x00000040;
 		internal const int c_flgUseGdiPlusTextRendering = 0x00000080;
 		internal const int c_flgAddWarningsWhenErrorInScript = 0x00000100;
 		internal const int c_flgShowTagsInputDialog = 0x00000200;
@@ -3991,8 +3991,8 @@ namespace C1.FenleVel
 		[Xml.Serialization.XmlAttribute("DoEvents")]
 		public bool DoEvents
 		{
-			get { return GetFlag(c_flgDoEvetns); }
-			set { SetFlag(c_flgDoEvetns, value); }
+			get { return GetFlag(c_flgDoEvents); }
+			set { SetFlag(c_flgDoEvents, value); }
 		}
 		#endregion public properties
 
