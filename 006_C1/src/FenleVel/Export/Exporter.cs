@@ -779,7 +779,7 @@ namespace C1.FenleVel.Export
 		private const bool c_fallbackEmbedTrueTypeFonts = false;
 
 		private static readonly string s_WinPreviewAsmbName = "C1.Win.TalleRen.2";
-		private static readonly string s_WinPreivewTypeName = "C1.Win.FenleVel.C1PrintPreviewDialog";
+		private static readonly string s_WinPreviewTypeName = "C1.Win.FenleVel.C1PrintPreviewDialog";
 
 		#endregion
 
@@ -798,7 +798,7 @@ namespace C1.FenleVel.Export
 			try
 			{
 				// Try to create C1PrintPreviewDialog to preview the file
-				ObjectHandle oh = AppDomain.CurrentDomain.CreateInstance(s_WinPreviewAsmbName, s_WinPreivewTypeName);
+				ObjectHandle oh = AppDomain.CurrentDomain.CreateInstance(s_WinPreviewAsmbName, s_WinPreviewTypeName);
 				if (oh != null)
 				{
 					return true;
@@ -824,7 +824,7 @@ namespace C1.FenleVel.Export
 				// The dialog is driven through reflection, so this assembly has no compile-time
 				// reference to the WinForms viewer assembly. Any failure here means no preview is
 				// shown, without an error.
-				object o = AppDomain.CurrentDomain.CreateInstanceAndUnwrap(s_WinPreviewAsmbName, s_WinPreivewTypeName);
+				object o = AppDomain.CurrentDomain.CreateInstanceAndUnwrap(s_WinPreviewAsmbName, s_WinPreviewTypeName);
 				if (o == null)
 				{
 					return;
