@@ -1814,7 +1814,7 @@ namespace C1.FenleVel
 		/// When the child has data-bound copies, the copies, not the child itself, become fragments
 		/// of the parent.
 		/// </summary>
-		internal void BuildMainFragmenForChild (RenderFragment rfParent, RenderObject roChild)
+		internal void BuildMainFragmentForChild (RenderFragment rfParent, RenderObject roChild)
 		{
 			if (roChild.Copies != null)
 			{
@@ -1844,12 +1844,12 @@ namespace C1.FenleVel
 				foreach (RenderObject ro in _children)
 				{
 					if (ro.Copies == null)
-						BuildMainFragmenForChild(rfParent, ro);
+						BuildMainFragmentForChild(rfParent, ro);
 					else
 					{
 						// if child have copies, use copies as children
 						foreach (RenderObject roCopy in ro.Copies)
-							BuildMainFragmenForChild(rfParent, roCopy);
+							BuildMainFragmentForChild(rfParent, roCopy);
 					}
 				}
 			}

@@ -647,7 +647,7 @@ namespace C1.FenleVel
 					}
 
 					// fragmentation
-					BuildMainFragmenForChild(fragment, cell.RenderObject);
+					BuildMainFragmentForChild(fragment, cell.RenderObject);
 				}
 
 				if (matrixOfCells != null)
