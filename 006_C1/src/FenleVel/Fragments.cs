@@ -254,7 +254,7 @@ namespace C1.FenleVel
 		{
 		}
 
-		internal virtual C1HyperlinkInfo FindAdditionaHyperlink(PointD pt, ref C1.FenleVel.Util.C1TextBase c1Text, int pos)
+		internal virtual C1HyperlinkInfo FindAdditionalHyperlink(PointD pt, ref C1.FenleVel.Util.C1TextBase c1Text, int pos)
 		{
 			return null;
 		}
@@ -343,7 +343,7 @@ namespace C1.FenleVel
 					}
 
 					{
-						C1.FenleVel.C1HyperlinkInfo hli = this.FindAdditionaHyperlink(pt, ref c1Text, pos);
+						C1.FenleVel.C1HyperlinkInfo hli = this.FindAdditionalHyperlink(pt, ref c1Text, pos);
 						if (hli != null)
 							return hli;
 					}

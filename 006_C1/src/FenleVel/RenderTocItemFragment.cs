@@ -99,7 +99,7 @@ namespace C1.FenleVel
             }
         }
         
-        internal override C1HyperlinkInfo FindAdditionaHyperlink(PointD pt, ref C1.FenleVel.Util.C1TextBase c1Text, int pos)
+        internal override C1HyperlinkInfo FindAdditionalHyperlink(PointD pt, ref C1.FenleVel.Util.C1TextBase c1Text, int pos)
         {
             if (this.ShowPageNumbers && this.RenderObject.Hyperlink != null)
             {
