@@ -193,7 +193,7 @@ namespace C1.FenleVel
 		/// <summary>
 		/// Gets the alignment of the value in the form field: 0 left, 1 centered, 2 right.
 		/// </summary>
-		internal int AcrofieldInfoGetValueAlingment(RenderInputFragment fragment)
+		internal int AcrofieldInfoGetValueAlignment(RenderInputFragment fragment)
 		{
 			switch (Style.GetTextAlignHorz(fragment))
 			{

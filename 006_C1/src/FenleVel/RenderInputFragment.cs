@@ -71,7 +71,7 @@ namespace C1.FenleVel
             style |= FontStyle.Strikeout;
           bw.Write((int)style);
 
-          bw.Write((int)RenderObject.AcrofieldInfoGetValueAlingment(this));
+          bw.Write((int)RenderObject.AcrofieldInfoGetValueAlignment(this));
           // A zero int goes in this slot so the fields that follow keep their positions.
           bw.Write(0);  // rgKeyName2
           bw.Write(RenderObject.AcrofieldInfoGetGroupIndex(this));  // iRadioButtonGroup
