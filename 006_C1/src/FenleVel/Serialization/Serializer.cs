@@ -1369,7 +1369,7 @@ namespace C1.FenleVel.Serialization
         /// </summary>
         /// <param name="writer">Output writer.</param>
         /// <param name="o">Value to output.</param>
-        private static void SerializeFormatVersionAtribute(XmlTextWriter writer, object o)
+        private static void SerializeFormatVersionAttribute(XmlTextWriter writer, object o)
         {
             IC1FormatVersionProvider provider = o as IC1FormatVersionProvider;
             if (provider == null) return;
