@@ -515,11 +515,11 @@ namespace C1.FenleVel
             }
         }
 
-        private class LengthExpCalllback
+        private class LengthExpCallback
         {
             public RefDim Dimension;
             public bool CustomObjectDimension;
-            public LengthExpCalllback(RefDim dimension, bool customObjectDimension)
+            public LengthExpCallback(RefDim dimension, bool customObjectDimension)
             {
                 Dimension = dimension;
                 CustomObjectDimension = customObjectDimension;
@@ -530,7 +530,7 @@ namespace C1.FenleVel
             out PageAreaBase pageArea, out double value)
         {
             string errorText;
-            if (!LengthExp.Compiler.Execute(this, length.Elements, new LengthExpCalllback(dim, customObjectDimension), out pageArea, out value, out errorText))
+            if (!LengthExp.Compiler.Execute(this, length.Elements, new LengthExpCallback(dim, customObjectDimension), out pageArea, out value, out errorText))
             {
                 Document.AddWarning(GenerateErrorEnum.ResolvingDimension, this, String.Format(Strings.RenderFragment.Errors.InvalidExpression, dim, length, errorText));
             }
@@ -3619,7 +3619,7 @@ namespace C1.FenleVel
         {
             PageAreaBase refPage;
             double value;
-            LengthExpCalllback cb = (LengthExpCalllback)callbackData;
+            LengthExpCallback cb = (LengthExpCallback)callbackData;
 
             // Inside an expression, auto means the already resolved auto size of the same
             // dimension; for positions it gives 0.
@@ -3656,14 +3656,14 @@ namespace C1.FenleVel
             PageAreaBase refPage = null;
             double value;
 
-            LengthExpCalllback cb = (LengthExpCalllback)callbackData;
+            LengthExpCallback cb = (LengthExpCallback)callbackData;
             CalcLength(cb.Dimension, new LengthAbs(number, Document.DefaultUnit), cb.CustomObjectDimension, out refPage, out value);
             return new LengthExp.Coord(refPage, value);
         }
 
         LengthExp.Coord LengthExp.IExecuteContext.GetDefaultPercentCoord(object callbackData)
         {
-            LengthExpCalllback cb = (LengthExpCalllback)callbackData;
+            LengthExpCallback cb = (LengthExpCallback)callbackData;
             // A bare percentage refers to the object itself for custom dimensions, and to the
             // parent otherwise.
             LengthRef lr = cb.CustomObjectDimension ? LengthRef.Predefined.Self : LengthRef.Predefined.Parent;
