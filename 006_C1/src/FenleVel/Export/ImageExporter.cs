@@ -13,7 +13,7 @@ namespace C1.FenleVel.Export
         /// <summary>
         /// 0 means keep the metafile's own pixel size and DPI. Any other value is the target DPI.
         /// </summary>
-        private float _resoltion = 0;
+        private float _resolution = 0;
 
         protected override void CopyPropertiesToOptionsForm(ExportOptionsFormBase f)
         {
@@ -46,19 +46,19 @@ namespace C1.FenleVel.Export
             // Scales the page by the target DPI divided by the source DPI. For example, a page 850
             // pixels wide at 96 DPI exported at 300 DPI becomes round(850 × 300 / 96) = 2656
             // pixels.
-            if (_resoltion == 0)
+            if (_resolution == 0)
             {
                 width = size.Width;
                 height = size.Height;
             }
             else
             {
-                width = Utils.Round(size.Width * _resoltion / pageImage.HorizontalResolution);
-                height = Utils.Round(size.Height * _resoltion / pageImage.VerticalResolution);
+                width = Utils.Round(size.Width * _resolution / pageImage.HorizontalResolution);
+                height = Utils.Round(size.Height * _resolution / pageImage.VerticalResolution);
             }
             using (var targetImage = new Bitmap(width, height))
             {
-                if (_resoltion == 0)
+                if (_resolution == 0)
                 {
                     targetImage.SetResolution(pageImage.HorizontalResolution, pageImage.VerticalResolution);
                 }
@@ -66,7 +66,7 @@ namespace C1.FenleVel.Export
                 {
                     // The DPI tag is set to match the scaled pixel size, so the physical size of
                     // the page is kept.
-                    targetImage.SetResolution(_resoltion, _resoltion);
+                    targetImage.SetResolution(_resolution, _resolution);
                 }
 
                 using (var refGraphics = Graphics.FromImage(targetImage))
@@ -129,8 +129,8 @@ namespace C1.FenleVel.Export
         }
         public float Resolution
         {
-            get { return _resoltion; }
-            set { _resoltion = value; }
+            get { return _resolution; }
+            set { _resolution = value; }
         }
     }
 
