@@ -35,7 +35,7 @@ namespace C1.FenleVel
 		/// The button is one scroll-bar width scaled by zoom, flush with the right of the content
 		/// area; the edit area is narrowed by that width so the two never overlap.
 		/// </summary>
-		protected void GetRectangles(out Rectangle textBoxBouns, out Rectangle buttonBounds)
+		protected void GetRectangles(out Rectangle textBoxBounds, out Rectangle buttonBounds)
 		{
 			Rectangle r = Painter.GetTextBoxContentAreaBounds(ClientRectangle, ZoomFactor);
 
@@ -45,8 +45,8 @@ namespace C1.FenleVel
 			buttonBounds.X = r.Right - buttonBounds.Width;
 			buttonBounds.Y = r.Top;
 
-			textBoxBouns = Painter.GetComboBoxEditAreaBounds(ClientRectangle, ZoomFactor);
-			textBoxBouns.Width -= buttonBounds.Width;
+			textBoxBounds = Painter.GetComboBoxEditAreaBounds(ClientRectangle, ZoomFactor);
+			textBoxBounds.Width -= buttonBounds.Width;
 		}
 
 		protected override void Init()
@@ -92,12 +92,12 @@ namespace C1.FenleVel
 
 		protected override void UpdateLayout()
 		{
-			Rectangle textBoxBouns;
+			Rectangle textBoxBounds;
 			Rectangle buttonBounds;
-			GetRectangles(out textBoxBouns, out buttonBounds);
+			GetRectangles(out textBoxBounds, out buttonBounds);
 
 			_button.SetBounds(buttonBounds.X, buttonBounds.Y, buttonBounds.Width, buttonBounds.Height);
-			TextBox.SetBounds(textBoxBouns, ZoomFactor);
+			TextBox.SetBounds(textBoxBounds, ZoomFactor);
 			// Item height depends on zoom, so it is measured again on every layout.
 			ListBox.ItemHeight = ListBox.GetHeightOfItem();
 			Refresh();
@@ -123,15 +123,15 @@ namespace C1.FenleVel
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			Rectangle textBoxBouns;
+			Rectangle textBoxBounds;
 			Rectangle buttonBounds;
-			GetRectangles(out textBoxBouns, out buttonBounds);
+			GetRectangles(out textBoxBounds, out buttonBounds);
 
 			Painter.DrawComboBox(
 				Handle, e.Graphics, ClientRectangle, State,
 				BackColor == DefaultBackColor ? Color.Empty : BackColor,
 				ForeColor == DefaultForeColor ? Color.Empty : ForeColor,
-				SelectedIndexText, Font, textBoxBouns, _dropDownStyle == ComboBoxStyle.DropDownList, ZoomFactor);
+				SelectedIndexText, Font, textBoxBounds, _dropDownStyle == ComboBoxStyle.DropDownList, ZoomFactor);
 		}
 
 		protected override void OnBackColorChanged(EventArgs e)
