@@ -449,7 +449,7 @@ namespace C1.TalleRen
 			internal int AddParagraph(Field field, double x, double y, string text)
 			{
 				// measure
-				int lineHeigth = (int)(field.Font.Size * 20); 
+				int lineHeight = (int)(field.Font.Size * 20); 
 				using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
 				{
 					// font dpi adjust for non-medium resolution
@@ -458,7 +458,7 @@ namespace C1.TalleRen
 					{
 						// fits in one line
 						AddSingleLine(field, x, y, text);
-						return lineHeigth;
+						return lineHeight;
 					}
 
 					// 1. find a word boundary that fits the available width
@@ -488,7 +488,7 @@ namespace C1.TalleRen
 
 								// 3. recurse to add the next line (and further ones) 
 								//    to finish the paragraph...
-								return lineHeigth + AddParagraph(field, x, y + lineHeigth,
+								return lineHeight + AddParagraph(field, x, y + lineHeight,
 									text.Substring(wrapPosition + (c == '(' || c == ')' ? 0 : 1)));
 							}
 						}
@@ -498,13 +498,13 @@ namespace C1.TalleRen
 					AddSingleLine(field, x, y, text);
 
 					// use method row height to account for the proper vertical spacings
-					return lineHeigth;
+					return lineHeight;
 				}
 			}
 			internal void AddSingleLine(Field field, double x, double y, string text)
 			{
-				int lineHeigth = (int)(field.Font.Size * 20);
-				LineBuffer lb = FindClosestLine(y, lineHeigth);
+				int lineHeight = (int)(field.Font.Size * 20);
+				LineBuffer lb = FindClosestLine(y, lineHeight);
 				lb.Add(field, x, y, text, false);
 			}
 			// add data to the page buffer:  build grid and individual lines
