@@ -435,10 +435,10 @@ namespace C1.FenleVel
             bool isChecked;
             if (!bool.TryParse(text, out isChecked))
             {
-                int intReslut;
-                if (int.TryParse(text, out intReslut))
+                int intResult;
+                if (int.TryParse(text, out intResult))
                 {
-                    isChecked = intReslut != 0;
+                    isChecked = intResult != 0;
                 }
                 else
                 {
