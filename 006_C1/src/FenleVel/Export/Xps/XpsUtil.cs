@@ -62,7 +62,7 @@ namespace C1.FenleVel.Export.Xps
       // The bitmap is rendered at 96 dpi, so page units map one to one to pixels.
       RenderTargetBitmap bmp = new RenderTargetBitmap(
         (int)Math.Round(page.Size.Width),
-        (int)Math.Round(page.Size.Height), 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
+        (int)Math.Round(page.Size.Height), XpsDefaultDpi, XpsDefaultDpi, System.Windows.Media.PixelFormats.Pbgra32);
       bmp.Render(page.Visual);
       BitmapEncoder enc = new BmpBitmapEncoder();
       enc.Frames.Add(BitmapFrame.Create(bmp));
