@@ -130,13 +130,13 @@ namespace C1.FenleVel.Export
 			_pageCount++;
 
 			// The page is drawn at screen resolution.
-			int width = Math.Max(1, (int)Math.Round(pageImage.Width * 96f / pageImage.HorizontalResolution));
-			int height = Math.Max(1, (int)Math.Round(pageImage.Height * 96f / pageImage.VerticalResolution));
+			int width = Math.Max(1, (int)Math.Round(pageImage.Width * c_Dpi / pageImage.HorizontalResolution));
+			int height = Math.Max(1, (int)Math.Round(pageImage.Height * c_Dpi / pageImage.VerticalResolution));
 			string imageName = string.Format(CultureInfo.InvariantCulture, "page{0}.png", _pageCount);
 			string imagePath = Path.Combine(Path.Combine(_outputDir, _imagesFolder), imageName);
 			using (Bitmap bmp = new Bitmap(width, height))
 			{
-				bmp.SetResolution(96, 96);
+				bmp.SetResolution(c_Dpi, c_Dpi);
 				using (Graphics g = Graphics.FromImage(bmp))
 				{
 					g.PageUnit = GraphicsUnit.Pixel;
