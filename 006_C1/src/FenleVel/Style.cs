@@ -235,8 +235,8 @@ namespace C1.FenleVel
 
 			new PropDesc("TextIndent", false, null, typeof(LengthBase)),
 
-			new PropDesc("FontName", true, "Arial", typeof(string)),
-			new PropDesc("FontSize", true, 10.0f, typeof(float)),
+			new PropDesc("FontName", true, c_DefFontName, typeof(string)),
+			new PropDesc("FontSize", true, c_DefFontSize, typeof(float)),
 			new PropDesc("FontBold", true, false, typeof(bool)),
 			new PropDesc("FontItalic", true, false, typeof(bool)),
 			new PropDesc("FontUnderline", true, false, typeof(bool)),
