@@ -193,7 +193,7 @@ namespace C1.FenleVel
 			new PropDesc("Brush", false, null, typeof(System.Windows.Media.Brush)),
 
 			new PropDesc("TextColor", true, Colors.Black, typeof(Color)),
-			new PropDesc("TextAngle", true, (float)0.0, typeof(float)),
+			new PropDesc("TextAngle", true, 0f, typeof(float)),
 			new PropDesc("TextAlignHorz", true, AlignHorzEnum.Left, typeof(AlignHorzEnum)),
 			new PropDesc("TextAlignVert", true, AlignVertEnum.Top, typeof(AlignVertEnum)),
 			new PropDesc("LineSpacing", true, 100.0f, typeof(float)),
