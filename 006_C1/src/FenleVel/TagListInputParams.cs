@@ -31,9 +31,9 @@ namespace C1.FenleVel
         [DefaultValue(TagListInputParamsTypeEnum.ComboBox)]
         [XmlAttribute("Type")]
         private TagListInputParamsTypeEnum _type = TagListInputParamsTypeEnum.ComboBox;
-        [DefaultValue(8)]
+        [DefaultValue(c_DefVisibleItemCount)]
         [XmlAttribute("VisibleItemCount")]
-        private int _visibleItemCount = 8;
+        private int _visibleItemCount = c_DefVisibleItemCount;
 
         /// <summary>
         /// Creates a new instance of the <see cref="TagListInputParams"/> class.
