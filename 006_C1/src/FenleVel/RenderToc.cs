@@ -37,7 +37,7 @@ namespace C1.FenleVel
 		[XmlAttribute("Alignment"), DefaultValue(TabAlignmentEnum.Left)]
 		TabAlignmentEnum _alignment;
 		/// <exclude/>
-		[XmlAttribute("FillChar"), DefaultValue(' ')]
+		[XmlAttribute("FillChar"), DefaultValue(c_DefFillChar)]
 		char _fillChar;
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace C1.FenleVel
 		/// </summary>
 		/// <param name="position">The position of the tab.</param>
 		/// <param name="alignment">The tab alignment.</param>
-		public TabPosition(Unit position, TabAlignmentEnum alignment) : this(position, alignment, ' ')
+		public TabPosition(Unit position, TabAlignmentEnum alignment) : this(position, alignment, c_DefFillChar)
 		{
 		}
 
