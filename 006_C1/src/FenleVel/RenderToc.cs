@@ -34,7 +34,7 @@ namespace C1.FenleVel
         [XmlAttribute("Position")]
         Unit _position;
 		/// <exclude/>
-		[XmlAttribute("Alignment"), DefaultValue(TabAlignmentEnum.Left)]
+		[XmlAttribute("Alignment"), DefaultValue(c_DefTabAlignment)]
 		TabAlignmentEnum _alignment;
 		/// <exclude/>
 		[XmlAttribute("FillChar"), DefaultValue(c_DefFillChar)]
@@ -54,7 +54,7 @@ namespace C1.FenleVel
 		/// Initializes new instance of the TabPosition structure.
 		/// </summary>
 		/// <param name="position">The position of the tab as a <see cref="Unit"/>.</param>
-		public TabPosition(Unit position) : this (position, TabAlignmentEnum.Left)
+		public TabPosition(Unit position) : this (position, c_DefTabAlignment)
 		{
 		}
 
