@@ -22,7 +22,7 @@ namespace C1.FenleVel
 	public abstract class RenderObject : IStyleOwner, ICollectionOwner, IOwnedCollectionItem,
 		IDocumentLocation, IScriptContext, IDataBindingOwner
 	{
-		internal const int	c_DefZOrder			= (int)0;
+		internal const int	c_DefZOrder			= 0;
 		internal const StackingRulesEnum c_DefStacking = StackingRulesEnum.BlockTopToBottom;
 		internal const BreakEnum c_DefBreakBefore = BreakEnum.None;
 		internal const BreakEnum c_DefBreakAfter = BreakEnum.None;
