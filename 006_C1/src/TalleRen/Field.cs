@@ -612,7 +612,7 @@ namespace C1.TalleRen
 		/// Gets or sets the space between lines of text in a field.
 		/// </summary>
 		[C1Category(typeof(TalleRenStrings), "Appearance")]
-		[DefaultValue(100.0)]
+		[DefaultValue(c_DefLineSpacing)]
 		public double LineSpacing 
 		{
 			get 
