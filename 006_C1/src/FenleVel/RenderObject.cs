@@ -1734,8 +1734,7 @@ namespace C1.FenleVel
 		/// </summary>
 		protected virtual RenderObject CreateDataBindingCopy(OutlineNode parentOutline)
 		{
-			RenderObject rosource = this.Clone(false, false, false, true, false, false);
-			return rosource;
+			return this.Clone(false, false, false, true, false, false);
 		}
 
 		/// <summary>
@@ -2068,8 +2067,7 @@ namespace C1.FenleVel
                     // add data binding context
                     if (_copies == null)
                         _copies = new RenderObjectList();
-                    RenderObject rociOneCopy = AddDataBindingCopy(copiesParent, null, null);
-                    return rociOneCopy;
+                    return AddDataBindingCopy(copiesParent, null, null);
                 }
                 else
                 {
