@@ -1342,8 +1342,7 @@ namespace C1.FenleVel.Export
 
 		public override Exporter NewExporter()
 		{
-			TalleRenExporter exporter = new TalleRenExporter(FileFormat);
-			return exporter;
+			return new TalleRenExporter(FileFormat);
 		}
 
 		public C1.TalleRen.FileFormatEnum FileFormat
