@@ -177,8 +177,7 @@ namespace C1.FenleVel
               re.Write(wmfHeader.Reserved);
               re.Write(wmfHeader.Checksum);
               re.Write(buffer, 0, buffer.Length);
-              byte[] ret = ms.ToArray();
-              return ret;
+              return ms.ToArray();
             }
           }
 
