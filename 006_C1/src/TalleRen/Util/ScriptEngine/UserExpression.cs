@@ -20,8 +20,7 @@ namespace C1.TalleRen.Util.ScriptEngine
 		}
 		public override object Evaluate()
 		{	// get object/value current value from user
-			object val = _script.GetObjectValue(this);
-			return val;
+			return _script.GetObjectValue(this);
 		}
 		public object UserObject {
 			get {
