@@ -114,8 +114,7 @@ namespace C1.FenleVel.DataBinding
 			// load XML
 			try
 			{
-				System.Data.DataSet ds = DatabindingUtils.ReadXmlDataSet(_dataSource.ConnectionProperties.ConnectString);
-				return ds;
+				return DatabindingUtils.ReadXmlDataSet(_dataSource.ConnectionProperties.ConnectString);
 			}
 			catch (Exception ex)
 			{
