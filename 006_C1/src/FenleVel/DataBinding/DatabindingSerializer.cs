@@ -68,20 +68,17 @@ namespace C1.FenleVel.DataBinding
 			{
 				case DataProviderEnum.ODBC:
 				{
-					System.Data.Odbc.OdbcConnection cn = new System.Data.Odbc.OdbcConnection( ConnectString );
-					return cn;
+					return new System.Data.Odbc.OdbcConnection( ConnectString );
 				}
 
 				case DataProviderEnum.OLEDB:
 				{
-					System.Data.OleDb.OleDbConnection cn = new System.Data.OleDb.OleDbConnection( ConnectString );
-					return cn;
+					return new System.Data.OleDb.OleDbConnection( ConnectString );
 				}
 
 				case DataProviderEnum.Oracle:
 				{
-					System.Data.OracleClient.OracleConnection cn = new System.Data.OracleClient.OracleConnection( ConnectString );
-					return cn;
+					return new System.Data.OracleClient.OracleConnection( ConnectString );
 				}
 				case DataProviderEnum.SQL:
 				{
@@ -110,26 +107,22 @@ namespace C1.FenleVel.DataBinding
 			{
 				case DataProviderEnum.ODBC:
 				{
-					System.Data.Odbc.OdbcDataAdapter da = new System.Data.Odbc.OdbcDataAdapter( (System.Data.Odbc.OdbcCommand)command );
-					return da;
+					return new System.Data.Odbc.OdbcDataAdapter( (System.Data.Odbc.OdbcCommand)command );
 				}
 
 				case DataProviderEnum.OLEDB:
 				{
-					System.Data.OleDb.OleDbDataAdapter da = new System.Data.OleDb.OleDbDataAdapter( (System.Data.OleDb.OleDbCommand)command );
-					return da;
+					return new System.Data.OleDb.OleDbDataAdapter( (System.Data.OleDb.OleDbCommand)command );
 				}
 
 				case DataProviderEnum.Oracle:
 				{
-					System.Data.OracleClient.OracleDataAdapter da = new System.Data.OracleClient.OracleDataAdapter( (System.Data.OracleClient.OracleCommand)command );
-					return da;
+					return new System.Data.OracleClient.OracleDataAdapter( (System.Data.OracleClient.OracleCommand)command );
 				}
 
 				case DataProviderEnum.SQL:
 				{
-					System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter((System.Data.SqlClient.SqlCommand)command );
-					return da;
+					return new System.Data.SqlClient.SqlDataAdapter((System.Data.SqlClient.SqlCommand)command );
 				}
 
 				default:
