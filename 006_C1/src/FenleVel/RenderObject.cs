@@ -22,7 +22,7 @@ namespace C1.FenleVel
 	public abstract class RenderObject : IStyleOwner, ICollectionOwner, IOwnedCollectionItem,
 		IDocumentLocation, IScriptContext, IDataBindingOwner
 	{
-		internal const int	c_DefZOrder			= (int)0;
+		internal const int	c_DefZOrder			= 0;
 		internal const StackingRulesEnum c_DefStacking = StackingRulesEnum.BlockTopToBottom;
 		internal const BreakEnum c_DefBreakBefore = BreakEnum.None;
 		internal const BreakEnum c_DefBreakAfter = BreakEnum.None;
@@ -1734,8 +1734,7 @@ namespace C1.FenleVel
 		/// </summary>
 		protected virtual RenderObject CreateDataBindingCopy(OutlineNode parentOutline)
 		{
-			RenderObject rosource = this.Clone(false, false, false, true, false, false);
-			return rosource;
+			return this.Clone(false, false, false, true, false, false);
 		}
 
 		/// <summary>
@@ -1814,7 +1813,7 @@ namespace C1.FenleVel
 		/// When the child has data-bound copies, the copies, not the child itself, become fragments
 		/// of the parent.
 		/// </summary>
-		internal void BuildMainFragmenForChild (RenderFragment rfParent, RenderObject roChild)
+		internal void BuildMainFragmentForChild (RenderFragment rfParent, RenderObject roChild)
 		{
 			if (roChild.Copies != null)
 			{
@@ -1844,12 +1843,12 @@ namespace C1.FenleVel
 				foreach (RenderObject ro in _children)
 				{
 					if (ro.Copies == null)
-						BuildMainFragmenForChild(rfParent, ro);
+						BuildMainFragmentForChild(rfParent, ro);
 					else
 					{
 						// if child have copies, use copies as children
 						foreach (RenderObject roCopy in ro.Copies)
-							BuildMainFragmenForChild(rfParent, roCopy);
+							BuildMainFragmentForChild(rfParent, roCopy);
 					}
 				}
 			}
@@ -2068,8 +2067,7 @@ namespace C1.FenleVel
                     // add data binding context
                     if (_copies == null)
                         _copies = new RenderObjectList();
-                    RenderObject rociOneCopy = AddDataBindingCopy(copiesParent, null, null);
-                    return rociOneCopy;
+                    return AddDataBindingCopy(copiesParent, null, null);
                 }
                 else
                 {

@@ -34,10 +34,10 @@ namespace C1.FenleVel
         [XmlAttribute("Position")]
         Unit _position;
 		/// <exclude/>
-		[XmlAttribute("Alignment"), DefaultValue(TabAlignmentEnum.Left)]
+		[XmlAttribute("Alignment"), DefaultValue(c_DefTabAlignment)]
 		TabAlignmentEnum _alignment;
 		/// <exclude/>
-		[XmlAttribute("FillChar"), DefaultValue(' ')]
+		[XmlAttribute("FillChar"), DefaultValue(c_DefFillChar)]
 		char _fillChar;
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace C1.FenleVel
 		/// Initializes new instance of the TabPosition structure.
 		/// </summary>
 		/// <param name="position">The position of the tab as a <see cref="Unit"/>.</param>
-		public TabPosition(Unit position) : this (position, TabAlignmentEnum.Left)
+		public TabPosition(Unit position) : this (position, c_DefTabAlignment)
 		{
 		}
 
@@ -63,7 +63,7 @@ namespace C1.FenleVel
 		/// </summary>
 		/// <param name="position">The position of the tab.</param>
 		/// <param name="alignment">The tab alignment.</param>
-		public TabPosition(Unit position, TabAlignmentEnum alignment) : this(position, alignment, ' ')
+		public TabPosition(Unit position, TabAlignmentEnum alignment) : this(position, alignment, c_DefFillChar)
 		{
 		}
 

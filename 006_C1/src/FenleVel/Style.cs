@@ -193,7 +193,7 @@ namespace C1.FenleVel
 			new PropDesc("Brush", false, null, typeof(System.Windows.Media.Brush)),
 
 			new PropDesc("TextColor", true, Colors.Black, typeof(Color)),
-			new PropDesc("TextAngle", true, (float)0.0, typeof(float)),
+			new PropDesc("TextAngle", true, 0f, typeof(float)),
 			new PropDesc("TextAlignHorz", true, AlignHorzEnum.Left, typeof(AlignHorzEnum)),
 			new PropDesc("TextAlignVert", true, AlignVertEnum.Top, typeof(AlignVertEnum)),
 			new PropDesc("LineSpacing", true, 100.0f, typeof(float)),
@@ -235,8 +235,8 @@ namespace C1.FenleVel
 
 			new PropDesc("TextIndent", false, null, typeof(LengthBase)),
 
-			new PropDesc("FontName", true, "Arial", typeof(string)),
-			new PropDesc("FontSize", true, 10.0f, typeof(float)),
+			new PropDesc("FontName", true, c_DefFontName, typeof(string)),
+			new PropDesc("FontSize", true, c_DefFontSize, typeof(float)),
 			new PropDesc("FontBold", true, false, typeof(bool)),
 			new PropDesc("FontItalic", true, false, typeof(bool)),
 			new PropDesc("FontUnderline", true, false, typeof(bool)),
