@@ -262,7 +262,7 @@ namespace C1.C1Excel.Tokens
 		/// Values 249 and 250 are skipped.
 		/// </summary>
 		RESUME = 251,
-		REQUENCY = 252,
+		FREQUENCY = 252,
 		ADDTOOLBAR = 253,
 		DELETETOOLBAR = 254,
 		/// <summary>
