@@ -42,7 +42,7 @@ namespace C1.Tests
 			double[] c = Fit(FitType.Exponent, 2, X, x => 3 * Math.Exp(0.4 * x));
 			Assert.Equal(3, c[0], 8);
 			Assert.Equal(0.4, c[1], 8);
-			Assert.Equal(3 * Math.Exp(2.8), LeastSquaresMethod.Aproximate(FitType.Exponent, c, 7), 6);
+			Assert.Equal(3 * Math.Exp(2.8), LeastSquaresMethod.Approximate(FitType.Exponent, c, 7), 6);
 		}
 
 		[Fact]

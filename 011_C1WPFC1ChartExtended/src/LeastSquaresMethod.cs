@@ -494,7 +494,7 @@ namespace C1.WPF.C1Chart.Extended
         /// Evaluates using the coefficient layout produced by SolveLeastSquares. Fit types with no
         /// case here, such as the min, max and average lines, return 0.
         /// </summary>
-        public static double Aproximate(FitType fit, double[] coeffs, double xvalue)
+        public static double Approximate(FitType fit, double[] coeffs, double xvalue)
         {
             double yvalue = 0;
             switch (fit)

@@ -178,7 +178,7 @@ namespace C1.WPF.C1Chart.Extended
                 for (i = 0; i < ptsCount; i++)
                 {
                     double xv = minX + xx * i;
-                    double yv = LeastSquaresMethod.Aproximate(FitType, _coeffs, xv);
+                    double yv = LeastSquaresMethod.Approximate(FitType, _coeffs, xv);
                     values[1, i] = xv;
                     values[0, i] = yv;
                 }
@@ -278,7 +278,7 @@ namespace C1.WPF.C1Chart.Extended
                 FireException("Regression coefficients are not calculated.");
                 return double.NaN;
             }
-            return LeastSquaresMethod.Aproximate(FitType, _coeffs, value);
+            return LeastSquaresMethod.Approximate(FitType, _coeffs, value);
         }
     }
 }
