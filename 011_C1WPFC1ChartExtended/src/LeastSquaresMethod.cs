@@ -290,7 +290,7 @@ namespace C1.WPF.C1Chart.Extended
         {
             if (n <= 0 || m <= 0)
                 return false;
-            double[] vektor = new double[n];
+            double[] vector = new double[n];
             double[,] a1 = new double[n, m];
             double[] u = new double[m * (m + 1) / 2];
             double s;
@@ -308,7 +308,7 @@ namespace C1.WPF.C1Chart.Extended
                 double Vp = 0;
                 for (i = 0; i < n; i++)
                 {
-                    s = vektor[i] = a1[i, l];
+                    s = vector[i] = a1[i, l];
                     Vp += s * s;
                 }
                 if (Vp == 0)
@@ -319,18 +319,18 @@ namespace C1.WPF.C1Chart.Extended
                 u[++k] = Vp;
                 s = 0;
                 for (i = 0; i < n; i++)
-                    s += vektor[i] * b[i];
+                    s += vector[i] * b[i];
                 x[l] = s;
                 for (j = l + 1; j < m; j++)
                 {
                     s = 0;
                     for (i = 0; i < n; i++)
-                        s += vektor[i] * a1[i, j];
+                        s += vector[i] * a1[i, j];
 
                     u[++k] = s;
                     s /= Vp;
                     for (i = 0; i < n; i++)
-                        a1[i, j] -= vektor[i] * s;
+                        a1[i, j] -= vector[i] * s;
                 }
             }
             if (retval)
