@@ -296,7 +296,7 @@ internal class C1ZipEntry
 		l_writer.Write(l_comm);
 
 		// Return total written bytes (46 bytes + length of filename, extra field and comment)
-		return (46 + FileNameLength + ExtraFieldLength + CommentLength);
+		return (CentralHeaderFixedSize + FileNameLength + ExtraFieldLength + CommentLength);
 	}
 
 	// Write record data directly follow each entry
@@ -322,7 +322,7 @@ internal class C1ZipEntry
 		if (ExtraFieldLength > 0)
 			l_writer.Write(Extra);
 
-		return (30 + FileNameLength + ExtraFieldLength);
+		return (LocalHeaderFixedSize + FileNameLength + ExtraFieldLength);
 	}
 
 	// Prepare the fileinfo
