@@ -200,10 +200,10 @@ internal class ZipCryptoStream : Stream
 		byte[] l_buf = new byte[32768];
 
 		// Read crypt header from inner stream
-		this.innerStream.Read(l_buf, 0, 12);
+		this.innerStream.Read(l_buf, 0, HeaderLength);
 
 		// Decrypt the header and get the 12th byte
-		for (int i = 0; i < 12; i++)
+		for (int i = 0; i < HeaderLength; i++)
 		{
 			l_td = this.DecryptByte(l_buf[i]);
 		}
