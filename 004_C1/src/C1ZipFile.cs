@@ -965,7 +965,7 @@ internal class C1ZipFile : IDisposable
 
     internal static void CopyBytes(Stream dest, Stream src, uint bytesToCopy)
     {
-        byte[] buffer = new byte[32768];
+        byte[] buffer = new byte[DefaultBufferSize];
         while (bytesToCopy > 0)
         {
             int toRead = (int)Math.Min((long)buffer.Length, (long)bytesToCopy);
