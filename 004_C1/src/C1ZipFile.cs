@@ -1211,7 +1211,7 @@ internal class C1ZipFile : IDisposable
     {
         // The end record is 22 bytes plus a comment of up to 65535 bytes, so it must begin within
         // the last 65557 bytes.
-        long totalLen = 22 + 65535;
+        long totalLen = MinArchiveSize + 65535;
 
         long streamLen = stream.Length;
         if (totalLen > streamLen)
