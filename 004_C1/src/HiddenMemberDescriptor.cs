@@ -38,7 +38,7 @@ internal class HiddenMemberDescriptor : PropertyDescriptor
             // Read-only and not settable, so SetValue never changes the value and GetValue always
             // returns false.
             bool settable = false;
-            object defaultValue = (object)false;
+            object defaultValue = false;
             Attribute[] attributes = new Attribute[1];
             // Hides the property from property browsers.
             attributes[0] = BrowsableAttribute.No;
