@@ -42,7 +42,7 @@ internal class HiddenMemberDescriptor : PropertyDescriptor
             Attribute[] attributes = new Attribute[1];
             // Hides the property from property browsers.
             attributes[0] = BrowsableAttribute.No;
-            HiddenMemberDescriptor.instance = (PropertyDescriptor)new HiddenMemberDescriptor(propertyName, valueType, ownerType, readOnly, settable, defaultValue, attributes);
+            HiddenMemberDescriptor.instance = new HiddenMemberDescriptor(propertyName, valueType, ownerType, readOnly, settable, defaultValue, attributes);
         }
         return HiddenMemberDescriptor.instance;
     }
