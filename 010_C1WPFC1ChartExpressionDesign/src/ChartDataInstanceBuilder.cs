@@ -26,8 +26,7 @@ namespace C1.WPF.C1Chart.Expression.Design
 
         public override object Instantiate(Microsoft.Expression.DesignModel.Core.IInstanceBuilderContext context, Microsoft.Expression.DesignModel.Core.ViewNode viewNode)
         {
-            object value = base.Instantiate(context, viewNode);
-            return value;
+            return base.Instantiate(context, viewNode);
         }
         public override void OnInstantiated(Microsoft.Expression.DesignModel.Core.IInstanceBuilderContext context, Microsoft.Expression.DesignModel.Core.ViewNode target, object instance)
         {

@@ -27,8 +27,7 @@ namespace C1.WPF.C1Chart.Expression.Design
 
     public override object Instantiate(Microsoft.Expression.DesignModel.Core.IInstanceBuilderContext context, Microsoft.Expression.DesignModel.Core.ViewNode viewNode)
     {
-      object value = base.Instantiate(context, viewNode);
-      return value;
+      return base.Instantiate(context, viewNode);
     }
 
     /// <summary>
@@ -135,8 +134,7 @@ namespace C1.WPF.C1Chart.Expression.Design
     }
     protected override object InstantiateTargetType(Microsoft.Expression.DesignModel.Core.IInstanceBuilderContext context, Microsoft.Expression.DesignModel.Core.ViewNode viewNode)
     {
-      object value = base.InstantiateTargetType(context, viewNode);
-      return value;
+      return base.InstantiateTargetType(context, viewNode);
     }
     public override void UpdateInstance(Microsoft.Expression.DesignModel.Core.IInstanceBuilderContext context, Microsoft.Expression.DesignModel.Core.ViewNode viewNode)
     {
