@@ -332,8 +332,7 @@ internal class ResourceLocalizer
     {
         if (!string.IsNullOrEmpty(val))
         {
-            string s = (string)ht[val];
-            return s;
+            return (string)ht[val];
         }
         return null;
     }
