@@ -38,11 +38,11 @@ internal class HiddenMemberDescriptor : PropertyDescriptor
             // Read-only and not settable, so SetValue never changes the value and GetValue always
             // returns false.
             bool settable = false;
-            object defaultValue = (object)false;
+            object defaultValue = false;
             Attribute[] attributes = new Attribute[1];
             // Hides the property from property browsers.
             attributes[0] = BrowsableAttribute.No;
-            HiddenMemberDescriptor.instance = (PropertyDescriptor)new HiddenMemberDescriptor(propertyName, valueType, ownerType, readOnly, settable, defaultValue, attributes);
+            HiddenMemberDescriptor.instance = new HiddenMemberDescriptor(propertyName, valueType, ownerType, readOnly, settable, defaultValue, attributes);
         }
         return HiddenMemberDescriptor.instance;
     }

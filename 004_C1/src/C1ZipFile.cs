@@ -965,7 +965,7 @@ internal class C1ZipFile : IDisposable
 
     internal static void CopyBytes(Stream dest, Stream src, uint bytesToCopy)
     {
-        byte[] buffer = new byte[32768];
+        byte[] buffer = new byte[DefaultBufferSize];
         while (bytesToCopy > 0)
         {
             int toRead = (int)Math.Min((long)buffer.Length, (long)bytesToCopy);
@@ -1211,7 +1211,7 @@ internal class C1ZipFile : IDisposable
     {
         // The end record is 22 bytes plus a comment of up to 65535 bytes, so it must begin within
         // the last 65557 bytes.
-        long totalLen = 22 + 65535;
+        long totalLen = MinArchiveSize + 65535;
 
         long streamLen = stream.Length;
         if (totalLen > streamLen)
