@@ -82,10 +82,9 @@ namespace C1.FenleVel.DataBinding
 				}
 				case DataProviderEnum.SQL:
 				{
-                    System.Data.SqlClient.SqlConnection cn = new System.Data.SqlClient.SqlConnection();
                     System.Data.SqlClient.SqlConnectionStringBuilder csb = new System.Data.SqlClient.SqlConnectionStringBuilder(ConnectString);
                     csb.IntegratedSecurity = _integratedSecurity;
-					return cn;
+					return new System.Data.SqlClient.SqlConnection(csb.ConnectionString);
 				}
 				default:
 				{
