@@ -49,6 +49,17 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void SqlConnectionGetsTheConnectStringWithItsSecuritySetting()
+		{
+			ConnectionProperties cp = new ConnectionProperties();
+			cp.ConnectString = "Data Source=db1;Initial Catalog=Sales";
+			cp.IntegratedSecurity = false;
+			var cs = new System.Data.SqlClient.SqlConnectionStringBuilder(cp.CreateConnection().ConnectionString);
+			Assert.Equal("db1", cs.DataSource);
+			Assert.False(cs.IntegratedSecurity);
+		}
+
+		[Fact]
 		public void MissingFieldGivesNullAndNullFieldGivesDBNull()
 		{
 			DataTable t = new DataTable();
