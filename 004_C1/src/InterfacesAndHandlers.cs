@@ -23,7 +23,7 @@ internal interface UCOMIStorage
 
 	int OpenSubStorageAt([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr priority, int mode, IntPtr exclude, int reserved, out UCOMIStorage storage);
 
-	int CopyTo(int excludeCount, IntPtr excludeIds, IntPtr excludeNames, out UCOMIStorage destination);
+	int CopyTo(int excludeCount, IntPtr excludeIds, IntPtr excludeNames, UCOMIStorage destination);
 
 	int RenameElement([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr destination, [MarshalAs(UnmanagedType.LPWStr)] string newName, int flags);
 
