@@ -25,7 +25,7 @@ internal interface UCOMIStorage
 
 	int CopyTo(int excludeCount, IntPtr excludeIds, IntPtr excludeNames, UCOMIStorage destination);
 
-	int RenameElement([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr destination, [MarshalAs(UnmanagedType.LPWStr)] string newName, int flags);
+	int MoveElementTo([MarshalAs(UnmanagedType.LPWStr)] string name, IntPtr destination, [MarshalAs(UnmanagedType.LPWStr)] string newName, int flags);
 
 	int Commit(int commitFlags);
 }
