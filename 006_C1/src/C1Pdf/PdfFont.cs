@@ -174,6 +174,7 @@ namespace C1.C1Pdf
                 // the caller's font is used instead.
                 if (font.Name != font2.Name)
                 {
+                    font2.Dispose();
                     font2 = font;
                 }
 
@@ -235,7 +236,8 @@ namespace C1.C1Pdf
                 // released before the Graphics object is disposed.
                 SelectObject(hDC, prevFont);
                 g.ReleaseHdc(hDC);
-                font2.Dispose();
+                if (font2 != font)
+                    font2.Dispose();
                 DeleteObject(newFont);
             }
         }
