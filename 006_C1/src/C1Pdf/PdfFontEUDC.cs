@@ -27,6 +27,7 @@ namespace C1.C1Pdf
                 Font font2 = new Font(font.Name, fUnitsPerEm, font.Style, GraphicsUnit.Point, font.GdiCharSet, font.GdiVerticalFont);
                 if (font.Name != font2.Name)
                 {
+                    font2.Dispose();
                     font2 = font;
                 }
 
@@ -79,7 +80,8 @@ namespace C1.C1Pdf
 
                 SelectObject(hDC, prevFont);
                 g.ReleaseHdc(hDC);
-                font2.Dispose();
+                if (font2 != font)
+                    font2.Dispose();
                 DeleteObject(newFont);
             }
         }
