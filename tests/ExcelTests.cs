@@ -158,6 +158,23 @@ namespace C1.Tests
 			}
 			Assert.True(merged > 0 && hlink > merged);
 
+			// a formula read with no cached value and no style is written back
+			C1XLBook formulas = new C1XLBook();
+			sheet = formulas.Sheets[0];
+			sheet[0, 0]._formula = new BiffFormula(formulas);
+			sheet[0, 0]._formula.Data = new byte[] { 3, 0, 0x1E, 2, 0 };
+			sheet[0, 1].Value = 1;
+			ms = new MemoryStream();
+			sheet.Save(ms);
+			data = ms.ToArray();
+			int formulaCount = 0;
+			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
+			{
+				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.FORMULA)
+					formulaCount++;
+			}
+			Assert.Equal(1, formulaCount);
+
 			// a book with a picture gets its drawing group record
 			C1XLBook book = new C1XLBook();
 			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));

@@ -331,9 +331,9 @@ namespace C1.C1Excel
             // do not write empty cells unless they're formatted
             object val = cell.Value;
             // Empty cells, and cells holding images or shapes, are skipped unless they carry a
-            // style, in which case a BLANK record keeps their formatting.
+            // formula or a style; without a formula, a BLANK record keeps their formatting.
             if ((val == null || val == DBNull.Value || val.Equals(string.Empty) || val is Image || val is XLShape)
-                && cell.Style == null)
+                && cell.Style == null && cell._formula == null)
             {
                 return;
             }
