@@ -158,12 +158,14 @@ namespace C1.Tests
 			}
 			Assert.True(merged > 0 && hlink > merged);
 
-			// a formula read with no cached value and no style is written back
+			// a formula read with no cached value and no style is written back, also next to an
+			// empty cell
 			C1XLBook formulas = new C1XLBook();
 			sheet = formulas.Sheets[0];
 			sheet[0, 0]._formula = new BiffFormula(formulas);
 			sheet[0, 0]._formula.Data = new byte[] { 3, 0, 0x1E, 2, 0 };
 			sheet[0, 1].Value = 1;
+			sheet[1, 0]._formula = sheet[0, 0]._formula;
 			ms = new MemoryStream();
 			sheet.Save(ms);
 			data = ms.ToArray();
@@ -173,7 +175,7 @@ namespace C1.Tests
 				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.FORMULA)
 					formulaCount++;
 			}
-			Assert.Equal(1, formulaCount);
+			Assert.Equal(2, formulaCount);
 
 			// a book with a picture gets its drawing group record
 			C1XLBook book = new C1XLBook();

@@ -202,8 +202,8 @@ namespace C1.C1Excel
             return 1;
         }
         /// <summary>
-        /// Counts consecutive cells from colIndex that have no value and no hyperlink, stopping at
-        /// the column count. Missing cells count as blank. A count of 1 or less means no MULBLANK
+        /// Counts consecutive cells from colIndex that have no value, formula or hyperlink, stopping
+        /// at the column count. Missing cells count as blank. A count of 1 or less means no MULBLANK
         /// record is written.
         /// </summary>
         static int GetMulBlankCount(XLSheet sheet, int rowIndex, int colIndex)
@@ -212,7 +212,7 @@ namespace C1.C1Excel
             for (; i < sheet.Columns.Count; i++)
             {
                 XLCell cell = sheet.GetCell(rowIndex, i);
-                if (cell != null && (cell == null || cell.Value != null || cell.Hyperlink != null))
+                if (cell != null && (cell == null || cell.Value != null || cell._formula != null || cell.Hyperlink != null))
                 {
                     break;
                 }
