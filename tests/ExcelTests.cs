@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using C1.C1Excel;
 using C1.FenleVel.Export;
@@ -219,6 +221,32 @@ namespace C1.Tests
 			{
 				Thread.CurrentThread.CurrentCulture = culture;
 			}
+		}
+
+		[Fact]
+		public void XlsExportPlacesAlignedFieldInItsOwnCell()
+		{
+			// the book's constructor reads the printer's margins, which needs a printer: the
+			// search is run on a bare book over a grid of two 20 x 100 pt rows and columns
+			XlsMetaBook book = (XlsMetaBook)FormatterServices.GetUninitializedObject(typeof(XlsMetaBook));
+			XLSheet sheet = new C1XLBook().Sheets[0];
+			sheet.Rows[0].Height = sheet.Rows[1].Height = 400;
+			sheet.Columns[0].Width = sheet.Columns[1].Width = 2000;
+			typeof(XlsMetaBook).GetField("_sheet", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(book, sheet);
+			typeof(XlsMetaBook).GetField("_tolerance", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(book, 4);
+			XlsField field = new XlsField(book);
+			field.Width = 100;
+			field.Height = 20;
+
+			// a field that fills the first cell, aligned to its bottom
+			field.Align = XlsFieldAlignEnum.LeftBottom;
+			Assert.Equal(0, Nearest(book, "GetNearestRow", field));
+		}
+
+		private static object Nearest(XlsMetaBook book, string method, XlsField field)
+		{
+			return typeof(XlsMetaBook).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(book, new object[] { field, 0, null });
 		}
 
 		// A cell text typed as both XLS exports type it: its value, or null where it stays text.

@@ -1586,12 +1586,6 @@ namespace C1.FenleVel.Export.Xls
 					alignTop = false;
 					break;
 			}
-			if (!alignTop)
-			{
-				// For bottom-aligned fields the match point is the field's bottom edge, so the row
-				// whose bottom is nearest wins.
-				y = y + fh;
-			}
 
 			// find nearest row
 			for (int r = 0; r < _sheet.Rows.Count; r++)
@@ -1621,10 +1615,12 @@ namespace C1.FenleVel.Export.Xls
 				}
 
 				// внешняя строка
+				// For bottom-aligned fields the match point is the field's bottom edge, so the row
+				// whose bottom is nearest wins.
 				if (alignTop)
 					length = Math.Abs(rowTop - y);
 				else
-					length = Math.Abs(rowTop + height - y);
+					length = Math.Abs(rowTop + height - y - fh);
 
 				if (length < minLength)
 				{
