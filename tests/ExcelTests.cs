@@ -238,9 +238,11 @@ namespace C1.Tests
 			field.Width = 100;
 			field.Height = 20;
 
-			// a field that fills the first cell, aligned to its bottom
+			// a field that fills the first cell, aligned to its bottom and to its right
 			field.Align = XlsFieldAlignEnum.LeftBottom;
 			Assert.Equal(0, Nearest(book, "GetNearestRow", field));
+			field.Align = XlsFieldAlignEnum.RightTop;
+			Assert.Equal(0, Nearest(book, "GetNearestColumn", field));
 		}
 
 		private static object Nearest(XlsMetaBook book, string method, XlsField field)

@@ -1672,11 +1672,6 @@ namespace C1.FenleVel.Export.Xls
 					alignLeft = false;
 					break;
 			}
-			if (!alignLeft)
-			{
-				// For right-aligned fields the match point is the right edge.
-				x = x + fw;
-			}
 
 			// find nearest column
 			for (int c = 0; c < _sheet.Columns.Count ; c++)
@@ -1714,10 +1709,11 @@ namespace C1.FenleVel.Export.Xls
 				}
 
 				// внешний столбец
+				// For right-aligned fields the match point is the right edge.
 				if (alignLeft)
 					length = Math.Abs(colLeft - x);
 				else
-					length = Math.Abs(colLeft + width - x);
+					length = Math.Abs(colLeft + width - x - fw);
 
 				if (length < minLength)
 				{
