@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using C1.C1Excel;
 using C1.FenleVel.Export;
@@ -158,6 +160,25 @@ namespace C1.Tests
 			}
 			Assert.True(merged > 0 && hlink > merged);
 
+			// a formula read with no cached value and no style is written back, also next to an
+			// empty cell
+			C1XLBook formulas = new C1XLBook();
+			sheet = formulas.Sheets[0];
+			sheet[0, 0]._formula = new BiffFormula(formulas);
+			sheet[0, 0]._formula.Data = new byte[] { 3, 0, 0x1E, 2, 0 };
+			sheet[0, 1].Value = 1;
+			sheet[1, 0]._formula = sheet[0, 0]._formula;
+			ms = new MemoryStream();
+			sheet.Save(ms);
+			data = ms.ToArray();
+			int formulaCount = 0;
+			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
+			{
+				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.FORMULA)
+					formulaCount++;
+			}
+			Assert.Equal(2, formulaCount);
+
 			// a book with a picture gets its drawing group record
 			C1XLBook book = new C1XLBook();
 			book.Sheets[0].Shapes.Add(new XLPictureShape(new Bitmap(4, 4), 0, 0, 300, 300));
@@ -200,6 +221,34 @@ namespace C1.Tests
 			{
 				Thread.CurrentThread.CurrentCulture = culture;
 			}
+		}
+
+		[Fact]
+		public void XlsExportPlacesAlignedFieldInItsOwnCell()
+		{
+			// the book's constructor reads the printer's margins, which needs a printer: the
+			// search is run on a bare book over a grid of two 20 x 100 pt rows and columns
+			XlsMetaBook book = (XlsMetaBook)FormatterServices.GetUninitializedObject(typeof(XlsMetaBook));
+			XLSheet sheet = new C1XLBook().Sheets[0];
+			sheet.Rows[0].Height = sheet.Rows[1].Height = 400;
+			sheet.Columns[0].Width = sheet.Columns[1].Width = 2000;
+			typeof(XlsMetaBook).GetField("_sheet", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(book, sheet);
+			typeof(XlsMetaBook).GetField("_tolerance", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(book, 4);
+			XlsField field = new XlsField(book);
+			field.Width = 100;
+			field.Height = 20;
+
+			// a field that fills the first cell, aligned to its bottom and to its right
+			field.Align = XlsFieldAlignEnum.LeftBottom;
+			Assert.Equal(0, Nearest(book, "GetNearestRow", field));
+			field.Align = XlsFieldAlignEnum.RightTop;
+			Assert.Equal(0, Nearest(book, "GetNearestColumn", field));
+		}
+
+		private static object Nearest(XlsMetaBook book, string method, XlsField field)
+		{
+			return typeof(XlsMetaBook).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(book, new object[] { field, 0, null });
 		}
 
 		// A cell text typed as both XLS exports type it: its value, or null where it stays text.

@@ -1586,12 +1586,6 @@ namespace C1.FenleVel.Export.Xls
 					alignTop = false;
 					break;
 			}
-			if (!alignTop)
-			{
-				// For bottom-aligned fields the match point is the field's bottom edge, so the row
-				// whose bottom is nearest wins.
-				y = y + fh;
-			}
 
 			// find nearest row
 			for (int r = 0; r < _sheet.Rows.Count; r++)
@@ -1621,10 +1615,12 @@ namespace C1.FenleVel.Export.Xls
 				}
 
 				// внешняя строка
+				// For bottom-aligned fields the match point is the field's bottom edge, so the row
+				// whose bottom is nearest wins.
 				if (alignTop)
 					length = Math.Abs(rowTop - y);
 				else
-					length = Math.Abs(rowTop + height - y);
+					length = Math.Abs(rowTop + height - y - fh);
 
 				if (length < minLength)
 				{
@@ -1676,11 +1672,6 @@ namespace C1.FenleVel.Export.Xls
 					alignLeft = false;
 					break;
 			}
-			if (!alignLeft)
-			{
-				// For right-aligned fields the match point is the right edge.
-				x = x + fw;
-			}
 
 			// find nearest column
 			for (int c = 0; c < _sheet.Columns.Count ; c++)
@@ -1718,10 +1709,11 @@ namespace C1.FenleVel.Export.Xls
 				}
 
 				// внешний столбец
+				// For right-aligned fields the match point is the right edge.
 				if (alignLeft)
 					length = Math.Abs(colLeft - x);
 				else
-					length = Math.Abs(colLeft + width - x);
+					length = Math.Abs(colLeft + width - x - fw);
 
 				if (length < minLength)
 				{
