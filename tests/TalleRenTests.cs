@@ -1,4 +1,8 @@
+using System;
 using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml;
 using C1.TalleRen;
 using Xunit;
@@ -40,6 +44,28 @@ namespace C1.Tests
 			rs.MoveLast();
 			Assert.True(rs.EOF());
 			Assert.Null(rs.GetFieldValue(0));
+		}
+
+		// A field's link goes into the RTF HYPERLINK instruction. The buffer is built without its
+		// report field, which needs WPF.
+		[Fact]
+		internal void RtfLinkFromDataIsEscapedInTheFieldInstruction()
+		{
+			BindingFlags nonPublic = BindingFlags.NonPublic | BindingFlags.Instance;
+			MemoryStream ms = new MemoryStream();
+			StreamWriter sw = new StreamWriter(ms);
+			object filter = FormatterServices.GetUninitializedObject(typeof(RtfFilter));
+			typeof(RtfFilter).GetField("_sw", nonPublic).SetValue(filter, sw);
+			Type bufferType = typeof(RtfFilter).GetNestedType("FieldBuffer", BindingFlags.NonPublic);
+			object buffer = FormatterServices.GetUninitializedObject(bufferType);
+			bufferType.GetField("_owner", nonPublic).SetValue(buffer, filter);
+			bufferType.GetField("_strFont", nonPublic).SetValue(buffer, @"\f0");
+			bufferType.GetField("_text", nonPublic).SetValue(buffer, "Go");
+			bufferType.GetField("_linkValue", nonPublic).SetValue(buffer, "x.htm\"}{\\par");
+			bufferType.GetMethod("Render", nonPublic).Invoke(buffer, null);
+			sw.Flush();
+			Assert.Equal(@"{\f0 {\field{\*\fldinst{HYPERLINK ""x.htm\\""\}\{/par""}}{\fldrslt{Go}}}}",
+				System.Text.Encoding.ASCII.GetString(ms.ToArray()));
 		}
 	}
 }

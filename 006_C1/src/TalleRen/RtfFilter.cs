@@ -754,7 +754,9 @@ namespace C1.TalleRen
 						// http family: http:// and https://, are known also as moniker strings
 						// and the other things are just filenames. What a mess!
 						string obsLink = _linkValue.Replace('\\', '/');
-						string hyperlinkField = @"{\field{\*\fldinst{HYPERLINK """ + obsLink + @"""}}{\fldrslt{";
+						// A quote in the link is escaped for the field code (\"), then the whole
+						// link is escaped as RTF text.
+						string hyperlinkField = @"{\field{\*\fldinst{HYPERLINK """ + RtfUtil.EscapeRtf(obsLink.Replace("\"", "\\\"")) + @"""}}{\fldrslt{";
 						_owner._sw.Write(hyperlinkField);
 					}
 					_owner._sw.Write(_text);
