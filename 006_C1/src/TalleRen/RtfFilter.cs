@@ -464,7 +464,9 @@ namespace C1.TalleRen
 					// 1. find a word boundary that fits the available width
 					int wrapPosition = -1;
 					string breakers = " ,.:;?-()" + '\t';
-					for (int i = 0; i < text.Length; i++)
+					// A break at index 0 would leave the line empty (and keep a leading parenthesis
+					// in the rest), so the search starts at the second character.
+					for (int i = 1; i < text.Length; i++)
 					{
 						// is this a possible break position?
 						if (breakers.IndexOf(text[i]) >= 0)
