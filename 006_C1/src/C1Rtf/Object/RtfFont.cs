@@ -338,7 +338,7 @@ namespace C1.C1Rtf.Object
                 f.Append(p.bArmStyle.ToString("X2"));
                 f.Append(p.bLetterform.ToString("X2"));
                 f.Append(p.bMidline.ToString("X2"));
-                f.Append(p.bMidline.ToString("X2"));
+                f.Append(p.bXHeight.ToString("X2"));
                 return f.ToString();
             }
         }
