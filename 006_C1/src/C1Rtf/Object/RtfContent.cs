@@ -170,6 +170,13 @@ namespace C1.C1Rtf.Object
 								picture.Read(reader);
 								return picture;
 							}
+							// The fallback copy written beside a shppict group is skipped, as the
+							// shape picture has already been read.
+							case "nonshppict":
+							{
+								GroupIgnore(reader);
+								return new RtfEmpty();
+							}
 							case "listtext":
 							{
 								RtfListText listText = new RtfListText(obj);

@@ -154,14 +154,16 @@ namespace C1.C1Rtf.Object
 			this.Picture.WriteAttributes(writer, format);
 			this.Picture.WriteData(writer, format);
 			writer.WriteEndGroup();
+			writer.WriteEndGroup();
 
+			// The fallback group follows the ignorable shppict group, not inside it, as readers
+			// that skip shppict must still reach it.
 			writer.WriteStartGroup();
 			writer.WriteName("nonshppict");
 			writer.WriteStartGroup();
 			writer.WriteName("pict");
 			this.Picture.WriteAttributes(writer, format);
 			this.Picture.WriteData(writer, format);
-			writer.WriteEndGroup();
 			writer.WriteEndGroup();
 			writer.WriteEndGroup();
 		}
