@@ -71,6 +71,7 @@ namespace C1.C1Rtf.Object
 		internal override void Read(RtfReader reader)
 		{
 			int depth = reader.Depth;
+			CultureInfo documentCulture = reader.Document.CurrentCulture;
 			while (reader.Read())
 			{
 				switch (reader.ElementType)
@@ -103,7 +104,8 @@ namespace C1.C1Rtf.Object
 							case "lang":
 								_culture = C1RtfDocument.GetCultureInfo(number.Number);
                                 // The document culture is switched to the field language and the
-                                // current attributes saved, so later text sees it.
+                                // current attributes saved, so the field's own text sees it; both
+                                // are restored when the field's group closes.
                                 reader.Document.CurrentCulture = _culture;
                                 reader.SaveAttributes();
                                 break;
@@ -123,7 +125,12 @@ namespace C1.C1Rtf.Object
 						break;
 					case RtfElementType.OrdinaryGroup:
 						RtfGroupElement group = (RtfGroupElement)reader.Element;
-						if (depth > reader.Depth && group.Closed) return;
+						if (depth > reader.Depth && group.Closed)
+						{
+							reader.Document.CurrentCulture = documentCulture;
+							reader.SaveAttributes(depth);
+							return;
+						}
 						break;
 					case RtfElementType.SpecificGroup:
 						break;
