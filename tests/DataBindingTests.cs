@@ -72,6 +72,30 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void IteratorDataSourceIsEnumeratedAndRestarted()
+		{
+			RenderText t = new RenderText();
+			t.DataBinding.DataSource = Words();
+			IDataHandler h = t.DataBinding.DataHandler;
+			h.BeginDataEnumeration();
+			Assert.True(h.MoveNext());
+			Assert.False(h.IsOnLastRecord());
+			Assert.Equal(1, h.GetValue("Length"));
+			h.First();
+			Assert.True(h.MoveNext());
+			Assert.True(h.MoveNext());
+			Assert.Equal(2, h.GetValue("Length"));
+			Assert.True(h.IsOnLastRecord());
+			h.EndDataEnumeration();
+		}
+
+		private static System.Collections.Generic.IEnumerable<string> Words()
+		{
+			yield return "a";
+			yield return "bc";
+		}
+
+		[Fact]
 		public void StringWithoutTranslationFallsBackToItsDefaultText()
 		{
 			// No resource holds the string, so the lookup by the property's key returns the text

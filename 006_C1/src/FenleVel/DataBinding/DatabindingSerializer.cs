@@ -836,9 +836,9 @@ namespace C1.FenleVel.DataBinding
 			_rowIndex = position.Record;
 			if ( _enumerator != null )
 			{
-				_enumerator.Reset();
-				// The enumerator cannot seek, so the position is replayed from the start: Reset,
-				// then _rowIndex + 1 calls to MoveNext. For example, record 2 takes 3 calls.
+				_enumerator = ( (IEnumerable)Owner.CalculatedDataSource ).GetEnumerator();
+				// The enumerator cannot seek, so the position is replayed on a new one from the start:
+				// _rowIndex + 1 calls to MoveNext. For example, record 2 takes 3 calls.
 				for ( int i = -1; i < _rowIndex; i++ )
 					_enumerator.MoveNext();
 			}
@@ -849,13 +849,12 @@ namespace C1.FenleVel.DataBinding
             _enumerator = ( (IEnumerable)Owner.CalculatedDataSource ).GetEnumerator();
             // The enumerator is created fresh for each enumeration, and _rowIndex -1 means before
             // the first element.
-            _enumerator.Reset();
             _rowIndex = -1;
 		}
 
 		protected override void InternalFirst()
 		{
-			_enumerator.Reset();
+			_enumerator = ( (IEnumerable)Owner.CalculatedDataSource ).GetEnumerator();
 			_rowIndex = -1;
 		}
 
