@@ -39,6 +39,17 @@ namespace C1.Tests
 			Assert.False(range.Contains(4));
 			Assert.True(range.Contains(5));
 			Assert.False(range.Contains(6));
+
+			// The page-range dialog shows a range above its boxes' initial maximum of 100.
+			using (C1.FenleVel.Forms.OutputRangeForm f = new C1.FenleVel.Forms.OutputRangeForm())
+			{
+				f.SetOutputRange(new OutputRange(150, 160));
+				range = f.BuildOutputRange();
+				Assert.Equal(OutputRangeTypeEnum.PageRange, range.Type);
+				Assert.True(range.Contains(150));
+				Assert.True(range.Contains(160));
+				Assert.False(range.Contains(161));
+			}
 		}
 	}
 }

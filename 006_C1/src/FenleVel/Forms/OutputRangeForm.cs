@@ -35,6 +35,10 @@ namespace C1.FenleVel.Forms
 
 		public virtual void SetOutputRange(OutputRange range)
 		{
+			// The maximum is applied before the values, so a FromPage or ToPage above the old
+			// maximum fits.
+			this.m_numToPageNumber.Maximum = range.MaxPageNumber;
+			this.m_numFromPageNumber.Maximum = range.MaxPageNumber;
 			// A range type not handled here leaves the radio buttons as they were, though the
 			// inverted flag and the page maximum are still applied.
 			switch (range.Type)
@@ -53,10 +57,6 @@ namespace C1.FenleVel.Forms
 					break;
 			}
 			this.m_chkInverted.Checked = range.Inverted;
-			// The maximum is applied after the values, so a FromPage or ToPage above the old
-			// maximum can make NumericUpDown throw before this point.
-			this.m_numToPageNumber.Maximum = range.MaxPageNumber;
-			this.m_numFromPageNumber.Maximum = range.MaxPageNumber;
 		}
 
 		/// <summary>
