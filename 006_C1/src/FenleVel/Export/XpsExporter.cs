@@ -63,17 +63,17 @@ namespace C1.FenleVel.Export
             C1PrintDocument document = (this.Document as C1PrintDocument);
             if (m_LongOperation != null)   document.LongOperation += m_LongOperation;
             FontHandling mode = document.FontHandling;
-            if (document.FontHandling != XpsExportProvider.RequiredFontHandling)
-            {
-                document.FontHandling = XpsExportProvider.RequiredFontHandling;
-                // Generated content laid out under another font mode is discarded so it gets
-                // regenerated with embedded fonts.
-                document.ClearGeneratedInfo(false, false);
-            }
-            EnsureGeneratedDocument();
-
             try
             {
+                if (document.FontHandling != XpsExportProvider.RequiredFontHandling)
+                {
+                    document.FontHandling = XpsExportProvider.RequiredFontHandling;
+                    // Generated content laid out under another font mode is discarded so it gets
+                    // regenerated with embedded fonts.
+                    document.ClearGeneratedInfo(false, false);
+                }
+                EnsureGeneratedDocument();
+
                 // This check sits inside try so the progress handler and font mode are still
                 // restored when it throws.
                 if (this.OutputStream != null)   throw new NotSupportedException();
