@@ -29,10 +29,10 @@ namespace C1.FenleVel
       double resHeight;
       CalcLength(RefDim.RelLeft, Rectangle.X.AsUnit, true, out area, out resX);
       CalcLength(RefDim.RelTop, Rectangle.Y.AsUnit, true, out area, out resY);
-      // Width and height are resolved against the children's right and bottom extents, which is
-      // why the children must be laid out first.
-      CalcLength(RefDim.ChildRight, Rectangle.Width.AsUnit, true, out area, out resWidth);
-      CalcLength(RefDim.ChildBottom, Rectangle.Height.AsUnit, true, out area, out resHeight);
+      // Width and height are resolved as sizes; one relative to the object itself, such as a
+      // percentage, is taken from its child area, which is why the children must be laid out first.
+      CalcLength(RefDim.Width, Rectangle.Width.AsUnit, true, out area, out resWidth);
+      CalcLength(RefDim.Height, Rectangle.Height.AsUnit, true, out area, out resHeight);
       Rectangle.ResolvedBounds = new RectangleD(resX, resY, resWidth, resHeight);
     }
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
