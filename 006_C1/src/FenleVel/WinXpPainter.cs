@@ -337,8 +337,8 @@ namespace C1.FenleVel
 						// already drawn above.
 						if ((state & ControlStateEnum.Focused) == 0)
 							DrawText(dc.Dc, textBounds, s, f, foreColor, (uint)DrawTextFormatFlags.DT_VCENTER, CLASSES.EDIT, 1, (int)ControlStateToEditState(state), state);
-						dc.SetClipRegion(contentRect, Win32.RGN_DIFF);
 					}
+					dc.SetClipRegion(contentRect, Win32.RGN_DIFF);
 					_xpTheme.DrawBackground(CLASSES.EDIT, dc.Dc, 1, iStateId, bounds);
 				}
 			}
