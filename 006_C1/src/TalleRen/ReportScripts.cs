@@ -464,13 +464,13 @@ namespace C1.TalleRen
 				if (agg == "avg")
 					return cnt > 0 ? sum / cnt : 0;
 				if (agg == "var")
-					return cnt > 0 ? (sum2 - sum * sum / cnt) / cnt : 0;
+					return cnt > 1 ? (sum2 - sum * sum / cnt) / (cnt - 1) : 0;
 				if (agg == "varp")
-					return cnt > 0 ? (sum2 - sum * sum / cnt) / (cnt - 1) : 0;
+					return cnt > 0 ? (sum2 - sum * sum / cnt) / cnt : 0;
 				if (agg == "stdev")
-					return cnt > 0 ? Math.Sqrt((sum2 - sum * sum / cnt) / cnt) : 0;
+					return cnt > 1 ? Math.Sqrt((sum2 - sum * sum / cnt) / (cnt - 1)) : 0;
 				if (agg == "stdevp")
-					return cnt > 0 ? Math.Sqrt((sum2 - sum * sum / cnt) / (cnt - 1)) : 0;
+					return cnt > 0 ? Math.Sqrt((sum2 - sum * sum / cnt) / cnt) : 0;
 			}
 
 			return val;
