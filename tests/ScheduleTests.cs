@@ -63,6 +63,19 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void CopiedSeriesKeepsTheWeekDaysOfTheOriginal()
+		{
+			CalendarInfo info = new CalendarInfo();
+			DateTime from = new DateTime(2024, 1, 1), to = new DateTime(2024, 1, 20);
+			RecurrencePattern pattern = Pattern("FREQ=WEEKLY;BYDAY=MO;UNTIL=20240120", from.AddHours(9), info);
+			pattern.GetOccurrenceDates(from, to, info);
+			RecurrencePattern copy = pattern.ParentAppointment.Copy().GetRecurrencePattern();
+			copy.DayOfWeekMask = WeekDaysEnum.Tuesday;
+			Assert.Equal(new[] { new DateTime(2024, 1, 2), new DateTime(2024, 1, 9), new DateTime(2024, 1, 16) }, copy.GetOccurrenceDates(from, to, info));
+			Assert.Equal(new[] { from, new DateTime(2024, 1, 8), new DateTime(2024, 1, 15) }, pattern.GetOccurrenceDates(from, to, info));
+		}
+
+		[Fact]
 		public void PatternDescriptionNamesTheRule()
 		{
 			RecurrencePattern pattern = Pattern("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1;COUNT=3", new DateTime(2024, 1, 5, 9, 0, 0), new CalendarInfo());

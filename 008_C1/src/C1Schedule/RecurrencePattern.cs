@@ -1163,9 +1163,10 @@ namespace C1.C1Schedule
 
         internal RecurrencePattern Clone()
         {
-            // MemberwiseClone shares _daysOfWeek with the source, while the exception lists are
-            // cloned. The clone has no owner until one is assigned.
+            // The clone gets its own _daysOfWeek, filled on first use as MarkStale asks, and its
+            // own exception lists. The clone has no owner until one is assigned.
             RecurrencePattern rp = (RecurrencePattern)MemberwiseClone();
+            rp._daysOfWeek = new List<System.DayOfWeek>();
             rp._exceptions = this.Exceptions.Clone();
             rp._removed = this.RemovedOccurrences.Clone();
             rp.Owner = null;
