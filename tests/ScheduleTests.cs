@@ -52,6 +52,14 @@ namespace C1.Tests
 			Assert.Equal(new[] { new DateTime(2024, 3, 1), new DateTime(2024, 3, 4) },
 				Expand("FREQ=DAILY;INTERVAL=3;COUNT=3", new DateTime(2024, 2, 27, 9, 0, 0),
 					new DateTime(2024, 3, 1), new DateTime(2024, 4, 1)));
+			// The rule itself answers for the first two days only.
+			List<RecurrenceRulePattern> rules = new List<RecurrenceRulePattern>();
+			Assert.True(RecurrenceRule.ParseRule("FREQ=DAILY;COUNT=2", rules));
+			rules[0].PatternStartDate = new DateTime(2024, 3, 1);
+			CalendarInfo info = new CalendarInfo();
+			Assert.True(rules[0].IsOccurrence(new DateTime(2024, 3, 1), info));
+			Assert.True(rules[0].IsOccurrence(new DateTime(2024, 3, 2), info));
+			Assert.False(rules[0].IsOccurrence(new DateTime(2024, 3, 3), info));
 		}
 
 		[Fact]

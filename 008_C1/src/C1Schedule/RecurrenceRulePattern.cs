@@ -508,8 +508,8 @@ namespace C1.C1Schedule
 				this.isDirty = false;
 			}
 			
-			// Dates land in the cache only when a finite occurrence count was still left; a hit
-			// here returns true even after the remaining count has dropped to zero.
+			// Dates land in the cache only while a finite occurrence count is not used up; a hit
+			// here returns true even after the cache holds the whole count.
 			if (this.occurrencesCache.Contains(date.Date))
 			{
 				// Occurence is in cache already.
@@ -614,14 +614,15 @@ namespace C1.C1Schedule
 			}
 
 
-			// Each newly found occurrence is cached and takes one off the remaining count, so with
-			// a finite count the first N distinct dates asked about are the ones counted, whatever
-			// order callers ask in. Asking again for a cached date returns early above and does
-			// not count twice.
+			// Each newly found occurrence is cached until the cache holds the count, so with a
+			// finite count the first N distinct dates asked about are the ones counted, whatever
+			// order callers ask in, and later new dates are not occurrences. Asking again for a
+			// cached date returns early above and does not count twice.
 			if ((isOccurrence) && (this.Occurrences > 0) && (!this.NoEndDate))
 			{
+				if (this.occurrencesCache.Count >= this.occurrences)
+					return false;
 				this.occurrencesCache.Add(date.Date);
-				this.occurrences -= 1;
 			}
 
 			return isOccurrence;
