@@ -52,6 +52,14 @@ namespace C1.Tests
 			Assert.Equal(new[] { new DateTime(2024, 3, 1), new DateTime(2024, 3, 4) },
 				Expand("FREQ=DAILY;INTERVAL=3;COUNT=3", new DateTime(2024, 2, 27, 9, 0, 0),
 					new DateTime(2024, 3, 1), new DateTime(2024, 4, 1)));
+			// The rule itself answers for the first two days only.
+			List<RecurrenceRulePattern> rules = new List<RecurrenceRulePattern>();
+			Assert.True(RecurrenceRule.ParseRule("FREQ=DAILY;COUNT=2", rules));
+			rules[0].PatternStartDate = new DateTime(2024, 3, 1);
+			CalendarInfo info = new CalendarInfo();
+			Assert.True(rules[0].IsOccurrence(new DateTime(2024, 3, 1), info));
+			Assert.True(rules[0].IsOccurrence(new DateTime(2024, 3, 2), info));
+			Assert.False(rules[0].IsOccurrence(new DateTime(2024, 3, 3), info));
 		}
 
 		[Fact]
@@ -60,6 +68,19 @@ namespace C1.Tests
 			Assert.Equal(new[] { new DateTime(2024, 1, 26), new DateTime(2024, 2, 23), new DateTime(2024, 3, 29) },
 				Expand("FREQ=MONTHLY;BYDAY=FR;BYSETPOS=-1;COUNT=3", new DateTime(2024, 1, 5, 9, 0, 0),
 					new DateTime(2024, 1, 1), new DateTime(2024, 6, 1)));
+		}
+
+		[Fact]
+		public void CopiedSeriesKeepsTheWeekDaysOfTheOriginal()
+		{
+			CalendarInfo info = new CalendarInfo();
+			DateTime from = new DateTime(2024, 1, 1), to = new DateTime(2024, 1, 20);
+			RecurrencePattern pattern = Pattern("FREQ=WEEKLY;BYDAY=MO;UNTIL=20240120", from.AddHours(9), info);
+			pattern.GetOccurrenceDates(from, to, info);
+			RecurrencePattern copy = pattern.ParentAppointment.Copy().GetRecurrencePattern();
+			copy.DayOfWeekMask = WeekDaysEnum.Tuesday;
+			Assert.Equal(new[] { new DateTime(2024, 1, 2), new DateTime(2024, 1, 9), new DateTime(2024, 1, 16) }, copy.GetOccurrenceDates(from, to, info));
+			Assert.Equal(new[] { from, new DateTime(2024, 1, 8), new DateTime(2024, 1, 15) }, pattern.GetOccurrenceDates(from, to, info));
 		}
 
 		[Fact]
