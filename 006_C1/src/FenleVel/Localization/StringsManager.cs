@@ -200,14 +200,14 @@ namespace C1.FenleVel.Localization
             {
                 lock (dict)
                 {
-                    dict.Add(cultureInfo, null);
+                    dict[cultureInfo] = null;
                 }
                 return null;
             }
             resourceSet = new ResourceSet(stream);
             lock (dict)
             {
-                dict.Add(cultureInfo, resourceSet);
+                dict[cultureInfo] = resourceSet;
             }
             return resourceSet;
         }
