@@ -70,6 +70,8 @@ namespace C1.Tests
 			Assert.Equal(10, new Unit("1cm").ConvertUnit(UnitTypeEnum.Mm), 6);
 			Assert.Equal(50, new Unit("0.5in").ConvertUnit(UnitTypeEnum.InHs), 6);
 			Assert.Throws<Exception>(() => new Unit("2em").ConvertUnit(UnitTypeEnum.Point));
+			Assert.True(Utils.IsDefaultDocDpi(300, 300));
+			Assert.True(Utils.IsDefaultScrDpi(96, 96));
 		}
 
 		[Fact]

@@ -206,17 +206,16 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// Besides matching the configured document DPI, this also requires the horizontal and vertical
-    /// values to differ by more than Config.Diff.
+    /// True when the horizontal and vertical values are the configured document DPI.
     /// </summary>
     public static bool IsDefaultDocDpi(float hor, float ver)
     { 
-      return IsSignificantDiffer(hor, ver) && (Math.Abs(hor - Config.DefaultDocHorDpi) < float.Epsilon) && (Math.Abs(ver - Config.DefaultDocVerDpi) < float.Epsilon);
+      return (Math.Abs(hor - Config.DefaultDocHorDpi) < float.Epsilon) && (Math.Abs(ver - Config.DefaultDocVerDpi) < float.Epsilon);
     }
 
     public static bool IsDefaultScrDpi(float hor, float ver)
     { 
-      return IsSignificantDiffer(hor, ver) && (Math.Abs(hor - Config.DefaultScrHorDpi) < float.Epsilon) && (Math.Abs(ver - Config.DefaultScrVerDpi) < float.Epsilon);
+      return (Math.Abs(hor - Config.DefaultScrHorDpi) < float.Epsilon) && (Math.Abs(ver - Config.DefaultScrVerDpi) < float.Epsilon);
     }
 
     /// <summary>
