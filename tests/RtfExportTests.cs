@@ -34,5 +34,17 @@ namespace C1.Tests
 			Assert.Equal(new[] { 3, 4 }, (int[])RtfParamCollection.Parse("pSegmentInfo", RtfParamCollection.ToString(new[] { 3, 4 })));
 			Assert.Equal(new[,] { { 1, 2 }, { 3, 4 } }, (int[,])RtfParamCollection.Parse("pVerticies", "8;2;(1,2);(3,4)"));
 		}
+
+		// A page-count field's result text is read back as its count; text that is no whole
+		// number leaves the count as it was.
+		[Fact]
+		public void PageCountFieldResultIsReadAsItsCount()
+		{
+			RtfNumPagesField field = new RtfNumPagesField();
+			field.ValueText = "1,234";
+			Assert.Equal(1234, field.DefaultCount);
+			field.ValueText = "";
+			Assert.Equal(1234, field.DefaultCount);
+		}
 	}
 }

@@ -80,8 +80,10 @@ namespace C1.C1Rtf.Object
 			}
 			set
 			{
-				// Non-numeric result text makes Convert.ToInt32 throw out of Read.
-				_count = Convert.ToInt32(value);
+				// Result text that is no whole number, such as an empty result, keeps the count.
+				int count;
+				if (int.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.NumberFormatInfo.InvariantInfo, out count))
+					_count = count;
 			}
 		}
 

@@ -88,7 +88,9 @@ namespace C1.C1Rtf.Object
 			}
 			set
 			{
-				_count = Convert.ToInt32(value);
+				int count;
+				if (int.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.NumberFormatInfo.InvariantInfo, out count))
+					_count = count;
 			}
 		}
 

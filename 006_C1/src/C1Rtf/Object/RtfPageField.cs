@@ -80,9 +80,10 @@ namespace C1.C1Rtf.Object
 			}
 			set
 			{
-				// Convert.ToInt32 throws on text that is not an integer, and that exception
-				// reaches the caller.
-				_default = Convert.ToInt32(value);
+				// Result text that is no whole number, such as an empty result, keeps the index.
+				int index;
+				if (int.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.NumberFormatInfo.InvariantInfo, out index))
+					_default = index;
 			}
 		}
 

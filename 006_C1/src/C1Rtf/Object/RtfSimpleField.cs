@@ -77,8 +77,7 @@ namespace C1.C1Rtf.Object
 				switch (reader.ElementType)
 				{
 					case RtfElementType.TextAttribute:
-						// Non-empty result text is parsed by the subclass through ValueText, which
-						// may throw for numeric fields.
+						// Non-empty result text is parsed by the subclass through ValueText.
 						if (reader.Value != "")
 						{
 							ValueText = reader.Value.Trim();
