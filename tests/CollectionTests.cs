@@ -81,6 +81,15 @@ namespace C1.Tests
 			bits.SetBit(64, false);
 			Assert.True(bits.IsBitSet(0));
 			Assert.False(bits.IsBitSet(64));
+
+			// the flags go through a decimal and back, also with all the low bits set
+			for (int bit = 0; bit < 64; bit++)
+				bits.SetBit(bit, true);
+			bits.SetBit(65, true);
+			BitVector128 copy = new BitVector128();
+			copy.SetValue(bits.GetValue());
+			Assert.True(copy.IsBitSet(63) && copy.IsBitSet(65));
+			Assert.False(copy.IsBitSet(64) || copy.IsBitSet(66));
 		}
 	}
 }

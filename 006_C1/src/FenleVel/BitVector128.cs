@@ -78,7 +78,7 @@ namespace C1.FenleVel
 			// GetValue multiplies by the same divisor that SetValue splits by, so the two must
 			// change together to round-trip.
 			if (_flags2 > 0)
-				return (decimal)_flags2 * new decimal(-1, -1, 0, false, 0) + (decimal)_flags1;
+				return (decimal)_flags2 * new decimal(0, 0, 1, false, 0) + (decimal)_flags1;
 			else
 				return (decimal)_flags1;
 		}
@@ -89,10 +89,10 @@ namespace C1.FenleVel
 		/// <param name="value">Flags value to set.</param>
 		public void SetValue(decimal value)
 		{
-			// A value at or below the divisor fits in _flags1 alone; a negative value makes the
+			// A value below the divisor, 2^64, fits in _flags1 alone; a negative value makes the
 			// ulong cast throw OverflowException.
-			decimal temp = new decimal(-1, -1, 0, false, 0);
-			if (value > temp)
+			decimal temp = new decimal(0, 0, 1, false, 0);
+			if (value >= temp)
 			{
 				_flags2 = (ulong)(value / temp);
 				_flags1 = (ulong)(value % temp);
