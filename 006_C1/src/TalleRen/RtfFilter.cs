@@ -277,8 +277,7 @@ namespace C1.TalleRen
 			_marginLeft = (int)layout.MarginLeft;
 			_marginRight = (int)layout.MarginRight;
 			_marginTop = (int)layout.MarginTop;
-			// The bottom margin is fixed at 200 twips regardless of the layout setting.
-			_marginBottom = 200;
+			_marginBottom = (int)layout.MarginBottom;
 
 			// write RTF header with fonts...
 			_sw.Write("{\\rtf1\\ansi\\deff0");
