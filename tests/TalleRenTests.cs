@@ -46,10 +46,10 @@ namespace C1.Tests
 			Assert.Null(rs.GetFieldValue(0));
 		}
 
-		// A field's link goes into the RTF HYPERLINK instruction. The buffer is built without its
-		// report field, which needs WPF.
+		// A field's link goes into the RTF HYPERLINK instruction, and the report's title into the
+		// document info. The buffer is built without its report field, which needs WPF.
 		[Fact]
-		internal void RtfLinkFromDataIsEscapedInTheFieldInstruction()
+		internal void RtfLinkAndTitleFromDataAreEscaped()
 		{
 			BindingFlags nonPublic = BindingFlags.NonPublic | BindingFlags.Instance;
 			MemoryStream ms = new MemoryStream();
@@ -66,6 +66,11 @@ namespace C1.Tests
 			sw.Flush();
 			Assert.Equal(@"{\f0 {\field{\*\fldinst{HYPERLINK ""x.htm\\""\}\{/par""}}{\fldrslt{Go}}}}",
 				System.Text.Encoding.ASCII.GetString(ms.ToArray()));
+
+			ms.SetLength(0);
+			typeof(RtfFilter).GetMethod("WriteInfo", nonPublic).Invoke(filter, new object[] { "title", @"A}\par" });
+			sw.Flush();
+			Assert.Equal(@"  {\title A\}\\par}", System.Text.Encoding.ASCII.GetString(ms.ToArray()).TrimEnd());
 		}
 	}
 }

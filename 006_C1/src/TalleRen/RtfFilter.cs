@@ -343,8 +343,7 @@ namespace C1.TalleRen
 		{
 			if (info != null && info.Length > 0)
 			{
-				// Only '{' is escaped; the value is otherwise written as it is.
-				info = info.Replace("{", @"\{");
+				info = RtfUtil.EscapeRtf(info);
 				_sw.WriteLine(@"  {{\{0} {1}}}", tag, info);
 			}
 		}
