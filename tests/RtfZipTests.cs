@@ -84,6 +84,13 @@ namespace C1.Tests
 			w.Close();
 			Assert.Equal(data.Length + 1, ms.Decompress().Length);
 			Assert.Throws<C1.C1Zip.ZLib.ZStreamException>(() => new MemoryStream(new byte[] { 0x89, 0x50, 0x4e, 0x47 }).Decompress());
+
+			// a file that is no zip archive is refused and not left open
+			string path = Path.GetTempFileName();
+			File.WriteAllBytes(path, data);
+			Assert.False(C1ZipFile.IsValidFile(path));
+			new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+			File.Delete(path);
 		}
 	}
 }

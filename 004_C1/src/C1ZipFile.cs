@@ -835,7 +835,16 @@ internal class C1ZipFile : IDisposable
             }
         }
 
-        this.ReadCentralDirectory(src, loadEntries);
+        try
+        {
+            this.ReadCentralDirectory(src, loadEntries);
+        }
+        catch
+        {
+            // a file that is no zip archive is not left open
+            src.Close();
+            throw;
+        }
         this.ArchivePath = zipFileName;
         return src;
     }
