@@ -695,7 +695,7 @@ namespace C1.C1Excel
 			else if (val is byte || val is sbyte || val is Int16 || val is UInt16 || val is Int32 || val is UInt32 ||
 				val is Int64 || val is UInt64 || val is Single || val is Double || val is Decimal)
 			{
-				if (val is Single)
+				if (val is Single && Math.Abs((Single)val) < (Single)Decimal.MaxValue)
 				{
 					val = Convert.ToDecimal(val);
 				}

@@ -476,10 +476,11 @@ namespace C1.C1Excel
                 val is Single  || val is Double  || 
                 val is Decimal)
             {
-                if (val is Single)
+                if (val is Single && Math.Abs((Single)val) < (Single)Decimal.MaxValue)
                 {
                     // Going through Decimal keeps the value the float displays. For example, 0.1f
-                    // becomes 0.1 instead of 0.100000001490116.
+                    // becomes 0.1 instead of 0.100000001490116. NaN, infinity and floats past the
+                    // Decimal range go straight to Double.
                     val = Convert.ToDecimal(val);
                 }
                 Double number = Convert.ToDouble(val);
