@@ -310,13 +310,16 @@ namespace C1.C1Excel
                     {
                         if (cell.Hyperlink.Equals(sheet[row_, col].Hyperlink))
                         {
-                            sheet[row_, col].Hyperlink = null;
                             count++;
                         }
                     }
                     if (count != colCount)
                     {
                         break;
+                    }
+                    for (int col = colIndex; col < colIndex + colCount; col++)
+                    {
+                        sheet[row_, col].Hyperlink = null;
                     }
                     rowCount++;
                 }
