@@ -1222,6 +1222,7 @@ namespace C1.FenleVel.DataBinding
 
 		#region ** fields
 		private System.Data.Common.DbDataReader _dataReader;
+		private System.Data.Common.DbCommand _command;
 		private long _recordId;
 		private int _rowIndex;
 		#endregion fields
@@ -1277,6 +1278,7 @@ namespace C1.FenleVel.DataBinding
 				// If execution fails the reader stays null, and InternalMoveNext then returns
 				// false at once.
 				_dataReader = command.ExecuteReader();
+				_command = command;
 			}
 			catch ( Exception e )
 			{
@@ -1295,10 +1297,12 @@ namespace C1.FenleVel.DataBinding
 		{
 			if ( _dataReader != null )
 			{
-				// The reader is released at the end of each enumeration, so the next enumeration
-				// executes the command again.
+				// The reader and its command are released at the end of each enumeration, so the
+				// next enumeration executes the command again.
 				_dataReader.Dispose();
 				_dataReader = null;
+				_command.Dispose();
+				_command = null;
 			}
 		}
 
