@@ -74,5 +74,12 @@ namespace C1.Tests
 			Assert.Equal(2, r.Length);
 			Assert.Equal(new[] { 0xFE91, 0xFE91, 0xFE8E, 0xFE8F }, new int[] { r[0].First, r[0].Last, r[1].First, r[1].Last });
 		}
+
+		[Fact]
+		public void CultureRangesHoldTheScriptOfTheLanguage()
+		{
+			Assert.Equal(new[] { "Basic Latin", "Devanagari" },
+				Array.ConvertAll(UnicodeRange.GetRangesCulture("hi-IN"), range => range.Name));
+		}
 	}
 }

@@ -555,6 +555,32 @@ namespace C1.FenleVel
                 case "ms-BN":
                     ranges.Add(s_numberBy[(byte)25]);
                     break;
+                // For hindi, marathi, sanskrit and konkani, use "Devanagari" range.
+                case "hi":
+                case "hi-IN":
+                case "mr":
+                case "mr-IN":
+                case "sa":
+                case "sa-IN":
+                case "kok":
+                case "kok-IN":
+                    ranges.Add(s_numberBy[(byte)17]);
+                    break;
+                // For punjabi, use "Gurmukhi" range.
+                case "pa":
+                case "pa-IN":
+                    ranges.Add(s_numberBy[(byte)19]);
+                    break;
+                // For gujarati, use "Gujarati" range.
+                case "gu":
+                case "gu-IN":
+                    ranges.Add(s_numberBy[(byte)20]);
+                    break;
+                // For divehi, use "Thaana" range.
+                case "div":
+                case "div-MV":
+                    ranges.Add(s_numberBy[(byte)15]);
+                    break;
                 // For these languages, the "Basic Latin" range is enough.
                 case "eu":
                 case "eu-ES":
@@ -562,20 +588,6 @@ namespace C1.FenleVel
                 case "af-ZA":
                 case "sw":
                 case "sw-KE":
-                case "hi":
-                case "hi-IN":
-                case "pa":
-                case "pa-IN":
-                case "gu":
-                case "gu-IN":
-                case "mr":
-                case "mr-IN":
-                case "sa":
-                case "sa-IN":
-                case "kok":
-                case "kok-IN":
-                case "div":
-                case "div-MV":
                 case "gl":
                 case "gl-ES":
                 case "id":
