@@ -54,6 +54,7 @@ namespace C1.Tests
 			sheet[4, 0].Hyperlink = "http://example.com/";
 			sheet[4, 1].Formula = "=A2*2";
 			sheet[5, 0].Value = "a\vb_x0041_";
+			sheet[6, 0].Value = float.NaN;
 			book.Sheets.Add("Hidden").Visible = false;
 			Bitmap bmp = new Bitmap(8, 4);
 			sheet.Shapes.Add(new XLPictureShape(bmp, 100, 50, 1500, 600));
@@ -78,6 +79,7 @@ namespace C1.Tests
 			Assert.Equal("http://example.com/", s[4, 0].Value);
 			Assert.Equal("=A2*2", s[4, 1].Formula);
 			Assert.Equal("a\vb_x0041_", s[5, 0].Value);
+			Assert.Equal("#NUM!", Assert.IsType<Exception>(s[6, 0].Value).Message);
 
 			XLStyle st = s[1, 1].Style;
 			Assert.NotNull(st);
@@ -139,26 +141,32 @@ namespace C1.Tests
 			br.Read();
 			Assert.Equal("#Sheet1!A2", new XLHyperlink(br).Link);
 
-			// a sheet's link records follow its merged ranges, not its cells
+			// a sheet's link records follow its merged ranges, not its cells; a link below a
+			// wider range of the same link gets its own record
 			C1XLBook linked = new C1XLBook();
 			XLSheet sheet = linked.Sheets[0];
 			sheet[0, 0].Value = "x";
-			sheet[0, 0].Hyperlink = "http://example.com/";
+			sheet[0, 0].Hyperlink = sheet[0, 1].Hyperlink = sheet[1, 0].Hyperlink = "http://example.com/";
+			sheet[2, 0].Value = float.NaN;
 			sheet.MergedCells.Add(1, 0, 1, 2);
 			sheet.PrintSettings.Header = "&LTom && Jerry";
 			ms = new MemoryStream();
 			sheet.Save(ms);
 			Assert.Equal("&LTom && Jerry", sheet.PrintSettings.Header);
 			byte[] data = ms.ToArray();
-			int merged = -1, hlink = -1;
+			int merged = -1, hlink = -1, hlinks = 0;
 			for (int p = 0; p < data.Length; p += 4 + BitConverter.ToUInt16(data, p + 2))
 			{
 				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.MERGEDCELLS)
 					merged = p;
 				if (BitConverter.ToUInt16(data, p) == (ushort)BiffCode.HLINK)
+				{
 					hlink = p;
+					hlinks++;
+				}
 			}
 			Assert.True(merged > 0 && hlink > merged);
+			Assert.Equal(2, hlinks);
 
 			// a formula read with no cached value and no style is written back, also next to an
 			// empty cell
@@ -243,6 +251,12 @@ namespace C1.Tests
 			Assert.Equal(0, Nearest(book, "GetNearestRow", field));
 			field.Align = XlsFieldAlignEnum.RightTop;
 			Assert.Equal(0, Nearest(book, "GetNearestColumn", field));
+
+			// a drawn text wraps unless its format forbids it
+			typeof(XlsMetaBook).GetField("_fields", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(book, new XlsFieldCollection(book));
+			RectangleF rc = new RectangleF(0, 0, 100, 20);
+			Assert.True(book.DrawString("a", SystemFonts.DefaultFont, Brushes.Black, rc).WordWrap);
+			Assert.False(book.DrawString("a", SystemFonts.DefaultFont, Brushes.Black, rc, new StringFormat(StringFormatFlags.NoWrap)).WordWrap);
 		}
 
 		private static object Nearest(XlsMetaBook book, string method, XlsField field)

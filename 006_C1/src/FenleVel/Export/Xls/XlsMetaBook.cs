@@ -2253,7 +2253,7 @@ namespace C1.FenleVel.Export.Xls
 
 			StringFormatFlags flags = sf.FormatFlags;
 
-			bool wordWrap = ((sf.FormatFlags & StringFormatFlags.NoWrap) != 0);
+			bool wordWrap = ((sf.FormatFlags & StringFormatFlags.NoWrap) == 0);
 			bool vertical = ((sf.FormatFlags & StringFormatFlags.DirectionVertical) != 0);
 
 			// no word wraps in new mode 
